@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace FlowerGarden
+{
+	public enum PlantCareTouchMode
+	{
+		Normal,
+		FlowerModal,
+		TagModal
+	};
+}

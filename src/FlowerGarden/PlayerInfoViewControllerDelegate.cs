@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace FlowerGarden
+{
+	public interface PlayerInfoViewControllerDelegate
+	{
+		void PlayerInfoDismissed();		
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+
+namespace FlowerGarden
+{
+	public interface ShopCatalogPriceDownloaderDelegate
+	{
+		void PricesDownloadSucceeded();
+		void PricesDownloadFailed();
+	};
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using Microsoft.Xna.Framework.Audio;
+
+namespace FlowerGarden
+{
+	/// <summary>
+	/// None is 0 and Count comes to 29; new sounds go before Count so it stays the total.
+	/// </summary>
+	public enum SoundId
+	{
+		None = 0,
+		IconClick,
+		TabClick,
+		WaterStart,
+		WaterLoop,
+		WaterEnd,
+		Scissors,
+		BouquetShuffle,
+		BackgroundChange,
+		Trash,
+		MailSuccess,
+		SeedsUnlocked,
+		PotRotateStart,
+		PotRotateLoop,
+		PotRotateEnd,
+		PotDrag0,
+		PotDrag1,
+		PotDrag2,
+		PageTurning,
+		Overwatered,
+		WateringSuccess,
+		PacketZoomIn,
+		PacketZoomOut,
+		TagZoomIn,
+		TagZoomOut,
+		Fertilizer,
+		Achievement,
+		AlertNotification,
+		ColorDust,
+		
+		Count
+	};
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace FlowerGarden
+{
+	public interface TagViewControllerDelegate
+	{
+		void TagViewDidAppear();
+		void TagViewWillDisappear();
+		void TagViewDidDisappear();
+	}
+}

@@ -1,0 +1,14 @@
+using FlowerGarden;
+
+namespace FlowerGarden
+{
+    public class UISegmentedControl 
+    {
+        public int selectedSegmentIndex;
+        
+        public UISegmentedControl()
+        {
+            
+        }
+    }
+}

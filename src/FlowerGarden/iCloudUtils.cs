@@ -1,0 +1,9 @@
+namespace FlowerGarden
+{
+	/// <summary>
+	/// This class has no members.
+	/// </summary>
+	public class iCloudUtils
+	{
+	}
+}

@@ -1,0 +1,9 @@
+internal class FrameBuffer
+{
+	/// <summary>
+	/// Placeholder with no state.
+	/// </summary>
+	public FrameBuffer()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+public class GameCenter
+{
+	/// <summary>
+	/// Placeholder with no state.
+	/// </summary>
+	public GameCenter()
+	{
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace PotState {
+	/// <summary>
+	/// Empty is 0 and so is the default.
+	/// </summary>
+	enum Enum {
+		Empty,
+		Full,
+		Current,
+	};
+}

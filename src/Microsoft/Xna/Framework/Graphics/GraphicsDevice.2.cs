@@ -168,19 +168,24 @@ namespace Microsoft.Xna.Framework.Graphics
 			// Cleanup the mesh
 
 			mesh.triangles = null;
-			// Populate with new vertex-attributes
-			if(vertexBuffer.VertexPosition != null) mesh.vertices = vertexBuffer.VertexPosition;
-			// Attributes missing from the buffer are not assigned, so the pooled mesh keeps
-			// whatever values it held before for those channels.
-			if(vertexBuffer.VertexNormal != null) mesh.normals = vertexBuffer.VertexNormal;
-			if(vertexBuffer.VertexTexCoord0 != null) mesh.uv = vertexBuffer.VertexTexCoord0;
-			if(vertexBuffer.VertexTexCoord1 != null) mesh.uv1 = vertexBuffer.VertexTexCoord1;
-			if(vertexBuffer.VertexColor != null) mesh.colors32 = vertexBuffer.VertexColor;
+			// Populate with new vertex-attributes: the numVertices vertices from baseVertex +
+			// minVertexIndex. The queue hands out emptied meshes, so attributes missing from the
+			// buffer stay empty.
+			int firstVertex = baseVertex + minVertexIndex;
+			if(vertexBuffer.VertexPosition != null) mesh.vertices = Part(vertexBuffer.VertexPosition, firstVertex, numVertices);
+			if(vertexBuffer.VertexNormal != null) mesh.normals = Part(vertexBuffer.VertexNormal, firstVertex, numVertices);
+			if(vertexBuffer.VertexTexCoord0 != null) mesh.uv = Part(vertexBuffer.VertexTexCoord0, firstVertex, numVertices);
+			if(vertexBuffer.VertexTexCoord1 != null) mesh.uv1 = Part(vertexBuffer.VertexTexCoord1, firstVertex, numVertices);
+			if(vertexBuffer.VertexColor != null) mesh.colors32 = Part(vertexBuffer.VertexColor, firstVertex, numVertices);
 
 			// Triangles are cleared first and assigned last because the engine checks indices
 			// against the current vertex count; old indices could exceed a smaller new vertex
-			// array.
-			mesh.triangles = Indices.Indices;
+			// array. primitiveCount triangles are read from startIndex, made relative to the
+			// first vertex taken.
+			int[] triangles = new int[primitiveCount * 3];
+			for(int i = 0; i < triangles.Length; ++i)
+				triangles[i] = Indices.Indices[startIndex + i] - minVertexIndex;
+			mesh.triangles = triangles;
 
 			// Effectの切り分けに入る
 			if (Fx is DualTextureEffect)
@@ -315,15 +320,9 @@ namespace Microsoft.Xna.Framework.Graphics
 
 			// Populate with triangles
 			int[] Indices = new int[primitiveCount * 3];
-			// Only the first 6 indices are filled, forming the two triangles of one quad. For
-			// primitiveCount 2 this covers the whole array; other counts leave the rest as 0 or
-			// overrun it.
-			Indices[0] = 0;
-			Indices[1] = 2;
-			Indices[2] = 3;
-			Indices[3] = 0;
-			Indices[4] = 3;
-			Indices[5] = 1;
+			// A triangle list takes its vertices in order, three per triangle, from vertexOffset.
+			for(int i = 0; i < Indices.Length; ++i)
+				Indices[i] = vertexOffset + i;
 
 			mesh.triangles = Indices;
 
@@ -552,6 +551,17 @@ namespace Microsoft.Xna.Framework.Graphics
 				lightingData);
 			var call = new DrawMeshCall(drawMeshData);
 			EnqueueMesh(call);
+		}
+
+		/// <summary>
+		/// The count elements from first, or the array itself when that is all of it.
+		/// </summary>
+		private static T[] Part<T>(T[] data, int first, int count)
+		{
+			if(first == 0 && data.Length == count) return data;
+			T[] part = new T[count];
+			Array.Copy(data, first, part, 0, count);
+			return part;
 		}
 
 		/// <param name="call">Call.</param>

@@ -114,6 +114,13 @@ namespace Microsoft.Xna.Framework.Graphics {
             DrawStringInternal(font, text, position, color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
         }
 
+        /// <summary>
+        /// Draws the number in decimal, like DrawString with its text.
+        /// </summary>
+        internal void DrawInt32(SpriteFont font, int value, Vector2 position, Color color) {
+            DrawStringInternal(font, value.ToString(System.Globalization.CultureInfo.InvariantCulture), position, color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+        }
+
         void DrawStringInternal(SpriteFont font, string text, Vector2 position,
             Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth) {
             if (font.Texture == null) {

@@ -39,18 +39,16 @@ namespace Microsoft.Xna.Framework.Input
             keyMapping[(int) Keys.X] = KeyCode.X;
             keyMapping[(int) Keys.Y] = KeyCode.Y;
             keyMapping[(int) Keys.Z] = KeyCode.Z;
-            // Number keys map to keypad codes here, so the top-row digits do not register as these
-            // keys.
-            keyMapping[(int) Keys.D0] = KeyCode.Keypad0;
-            keyMapping[(int) Keys.D1] = KeyCode.Keypad1;
-            keyMapping[(int) Keys.D2] = KeyCode.Keypad2;
-            keyMapping[(int) Keys.D3] = KeyCode.Keypad3;
-            keyMapping[(int) Keys.D4] = KeyCode.Keypad4;
-            keyMapping[(int) Keys.D5] = KeyCode.Keypad5;
-            keyMapping[(int) Keys.D6] = KeyCode.Keypad6;
-            keyMapping[(int) Keys.D7] = KeyCode.Keypad7;
-            keyMapping[(int) Keys.D8] = KeyCode.Keypad8;
-            keyMapping[(int) Keys.D9] = KeyCode.Keypad9;
+            keyMapping[(int) Keys.D0] = KeyCode.Alpha0;
+            keyMapping[(int) Keys.D1] = KeyCode.Alpha1;
+            keyMapping[(int) Keys.D2] = KeyCode.Alpha2;
+            keyMapping[(int) Keys.D3] = KeyCode.Alpha3;
+            keyMapping[(int) Keys.D4] = KeyCode.Alpha4;
+            keyMapping[(int) Keys.D5] = KeyCode.Alpha5;
+            keyMapping[(int) Keys.D6] = KeyCode.Alpha6;
+            keyMapping[(int) Keys.D7] = KeyCode.Alpha7;
+            keyMapping[(int) Keys.D8] = KeyCode.Alpha8;
+            keyMapping[(int) Keys.D9] = KeyCode.Alpha9;
             keyMapping[(int) Keys.Enter] = KeyCode.Return;
             keyMapping[(int) Keys.Delete] = KeyCode.Delete;
             keyMapping[(int) Keys.Space] = KeyCode.Space;

@@ -71,7 +71,7 @@ namespace Microsoft.Xna.Framework.Media
         {
             if (Clip != null)
             {
-                Resources.UnloadAsset(Clip);
+                UnityEngine.Resources.UnloadAsset(Clip);
                 Clip = null;
             }
         }

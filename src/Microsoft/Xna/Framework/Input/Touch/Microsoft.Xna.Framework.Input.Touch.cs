@@ -78,12 +78,13 @@ namespace Microsoft.Xna.Framework.Input.Touch
         }
 
         /// <summary>
-        /// Iterates an empty array rather than the stored touches, so foreach over this collection
-        /// yields nothing; use Count and the indexer instead.
+        /// Iterates a copy of the stored touches, in the order they were added.
         /// </summary>
         public IEnumerator<TouchLocation> GetEnumerator()
         {
-            return new TouchCollectionEnum(new TouchLocation[] {});
+            var array = new TouchLocation[this.touches.Count];
+            this.touches.CopyTo(array, 0);
+            return new TouchCollectionEnum(array);
         }
     }
 
@@ -169,8 +170,7 @@ namespace Microsoft.Xna.Framework.Input.Touch
 
         /// <summary>
         /// Rebuilds the shared collection from Unity's touches, flipping Y so the origin is
-        /// top-left. Stationary touches are skipped, so a finger held still is absent from that
-        /// frame.
+        /// top-left. A finger held still reads as Moved with an unchanged position, as on XNA.
         /// </summary>
         internal static TouchCollection GetState()
         {
@@ -191,6 +191,7 @@ namespace Microsoft.Xna.Framework.Input.Touch
                         loc.State = TouchLocationState.Released;
                         break;
                     case UnityEngine.TouchPhase.Moved:
+                    case UnityEngine.TouchPhase.Stationary:
                         loc.State = TouchLocationState.Moved;
                         break;
                     default:

@@ -1,0 +1,16 @@
+/// <summary>
+/// One draw waiting on the DrawQueue until the frame is flushed to the engine.
+/// </summary>
+public class DrawMeshCall
+{
+	public DrawMeshCall(DrawMeshData data)
+	{
+		Data = data;
+	}
+
+	public DrawMeshData Data { get; private set; }
+
+	public UnityEngine.Mesh Mesh { get { return Data.mesh; } }
+
+	public MaterialID MaterialID { get { return Data.materialId; } }
+}

@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Collects the draws of one frame, for the screen and for render targets, and hands them to the
+/// engine when Flush is called once a frame. Meshes come from a pool: each is handed out empty,
+/// stays untouched while its frame is queued and shown, and is reused after the next Flush.
+/// </summary>
+public class DrawQueue
+{
+	/// <summary>
+	/// At most this many meshes per frame; past it GetMesh returns null and the draw is dropped.
+	/// </summary>
+	public const int MaxMeshesPerFrame = 4096;
+
+	readonly List<DrawMeshCall> calls = new List<DrawMeshCall>();
+	readonly List<DrawMeshCall> rtCalls = new List<DrawMeshCall>();
+	readonly Stack<Mesh> freeMeshes = new Stack<Mesh>();
+	List<Mesh> frameMeshes = new List<Mesh>();
+	List<Mesh> shownMeshes = new List<Mesh>();
+	List<DrawMeshCall> lastFrameCalls = new List<DrawMeshCall>();
+	List<DrawMeshCall> lastFrameRTCalls = new List<DrawMeshCall>();
+
+	/// <summary>
+	/// Number of frames flushed so far.
+	/// </summary>
+	public int FrameCount { get; private set; }
+
+	/// <summary>
+	/// The screen draws of the last flushed frame, in drawing order.
+	/// </summary>
+	public IList<DrawMeshCall> LastFrameCalls { get { return lastFrameCalls; } }
+
+	/// <summary>
+	/// The render-target draws of the last flushed frame, in drawing order.
+	/// </summary>
+	public IList<DrawMeshCall> LastFrameRTCalls { get { return lastFrameRTCalls; } }
+
+	/// <summary>
+	/// Screen draws queued since the last Flush.
+	/// </summary>
+	public int PendingCount { get { return calls.Count; } }
+
+	/// <summary>
+	/// Render-target draws queued since the last Flush.
+	/// </summary>
+	public int PendingRTCount { get { return rtCalls.Count; } }
+
+	/// <summary>
+	/// An empty mesh for a screen draw, or null once the frame's mesh budget is used up.
+	/// </summary>
+	public Mesh GetMesh()
+	{
+		if (frameMeshes.Count >= MaxMeshesPerFrame)
+		{
+			return null;
+		}
+		Mesh mesh;
+		if (freeMeshes.Count > 0)
+		{
+			mesh = freeMeshes.Pop();
+			mesh.Clear();
+		}
+		else
+		{
+			mesh = new Mesh();
+			mesh.MarkDynamic();
+		}
+		frameMeshes.Add(mesh);
+		return mesh;
+	}
+
+	/// <summary>
+	/// An empty mesh for a render-target draw; the screen and render targets share the pool.
+	/// </summary>
+	public Mesh GetMeshRT()
+	{
+		return GetMesh();
+	}
+
+	public void EnqueueMesh(DrawMeshCall call)
+	{
+		calls.Add(call);
+	}
+
+	public void EnqueueRTMesh(DrawMeshCall call)
+	{
+		rtCalls.Add(call);
+	}
+
+	/// <summary>
+	/// Ends the frame: the queued draws become LastFrameCalls and LastFrameRTCalls (what the
+	/// engine shows), the queues are emptied, and the meshes of the frame before are returned to
+	/// the pool.
+	/// </summary>
+	public void Flush()
+	{
+		lastFrameCalls = new List<DrawMeshCall>(calls);
+		lastFrameRTCalls = new List<DrawMeshCall>(rtCalls);
+		calls.Clear();
+		rtCalls.Clear();
+
+		foreach (Mesh mesh in shownMeshes)
+		{
+			freeMeshes.Push(mesh);
+		}
+		shownMeshes = frameMeshes;
+		frameMeshes = new List<Mesh>();
+		FrameCount++;
+	}
+}

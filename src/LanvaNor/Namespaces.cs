@@ -1,0 +1,21 @@
+// Namespaces the game names in using directives (BouquetFlowerWaterState.cs and
+// BouquetTouchState.cs alias LanvaNor.Math but call nothing through it).
+namespace LanvaNor.Math
+{
+}
+
+namespace LanvaNor.Support
+{
+}
+
+namespace LanvaNor.Representation
+{
+}
+
+namespace LanvaNor.Events
+{
+}
+
+namespace LanvaNor.Graphics
+{
+}

@@ -1,0 +1,98 @@
+namespace Microsoft.Xna.Framework.Input
+{
+	/// <summary>
+	/// Keyboard keys by their virtual-key codes, all below 256 so they index KeyboardState.
+	/// </summary>
+	public enum Keys
+	{
+		None = 0,
+		Enter = 13,
+		Escape = 27,
+		Space = 32,
+		Left = 37,
+		Up = 38,
+		Right = 39,
+		Down = 40,
+		Delete = 46,
+		D0 = 48,
+		D1 = 49,
+		D2 = 50,
+		D3 = 51,
+		D4 = 52,
+		D5 = 53,
+		D6 = 54,
+		D7 = 55,
+		D8 = 56,
+		D9 = 57,
+		A = 65,
+		B = 66,
+		C = 67,
+		D = 68,
+		E = 69,
+		F = 70,
+		G = 71,
+		H = 72,
+		I = 73,
+		J = 74,
+		K = 75,
+		L = 76,
+		M = 77,
+		N = 78,
+		O = 79,
+		P = 80,
+		Q = 81,
+		R = 82,
+		S = 83,
+		T = 84,
+		U = 85,
+		V = 86,
+		W = 87,
+		X = 88,
+		Y = 89,
+		Z = 90,
+		F1 = 112
+	}
+
+	/// <summary>
+	/// Gamepad buttons as bit flags.
+	/// </summary>
+	[System.Flags]
+	public enum Buttons
+	{
+		Back = 32
+	}
+
+	/// <summary>
+	/// Button states of a gamepad; the stubbed pad has nothing pressed.
+	/// </summary>
+	public struct GamePadButtons
+	{
+		ButtonState back;
+
+		public GamePadButtons(Buttons buttons)
+		{
+			back = (buttons & Buttons.Back) != 0 ? ButtonState.Pressed : ButtonState.Released;
+		}
+
+		public ButtonState Back { get { return back; } }
+	}
+
+	/// <summary>
+	/// Stick positions of a gamepad, each axis -1 to 1; the stubbed pad's sticks rest at 0.
+	/// </summary>
+	public struct GamePadThumbSticks
+	{
+		Vector2 left;
+		Vector2 right;
+
+		public GamePadThumbSticks(Vector2 leftThumbstick, Vector2 rightThumbstick)
+		{
+			left = leftThumbstick;
+			right = rightThumbstick;
+		}
+
+		public Vector2 Left { get { return left; } }
+
+		public Vector2 Right { get { return right; } }
+	}
+}

@@ -1,0 +1,4 @@
+namespace Microsoft.Xna.Framework.Net
+{
+	// Named only in using directives; the game uses no XNA networking.
+}

@@ -1,0 +1,429 @@
+// Stand-in for the Unity engine (not on these machines): the object model (Object, GameObject, Component,
+// Behaviour, MonoBehaviour, Camera) and Debug logging. GameObjects made with new GameObject(name) form the
+// scene that GameObject.Find searches; AddComponent creates the component and ties it to its object;
+// SendMessage calls the named method on each component through reflection, which is how the host delivers
+// Unity's messages (Awake, Start, Update, OnApplicationPause, OnApplicationQuit) to the game's scripts.
+// Camera keeps what it is given and draws nothing.
+//
+// Stand-in extras (not Unity API, for the host program and tests):
+//   GameObject.StandInClearScene()  forgets every scene object, so a new run starts from an empty scene.
+//   Camera.StandInRenderCount       how many times Render() was called on this camera.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        bool destroyed;
+
+        public string name { get; set; }
+
+        /// <summary>Marks the object destroyed; a GameObject leaves the scene with its components.</summary>
+        public static void Destroy(Object obj)
+        {
+            DestroyImmediate(obj);
+        }
+
+        public static void Destroy(Object obj, float t)
+        {
+            DestroyImmediate(obj);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj == null)
+            {
+                return;
+            }
+            obj.OnStandInDestroy();
+            obj.destroyed = true;
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+        }
+
+        internal virtual void OnStandInDestroy()
+        {
+        }
+
+        // As in Unity, a destroyed object compares equal to null and reads as false.
+        static bool IsNull(Object o)
+        {
+            return ReferenceEquals(o, null) || o.destroyed;
+        }
+
+        public static implicit operator bool(Object exists)
+        {
+            return !IsNull(exists);
+        }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xNull = IsNull(x);
+            bool yNull = IsNull(y);
+            if (xNull || yNull)
+            {
+                return xNull && yNull;
+            }
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y)
+        {
+            return !(x == y);
+        }
+
+        public override bool Equals(object other)
+        {
+            var otherObject = other as Object;
+            if (ReferenceEquals(otherObject, null) && other != null)
+            {
+                return false;
+            }
+            return this == otherObject;
+        }
+
+        public override int GetHashCode()
+        {
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+        }
+
+        public override string ToString()
+        {
+            return (name ?? "") + " (" + GetType().FullName + ")";
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+
+    public sealed class GameObject : Object
+    {
+        static readonly List<GameObject> scene = new List<GameObject>();
+        readonly List<Component> components = new List<Component>();
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            lock (scene)
+            {
+                scene.Add(this);
+            }
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (var type in components)
+            {
+                AddComponent(type);
+            }
+        }
+
+        /// <summary>The first scene object with that name, or null.</summary>
+        public static GameObject Find(string name)
+        {
+            lock (scene)
+            {
+                foreach (var go in scene)
+                {
+                    if (go.name == name)
+                    {
+                        return go;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Stand-in extra: empties the scene list.</summary>
+        public static void StandInClearScene()
+        {
+            lock (scene)
+            {
+                scene.Clear();
+            }
+        }
+
+        public GameObject gameObject { get { return this; } }
+
+        /// <summary>The Camera component of this object, or null (Unity's legacy shortcut).</summary>
+        public Camera camera { get { return GetComponent<Camera>(); } }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
+            {
+                Debug.LogError("AddComponent: " + (componentType == null ? "null" : componentType.FullName) + " is not a component type");
+                return null;
+            }
+            var component = (Component)Activator.CreateInstance(componentType, true);
+            component.gameObject = this;
+            components.Add(component);
+            return component;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (var c in components)
+            {
+                if (c is T)
+                {
+                    return (T)(object)c;
+                }
+            }
+            return default(T);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in components)
+            {
+                if (type.IsInstanceOfType(c))
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var result = new List<T>();
+            foreach (var c in components)
+            {
+                if (c is T)
+                {
+                    result.Add((T)(object)c);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public void SendMessage(string methodName)
+        {
+            SendMessageCore(methodName, null, false, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessageCore(methodName, value, true, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            SendMessageCore(methodName, value, true, options);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessageCore(methodName, null, false, options);
+        }
+
+        /// <summary>
+        /// Calls methodName (public or not, declared on the component's class or a base class) on every
+        /// component that has it. A method with one parameter gets value; a method with none is called without
+        /// it. An exception thrown by the method is passed on to the caller unchanged.
+        /// </summary>
+        void SendMessageCore(string methodName, object value, bool hasValue, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (var component in components.ToArray())
+            {
+                if (component == null)
+                {
+                    continue;
+                }
+                MethodInfo method = FindMessageMethod(component.GetType(), methodName, value, hasValue);
+                if (method == null)
+                {
+                    continue;
+                }
+                received = true;
+                object[] args = method.GetParameters().Length == 0 ? null : new object[] { value };
+                try
+                {
+                    method.Invoke(component, args);
+                }
+                catch (TargetInvocationException e) when (e.InnerException != null)
+                {
+                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        static MethodInfo FindMessageMethod(Type type, string methodName, object value, bool hasValue)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (var t = type; t != null && t != typeof(Component); t = t.BaseType)
+            {
+                MethodInfo noArgs = null;
+                foreach (var m in t.GetMethods(flags))
+                {
+                    if (m.Name != methodName || m.IsGenericMethodDefinition)
+                    {
+                        continue;
+                    }
+                    var parameters = m.GetParameters();
+                    if (parameters.Length == 1 && hasValue)
+                    {
+                        var pType = parameters[0].ParameterType;
+                        if (value == null ? !pType.IsValueType || Nullable.GetUnderlyingType(pType) != null : pType.IsInstanceOfType(value))
+                        {
+                            return m;
+                        }
+                    }
+                    else if (parameters.Length == 0)
+                    {
+                        noArgs = m;
+                    }
+                }
+                if (noArgs != null)
+                {
+                    return noArgs;
+                }
+            }
+            return null;
+        }
+
+        internal void RemoveComponent(Component component)
+        {
+            components.Remove(component);
+        }
+
+        internal override void OnStandInDestroy()
+        {
+            lock (scene)
+            {
+                scene.Remove(this);
+            }
+            foreach (var c in components.ToArray())
+            {
+                Object.DestroyImmediate(c);
+            }
+        }
+    }
+
+    public class Component : Object
+    {
+        GameObject owner;
+
+        public GameObject gameObject
+        {
+            get { return owner; }
+            internal set { owner = value; name = value != null ? value.name : null; }
+        }
+
+        public T GetComponent<T>()
+        {
+            return owner != null ? owner.GetComponent<T>() : default(T);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return owner != null ? owner.GetComponent(type) : null;
+        }
+
+        public void SendMessage(string methodName)
+        {
+            if (owner != null) owner.SendMessage(methodName);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            if (owner != null) owner.SendMessage(methodName, value);
+        }
+
+        internal override void OnStandInDestroy()
+        {
+            if (owner != null)
+            {
+                owner.RemoveComponent(this);
+            }
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        bool isEnabled = true;
+
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set { isEnabled = value; }
+        }
+    }
+
+    /// <summary>
+    /// Base of the game's engine scripts. Unity's messages (Awake, Start, Update…) are not called by this class;
+    /// the host delivers them with GameObject.SendMessage.
+    /// </summary>
+    public class MonoBehaviour : Behaviour
+    {
+    }
+
+    /// <summary>Keeps its settings; Render draws nothing (the renderer is not rebuilt here).</summary>
+    public sealed class Camera : Behaviour
+    {
+        public RenderTexture targetTexture { get; set; }
+
+        public Rect pixelRect { get; set; }
+
+        /// <summary>Stand-in extra: number of Render() calls on this camera.</summary>
+        public int StandInRenderCount { get; private set; }
+
+        public void Render()
+        {
+            StandInRenderCount++;
+        }
+    }
+
+    /// <summary>Writes every message to standard output, warnings and errors with a prefix.</summary>
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Write(null, message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Write("Warning: ", message);
+        }
+
+        public static void LogError(object message)
+        {
+            Write("Error: ", message);
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Write("Exception: ", exception);
+        }
+
+        static void Write(string prefix, object message)
+        {
+            string text = message != null ? message.ToString() : "Null";
+            Console.Out.WriteLine(prefix == null ? text : prefix + text);
+        }
+    }
+}

@@ -385,8 +385,8 @@ namespace LanvaNor
         public void SetViewport(int width, int height)
         {
             // The viewport always starts at 0,0 and is clamped to the size captured at Initialize.
-            width = Math.Min(width, deviceWidth);
-            height = Math.Min(height, deviceHeight);
+            width = System.Math.Min(width, deviceWidth);
+            height = System.Math.Min(height, deviceHeight);
 
             Viewport vp = device.Viewport;
             vp.X = 0;
@@ -403,13 +403,13 @@ namespace LanvaNor
             Viewport vp = device.Viewport;
             // Negative origins are pulled to 0 without shrinking the size, so the viewport moves
             // rather than being cropped.
-            vp.X = Math.Max(0, rect.X);
-            vp.Y = Math.Max(0, rect.Y);
+            vp.X = System.Math.Max(0, rect.X);
+            vp.Y = System.Math.Max(0, rect.Y);
             // The +1 widens the rectangle by one pixel. It is then clamped so the viewport ends at
             // the device edge. With X 700, width 200 and device width 800, the result is min(201,
             // 100) = 100.
-            vp.Width = Math.Min(rect.Width + 1, deviceWidth - vp.X);
-            vp.Height = Math.Min(rect.Height + 1, deviceHeight - vp.Y);
+            vp.Width = System.Math.Min(rect.Width + 1, deviceWidth - vp.X);
+            vp.Height = System.Math.Min(rect.Height + 1, deviceHeight - vp.Y);
             vp.MinDepth = 0.0F;
             vp.MaxDepth = 1.0F;
             device.Viewport = vp;

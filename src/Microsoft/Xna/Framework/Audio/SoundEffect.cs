@@ -54,6 +54,7 @@ namespace Microsoft.Xna.Framework.Audio
 	{
 		readonly SoundEffect effect;
 		readonly UnityEngine.AudioSource source;
+		readonly System.Diagnostics.Stopwatch playTime = new System.Diagnostics.Stopwatch();
 		float volume = 1f;
 
 		internal SoundEffectInstance(SoundEffect effect, UnityEngine.AudioSource source)
@@ -79,11 +80,16 @@ namespace Microsoft.Xna.Framework.Audio
 		}
 
 		/// <summary>
-		/// Playing while the engine source plays; a non-looped sound is Stopped again once it ends.
+		/// Playing while the engine source plays; a non-looped sound is Stopped again once its
+		/// clip's length has passed.
 		/// </summary>
 		public SoundState State
 		{
-			get { return source.isPlaying ? SoundState.Playing : SoundState.Stopped; }
+			get
+			{
+				bool ended = !IsLooped && effect.Clip != null && playTime.Elapsed.TotalSeconds >= effect.Clip.length;
+				return (source.isPlaying && !ended) ? SoundState.Playing : SoundState.Stopped;
+			}
 		}
 
 		public void Play()
@@ -92,6 +98,7 @@ namespace Microsoft.Xna.Framework.Audio
 			source.loop = IsLooped;
 			source.volume = volume;
 			source.Play();
+			playTime.Restart();
 		}
 
 		public void Stop()

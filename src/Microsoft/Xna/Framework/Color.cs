@@ -8,17 +8,12 @@ namespace Microsoft.Xna.Framework
 	/// scaled to 0..255 with rounding (0.5 becomes 128). Implements IGetColor and ISetColor so
 	/// arrays of colors can be read from and written to textures.
 	/// </summary>
-	public struct Color : IEquatable<Color>, IGetColor, ISetColor
+	public struct Color : IGetColor, ISetColor
 	{
 		byte r;
 		byte g;
 		byte b;
 		byte a;
-
-		public Color(int r, int g, int b)
-			: this(r, g, b, 255)
-		{
-		}
 
 		public Color(int r, int g, int b, int a)
 		{
@@ -41,26 +36,15 @@ namespace Microsoft.Xna.Framework
 			this.a = FloatToByte(a);
 		}
 
-		public Color(Vector3 color)
-			: this(color.X, color.Y, color.Z, 1f)
-		{
-		}
-
-		public Color(Vector4 color)
-			: this(color.X, color.Y, color.Z, color.W)
-		{
-		}
-
-		public byte R { get { return r; } set { r = value; } }
-		public byte G { get { return g; } set { g = value; } }
-		public byte B { get { return b; } set { b = value; } }
-		public byte A { get { return a; } set { a = value; } }
+		public byte R { get { return r; } }
+		public byte G { get { return g; } }
+		public byte B { get { return b; } }
+		public byte A { get { return a; } }
 
 		public static Color White { get { return new Color(255, 255, 255, 255); } }
 		public static Color Black { get { return new Color(0, 0, 0, 255); } }
 		public static Color Red { get { return new Color(255, 0, 0, 255); } }
 		public static Color Pink { get { return new Color(255, 192, 203, 255); } }
-		public static Color Transparent { get { return new Color(0, 0, 0, 0); } }
 
 		static byte ClampByte(int value)
 		{
@@ -79,11 +63,6 @@ namespace Microsoft.Xna.Framework
 			return new Vector3(r / 255f, g / 255f, b / 255f);
 		}
 
-		public Vector4 ToVector4()
-		{
-			return new Vector4(r / 255f, g / 255f, b / 255f, a / 255f);
-		}
-
 		public Color GetColor()
 		{
 			return this;
@@ -92,44 +71,6 @@ namespace Microsoft.Xna.Framework
 		public void SetColor(Color color)
 		{
 			this = color;
-		}
-
-		/// <summary>
-		/// Scales every channel, alpha included, as XNA does for fading.
-		/// </summary>
-		public static Color operator *(Color color, float scale)
-		{
-			return new Color((int)(color.r * scale), (int)(color.g * scale), (int)(color.b * scale), (int)(color.a * scale));
-		}
-
-		public static bool operator ==(Color x, Color y)
-		{
-			return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-		}
-
-		public static bool operator !=(Color x, Color y)
-		{
-			return !(x == y);
-		}
-
-		public bool Equals(Color other)
-		{
-			return this == other;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is Color && this == (Color)obj;
-		}
-
-		public override int GetHashCode()
-		{
-			return (r << 24) | (g << 16) | (b << 8) | a;
-		}
-
-		public override string ToString()
-		{
-			return "{R:" + r + " G:" + g + " B:" + b + " A:" + a + "}";
 		}
 	}
 }

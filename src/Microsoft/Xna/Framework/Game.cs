@@ -11,10 +11,9 @@ namespace Microsoft.Xna.Framework
 	/// GraphicsDevice, calls DoInitialize once, then each frame DoUpdate and DoDraw with a GameTime
 	/// (or Tick, which measures the time itself).
 	/// </summary>
-	public class Game : IDisposable
+	public class Game
 	{
 		readonly GameServiceContainer services = new GameServiceContainer();
-		readonly GameComponentCollection components = new GameComponentCollection();
 		ContentManager content;
 		bool initialized;
 		bool exitRequested;
@@ -27,13 +26,11 @@ namespace Microsoft.Xna.Framework
 			content = new ContentManager(services);
 			TargetElapsedTime = TimeSpan.FromTicks(166667);
 			InactiveSleepTime = TimeSpan.FromSeconds(0.02);
-			IsFixedTimeStep = true;
 		}
 
 		public ContentManager Content
 		{
 			get { return content; }
-			set { content = value; }
 		}
 
 		/// <summary>
@@ -44,24 +41,18 @@ namespace Microsoft.Xna.Framework
 
 		public GameServiceContainer Services { get { return services; } }
 
-		public GameComponentCollection Components { get { return components; } }
-
 		public TimeSpan TargetElapsedTime { get; set; }
 
 		public TimeSpan InactiveSleepTime { get; set; }
-
-		public bool IsFixedTimeStep { get; set; }
 
 		/// <summary>
 		/// True once Exit has been called.
 		/// </summary>
 		public bool ExitRequested { get { return exitRequested; } }
 
-		public event EventHandler<EventArgs> Exiting;
-
 		/// <summary>
-		/// Asks the engine to quit. The engine then calls the script's quit message, which is
-		/// where the game saves; Exiting is raised once, before the request.
+		/// Asks the engine to quit (once). The engine then sends the script its quit message,
+		/// which is where the game saves.
 		/// </summary>
 		public void Exit()
 		{
@@ -70,10 +61,6 @@ namespace Microsoft.Xna.Framework
 				return;
 			}
 			exitRequested = true;
-			if (Exiting != null)
-			{
-				Exiting(this, EventArgs.Empty);
-			}
 			UnityEngine.Application.Quit();
 		}
 
@@ -122,14 +109,10 @@ namespace Microsoft.Xna.Framework
 		}
 
 		/// <summary>
-		/// Initializes the components added so far, then loads content, as XNA does.
+		/// Loads content, as XNA's Initialize does once the device exists.
 		/// </summary>
 		protected virtual void Initialize()
 		{
-			foreach (IGameComponent component in components.ToArray())
-			{
-				component.Initialize();
-			}
 			LoadContent();
 		}
 
@@ -141,52 +124,12 @@ namespace Microsoft.Xna.Framework
 		{
 		}
 
-		/// <summary>
-		/// Updates the enabled components in UpdateOrder.
-		/// </summary>
 		protected virtual void Update(GameTime gameTime)
 		{
-			var updateables = new List<IUpdateable>();
-			foreach (IGameComponent component in components)
-			{
-				var updateable = component as IUpdateable;
-				if (updateable != null && updateable.Enabled)
-				{
-					updateables.Add(updateable);
-				}
-			}
-			updateables.Sort((x, y) => x.UpdateOrder.CompareTo(y.UpdateOrder));
-			foreach (IUpdateable updateable in updateables)
-			{
-				updateable.Update(gameTime);
-			}
 		}
 
-		/// <summary>
-		/// Draws the visible drawable components in DrawOrder.
-		/// </summary>
 		protected virtual void Draw(GameTime gameTime)
 		{
-			var drawables = new List<IDrawable>();
-			foreach (IGameComponent component in components)
-			{
-				var drawable = component as IDrawable;
-				if (drawable != null && drawable.Visible)
-				{
-					drawables.Add(drawable);
-				}
-			}
-			drawables.Sort((x, y) => x.DrawOrder.CompareTo(y.DrawOrder));
-			foreach (IDrawable drawable in drawables)
-			{
-				drawable.Draw(gameTime);
-			}
-		}
-
-		public void Dispose()
-		{
-			UnloadContent();
-			content.Unload();
 		}
 	}
 
@@ -195,21 +138,15 @@ namespace Microsoft.Xna.Framework
 	/// </summary>
 	public class GameTime
 	{
-		public GameTime()
-		{
-		}
-
 		public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
 		{
 			TotalGameTime = totalGameTime;
 			ElapsedGameTime = elapsedGameTime;
 		}
 
-		public TimeSpan TotalGameTime { get; set; }
+		public TimeSpan TotalGameTime { get; private set; }
 
-		public TimeSpan ElapsedGameTime { get; set; }
-
-		public bool IsRunningSlowly { get; set; }
+		public TimeSpan ElapsedGameTime { get; private set; }
 	}
 
 	/// <summary>
@@ -223,7 +160,6 @@ namespace Microsoft.Xna.Framework
 		public GraphicsDeviceManager(Game game)
 		{
 			this.game = game;
-			game.Services.AddService(typeof(GraphicsDeviceManager), this);
 		}
 
 		public GraphicsDevice GraphicsDevice { get { return game.GraphicsDevice; } }
@@ -237,40 +173,12 @@ namespace Microsoft.Xna.Framework
 		public bool IsFullScreen { get; set; }
 	}
 
-	public interface IGameComponent
-	{
-		void Initialize();
-	}
-
-	public interface IUpdateable
-	{
-		bool Enabled { get; }
-		int UpdateOrder { get; }
-		void Update(GameTime gameTime);
-	}
-
-	public interface IDrawable
-	{
-		bool Visible { get; }
-		int DrawOrder { get; }
-		void Draw(GameTime gameTime);
-	}
-
-	public class GameComponentCollection : List<IGameComponent>
-	{
-	}
-
 	/// <summary>
-	/// Services the game offers to its components, by type.
+	/// Services the game offers to its components, by type; nothing is registered.
 	/// </summary>
 	public class GameServiceContainer : IServiceProvider
 	{
 		readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
-
-		public void AddService(Type type, object provider)
-		{
-			services[type] = provider;
-		}
 
 		public object GetService(Type type)
 		{
@@ -280,66 +188,27 @@ namespace Microsoft.Xna.Framework
 		}
 	}
 
-	public class GameComponent : IGameComponent, IUpdateable, IDisposable
+	public class GameComponent
 	{
 		public GameComponent(Game game)
 		{
 			Game = game;
-			Enabled = true;
 		}
 
 		public Game Game { get; private set; }
-
-		public bool Enabled { get; set; }
-
-		public int UpdateOrder { get; set; }
-
-		public virtual void Initialize()
-		{
-		}
-
-		public virtual void Update(GameTime gameTime)
-		{
-		}
-
-		public void Dispose()
-		{
-			Dispose(true);
-		}
-
-		protected virtual void Dispose(bool disposing)
-		{
-		}
 	}
 
 	/// <summary>
-	/// Component that also draws; Initialize loads its content, and Dispose unloads it.
+	/// Component that draws with the game's device.
 	/// </summary>
-	public class DrawableGameComponent : GameComponent, IDrawable
+	public class DrawableGameComponent : GameComponent
 	{
-		bool contentLoaded;
-
 		public DrawableGameComponent(Game game)
 			: base(game)
 		{
-			Visible = true;
 		}
 
 		public GraphicsDevice GraphicsDevice { get { return Game.GraphicsDevice; } }
-
-		public bool Visible { get; set; }
-
-		public int DrawOrder { get; set; }
-
-		public override void Initialize()
-		{
-			base.Initialize();
-			if (!contentLoaded)
-			{
-				contentLoaded = true;
-				LoadContent();
-			}
-		}
 
 		public virtual void Draw(GameTime gameTime)
 		{
@@ -351,16 +220,6 @@ namespace Microsoft.Xna.Framework
 
 		protected virtual void UnloadContent()
 		{
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (contentLoaded)
-			{
-				contentLoaded = false;
-				UnloadContent();
-			}
-			base.Dispose(disposing);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Microsoft.Xna.Framework
 	/// translation sits in M41, M42, M43. ToUnity transposes it into the engine's column-vector
 	/// Matrix4x4.
 	/// </summary>
-	public struct Matrix : IEquatable<Matrix>
+	public struct Matrix
 	{
 		public float M11, M12, M13, M14;
 		public float M21, M22, M23, M24;
@@ -75,40 +75,6 @@ namespace Microsoft.Xna.Framework
 				a.M41 * b.M12 + a.M42 * b.M22 + a.M43 * b.M32 + a.M44 * b.M42,
 				a.M41 * b.M13 + a.M42 * b.M23 + a.M43 * b.M33 + a.M44 * b.M43,
 				a.M41 * b.M14 + a.M42 * b.M24 + a.M43 * b.M34 + a.M44 * b.M44);
-		}
-
-		public static Matrix Multiply(Matrix a, Matrix b)
-		{
-			return a * b;
-		}
-
-		public static bool operator ==(Matrix a, Matrix b)
-		{
-			return a.M11 == b.M11 && a.M12 == b.M12 && a.M13 == b.M13 && a.M14 == b.M14
-				&& a.M21 == b.M21 && a.M22 == b.M22 && a.M23 == b.M23 && a.M24 == b.M24
-				&& a.M31 == b.M31 && a.M32 == b.M32 && a.M33 == b.M33 && a.M34 == b.M34
-				&& a.M41 == b.M41 && a.M42 == b.M42 && a.M43 == b.M43 && a.M44 == b.M44;
-		}
-
-		public static bool operator !=(Matrix a, Matrix b)
-		{
-			return !(a == b);
-		}
-
-		public bool Equals(Matrix other)
-		{
-			return this == other;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is Matrix && this == (Matrix)obj;
-		}
-
-		public override int GetHashCode()
-		{
-			return M11.GetHashCode() ^ M22.GetHashCode() ^ M33.GetHashCode() ^ M44.GetHashCode()
-				^ M41.GetHashCode() ^ M42.GetHashCode() ^ M43.GetHashCode();
 		}
 
 		/// <summary>

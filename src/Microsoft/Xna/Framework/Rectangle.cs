@@ -1,11 +1,9 @@
-using System;
-
 namespace Microsoft.Xna.Framework
 {
 	/// <summary>
 	/// Integer rectangle given by its top-left corner and size.
 	/// </summary>
-	public struct Rectangle : IEquatable<Rectangle>
+	public struct Rectangle
 	{
 		public int X;
 		public int Y;
@@ -21,45 +19,5 @@ namespace Microsoft.Xna.Framework
 		}
 
 		public static Rectangle Empty { get { return new Rectangle(); } }
-
-		public int Left { get { return X; } }
-		public int Right { get { return X + Width; } }
-		public int Top { get { return Y; } }
-		public int Bottom { get { return Y + Height; } }
-
-		public bool Contains(int x, int y)
-		{
-			return x >= X && x < X + Width && y >= Y && y < Y + Height;
-		}
-
-		public static bool operator ==(Rectangle a, Rectangle b)
-		{
-			return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
-		}
-
-		public static bool operator !=(Rectangle a, Rectangle b)
-		{
-			return !(a == b);
-		}
-
-		public bool Equals(Rectangle other)
-		{
-			return this == other;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is Rectangle && this == (Rectangle)obj;
-		}
-
-		public override int GetHashCode()
-		{
-			return X ^ (Y << 8) ^ (Width << 16) ^ (Height << 24);
-		}
-
-		public override string ToString()
-		{
-			return "{X:" + X + " Y:" + Y + " Width:" + Width + " Height:" + Height + "}";
-		}
 	}
 }

@@ -17,44 +17,12 @@ namespace Microsoft.Xna.Framework
 			Y = y;
 		}
 
-		public Vector2(float value)
-		{
-			X = value;
-			Y = value;
-		}
-
 		public static Vector2 Zero { get { return new Vector2(0f, 0f); } }
-		public static Vector2 One { get { return new Vector2(1f, 1f); } }
 		public static Vector2 UnitX { get { return new Vector2(1f, 0f); } }
-		public static Vector2 UnitY { get { return new Vector2(0f, 1f); } }
-
-		public float Length()
-		{
-			return (float)Math.Sqrt(X * X + Y * Y);
-		}
-
-		public float LengthSquared()
-		{
-			return X * X + Y * Y;
-		}
-
-		public void Normalize()
-		{
-			float length = Length();
-			if (length > 0f)
-			{
-				X /= length;
-				Y /= length;
-			}
-		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
-		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
-		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.X, -a.Y); }
-		public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.X * b.X, a.Y * b.Y); }
 		public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
 		public static Vector2 operator *(float s, Vector2 a) { return new Vector2(a.X * s, a.Y * s); }
-		public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.X / s, a.Y / s); }
 		public static bool operator ==(Vector2 a, Vector2 b) { return a.X == b.X && a.Y == b.Y; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 
@@ -71,11 +39,6 @@ namespace Microsoft.Xna.Framework
 		public override int GetHashCode()
 		{
 			return X.GetHashCode() ^ (Y.GetHashCode() * 397);
-		}
-
-		public override string ToString()
-		{
-			return "{X:" + X + " Y:" + Y + "}";
 		}
 	}
 }

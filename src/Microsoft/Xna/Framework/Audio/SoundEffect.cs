@@ -10,15 +10,12 @@ namespace Microsoft.Xna.Framework.Audio
 	{
 		static UnityEngine.GameObject sourceHost;
 
-		public SoundEffect(UnityEngine.AudioClip clip, string name)
+		public SoundEffect(UnityEngine.AudioClip clip)
 		{
 			Clip = clip;
-			Name = name;
 		}
 
 		public UnityEngine.AudioClip Clip { get; private set; }
-
-		public string Name { get; set; }
 
 		public bool IsDisposed { get { return Clip == null; } }
 
@@ -50,7 +47,7 @@ namespace Microsoft.Xna.Framework.Audio
 	/// One playable copy of a sound effect with its own engine audio source, so it can loop and be
 	/// stopped on its own.
 	/// </summary>
-	public sealed class SoundEffectInstance : IDisposable
+	public sealed class SoundEffectInstance
 	{
 		readonly SoundEffect effect;
 		readonly UnityEngine.AudioSource source;
@@ -102,11 +99,6 @@ namespace Microsoft.Xna.Framework.Audio
 		}
 
 		public void Stop()
-		{
-			source.Stop();
-		}
-
-		public void Dispose()
 		{
 			source.Stop();
 		}

@@ -11,7 +11,7 @@ namespace Microsoft.Xna.Framework.Content
 	/// "Content" is Resources.Load("Content/Default"). Missing content gives null instead of
 	/// throwing. Loaded assets are kept, so asking twice gives the same object until Unload.
 	/// </summary>
-	public class ContentManager : IDisposable
+	public class ContentManager
 	{
 		readonly Dictionary<string, object> loadedAssets = new Dictionary<string, object>();
 
@@ -22,11 +22,8 @@ namespace Microsoft.Xna.Framework.Content
 
 		public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
 		{
-			ServiceProvider = serviceProvider;
 			RootDirectory = rootDirectory;
 		}
-
-		public IServiceProvider ServiceProvider { get; private set; }
 
 		public string RootDirectory { get; set; }
 
@@ -81,7 +78,7 @@ namespace Microsoft.Xna.Framework.Content
 			if (type == typeof(SoundEffect))
 			{
 				var clip = UnityEngine.Resources.Load(path, typeof(UnityEngine.AudioClip)) as UnityEngine.AudioClip;
-				return clip != null ? new SoundEffect(clip, path) : null;
+				return clip != null ? new SoundEffect(clip) : null;
 			}
 			if (type == typeof(Song))
 			{
@@ -109,11 +106,6 @@ namespace Microsoft.Xna.Framework.Content
 				}
 			}
 			loadedAssets.Clear();
-		}
-
-		public void Dispose()
-		{
-			Unload();
 		}
 	}
 }

@@ -11,9 +11,8 @@ namespace Microsoft.Xna.Framework.Graphics
 			World = Matrix.Identity;
 			View = Matrix.Identity;
 			Projection = Matrix.Identity;
-			DiffuseColor = Vector3.One;
+			DiffuseColor = new Vector3(1f);
 			Alpha = 1f;
-			EnvColor = Vector4.Zero;
 			DirectionalLight0 = new DirectionalLight();
 			DirectionalLight1 = new DirectionalLight();
 			DirectionalLight2 = new DirectionalLight();
@@ -51,7 +50,7 @@ namespace Microsoft.Xna.Framework.Graphics
 			World = Matrix.Identity;
 			View = Matrix.Identity;
 			Projection = Matrix.Identity;
-			DiffuseColor = Vector3.One;
+			DiffuseColor = new Vector3(1f);
 			Alpha = 1f;
 		}
 
@@ -78,7 +77,7 @@ namespace Microsoft.Xna.Framework.Graphics
 		public DirectionalLight()
 		{
 			Direction = new Vector3(0f, 0f, -1f);
-			DiffuseColor = Vector3.One;
+			DiffuseColor = new Vector3(1f);
 		}
 
 		public bool Enabled { get; set; }

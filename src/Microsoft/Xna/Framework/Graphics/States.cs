@@ -7,23 +7,15 @@ namespace Microsoft.Xna.Framework.Graphics
 	/// </summary>
 	public class BlendState
 	{
-		public static readonly BlendState Opaque = new BlendState("BlendState.Opaque");
-		public static readonly BlendState AlphaBlend = new BlendState("BlendState.AlphaBlend");
-		public static readonly BlendState NonPremultiplied = new BlendState("BlendState.NonPremultiplied");
-		public static readonly BlendState Additive = new BlendState("BlendState.Additive");
-		public static readonly BlendState Modulate = new BlendState("BlendState.Modulate");
-		public static readonly BlendState Screen = new BlendState("BlendState.Screen");
+		public static readonly BlendState Opaque = new BlendState();
+		public static readonly BlendState AlphaBlend = new BlendState();
+		public static readonly BlendState NonPremultiplied = new BlendState();
+		public static readonly BlendState Additive = new BlendState();
+		public static readonly BlendState Modulate = new BlendState();
+		public static readonly BlendState Screen = new BlendState();
 
-		BlendState(string name)
+		BlendState()
 		{
-			Name = name;
-		}
-
-		public string Name { get; private set; }
-
-		public override string ToString()
-		{
-			return Name;
 		}
 	}
 
@@ -96,10 +88,7 @@ namespace Microsoft.Xna.Framework.Graphics
 			SurfaceFormat preferredFormat, DepthFormat preferredDepthFormat)
 			: base(graphicsDevice, width, height, mipMap, preferredFormat)
 		{
-			DepthStencilFormat = preferredDepthFormat;
 		}
-
-		public DepthFormat DepthStencilFormat { get; private set; }
 	}
 
 	/// <summary>
@@ -120,23 +109,20 @@ namespace Microsoft.Xna.Framework.Graphics
 
 	public enum VertexElementFormat
 	{
-		Single,
 		Vector2,
-		Vector3,
-		Vector4,
-		Color
+		Vector3
 	}
 
 	public enum VertexElementUsage
 	{
 		Position,
-		Color,
 		TextureCoordinate,
 		Normal
 	}
 
 	/// <summary>
-	/// One attribute of a vertex layout: where it starts in the vertex (bytes), its format and use.
+	/// One attribute of a vertex layout: where it starts in the vertex (bytes), its format and use;
+	/// usageIndex tells apart attributes of the same use (texture coordinates 0 and 1).
 	/// </summary>
 	public struct VertexElement
 	{
@@ -148,10 +134,10 @@ namespace Microsoft.Xna.Framework.Graphics
 			UsageIndex = usageIndex;
 		}
 
-		public int Offset { get; set; }
-		public VertexElementFormat VertexElementFormat { get; set; }
-		public VertexElementUsage VertexElementUsage { get; set; }
-		public int UsageIndex { get; set; }
+		public int Offset { get; private set; }
+		public VertexElementFormat VertexElementFormat { get; private set; }
+		public VertexElementUsage VertexElementUsage { get; private set; }
+		public int UsageIndex { get; private set; }
 	}
 
 	/// <summary>

@@ -67,32 +67,13 @@ namespace Microsoft.Xna.Framework.Input
 	/// </summary>
 	public struct GamePadButtons
 	{
-		ButtonState back;
-
-		public GamePadButtons(Buttons buttons)
-		{
-			back = (buttons & Buttons.Back) != 0 ? ButtonState.Pressed : ButtonState.Released;
-		}
-
-		public ButtonState Back { get { return back; } }
+		public ButtonState Back { get { return ButtonState.Released; } }
 	}
 
 	/// <summary>
-	/// Stick positions of a gamepad, each axis -1 to 1; the stubbed pad's sticks rest at 0.
+	/// Stick positions of a gamepad; the stubbed pad reports none.
 	/// </summary>
 	public struct GamePadThumbSticks
 	{
-		Vector2 left;
-		Vector2 right;
-
-		public GamePadThumbSticks(Vector2 leftThumbstick, Vector2 rightThumbstick)
-		{
-			left = leftThumbstick;
-			right = rightThumbstick;
-		}
-
-		public Vector2 Left { get { return left; } }
-
-		public Vector2 Right { get { return right; } }
 	}
 }

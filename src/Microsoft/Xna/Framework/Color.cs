@@ -39,7 +39,7 @@ namespace Microsoft.Xna.Framework
 		public byte R { get { return r; } }
 		public byte G { get { return g; } }
 		public byte B { get { return b; } }
-		public byte A { get { return a; } }
+		public byte A { get { return a; } set { a = value; } }
 
 		public static Color White { get { return new Color(255, 255, 255, 255); } }
 		public static Color Black { get { return new Color(0, 0, 0, 255); } }
@@ -61,6 +61,15 @@ namespace Microsoft.Xna.Framework
 		public Vector3 ToVector3()
 		{
 			return new Vector3(r / 255f, g / 255f, b / 255f);
+		}
+
+		/// <summary>
+		/// Scales every channel, alpha included, which fades a premultiplied color: White * 0.5f
+		/// is 128, 128, 128, 128.
+		/// </summary>
+		public static Color operator *(Color color, float scale)
+		{
+			return new Color((int)Math.Round(color.r * scale), (int)Math.Round(color.g * scale), (int)Math.Round(color.b * scale), (int)Math.Round(color.a * scale));
 		}
 
 		public Color GetColor()

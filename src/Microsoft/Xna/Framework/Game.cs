@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -178,13 +177,9 @@ namespace Microsoft.Xna.Framework
 	/// </summary>
 	public class GameServiceContainer : IServiceProvider
 	{
-		readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
-
 		public object GetService(Type type)
 		{
-			object provider;
-			services.TryGetValue(type, out provider);
-			return provider;
+			return null;
 		}
 	}
 

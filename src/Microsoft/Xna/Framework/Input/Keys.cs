@@ -5,7 +5,6 @@ namespace Microsoft.Xna.Framework.Input
 	/// </summary>
 	public enum Keys
 	{
-		None = 0,
 		Enter = 13,
 		Escape = 27,
 		Space = 32,

@@ -1,10 +1,9 @@
-// Stand-in for the Unity engine (not on these machines): textures, render textures, meshes, materials and
-// Graphics. The renderer is not rebuilt: nothing is drawn, but every object keeps what it is given. Texture2D
+// Stand-in for the Unity engine (not on these machines): textures, render textures and meshes. The renderer is not rebuilt: nothing is drawn, but every object keeps what it is given. Texture2D
 // keeps its pixels for real (rows bottom-up as in Unity; PNG/JPEG decoded with StbImageSharp), a RenderTexture
 // holds pixels that nothing draws into (clear), and ReadPixels copies from the active one.
 //
 // Stand-in extras (not Unity API, for the host program and tests):
-//   Graphics.StandInDrawMeshCount    how many meshes were handed to Graphics.DrawMesh/DrawMeshNow.
+//   mesh.StandInIsDynamic    true once MarkDynamic() was called on the mesh.
 using System;
 using System.Collections.Generic;
 using StbImageSharp;
@@ -22,15 +21,6 @@ namespace UnityEngine
     {
         ARGB32 = 0,
         Default = 7
-    }
-
-    public enum MeshTopology
-    {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
     }
 
     public class Texture : Object
@@ -69,13 +59,13 @@ namespace UnityEngine
         public override int width
         {
             get { return w; }
-            set { throw new NotSupportedException("Can't set the width of a Texture2D; use Resize."); }
+            set { throw new NotSupportedException("Can't set the width of a Texture2D."); }
         }
 
         public override int height
         {
             get { return h; }
-            set { throw new NotSupportedException("Can't set the height of a Texture2D; use Resize."); }
+            set { throw new NotSupportedException("Can't set the height of a Texture2D."); }
         }
 
         public TextureFormat format { get; private set; }
@@ -156,14 +146,6 @@ namespace UnityEngine
         /// <summary>Would upload the pixels to the GPU; there is none, so the pixels are simply kept.</summary>
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
         {
-        }
-
-        public bool Resize(int width, int height)
-        {
-            w = width;
-            h = height;
-            pixels = new Color32[width * height];
-            return true;
         }
 
         /// <summary>
@@ -310,7 +292,6 @@ namespace UnityEngine
         int w;
         int h;
         Color32[] pixels;
-        bool created;
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
@@ -344,21 +325,10 @@ namespace UnityEngine
         /// <summary>The render texture that ReadPixels reads from; null means the screen.</summary>
         public static RenderTexture active { get; set; }
 
+        /// <summary>Would allocate the GPU surface; the pixels are kept in memory already.</summary>
         public bool Create()
         {
-            created = true;
             return true;
-        }
-
-        public bool IsCreated()
-        {
-            return created;
-        }
-
-        public void Release()
-        {
-            created = false;
-            pixels = null;
         }
 
         /// <summary>A render texture from the temporary pool: a released one of the same size and format, or a new one.</summary>
@@ -498,51 +468,31 @@ namespace UnityEngine
         public int[] triangles
         {
             get { return Copy(meshIndices); }
-            set { SetIndices(value, MeshTopology.Triangles, 0); }
-        }
-
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh)
-        {
-            var idx = indices ?? new int[0];
-            if (topology == MeshTopology.Triangles && idx.Length % 3 != 0)
+            set
             {
-                Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3.");
-                return;
-            }
-            foreach (int i in idx)
-            {
-                if (i < 0 || i >= meshVertices.Length)
+                var idx = value ?? new int[0];
+                if (idx.Length % 3 != 0)
                 {
-                    Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices. IndexCount: "
-                        + idx.Length + ", VertexCount: " + meshVertices.Length);
+                    Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3.");
                     return;
                 }
+                foreach (int i in idx)
+                {
+                    if (i < 0 || i >= meshVertices.Length)
+                    {
+                        Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices. IndexCount: "
+                            + idx.Length + ", VertexCount: " + meshVertices.Length);
+                        return;
+                    }
+                }
+                meshIndices = Copy(idx);
             }
-            meshIndices = Copy(idx);
-            this.topology = topology;
-        }
-
-        public MeshTopology topology { get; private set; }
-
-        public int[] GetIndices(int submesh)
-        {
-            return Copy(meshIndices);
         }
 
         /// <summary>A hint that the mesh changes often; kept (StandInIsDynamic) and otherwise without effect.</summary>
         public void MarkDynamic()
         {
             StandInIsDynamic = true;
-        }
-
-        public void Clear()
-        {
-            meshVertices = new Vector3[0];
-            meshNormals = new Vector3[0];
-            meshUv = new Vector2[0];
-            meshUv2 = new Vector2[0];
-            meshColors = new Color32[0];
-            meshIndices = new int[0];
         }
 
         void SetChannel<T>(ref T[] channel, T[] value, string channelName)
@@ -574,104 +524,6 @@ namespace UnityEngine
             var result = new T[length];
             Array.Copy(source, result, Math.Min(source.Length, length));
             return result;
-        }
-    }
-
-    public sealed class Shader : Object
-    {
-        Shader(string name)
-        {
-            this.name = name;
-        }
-
-        /// <summary>There are no shader files here: any name gives a shader object of that name.</summary>
-        public static Shader Find(string name)
-        {
-            return string.IsNullOrEmpty(name) ? null : new Shader(name);
-        }
-    }
-
-    /// <summary>Keeps its shader, textures, colours, floats and matrices by property name.</summary>
-    public class Material : Object
-    {
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Matrix4x4> matrices = new Dictionary<string, Matrix4x4>();
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-            name = shader != null ? shader.name : "";
-        }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
-            foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
-            foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
-            foreach (var kv in source.matrices) matrices[kv.Key] = kv.Value;
-        }
-
-        public Shader shader { get; set; }
-
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
-        public void SetTexture(string propertyName, Texture value) { textures[propertyName] = value; }
-        public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
-        public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
-        public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : default(Color); }
-        public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { float f; return floats.TryGetValue(propertyName, out f) ? f : 0f; }
-        public void SetMatrix(string propertyName, Matrix4x4 value) { matrices[propertyName] = value; }
-        public Matrix4x4 GetMatrix(string propertyName) { Matrix4x4 m; return matrices.TryGetValue(propertyName, out m) ? m : Matrix4x4.identity; }
-
-        /// <summary>Would activate the pass for immediate drawing; there is nothing to activate.</summary>
-        public bool SetPass(int pass)
-        {
-            return true;
-        }
-    }
-
-    /// <summary>Drawing calls: counted, nothing drawn.</summary>
-    public static class Graphics
-    {
-        /// <summary>Stand-in extra: meshes handed to DrawMesh/DrawMeshNow so far.</summary>
-        public static int StandInDrawMeshCount;
-
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
-        {
-            DrawMesh(mesh, matrix, material, layer, null);
-        }
-
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera)
-        {
-            if (mesh == null)
-            {
-                throw new ArgumentNullException("mesh");
-            }
-            StandInDrawMeshCount++;
-        }
-
-        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix)
-        {
-            if (mesh == null)
-            {
-                throw new ArgumentNullException("mesh");
-            }
-            StandInDrawMeshCount++;
         }
     }
 }

@@ -149,23 +149,11 @@ namespace UnityEngine
             lock (sync) { return heldKeys.Contains(key) && !heldKeysBefore.Contains(key); }
         }
 
-        /// <summary>True during the frame the key was let go.</summary>
-        public static bool GetKeyUp(KeyCode key)
-        {
-            lock (sync) { return !heldKeys.Contains(key) && heldKeysBefore.Contains(key); }
-        }
-
         /// <summary>True during the frame the button went down (0 left, 1 right, 2 middle).</summary>
         public static bool GetMouseButtonDown(int button)
         {
             CheckButton(button);
             lock (sync) { return mouseHeld[button] && !mouseHeldBefore[button]; }
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            CheckButton(button);
-            lock (sync) { return mouseHeld[button]; }
         }
 
         /// <summary>Mouse position in pixels, origin at the bottom-left; z is 0.</summary>

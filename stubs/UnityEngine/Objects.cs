@@ -27,11 +27,6 @@ namespace UnityEngine
             DestroyImmediate(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            DestroyImmediate(obj);
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             if (obj == null)
@@ -40,10 +35,6 @@ namespace UnityEngine
             }
             obj.OnStandInDestroy();
             obj.destroyed = true;
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
         }
 
         internal virtual void OnStandInDestroy()
@@ -96,12 +87,6 @@ namespace UnityEngine
         {
             return (name ?? "") + " (" + GetType().FullName + ")";
         }
-    }
-
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
     }
 
     public sealed class GameObject : Object
@@ -202,45 +187,23 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var result = new List<T>();
-            foreach (var c in components)
-            {
-                if (c is T)
-                {
-                    result.Add((T)(object)c);
-                }
-            }
-            return result.ToArray();
-        }
-
         public void SendMessage(string methodName)
         {
-            SendMessageCore(methodName, null, false, SendMessageOptions.RequireReceiver);
+            SendMessageCore(methodName, null, false);
         }
 
         public void SendMessage(string methodName, object value)
         {
-            SendMessageCore(methodName, value, true, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            SendMessageCore(methodName, value, true, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessageCore(methodName, null, false, options);
+            SendMessageCore(methodName, value, true);
         }
 
         /// <summary>
         /// Calls methodName (public or not, declared on the component's class or a base class) on every
         /// component that has it. A method with one parameter gets value; a method with none is called without
-        /// it. An exception thrown by the method is passed on to the caller unchanged.
+        /// it. When no component has the method, an error line is written, as Unity does. An exception thrown by
+        /// the method is passed on to the caller unchanged (Unity would log it and go on; a host wants to know).
         /// </summary>
-        void SendMessageCore(string methodName, object value, bool hasValue, SendMessageOptions options)
+        void SendMessageCore(string methodName, object value, bool hasValue)
         {
             bool received = false;
             foreach (var component in components.ToArray())
@@ -265,7 +228,7 @@ namespace UnityEngine
                     ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
@@ -331,26 +294,6 @@ namespace UnityEngine
         {
             get { return owner; }
             internal set { owner = value; name = value != null ? value.name : null; }
-        }
-
-        public T GetComponent<T>()
-        {
-            return owner != null ? owner.GetComponent<T>() : default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return owner != null ? owner.GetComponent(type) : null;
-        }
-
-        public void SendMessage(string methodName)
-        {
-            if (owner != null) owner.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            if (owner != null) owner.SendMessage(methodName, value);
         }
 
         internal override void OnStandInDestroy()

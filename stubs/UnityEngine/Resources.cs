@@ -77,11 +77,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
-        }
-
         /// <summary>Forgets every loaded asset, so later loads read the files again.</summary>
         public static AsyncOperation UnloadUnusedAssets()
         {
@@ -238,16 +233,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            data = Encoding.UTF8.GetBytes(text ?? "");
-            name = "";
-        }
 
         internal TextAsset(string assetName, byte[] bytes)
         {
@@ -421,10 +406,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps its clip and settings; Play and Stop only change isPlaying (there is no sound device).</summary>
+    /// <summary>
+    /// Keeps its clip and settings; there is no sound device. After Play, isPlaying stays true until Stop, or,
+    /// for a clip that does not loop, until the clip's length has passed in Time.time.
+    /// </summary>
     public sealed class AudioSource : Behaviour
     {
         float vol = 1f;
+        bool playing;
+        float startTime;
 
         public AudioClip clip { get; set; }
 
@@ -436,24 +426,27 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public bool isPlaying { get; private set; }
+        public bool isPlaying
+        {
+            get
+            {
+                if (!playing || clip == null)
+                {
+                    return false;
+                }
+                return loop || Time.time - startTime < clip.length;
+            }
+        }
 
         public void Play()
         {
-            isPlaying = clip != null;
+            playing = true;
+            startTime = Time.time;
         }
 
         public void Stop()
         {
-            isPlaying = false;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
+            playing = false;
         }
     }
 }

@@ -495,6 +495,17 @@ namespace UnityEngine
             StandInIsDynamic = true;
         }
 
+        /// <summary>Removes all vertex data and indices.</summary>
+        public void Clear(bool keepVertexLayout = true)
+        {
+            meshVertices = new Vector3[0];
+            meshNormals = new Vector3[0];
+            meshUv = new Vector2[0];
+            meshUv2 = new Vector2[0];
+            meshColors = new Color32[0];
+            meshIndices = new int[0];
+        }
+
         void SetChannel<T>(ref T[] channel, T[] value, string channelName)
         {
             if (value == null || value.Length == 0)

@@ -51,7 +51,6 @@ namespace Microsoft.Xna.Framework.Audio
 	{
 		readonly SoundEffect effect;
 		readonly UnityEngine.AudioSource source;
-		readonly System.Diagnostics.Stopwatch playTime = new System.Diagnostics.Stopwatch();
 		float volume = 1f;
 
 		internal SoundEffectInstance(SoundEffect effect, UnityEngine.AudioSource source)
@@ -77,16 +76,11 @@ namespace Microsoft.Xna.Framework.Audio
 		}
 
 		/// <summary>
-		/// Playing while the engine source plays; a non-looped sound is Stopped again once its
-		/// clip's length has passed.
+		/// Playing while the engine source plays (a non-looped sound stops when its clip ends).
 		/// </summary>
 		public SoundState State
 		{
-			get
-			{
-				bool ended = !IsLooped && effect.Clip != null && playTime.Elapsed.TotalSeconds >= effect.Clip.length;
-				return (source.isPlaying && !ended) ? SoundState.Playing : SoundState.Stopped;
-			}
+			get { return source.isPlaying ? SoundState.Playing : SoundState.Stopped; }
 		}
 
 		public void Play()
@@ -95,7 +89,6 @@ namespace Microsoft.Xna.Framework.Audio
 			source.loop = IsLooped;
 			source.volume = volume;
 			source.Play();
-			playTime.Restart();
 		}
 
 		public void Stop()

@@ -29,8 +29,7 @@ namespace Microsoft.Xna.Framework.Content
 
 		/// <summary>
 		/// Supports Texture2D (an engine texture), SpriteFont (an XML font description, whose atlas
-		/// is loaded by texture name), SoundEffect and Song (engine audio clips), and engine object
-		/// types directly.
+		/// is loaded by texture name), SoundEffect and Song (engine audio clips).
 		/// </summary>
 		public virtual T Load<T>(string assetName)
 		{
@@ -84,10 +83,6 @@ namespace Microsoft.Xna.Framework.Content
 			{
 				var clip = UnityEngine.Resources.Load(path, typeof(UnityEngine.AudioClip)) as UnityEngine.AudioClip;
 				return clip != null ? new Song { Clip = clip } : null;
-			}
-			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
-			{
-				return UnityEngine.Resources.Load(path, type);
 			}
 			throw new NotSupportedException("ContentManager cannot load " + type.Name + ": " + path);
 		}

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -7,8 +6,7 @@ namespace Microsoft.Xna.Framework
 {
 	/// <summary>
 	/// Base class of the game. The engine script drives it instead of a run loop: it sets
-	/// GraphicsDevice, calls DoInitialize once, then each frame DoUpdate and DoDraw with a GameTime
-	/// (or Tick, which measures the time itself).
+	/// GraphicsDevice, calls DoInitialize once, then each frame DoUpdate and DoDraw with a GameTime.
 	/// </summary>
 	public class Game
 	{
@@ -16,9 +14,6 @@ namespace Microsoft.Xna.Framework
 		ContentManager content;
 		bool initialized;
 		bool exitRequested;
-		Stopwatch clock;
-		TimeSpan lastTickTime;
-		TimeSpan totalGameTime;
 
 		public Game()
 		{
@@ -86,25 +81,6 @@ namespace Microsoft.Xna.Framework
 		{
 			DoInitialize();
 			Draw(gameTime);
-		}
-
-		/// <summary>
-		/// One frame: measures the real time since the previous Tick (zero on the first) and runs
-		/// Update then Draw with it.
-		/// </summary>
-		public void Tick()
-		{
-			if (clock == null)
-			{
-				clock = Stopwatch.StartNew();
-			}
-			TimeSpan now = clock.Elapsed;
-			TimeSpan elapsed = now - lastTickTime;
-			lastTickTime = now;
-			totalGameTime += elapsed;
-			var gameTime = new GameTime(totalGameTime, elapsed);
-			DoUpdate(gameTime);
-			DoDraw(gameTime);
 		}
 
 		/// <summary>

@@ -76,7 +76,7 @@ namespace FlowerGarden
 			float curvature = StemUtils.ComputeCurvature(ref curvatureAxis, state.m_headPos + info.m_headOffset, plantYRotation);
 	
 			CreateJoints(ref desc, info, curvature, curvatureAxis);
-			desc.m_color = info.m_color;
+			desc.m_color = new UnityEngine.Color(info.m_color.r, info.m_color.g, info.m_color.b, info.m_color.a);
 			desc.m_radialSegments = (int)info.m_radialSegments;
 		}
 		

@@ -169,8 +169,8 @@ namespace FlowerGarden
 			animation.CommitAnimations();
 			// Play a swoosh.
 			AudioSystemUtils.Play(
-				m_resources.m_sounds[(int) SoundType.Swoosh],
-				SoundInfo.SoundInfos[(int) SoundType.Swoosh].volume,
+				m_resources.m_sounds[(int) SoundId.Swoosh],
+				SoundInfo.SoundInfos[(int) SoundId.Swoosh].volume,
 				Vec2.Zero,
 				m_appData.m_audioSystem );
 			UpdateGameCenterUI();
@@ -215,8 +215,8 @@ namespace FlowerGarden
 			animation.AddParameter(m_backgroundView, AnimatedParam.Y, -m_backgroundView.frame.size.height);
 			animation.CommitAnimations();
 			AudioSystemUtils.Play(
-				m_resources.m_sounds[(int) SoundType.Swoosh],
-				SoundInfo.SoundInfos[(int) SoundType.Swoosh].volume,
+				m_resources.m_sounds[(int) SoundId.Swoosh],
+				SoundInfo.SoundInfos[(int) SoundId.Swoosh].volume,
 				Vec2.Zero,
 				m_appData.m_audioSystem );
 		}

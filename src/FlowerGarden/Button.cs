@@ -44,6 +44,10 @@ namespace FlowerGarden {
             m_height = 0;
         }
 
+        public void Init() {
+            this = new Button(0);
+        }
+
         public Button(bool active, int id, Vec2 pos, Rect src, float alpha) {
             m_active = active;
             m_userInteractionEnabled = true;

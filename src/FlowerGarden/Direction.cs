@@ -7,6 +7,7 @@ namespace FlowerGarden
 	{
 		Left = -1,
 		None = 0,
-		Right = 1
+		Right = 1,
+		Idle = None
 	}
 }

@@ -36,6 +36,9 @@ namespace	FlowerGarden
 	
 	public class FlowerGardenUtils
 	{
+		public const int MaxPlantGroups = PlantGroupUtils.MaxPlantGroupCountPerGarden;
+		public const int NrPlantGroupsPerGarden = PlantGroupUtils.MaxPlantGroupCountPerGarden;
+
     	/// <summary>
     	/// A pot counts only when it is both enabled and active; empty means enabled but not
     	/// active. Returns -1 when none is found.

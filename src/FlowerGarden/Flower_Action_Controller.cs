@@ -12,7 +12,8 @@ namespace FlowerGarden
 		OpeningPanel,
 		Active,
 		ClosingPanel,
-		FinalAnimation
+		FinalAnimation,
+		NotActive = Inactive
 	}
 	
 	/// <summary>

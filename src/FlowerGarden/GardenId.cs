@@ -8,6 +8,10 @@ namespace FlowerGarden
 		Initial,
 		Outdoor,
 		Greenhouse,
-		Secret
+		Secret,
+		NumGardens,
+
+		Backyard = Outdoor,
+		Water = Secret
 	}
 }

@@ -76,6 +76,11 @@ public class Loc
         }
     }
 
+    public static string NSLocalizedString(string key)
+    {
+        return NSLocalizedStringFromTable(key, "Localizable", null);
+    }
+
     public static string NSLocalizedString(string key, string comment)
     {
         return NSLocalizedStringFromTable(key, "Localizable", comment);

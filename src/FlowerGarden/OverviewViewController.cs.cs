@@ -1001,7 +1001,7 @@ namespace FlowerGarden
 	            // Zero means "not scheduled". The next inactive frame schedules a new time.
 	            gameState.m_timeOfNextRequest = 0;
 	            UpdateRequestButton();
-	            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundType.NewRequest], SoundInfo.SoundInfos[(int)SoundType.NewRequest].volume, Vec2.Zero, m_appData.m_audioSystem);
+	            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.NewRequest], SoundInfo.SoundInfos[(int)SoundId.NewRequest].volume, Vec2.Zero, m_appData.m_audioSystem);
                 // The new request and the cleared schedule are saved together with the game state.
                 SerializationUtils.SaveGameState(gameState);
 	        }
@@ -1109,13 +1109,13 @@ namespace FlowerGarden
 	
     void DisplayPlantCareForPot( int index )
     {
-    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundType.Click], SoundInfo.SoundInfos[(int)SoundType.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
+    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Click], SoundInfo.SoundInfos[(int)SoundId.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
         m_parentViewController.DisplayPlantCareViewAnimated( true, index );
     }
     
     void PlantSeedInPot( int index )
     {
-    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundType.Click], SoundInfo.SoundInfos[(int)SoundType.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
+    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Click], SoundInfo.SoundInfos[(int)SoundId.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
         m_parentViewController.DisplaySeedsToPlantInPot( index );
     }
     
@@ -1395,7 +1395,7 @@ namespace FlowerGarden
 	
 	void BuyExtraPots()
 	{
-    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundType.Click], SoundInfo.SoundInfos[(int)SoundType.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
+    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Click], SoundInfo.SoundInfos[(int)SoundId.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
         m_parentViewController.SetActiveTab( TabName.Shop, 2 );
     }
     
@@ -1503,7 +1503,7 @@ namespace FlowerGarden
 	
 	void DisplayMenu()
 	{
-	    AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundType.Click], SoundInfo.SoundInfos[(int)SoundType.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
+	    AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Click], SoundInfo.SoundInfos[(int)SoundId.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
         if( m_menuViewController == null )
 	        m_menuViewController = new MenuViewController( m_appData, m_resources, this, m_parentViewController );
         DismissAllViews();
@@ -2018,7 +2018,7 @@ namespace FlowerGarden
 	}
 	
 	void DisplayNews() {
-    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundType.Click], SoundInfo.SoundInfos[(int)SoundType.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
+    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Click], SoundInfo.SoundInfos[(int)SoundId.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
 
         if( m_newsViewController == null )
 		    m_newsViewController = new NewsViewController(m_appData.m_settings, m_appData.m_audioSystem, m_resources);
@@ -2057,7 +2057,7 @@ namespace FlowerGarden
 	    BouquetRequestUtils.Save( m_appData.m_bouquetRequest );
 	    UpdateRequestButton();
 	
-    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundType.Click], SoundInfo.SoundInfos[(int)SoundType.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
+    	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Click], SoundInfo.SoundInfos[(int)SoundId.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
         if( m_requestViewController == null )
 		    m_requestViewController = new BouquetRequestViewController( this, m_resources, m_appData.m_audioSystem, m_appData.m_achievementProcessor );
 	    if( m_requestViewController.view.superview == null )

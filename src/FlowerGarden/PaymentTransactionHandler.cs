@@ -26,7 +26,7 @@ public class PaymentTransactionHandler
     private bool m_restoringPurchases;
     
     private bool m_processingTransaction;
-    private Queue<PaymentTransaction> m_transactionQueue;
+    private System.Collections.Generic.Queue<PaymentTransaction> m_transactionQueue;
     
     private ProductId m_currentProductId;
     private string m_promoCode;
@@ -39,7 +39,7 @@ public class PaymentTransactionHandler
     public PaymentTransactionHandler(AppData appData)
     {
         m_appData = appData;
-        m_transactionQueue = new Queue<PaymentTransaction>();
+        m_transactionQueue = new System.Collections.Generic.Queue<PaymentTransaction>();
         
         m_processingTransaction = false;
         m_reportErrors = true;

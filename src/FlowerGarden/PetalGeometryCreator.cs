@@ -15,6 +15,11 @@ public struct PetalDescription : IInitStruct
         m_transformPS = Mat4.Identity;
         m_curvature = 0;
     }
+
+    public void Init()
+    {
+        this = new PetalDescription(0);
+    }
 }
 
 public struct PetalVertex : IVertexComponents, IVertexType

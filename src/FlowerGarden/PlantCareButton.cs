@@ -18,5 +18,8 @@ namespace FlowerGarden
 		GreenThumb,
 		Camera,
 		Count,
+
+		WaterIndicator = WaterMeterIndicator,
+		Reposition = Camera
 	};
 }

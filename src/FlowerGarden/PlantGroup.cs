@@ -184,6 +184,13 @@ namespace FlowerGarden
 
 	public class PlantGroupUtils
 	{
+		/// <summary>
+		/// Each garden owns a block of 12 consecutive pots (see GetGardenForPot); the 4 gardens
+		/// hold the garden's 48 pots.
+		/// </summary>
+		public const int MaxPlantGroupCountPerGarden = 12;
+		public const int MaxPlantGroupCount = MaxPlantGroupCountPerGarden * (int)GardenId.NumGardens;
+
 		public static void Create(ref PlantGroup group, ref Seed seed, float age, Random random, double currentTime)
 		{
 			int count = SeedUtils.GetPlantCount(seed, random);

@@ -17,6 +17,11 @@ namespace FlowerGarden
 			m_headVel = new Vec2(0.0f, 0.0f);
 			m_pose = new CountedArrayStorage<Mat4>(16);
 		}
+
+		public void Init()
+		{
+			this = new StemSimulationState(0);
+		}
 	}
 
 	public struct PetalSimulationState : IInitStruct

@@ -37,6 +37,9 @@ namespace FlowerGarden
 		/// Count comes to 23, one past ColorDust4, which makes it usable as the size of an array
 		/// indexed by product.
 		/// </summary>
-		Count
+		Count,
+
+		MaxProducts = Count,
+		ColorDust = ColorDust1
 	};
 }

@@ -3,19 +3,20 @@ using UnityEngine;
 namespace FlowerGarden
 {
 	/// <summary>
-	/// Values are explicit and None is 0, the default of a fresh field.
+	/// Values are explicit and None is 0, the default of a fresh field. The order is that of
+	/// RandomEventUtils.EventChances, which is indexed by these values.
 	/// </summary>
 	public enum RandomEventType 
 	{
 		None = 0,
-		GreenThumb = 1,
+		FullBloom = 1,
 		Rain = 2,
-		FoundFertilizer = 3,
-		FullBloom = 4,
-		ExtraColorDust = 5,
-		FlowerSpread = 6,
-		FertilizerDelivered = 7,
-		PerfectWeather = 8,
+		FlowerSpread = 3,
+		FertilizerDelivered = 4,
+		GreenThumb = 5,
+		PerfectWeather = 6,
+		FoundFertilizer = 7,
+		ExtraColorDust = 8,
 		ChristmasDay = 9
 	};
 }

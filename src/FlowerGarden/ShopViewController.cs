@@ -847,7 +847,7 @@ namespace FlowerGarden
 
         public void TransactionCompleted(ProductId productId, int count)
         {
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)GameSound.Receipt], SoundInfo.SoundInfos[(int)GameSound.Receipt].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Receipt], SoundInfo.SoundInfos[(int)SoundId.Receipt].volume, Vec2.Zero, m_appData.m_audioSystem);
 
             if (!(m_productViewController.view.superview == null))
                 m_productViewController.TransactionCompleted(productId, count);

@@ -38,6 +38,28 @@ namespace FlowerGarden
 		AlertNotification,
 		ColorDust,
 		
-		Count
+		Count,
+
+		// Other names the screens use for the sounds above (no sound of their own).
+		Invalid = None,
+		Click = IconClick,
+		UIConfirm = IconClick,
+		TapNews = IconClick,
+		ButtonReleased1 = IconClick,
+		ButtonReleased2 = MailSuccess,
+		DashboardOpening = TabClick,
+		PotRotationStart = PotRotateStart,
+		PotRotationLoop = PotRotateLoop,
+		PotRotationStop = PotRotateEnd,
+		SlideLeft = PotDrag0,
+		Swoosh = PacketZoomIn,
+		ShowSeedPacketInfo = PacketZoomIn,
+		SeedPacketInfo = PacketZoomOut,
+		PlantTagFlipping = TagZoomIn,
+		ItemDown = TagZoomOut,
+		BugTouched = AlertNotification,
+		NewRequest = AlertNotification,
+		DustingPlant = ColorDust,
+		Receipt = SeedsUnlocked,
 	};
 }

@@ -44,6 +44,15 @@ namespace FlowerGarden
 		/// 256.
 		/// </summary>
 		DoneGrowing = 255, 
-		Done
+		Done,
+
+		// Bounds the screens compare the current step against.
+		WateringAllowed = PressWaterButton,
+		GrowthConstant = GoToOverviewScreen,
+		PlantTutorialRemoved = PressWaterButton2,
+		FertilizerButtonShowing = PressFertilizer,
+		Normal = DoneGrowing,
+		End = DoneGrowing,
+		StartPromptPending = DoneGrowing
 	};
 }

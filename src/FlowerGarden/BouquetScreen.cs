@@ -100,29 +100,29 @@ namespace FlowerGarden
                 // The button is held 5 units from the left and bottom edges. Abs allows rect
                 // heights stored negative.
                 Vec2 pos = new Vec2(5, DeviceParams.ScreenHeight - scale * System.Math.Abs(srcRect.Height) - 5);
-                Button button = new Button(true, (int)ButtonActionAttr.DoSketch, pos, srcRect);
+                Button button = new Button(true, (int)BouquetButton.BackgroundButton, pos, srcRect);
                 button.m_blending = GraphicsState.BlendingType.PreMulAlpha;
-                m_buttons[(int)ButtonId.Sketch] = button;
+                m_buttons[(int)BouquetButton.BackgroundButton] = button;
             }
             
             // Send
             {
                 Rect srcRect = m_resources.m_guiElements.frames[7].region;
                 Vec2 pos = new Vec2(DeviceParams.ScreenWidth - 5 - scale * srcRect.Width, DeviceParams.ScreenHeight - scale * System.Math.Abs(srcRect.Height) - 5);
-                Button button = new Button(true, (int)ButtonActionAttr.DoShare, pos, srcRect);
+                Button button = new Button(true, (int)BouquetButton.Help, pos, srcRect);
                 button.m_blending = GraphicsState.BlendingType.PreMulAlpha;
-                m_buttons[(int)ButtonId.Send] = button;
+                m_buttons[(int)BouquetButton.Help] = button;
             }
 
             // Green thumb
             {
                 Button button = new Button(
                     true,
-                    (int)ButtonActionAttr.DoRandomizeGarden,
+                    (int)BouquetButton.GreenThumb,
                     (GuiElementsDest.GreenThumbPos + new Vec2(0, DeviceParams.UITabHeight)),
                     GuiElementsSrc.GreenThumb);
                 button.m_blending = GraphicsState.BlendingType.PreMulAlpha;
-                m_buttons[(int)ButtonId.GreenThumb] = button;
+                m_buttons[(int)BouquetButton.GreenThumb] = button;
             }
         }
         
@@ -355,13 +355,13 @@ namespace FlowerGarden
             }
             if (drawButtons && !m_bouquet.m_tagSelected) {
                 if (backgroundGlow > 0.0001F) {
-                    RenderBackgroundGlow(m_buttons[(int)ButtonId.Sketch], backgroundGlow, m_graphicsDevice, m_resources);    
+                    RenderBackgroundGlow(m_buttons[(int)BouquetButton.BackgroundButton], backgroundGlow, m_graphicsDevice, m_resources);    
                 }
-                ButtonUtils.RenderButton(m_buttons[(int)ButtonId.Sketch], m_graphicsDevice, m_resources);
-                ButtonUtils.RenderButton(m_buttons[(int)ButtonId.Send], m_graphicsDevice, m_resources);
+                ButtonUtils.RenderButton(m_buttons[(int)BouquetButton.BackgroundButton], m_graphicsDevice, m_resources);
+                ButtonUtils.RenderButton(m_buttons[(int)BouquetButton.Help], m_graphicsDevice, m_resources);
 
 				PlantRenderer.RenderGreenThumb(
-				    m_buttons[(int)ButtonId.GreenThumb],
+				    m_buttons[(int)BouquetButton.GreenThumb],
 				    greenThumbPercentage, greenThumbGlow,
 					m_graphicsDevice, m_resources);
             }

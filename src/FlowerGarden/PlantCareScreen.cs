@@ -1046,7 +1046,7 @@ namespace FlowerGarden
 
 		private void HandleWorldTouchBegan(Vec2 pos)
 		{
-			if (m_navigationController.GetState() != PlantCareNavigationState.NoInteraction)
+			if (m_navigationController.GetState() != NavigationState.Idle)
 			{
 				return;
 			}
@@ -1758,7 +1758,7 @@ namespace FlowerGarden
 			m_flowerActionController.Update(dt);
 			
 			// This is here (and not in FlushAndSync) because inputs should stop happening when the action Controller returns to idle.
-			if (m_appData.m_garden.m_groupInstance.m_selectedPlant != -1 && m_flowerActionController.GetState() == FlowerActionState.Idle)
+			if (m_appData.m_garden.m_groupInstance.m_selectedPlant != -1 && m_flowerActionController.GetState() == FlowerActionControllerState.Inactive)
 			{
 				m_appData.m_garden.m_groupInstance.m_selectedPlant = -1;
 				m_parentViewController.SetTouchMode(PlantCareTouchMode.Normal);

@@ -277,7 +277,7 @@ namespace FlowerGarden
 
             m_name.BecomeFirstResponder();
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundEnum.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundEnum.PlayerInfoButton].volume,
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundId.PlayerInfoButton].volume,
                                   Vec2.Zero, m_audio);
         }
 
@@ -308,7 +308,7 @@ namespace FlowerGarden
             animation.AddParameter(view, AnimatedParam.Y, -view.frame.size.height);
             animation.CommitAnimations();
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundEnum.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundEnum.PlayerInfoButton].volume,
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundId.PlayerInfoButton].volume,
                                   Vec2.Zero, m_audio);
         }
 
@@ -400,7 +400,7 @@ namespace FlowerGarden
             m_settings.m_bcc = !m_settings.m_bcc;
             this.UpdateBCCCheckbox();
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundEnum.BCCToggled], SoundInfo.SoundInfos[(int)SoundEnum.BCCToggled].volume, Vec2.Zero,
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.BCCToggled], SoundInfo.SoundInfos[(int)SoundId.BCCToggled].volume, Vec2.Zero,
                                   m_audio);
         }
 

@@ -101,7 +101,7 @@ namespace FlowerGarden
             animation.AddParameter(view, AnimatedParam.Y, 0);
             animation.CommitAnimations();
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundEnum.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundEnum.PlayerInfoButton].volume,
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundId.PlayerInfoButton].volume,
                                   Vec2.Zero, m_audio);
         }
 
@@ -113,7 +113,7 @@ namespace FlowerGarden
             animation.AddParameter(view, AnimatedParam.Y, -view.frame.size.height);
             animation.CommitAnimations();
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundEnum.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundEnum.PlayerInfoButton].volume,
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.PlayerInfoButton], SoundInfo.SoundInfos[(int)SoundId.PlayerInfoButton].volume,
                                   Vec2.Zero, m_audio);
         }
 

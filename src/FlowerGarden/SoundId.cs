@@ -61,5 +61,7 @@ namespace FlowerGarden
 		NewRequest = AlertNotification,
 		DustingPlant = ColorDust,
 		Receipt = SeedsUnlocked,
+		PlayerInfoButton = IconClick,
+		BCCToggled = IconClick,
 	};
 }

@@ -56,6 +56,26 @@ namespace FlowerGarden
             return regEx.IsMatch( emailAddress );
         }
 
+        /// <summary>
+        /// Environment variable that, when set (e.g. http://127.0.0.1:8765), replaces the scheme, host
+        /// and port of every game server address; unset, the addresses in the code stand.
+        /// </summary>
+        public const string ServerSetting = "FLOWERGARDEN_SERVER";
+
+        /// <summary>
+        /// The address to call for a server address written in the code: the path and query are kept,
+        /// the base is taken from ServerSetting when it is set.
+        /// </summary>
+        public static string ServerUrl(string url)
+        {
+            string server = Environment.GetEnvironmentVariable(ServerSetting);
+            int hostStart = url.IndexOf("://");
+            if (String.IsNullOrEmpty(server) || hostStart < 0)
+                return url;
+            int pathStart = url.IndexOf('/', hostStart + 3);
+            return server.TrimEnd('/') + (pathStart < 0 ? String.Empty : url.Substring(pathStart));
+        }
+
         public static string GetCacheBuster()
         {
             DateTime time = DateTime.Now;

@@ -47,6 +47,14 @@ namespace FlowerGarden
 		}
 
 		/// <summary>
+		/// Lets a game colour go straight to XNA calls (clearing, sprite tints), as ToXnaColor.
+		/// </summary>
+		public static implicit operator Microsoft.Xna.Framework.Color(Color c)
+		{
+			return c.ToXnaColor();
+		}
+
+		/// <summary>
 		/// r, g, b as an unclamped vector, the form effect colours take.
 		/// </summary>
 		public Microsoft.Xna.Framework.Vector3 ToVector3()

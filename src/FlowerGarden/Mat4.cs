@@ -140,13 +140,6 @@ namespace FlowerGarden
 			result.v3 = MulRow(a.v3, b);
 		}
 
-		public static Mat4 operator *(Mat4 a, Mat4 b)
-		{
-			Mat4 result;
-			Mat4Mul(out result, a, b);
-			return result;
-		}
-
 		static Vec4 MulRow(Vec4 r, Mat4 m)
 		{
 			return new Vec4(

@@ -57,18 +57,29 @@ namespace FlowerGarden
 		}
 
 		/// <summary>
+		/// The same point for the XNA layer.
+		/// </summary>
+		public Microsoft.Xna.Framework.Vector2 ToXna()
+		{
+			return new Microsoft.Xna.Framework.Vector2(x, y);
+		}
+
+		/// <summary>
+		/// The point snapped to the nearest whole pixel (halves round up), for the XNA layer, so
+		/// text drawn there stays sharp.
+		/// </summary>
+		public Microsoft.Xna.Framework.Vector2 RoundPosition()
+		{
+			return new Microsoft.Xna.Framework.Vector2((float)Math.Floor(x + 0.5f), (float)Math.Floor(y + 0.5f));
+		}
+
+		/// <summary>
 		/// Writes x then y as two floats; readers take them back in the same order.
 		/// </summary>
 		public void Write(BinaryWriter writer)
 		{
 			writer.Write(x);
 			writer.Write(y);
-		}
-
-		public void Read(BinaryReader reader)
-		{
-			x = reader.ReadSingle();
-			y = reader.ReadSingle();
 		}
 
 		public static Vec2 operator +(Vec2 a, Vec2 b)
@@ -81,11 +92,6 @@ namespace FlowerGarden
 			return new Vec2(a.x - b.x, a.y - b.y);
 		}
 
-		public static Vec2 operator -(Vec2 a)
-		{
-			return new Vec2(-a.x, -a.y);
-		}
-
 		public static Vec2 operator *(Vec2 a, float k)
 		{
 			return new Vec2(a.x * k, a.y * k);
@@ -94,14 +100,6 @@ namespace FlowerGarden
 		public static Vec2 operator *(float k, Vec2 a)
 		{
 			return new Vec2(a.x * k, a.y * k);
-		}
-
-		/// <summary>
-		/// Component-wise product, as used for scaling a point by a per-axis factor.
-		/// </summary>
-		public static Vec2 operator *(Vec2 a, Vec2 b)
-		{
-			return new Vec2(a.x * b.x, a.y * b.y);
 		}
 
 		public static Vec2 operator /(Vec2 a, float k)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace FlowerGarden
 {
@@ -81,6 +82,17 @@ namespace FlowerGarden
 				return v;
 			}
 			return v / len;
+		}
+
+		/// <summary>
+		/// Writes x, y, z, w as four floats; readers take them back in that order.
+		/// </summary>
+		public void Write(BinaryWriter writer)
+		{
+			writer.Write(x);
+			writer.Write(y);
+			writer.Write(z);
+			writer.Write(w);
 		}
 
 		public static Vec4 operator +(Vec4 a, Vec4 b)

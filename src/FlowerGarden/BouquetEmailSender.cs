@@ -4,11 +4,7 @@ using System.Text;
 using System.IO;
 using LanvaNor;
 using StorageUtils;
-using UIKit;
 using Microsoft.Xna.Framework.Graphics;
-using MonoTouch.MessageUI;
-using MonoTouch.UIKit;
-using MonoTouch.Foundation;
 
 namespace FlowerGarden
 {
@@ -19,8 +15,6 @@ namespace FlowerGarden
     public class BouquetEmailSender : UIAlertViewDelegate
     {
         private const string boundary = "FG_BOUQUET_BOUNDARY_STRING";
-
-        MFMailComposeViewController m_mailComposer = null;
 
         private Bouquet m_bouquet;
         private Settings m_settings;

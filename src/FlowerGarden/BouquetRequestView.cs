@@ -1,6 +1,5 @@
 using System;
 using LanvaNor;
-using UIKit;
 
 namespace FlowerGarden
 {

@@ -30,6 +30,8 @@ namespace FlowerGarden
 			RimInside,
 			Dirt,
 			Count,
+
+			Outside = RimOutside,
 		};
 		
 		public LadybugLocation location;

@@ -10,15 +10,12 @@ namespace Microsoft.Xna.Framework.Audio
 	{
 		static UnityEngine.GameObject sourceHost;
 
-		public SoundEffect(UnityEngine.AudioClip clip, string name)
+		public SoundEffect(UnityEngine.AudioClip clip)
 		{
 			Clip = clip;
-			Name = name;
 		}
 
 		public UnityEngine.AudioClip Clip { get; private set; }
-
-		public string Name { get; set; }
 
 		public bool IsDisposed { get { return Clip == null; } }
 
@@ -50,11 +47,10 @@ namespace Microsoft.Xna.Framework.Audio
 	/// One playable copy of a sound effect with its own engine audio source, so it can loop and be
 	/// stopped on its own.
 	/// </summary>
-	public sealed class SoundEffectInstance : IDisposable
+	public sealed class SoundEffectInstance
 	{
 		readonly SoundEffect effect;
 		readonly UnityEngine.AudioSource source;
-		readonly System.Diagnostics.Stopwatch playTime = new System.Diagnostics.Stopwatch();
 		float volume = 1f;
 
 		internal SoundEffectInstance(SoundEffect effect, UnityEngine.AudioSource source)
@@ -80,16 +76,11 @@ namespace Microsoft.Xna.Framework.Audio
 		}
 
 		/// <summary>
-		/// Playing while the engine source plays; a non-looped sound is Stopped again once its
-		/// clip's length has passed.
+		/// Playing while the engine source plays (a non-looped sound stops when its clip ends).
 		/// </summary>
 		public SoundState State
 		{
-			get
-			{
-				bool ended = !IsLooped && effect.Clip != null && playTime.Elapsed.TotalSeconds >= effect.Clip.length;
-				return (source.isPlaying && !ended) ? SoundState.Playing : SoundState.Stopped;
-			}
+			get { return source.isPlaying ? SoundState.Playing : SoundState.Stopped; }
 		}
 
 		public void Play()
@@ -98,15 +89,9 @@ namespace Microsoft.Xna.Framework.Audio
 			source.loop = IsLooped;
 			source.volume = volume;
 			source.Play();
-			playTime.Restart();
 		}
 
 		public void Stop()
-		{
-			source.Stop();
-		}
-
-		public void Dispose()
 		{
 			source.Stop();
 		}

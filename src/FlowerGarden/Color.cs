@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 
 namespace FlowerGarden
@@ -92,11 +91,6 @@ namespace FlowerGarden
 			g = reader.ReadSingle();
 			b = reader.ReadSingle();
 			a = reader.ReadSingle();
-		}
-
-		public override string ToString()
-		{
-			return string.Format("({0}, {1}, {2}, {3})", r, g, b, a);
 		}
 	}
 }

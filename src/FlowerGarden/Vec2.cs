@@ -126,10 +126,5 @@ namespace FlowerGarden
 		{
 			return x.GetHashCode() ^ (y.GetHashCode() * 397);
 		}
-
-		public override string ToString()
-		{
-			return string.Format("({0}, {1})", x, y);
-		}
 	}
 }

@@ -124,10 +124,5 @@ namespace FlowerGarden
 		{
 			return new Vec4(a.x / k, a.y / k, a.z / k, a.w / k);
 		}
-
-		public override string ToString()
-		{
-			return string.Format("({0}, {1}, {2}, {3})", x, y, z, w);
-		}
 	}
 }

@@ -71,11 +71,11 @@ namespace FlowerGarden
         {
             string tagText = m_bouquet.m_tagText;
 
-            float ScaledTagWidth = FlowerGarden.BouquetParams.TagWidth;
-            float ScaledTagHeight = FlowerGarden.BouquetParams.TagHeight;
+            float ScaledTagWidth = BouquetParams.TagWidth;
+            float ScaledTagHeight = BouquetParams.TagHeight;
             // ScreenScaleMin / 1.5 is clamped to 1–2 and then scaled by 0.7, giving 0.7–1.4.
             // ScreenScaleMin = 1 clamps up to 1, giving 0.7.
-            float fontScale = Clamp.Do(1, 2, FlowerGarden.DeviceParams.ScreenScaleMin / 1.5F) * 0.7F;
+            float fontScale = Clamp.Do(1, 2, DeviceParams.ScreenScaleMin / 1.5F) * 0.7F;
             
             m_tagTextView.font = LanvaNor.Renderer.Instance.LoadFont("droid14");
             m_tagTextView.scale = 0.9230769F * fontScale;
@@ -162,8 +162,8 @@ namespace FlowerGarden
         void UpdateFlowerActionController(float dt)
         {
             m_flowerActionController.Update(dt);
-            // The selection is dropped once the controller has returned to State.None.
-            if (m_bouquet.m_selectedFlower != -1 && m_flowerActionController.GetState() == FlowerActionController.State.None) {
+            // The selection is dropped once the controller has returned to Inactive.
+            if (m_bouquet.m_selectedFlower != -1 && m_flowerActionController.GetState() == FlowerActionControllerState.Inactive) {
                 m_bouquet.m_selectedFlower = -1;
             }
         }

@@ -71,7 +71,7 @@ namespace FlowerGarden
 			view.frame = m_backgroundView.frame;
 			
 			m_logo = new UIButton(Rect.Zero, "logo");
-			m_logo.downColor = LanvaNor.Color.Grey;
+			m_logo.downColor = Color.Grey;
 			m_logo.image = UIImageUtils.CreateUIImageFromFile("LanreTroLogo");
 			Texture logoTexture = m_logo.image.texture;
 			float imageAspect = 6.7f/6;
@@ -86,7 +86,7 @@ namespace FlowerGarden
 			m_backgroundView.AddSubview(m_logo);
 			
 			m_logo2 = new UIButton(Rect.Zero, "logo2");
-			m_logo2.downColor = LanvaNor.Color.Grey;
+			m_logo2.downColor = Color.Grey;
 			m_logo2.image = UIImageUtils.CreateUIImageFromFile("LanvaNor");
 			logoTexture = m_logo2.image.texture;
 			imageAspect = 6f/6;
@@ -128,7 +128,7 @@ namespace FlowerGarden
 			// A translucent dark layer behind the scroll view, the same size as the rounded field.
 			m_creditsView = new UIImageView(m_cornersImage.frame, "creditsView");
 			m_creditsView.background = UIImageUtils.CreateUIImageFromFile("white");
-			m_creditsView.backgroundColor = LanvaNor.Color.Black;
+			m_creditsView.backgroundColor = Color.Black;
 			m_creditsView.alpha = 0.15f;
 			m_backgroundView.AddSubview(m_creditsView);
 
@@ -249,7 +249,7 @@ namespace FlowerGarden
 			animation.AddParameter(view, AnimatedParam.Y, 0);
 			animation.CommitAnimations();
 			
-			AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.MenuSlideIn], SoundInfo.SoundInfos[(int)Sound.MenuSlideIn].volume, Vec2.Zero, m_audio);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.MenuSlideIn], SoundInfo.SoundInfos[(int)SoundId.MenuSlideIn].volume, Vec2.Zero, m_audio);
 		}
 		
 		/// <summary>
@@ -264,7 +264,7 @@ namespace FlowerGarden
 			animation.AddParameter(view, AnimatedParam.Y, -view.frame.size.height);
 			animation.CommitAnimations();
 			
-			AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.MenuSlideIn], SoundInfo.SoundInfos[(int)Sound.MenuSlideIn].volume, Vec2.Zero, m_audio);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.MenuSlideIn], SoundInfo.SoundInfos[(int)SoundId.MenuSlideIn].volume, Vec2.Zero, m_audio);
 		}
 		
 		/// <summary>

@@ -200,7 +200,7 @@ namespace FlowerGarden
 			animation.AddParameter(view, AnimatedParam.Y, 0);
 			animation.CommitAnimations();
 			
-			AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.MenuSlideIn], SoundInfo.SoundInfos[(int)Sound.MenuSlideIn].volume, Vec2.Zero, m_audio);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.MenuSlideIn], SoundInfo.SoundInfos[(int)SoundId.MenuSlideIn].volume, Vec2.Zero, m_audio);
 		}
 		
 		public void SlideOut()
@@ -212,7 +212,7 @@ namespace FlowerGarden
 			animation.AddParameter(view, AnimatedParam.Y, -view.frame.size.height);
 			animation.CommitAnimations();
 			
-			AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.MenuSlideIn], SoundInfo.SoundInfos[(int)Sound.MenuSlideIn].volume, Vec2.Zero, m_audio);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.MenuSlideIn], SoundInfo.SoundInfos[(int)SoundId.MenuSlideIn].volume, Vec2.Zero, m_audio);
 		}
 		
 		/// <summary>

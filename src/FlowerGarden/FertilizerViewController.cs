@@ -142,13 +142,13 @@ namespace FlowerGarden
             rect = Rect.CGRectMake( bgWidth * 0.1f, bgHeight * 0.025f, bgWidth * 0.2f, bgHeight * 0.4f );
             UIImageView imgView = new UIImageView(rect, "fertilizerBottle");
             imgView.image = UIImageUtils.CreateUIImageFromFile("FertilizerBottle");
-            imgView.blending = LanvaNor.Renderer.GraphicsState.BlendingType.PreMulAlpha;
+            imgView.blending = GraphicsState.BlendingType.PreMulAlpha;
             m_fertilizerView.AddSubview(imgView);
             
             rect = Rect.CGRectMake( bgWidth * 0.05f, bgHeight * 0.075f, bgWidth * 0.35f, bgHeight * 0.32f );
             imgView = new UIImageView(rect, "colorDustBox");
             imgView.image = UIImageUtils.CreateUIImageFromFile("ColorDust");
-            imgView.blending = LanvaNor.Renderer.GraphicsState.BlendingType.PreMulAlpha;
+            imgView.blending = GraphicsState.BlendingType.PreMulAlpha;
             m_colorDustView.AddSubview(imgView);
             
             float badgeDim = bgWidth * 0.175f;
@@ -448,7 +448,7 @@ namespace FlowerGarden
         
         private void UseFertilizer()
         {
-            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, LanvaNor.Vec2.Zero, m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
             
             m_parent.ApplyFertilizer();
             Dismiss();
@@ -456,7 +456,7 @@ namespace FlowerGarden
         
         private void UseColorDust()
         {
-            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, LanvaNor.Vec2.Zero, m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
             
             m_parent.ApplyColorDust();
             Dismiss();
@@ -467,7 +467,7 @@ namespace FlowerGarden
             // Any sender other than the fertilizer shop button maps to the color dust product.
             ProductId product_id = ((sender == m_shopButton) ? ProductId.Fertilizer : ProductId.ColorDust);
             
-            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, LanvaNor.Vec2.Zero, m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
             
             if (m_root != null)
             {

@@ -353,7 +353,7 @@ namespace FlowerGarden
 			
 			if( IsInRange(CutPlaySoundTime, prevTime, curTime) )
 			{
-				AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.FlowerPull], SoundInfo.SoundInfos[(int)Sound.FlowerPull].volume, Vec2.Zero, m_appData.m_audioSystem);
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.FlowerPull], SoundInfo.SoundInfos[(int)SoundId.FlowerPull].volume, Vec2.Zero, m_appData.m_audioSystem);
 			}
 			else if( IsInRange(CutPullPlantUpTime, prevTime, curTime) )
 			{
@@ -366,7 +366,7 @@ namespace FlowerGarden
 			}
 			else if( curTime >= CutFinalAnimationTime )
 			{
-				AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.FlowerCut], SoundInfo.SoundInfos[(int)Sound.FlowerCut].volume, Vec2.Zero, m_appData.m_audioSystem);
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.FlowerCut], SoundInfo.SoundInfos[(int)SoundId.FlowerCut].volume, Vec2.Zero, m_appData.m_audioSystem);
 				
 				int seedIndex = plantInfo.m_seedIndex;
 				Seed seed = m_appData.m_seeds.m_seeds[seedIndex];
@@ -428,7 +428,7 @@ namespace FlowerGarden
 			
 			if( IsInRange(TrashPlaySoundTime, prevTime, curTime) )
 			{
-				AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.FlowerTrash], SoundInfo.SoundInfos[(int)Sound.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.FlowerTrash], SoundInfo.SoundInfos[(int)SoundId.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
 			}
 			
 			if( curTime >= TrashFinalAnimationTime )
@@ -472,7 +472,7 @@ namespace FlowerGarden
 			
 			if( IsInRange(TrashPlaySoundTime, prevTime, curTime) )
 			{
-				AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.FlowerTrash], SoundInfo.SoundInfos[(int)Sound.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.FlowerTrash], SoundInfo.SoundInfos[(int)SoundId.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
 			}
 			
 			m_plantVel = m_plantVel + Gravity*dt;
@@ -517,7 +517,7 @@ namespace FlowerGarden
 			
 			if( IsInRange(TrashPlaySoundTime, prevTime, curTime) )
 			{
-				AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.FlowerTrash], SoundInfo.SoundInfos[(int)Sound.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.FlowerTrash], SoundInfo.SoundInfos[(int)SoundId.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
 			}
 			
 			m_plantVel = m_plantVel + Gravity*dt;
@@ -553,7 +553,7 @@ namespace FlowerGarden
 			
 			if( IsInRange(TrashPlaySoundTime, prevTime, curTime) )
 			{
-				AudioSystemUtils.Play(m_resources.m_sounds[(int)Sound.FlowerTrash], SoundInfo.SoundInfos[(int)Sound.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.FlowerTrash], SoundInfo.SoundInfos[(int)SoundId.FlowerTrash].volume, Vec2.Zero, m_appData.m_audioSystem);
 			}
 
 			m_plantVel = m_plantVel + Gravity*dt;

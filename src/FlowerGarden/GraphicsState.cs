@@ -41,5 +41,18 @@ namespace FlowerGarden
 			m_depthTestOn = true;
 			m_blending = BlendingType.None;
 		}
+
+		public enum Type
+		{
+			Default
+		}
+
+		/// <summary>
+		/// The default state, as the int constructor gives.
+		/// </summary>
+		public GraphicsState(Type type)
+			: this(0)
+		{
+		}
 	}
 }

@@ -234,7 +234,7 @@ namespace FlowerGarden
             commitAnimation.AddParameter(m_backgroundView, AnimatedParam.Y, 0f);
             commitAnimation.CommitAnimations();
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Transition], SoundInfo.SoundInfos[(int)Audio.Transition].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Transition], SoundInfo.SoundInfos[(int)SoundId.Transition].volume, Vec2.Zero, m_appData.m_audioSystem);
         }
 
         public void ViewControllerSlideInAnimationEnded(object context)
@@ -256,7 +256,7 @@ namespace FlowerGarden
             if (!dismissResult || DeviceParams.IsiPad)
             {
                 animationSeconds = 0.3f;
-                AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Transition], SoundInfo.SoundInfos[(int)Audio.Transition].volume, Vec2.Zero, m_appData.m_audioSystem);
+                AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Transition], SoundInfo.SoundInfos[(int)SoundId.Transition].volume, Vec2.Zero, m_appData.m_audioSystem);
             }
 
             UIAnimation commitAnimation = new UIAnimation();
@@ -336,7 +336,7 @@ namespace FlowerGarden
             if (m_feedbackViewController != null)
                 return;
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Popup], SoundInfo.SoundInfos[(int)Audio.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Popup], SoundInfo.SoundInfos[(int)SoundId.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
             // Any other open sub-screen must close first so that only one field is ever non-null.
             DismissCurrentViewController();
             // Root input stays off until the sub-screen's slide-in ends;
@@ -362,7 +362,7 @@ namespace FlowerGarden
             if (m_privacyViewController != null)
                 return;
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Popup], SoundInfo.SoundInfos[(int)Audio.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Popup], SoundInfo.SoundInfos[(int)SoundId.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
             DismissCurrentViewController();
             m_root.view.userInteractionEnabled = false;
 
@@ -379,7 +379,7 @@ namespace FlowerGarden
             if (m_creditsViewController != null)
                 return;
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Popup], SoundInfo.SoundInfos[(int)Audio.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Popup], SoundInfo.SoundInfos[(int)SoundId.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
             DismissCurrentViewController();
             m_root.view.userInteractionEnabled = false;
 
@@ -396,7 +396,7 @@ namespace FlowerGarden
             if (m_settingsViewController != null)
                 return;
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Popup], SoundInfo.SoundInfos[(int)Audio.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Popup], SoundInfo.SoundInfos[(int)SoundId.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
             DismissCurrentViewController();
             m_root.view.userInteractionEnabled = false;
 
@@ -415,7 +415,7 @@ namespace FlowerGarden
             if (m_playerInfoViewController != null)
                 return;
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Popup], SoundInfo.SoundInfos[(int)Audio.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Popup], SoundInfo.SoundInfos[(int)SoundId.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
             DismissCurrentViewController();
             m_root.view.userInteractionEnabled = false;
 
@@ -434,7 +434,7 @@ namespace FlowerGarden
             if (m_achievementsViewController != null)
                 return;
 
-            AudioSystemUtils.Play(m_resources.m_sounds[(int)Audio.Popup], SoundInfo.SoundInfos[(int)Audio.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Popup], SoundInfo.SoundInfos[(int)SoundId.Popup].volume, Vec2.Zero, m_appData.m_audioSystem);
             DismissCurrentViewController();
             m_root.view.userInteractionEnabled = false;
 

@@ -578,7 +578,7 @@ namespace FlowerGarden
 					AudioSystemUtils.Play(m_resources.m_potRotationStart, SoundInfo.SoundInfos[(int)SoundId.PotRotationStart].volume, Vec2.Zero, audioSystem);
 					m_potRotationDir = sign;
 				}
-				else if (m_potRotationSoundHandle == 0 && m_resources.m_potRotationStart.State == Sound.SoundState.Stopped)
+				else if (m_potRotationSoundHandle == 0 && m_resources.m_potRotationStart.State == Microsoft.Xna.Framework.Audio.SoundState.Stopped)
 				{
 					m_potRotationSoundHandle = 1;
 					AudioSystemUtils.Play(m_resources.m_potRotationLoop, SoundInfo.SoundInfos[(int)SoundId.PotRotationLoop].volume, Vec2.Zero, audioSystem);

@@ -428,7 +428,7 @@ namespace FlowerGarden
 				RandomEventUtils.ApplyPerfectWeather(out result, m_appData.m_garden, ref m_appData.m_gameState, m_appData.m_seeds, ref m_appData.m_achievementProcessor, m_parentViewController);
 				break;
 			default:
-				result = new RandomEventResult(RandomEventType.None);
+				result = new RandomEventResult(0);
 				break;
 			}
 			

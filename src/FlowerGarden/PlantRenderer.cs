@@ -27,6 +27,19 @@ namespace FlowerGarden
 				m_renderLeaves = true;
 				m_renderGloss = true;
 			}
+
+			public enum Type
+			{
+				Default
+			}
+
+			/// <summary>
+			/// Everything rendered, as the int constructor gives.
+			/// </summary>
+			public Options(Type type)
+				: this(0)
+			{
+			}
 		}
 
 		public PlantRenderer()

@@ -288,7 +288,7 @@ namespace FlowerGarden
             String deny = Loc.NSLocalizedString("No", "No");
             // "No" is the cancel button at index 0 and "Yes" is index 1, which
             // DidDismissWithButtonIndex relies on.
-            m_vacationModeAlert = new UIAlertView(title, message, this, deny, new string[] { affirm } );
+            m_vacationModeAlert = new UIAlertView(title, message, this, deny, affirm);
             m_vacationModeAlert.Show();
         }
 

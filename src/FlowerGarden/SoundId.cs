@@ -63,5 +63,11 @@ namespace FlowerGarden
 		Receipt = SeedsUnlocked,
 		PlayerInfoButton = IconClick,
 		BCCToggled = IconClick,
+		MenuSlideIn = PacketZoomIn,
+		Transition = PageTurning,
+		Popup = IconClick,
+		FlowerPull = Scissors,
+		FlowerCut = BouquetShuffle,
+		FlowerTrash = Trash,
 	};
 }

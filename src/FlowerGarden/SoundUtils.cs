@@ -17,6 +17,11 @@ namespace FlowerGarden
         //     Public methods
         //
         
+        public static void Load(ref Sound sound, string name, string type)
+        {
+            Load(ref sound, name, type, 1.0f, false);
+        }
+
         public static void Load(ref Sound sound, string name, string type, float volume)
         {
             Load(ref sound, name, type, volume, false);

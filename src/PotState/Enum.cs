@@ -8,5 +8,8 @@ namespace PotState {
 		Empty,
 		Full,
 		Current,
+
+		Active = Full,
+		Inactive = Empty,
 	};
 }

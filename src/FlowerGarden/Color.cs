@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 
 namespace FlowerGarden
@@ -47,6 +46,14 @@ namespace FlowerGarden
 		}
 
 		/// <summary>
+		/// Lets a game colour go straight to XNA calls (clearing, sprite tints), as ToXnaColor.
+		/// </summary>
+		public static implicit operator Microsoft.Xna.Framework.Color(Color c)
+		{
+			return c.ToXnaColor();
+		}
+
+		/// <summary>
 		/// r, g, b as an unclamped vector, the form effect colours take.
 		/// </summary>
 		public Microsoft.Xna.Framework.Vector3 ToVector3()
@@ -84,11 +91,6 @@ namespace FlowerGarden
 			g = reader.ReadSingle();
 			b = reader.ReadSingle();
 			a = reader.ReadSingle();
-		}
-
-		public override string ToString()
-		{
-			return string.Format("({0}, {1}, {2}, {3})", r, g, b, a);
 		}
 	}
 }

@@ -1,8 +1,8 @@
 namespace FlowerGarden
 {
 	/// <summary>
-	/// Smoothstep interpolation: t = 0 gives a, t = 1 gives b, easing in and out with the cubic
-	/// 3t^2 - 2t^3 (the curve PlantGrower.CubicInterp uses); t outside 0..1 follows the cubic.
+	/// Smoothstep ease between two values: t = 0 gives a, t = 1 gives b, and the rate of change
+	/// is zero at both ends (weight -2t^3 + 3t^2, so t = 0.5 gives the midpoint).
 	/// </summary>
 	public class CubicInterp
 	{

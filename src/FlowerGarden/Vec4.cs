@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace FlowerGarden
 {
@@ -83,6 +84,17 @@ namespace FlowerGarden
 			return v / len;
 		}
 
+		/// <summary>
+		/// Writes x, y, z, w as four floats; readers take them back in that order.
+		/// </summary>
+		public void Write(BinaryWriter writer)
+		{
+			writer.Write(x);
+			writer.Write(y);
+			writer.Write(z);
+			writer.Write(w);
+		}
+
 		public static Vec4 operator +(Vec4 a, Vec4 b)
 		{
 			return new Vec4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
@@ -111,11 +123,6 @@ namespace FlowerGarden
 		public static Vec4 operator /(Vec4 a, float k)
 		{
 			return new Vec4(a.x / k, a.y / k, a.z / k, a.w / k);
-		}
-
-		public override string ToString()
-		{
-			return string.Format("({0}, {1}, {2}, {3})", x, y, z, w);
 		}
 	}
 }

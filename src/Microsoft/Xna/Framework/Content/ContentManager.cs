@@ -11,7 +11,7 @@ namespace Microsoft.Xna.Framework.Content
 	/// "Content" is Resources.Load("Content/Default"). Missing content gives null instead of
 	/// throwing. Loaded assets are kept, so asking twice gives the same object until Unload.
 	/// </summary>
-	public class ContentManager : IDisposable
+	public class ContentManager
 	{
 		readonly Dictionary<string, object> loadedAssets = new Dictionary<string, object>();
 
@@ -22,18 +22,14 @@ namespace Microsoft.Xna.Framework.Content
 
 		public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
 		{
-			ServiceProvider = serviceProvider;
 			RootDirectory = rootDirectory;
 		}
-
-		public IServiceProvider ServiceProvider { get; private set; }
 
 		public string RootDirectory { get; set; }
 
 		/// <summary>
 		/// Supports Texture2D (an engine texture), SpriteFont (an XML font description, whose atlas
-		/// is loaded by texture name), SoundEffect and Song (engine audio clips), and engine object
-		/// types directly.
+		/// is loaded by texture name), SoundEffect and Song (engine audio clips).
 		/// </summary>
 		public virtual T Load<T>(string assetName)
 		{
@@ -81,16 +77,12 @@ namespace Microsoft.Xna.Framework.Content
 			if (type == typeof(SoundEffect))
 			{
 				var clip = UnityEngine.Resources.Load(path, typeof(UnityEngine.AudioClip)) as UnityEngine.AudioClip;
-				return clip != null ? new SoundEffect(clip, path) : null;
+				return clip != null ? new SoundEffect(clip) : null;
 			}
 			if (type == typeof(Song))
 			{
 				var clip = UnityEngine.Resources.Load(path, typeof(UnityEngine.AudioClip)) as UnityEngine.AudioClip;
 				return clip != null ? new Song { Clip = clip } : null;
-			}
-			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
-			{
-				return UnityEngine.Resources.Load(path, type);
 			}
 			throw new NotSupportedException("ContentManager cannot load " + type.Name + ": " + path);
 		}
@@ -109,11 +101,6 @@ namespace Microsoft.Xna.Framework.Content
 				}
 			}
 			loadedAssets.Clear();
-		}
-
-		public void Dispose()
-		{
-			Unload();
 		}
 	}
 }

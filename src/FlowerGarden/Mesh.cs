@@ -138,6 +138,34 @@ namespace FlowerGarden
         }
 
         /// <summary>
+        /// Opens the mesh's engine arrays (positions, normals and indices, sized to the counts
+        /// given) to the geometry, which fills them from count 0; UnlockPlantVertex then records
+        /// how much was filled.
+        /// </summary>
+        public static void LockPlantVertex(ref GeometryPlant geom, Mesh mesh, int indexCount, int vertexCount)
+        {
+            geom = new GeometryPlant(mesh.vb.m_xnaVB.LockPosition(vertexCount),
+                                     mesh.vb.m_xnaVB.LockNormal(vertexCount),
+                                     vertexCount,
+                                     mesh.ib.m_xnaIB.Lock(indexCount),
+                                     indexCount);
+        }
+
+        /// <summary>
+        /// Same as LockPlantVertex, for petal geometry: positions, the two texture coordinate
+        /// sets and indices.
+        /// </summary>
+        public static void LockPetalVertex(ref GeometryPetal geom, Mesh mesh, int indexCount, int vertexCount)
+        {
+            geom = new GeometryPetal(mesh.vb.m_xnaVB.LockPosition(vertexCount),
+                                     mesh.vb.m_xnaVB.LockUv(vertexCount),
+                                     mesh.vb.m_xnaVB.LockUv1(vertexCount),
+                                     vertexCount,
+                                     mesh.ib.m_xnaIB.Lock(indexCount),
+                                     indexCount);
+        }
+
+        /// <summary>
         /// Same as Unlock, except the vertex data info is tagged with the petal material.
         /// </summary>
         public static void UnlockPetalVertex(GeometryPetal geom, ref Mesh mesh)

@@ -226,7 +226,6 @@ namespace FlowerGarden
 			UpdateCheats();
 			UpdateTouch(dt);
 			UpdateCamera(dt);
-			m_waterEffect.Update(dt);
 			ColorDustEffectUtils.Update(dt, ref m_colorDustEffect);
 			UpdateNavigationController(dt);
 			CloudUtils.Update(dt, ref m_clouds, m_appData.m_random);

@@ -220,6 +220,7 @@ namespace	FlowerGarden
 			// Starter pot 4 begins 34 time units old and with water just above its dry level.
 			flowerGarden.m_plantGroups[4].m_age = 34.0f;
 			flowerGarden.m_plantGroups[4].m_water.m_current = flowerGarden.m_plantGroups[4].m_water.m_dryLevel + 1.0f;	
+			flowerGarden.m_plantGroups[4].m_water.m_lastWateringLevel = flowerGarden.m_plantGroups[4].m_water.m_current;
 		}
 	}
 	

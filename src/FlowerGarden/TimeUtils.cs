@@ -9,9 +9,9 @@ namespace FlowerGarden
 		// -------------------------------------------------------------------
 		public static double GetAbsoluteTime()
 		{
-			// Seconds elapsed since 1 Jan 2001 in local time.
+			// Seconds elapsed since 1 Jan 2001 in local time, shifted by s_timeOffsetInHours.
 			DateTime t = new DateTime( 2001, 1, 1, 0, 0, 0, 0 );
-			return ( DateTime.Now - t ).TotalSeconds;
+			return ( DateTime.Now - t ).TotalSeconds + s_timeOffsetInHours * 3600.0;
 		}
 
         // -------------------------------------------------------------------

@@ -101,7 +101,13 @@ namespace Microsoft.Xna.Framework.Graphics {
         }
 
         internal void Draw(Texture2D texture2D, Rectangle destination, Color color) {
-            
+            // One quad over the destination showing the whole texture, corners in the order
+            // DrawString uses.
+            LanvaNor.Renderer.Instance.DiffuseColor = color;
+            float[] pos = { destination.X, destination.Y, 0f, destination.X + destination.Width, destination.Y, 0f,
+                destination.X, destination.Y + destination.Height, 0f, destination.X + destination.Width, destination.Y + destination.Height, 0f };
+            float[] uvs = { 0f, 0f, 1f, 0f, 0f, 1f, 1f, 1f };
+            FlowerGarden.PrimitiveDrawUtils.DrawQuadsInternal(pos, uvs, texture2D, 1);
         }
 
         internal void DrawString(SpriteFont font, string text, Vector2 position, 

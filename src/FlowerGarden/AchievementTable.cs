@@ -111,23 +111,24 @@ namespace FlowerGarden
 			info.countB = 3;
 			Add(info);
 
-			// A pot of seed 0 finishing between midnight and 5 in the morning.
+			// A pot of sweet peas (seed 13) finishing between midnight and 5 in the morning.
 			info = new AchievementInfo("nightowl", AchievementType.PotGrownBetweenTimes, 15, true);
-			info.seedIndexA = 0;
+			info.seedIndexA = 13;
 			info.timeA = 0;
 			info.timeB = 5;
 			Add(info);
 
 			Add(new AchievementInfo("addict", AchievementType.Addict, 10, true));
 
+			// A pot of sunflowers (seed 1), the slowest starter, grown without fertilizer.
 			info = new AchievementInfo("patience", AchievementType.Patience, 15, false);
-			info.seedIndexA = 13;
+			info.seedIndexA = 1;
 			Add(info);
 
-			// A pot of seed 0 grown within 6 hours of planting.
+			// A pot of daisies (seed 2) grown within 12 hours of planting, which takes fertilizer.
 			info = new AchievementInfo("impatient", AchievementType.Impatient, 15, false);
-			info.seedIndexA = 0;
-			info.timeA = 6 * 3600.0f;
+			info.seedIndexA = 2;
+			info.timeA = 12 * 3600.0f;
 			Add(info);
 
 			info = new AchievementInfo("merrychristmas", AchievementType.MerryChristmas, 10, true);
@@ -142,8 +143,9 @@ namespace FlowerGarden
 			info.timeA = 7 * Day;
 			Add(info);
 
+			// Three flowers grown in one pot of sunflowers (seed 1), which starts with one.
 			info = new AchievementInfo("samepot", AchievementType.GrowFlowersSamePot, 15, false);
-			info.seedIndexA = 2;
+			info.seedIndexA = 1;
 			info.countA = 3;
 			Add(info);
 

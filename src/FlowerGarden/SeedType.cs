@@ -9,6 +9,6 @@ namespace FlowerGarden
 	{
 		Dahlia = 5,
 		Carnation = 6,
-		Clover = 8
+		Clover = 7
 	}
 }

@@ -59,9 +59,20 @@ namespace FlowerGarden
 			m_backgroundButton.alpha = 0.6f;
 			view.AddSubview(m_backgroundButton);
 
-			// 80% of the screen width, half as high, centred.
+			// 80% of the screen width, centred; the rows below are stacked from the top and the
+			// panel is as high as they need.
 			float panelWidth = width * 0.8f;
-			float panelHeight = panelWidth * 0.5f;
+			float margin = panelWidth * 0.05f;
+			float thumbSize = panelWidth * 0.175f;
+			float barY = margin * 1.5f + thumbSize;
+			float barHeight = panelWidth * 0.04f;
+			float nextCreditY = barY + barHeight + margin * 0.25f;
+			float nextCreditHeight = panelWidth * 0.06f;
+			float bottomY = nextCreditY + nextCreditHeight + margin * 0.5f;
+			float buttonHeight = panelWidth * 0.09f;
+			float buttonWidth = buttonHeight * 3.0f;
+			float panelHeight = bottomY + buttonHeight + margin;
+
 			m_panelView = new UIImageView(Rect.CGRectMake((width - panelWidth) / 2.0f, (height - panelHeight) / 2.0f, panelWidth, panelHeight), "greenThumbPanel");
 			m_panelView.background = UIImageUtils.CreateUIImageFromFile("white");
 			m_panelView.layer = new CALayer();
@@ -72,8 +83,6 @@ namespace FlowerGarden
 			view.AddSubview(m_panelView);
 			m_panelCenter = m_panelView.center;
 
-			float margin = panelWidth * 0.05f;
-			float thumbSize = panelHeight * 0.35f;
 			m_thumbView = new UIImageView(Rect.CGRectMake(margin, margin, thumbSize, thumbSize), "greenThumb");
 			m_thumbView.image = UIImageUtils.CreateUIImageFromFile("GreenThumb");
 			m_thumbView.blending = GraphicsState.BlendingType.PreMulAlpha;
@@ -91,8 +100,6 @@ namespace FlowerGarden
 			m_pointsLabel.frame = Rect.CGRectMake(textX, margin + thumbSize * 0.5f, textWidth, thumbSize * 0.5f);
 
 			// Progress towards the next credit.
-			float barY = margin * 2 + thumbSize;
-			float barHeight = panelHeight * 0.08f;
 			m_progressWidth = panelWidth - margin * 2;
 			m_progressOffView = new UIImageView(Rect.CGRectMake(margin, barY, m_progressWidth, barHeight), "progressOff");
 			m_progressOnView = new UIImageView(Rect.CGRectMake(margin, barY, 0, barHeight), "progressOn");
@@ -109,12 +116,9 @@ namespace FlowerGarden
 			m_panelView.AddSubview(m_progressOnView);
 
 			m_nextCreditLabel = NewLabel("nextCredit", "droid14", 0.78571427f * labelScale);
-			m_nextCreditLabel.frame = Rect.CGRectMake(margin, barY + barHeight + margin * 0.5f, m_progressWidth, panelHeight * 0.12f);
+			m_nextCreditLabel.frame = Rect.CGRectMake(margin, nextCreditY, m_progressWidth, nextCreditHeight);
 			m_nextCreditLabel.alignCenter = true;
 
-			float buttonHeight = panelHeight * 0.18f;
-			float buttonWidth = buttonHeight * 3.0f;
-			float bottomY = panelHeight - margin - buttonHeight;
 			m_creditsLabel = NewLabel("credits", "droid20bold", 0.7f * labelScale);
 			m_creditsLabel.frame = Rect.CGRectMake(margin, bottomY, panelWidth - buttonWidth - margin * 3, buttonHeight);
 			m_creditsLabel.centerVertical = true;

@@ -1,10 +1,12 @@
 // Host example: plays the Unity engine's part (Unity isn't on these machines) and no more. It sets the
 // screen, creates the scene's "RT Camera", adds the game's Main script, sends it the engine's messages and
-// plays an input script at a fixed frame time, then quits. Script lines, in screen pixels (origin top-left):
+// plays an input script at a fixed frame time (paced to the clock, as the game's animations follow it), then quits. Script lines, in screen pixels (origin top-left):
 //   tap X Y | drag X1 Y1 X2 Y2 | hold X Y FRAMES | key NAME | type TEXT | wait FRAMES | pause | resume | quit
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 public static class Host
@@ -116,13 +118,20 @@ public static class Host
 		Frames(1);
 	}
 
+	/// <summary>Runs frames at the engine's pace: the game's animations follow the clock.</summary>
 	public static void Frames(int count)
 	{
 		for (int i = 0; i < count && !Application.StandInQuitRequested; ++i)
 		{
+			Stopwatch frame = Stopwatch.StartNew();
 			Time.StandInAdvance(FrameTime);
 			mainObject.SendMessage("Update");
 			Input.StandInEndFrame();
+			int rest = (int)(FrameTime * 1000 - frame.ElapsedMilliseconds);
+			if (rest > 0)
+			{
+				Thread.Sleep(rest);
+			}
 		}
 	}
 }

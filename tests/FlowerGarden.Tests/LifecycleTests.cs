@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +9,7 @@ namespace FlowerGarden.Tests
 	/// <summary>
 	/// Launch, pause/resume/quit, reminders, clock warning, back key, review prompt, messages,
 	/// random events and the tutorial. The game's UI timers run on the wall clock, so the tests
-	/// sleep where the game waits.
+	/// run frames for as long as the game waits.
 	/// </summary>
 	public class LifecycleTests
 	{
@@ -24,10 +23,10 @@ namespace FlowerGarden.Tests
 			GameRun.StartFresh();
 		}
 
+		/// <summary>Frames for about that long (the host paces frames to the clock).</summary>
 		static void Wait(int milliseconds)
 		{
-			Thread.Sleep(milliseconds);
-			Host.Frames(2);
+			Host.Frames(milliseconds * 60 / 1000 + 2);
 		}
 
 		static PlantGroup Pot(int index)

@@ -20,6 +20,9 @@ namespace FlowerGarden.Tests
 		{
 			SaveFolder = Path.Combine(Path.GetTempPath(), "fg-tests", Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
+			// The keychain stands for a store that outlives the app, so the game keeps it in memory;
+			// a new save folder has none.
+			typeof(KeychainUtils).GetField("s_keychain", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			Restart();
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,16 +12,6 @@ namespace FlowerGarden.Tests
 	/// </summary>
 	public class LifecycleTests
 	{
-		/// <summary>
-		/// A first start: the keychain stands for a store that outlives the app, so the game
-		/// keeps it in memory; a new save folder has none.
-		/// </summary>
-		static void StartFresh()
-		{
-			typeof(KeychainUtils).GetField("s_keychain", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			GameRun.StartFresh();
-		}
-
 		/// <summary>Frames for about that long (the host paces frames to the clock).</summary>
 		static void Wait(int milliseconds)
 		{
@@ -62,7 +51,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void LaunchShowsTheSplashThenTheStarterPotAndALaterLaunchRestoresIt()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			DrawQueue queue = (DrawQueue)GameRun.Field(GameRun.Main, "drawQueue");
 			Assert.Equal("Default", queue.LastFrameCalls[0].Data.mainTexture.name);
 			Assert.Equal(-1, GameRun.Root.GetActiveTab());
@@ -79,7 +68,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void PauseAndQuitSaveAndResumeCatchesUpWaterForTheTimeAway()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			GameRun.Data.m_gameState.m_stats.m_cutFlowerCount = 7;
 			float before = Pot(4).m_water.m_current;
 			Host.Play("pause");
@@ -108,7 +97,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void PauseSchedulesTheDryPotReminderAndResumeCancelsIt()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			EtceteraAndroid.clearScheduledNotifications();
 			float untilDry = PlantGroupUtils.GetSecondsUntilDry(Pot(4), GameRun.Data.m_gameTime, 1f);
 			Assert.Equal(1, PauseAndCountReminders());
@@ -124,7 +113,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void RemindersFollowTheSettingsAndSkipPotsTooCloseInTime()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			EtceteraAndroid.clearScheduledNotifications();
 			PlantGroupUtils.Create(ref GameRun.Data.m_garden.m_plantGroups[5], 6, ref GameRun.Data.m_seeds.m_seeds[0], 50f, GameRun.Data.m_random, GameRun.Data.m_gameTime);
 
@@ -159,7 +148,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void ClockSetBackIsWarnedAboutAndFutureTimesArePulledBack()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			Host.Quit();
 			try
 			{
@@ -180,7 +169,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void BackKeyAsksBeforeQuittingAndCancelKeepsTheGameRunning()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			Host.Play("key Escape");
 			Assert.Equal(-1, GameRun.Root.GetActiveTab());   // ignored during the tutorial
 			Assert.False(UIAlertView.IsDisplayed());
@@ -223,7 +212,7 @@ namespace FlowerGarden.Tests
 			Console.SetOut(log);
 			try
 			{
-				StartFresh();
+				GameRun.StartFresh();
 				Assert.Contains("[EtceteraAndroid] resetAskForReview", log.ToString());
 				Wait(5100);
 				Assert.Contains("[EtceteraAndroid] askForReview launchesUntilPrompt=12", log.ToString());
@@ -244,7 +233,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void RandomEventComesAtMostOnceADayWithItsMessageAndItsCheckIsKept()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			Statistics stats = GameRun.Data.m_gameState.m_stats;
 			Assert.Equal(0.0, stats.m_lastRandomEventCheckTime);   // none on the first launch
 			double checkedToday = GameRun.Data.m_gameTime;
@@ -279,7 +268,7 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void TutorialShowsOnFirstStartAdvancesOnTapAndEndsForGood()
 		{
-			StartFresh();
+			GameRun.StartFresh();
 			Host.Frames(1);
 			Assert.True(GameRun.Root.IsTutorialDisplayed());
 			Assert.Equal(TutorialState.Welcome, GameRun.Data.m_gameState.m_tutorial.state);

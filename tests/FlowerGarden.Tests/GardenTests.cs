@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -9,8 +8,7 @@ namespace FlowerGarden.Tests
 {
 	/// <summary>
 	/// Plays the garden as a player past the tutorial: screen points are those of the 480x800
-	/// screen, origin top-left. The game runs on the wall clock (game time, animations), so
-	/// waits are real time, with a few frames a second of it.
+	/// screen, origin top-left; frames run at 60 a second of the clock the game follows.
 	/// </summary>
 	static class Play
 	{
@@ -18,8 +16,6 @@ namespace FlowerGarden.Tests
 		/// event), then launched again; it opens in plant care on the starter pot 4.</summary>
 		public static AppData Launch(Action<AppData> setup = null)
 		{
-			// The keychain outlives a save folder (it is cached for the process): a new device.
-			typeof(KeychainUtils).GetField("s_keychain", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			GameRun.StartFresh();
 			AppData data = GameRun.Data;
 			data.m_gameState.m_tutorial.state = TutorialState.Done;
@@ -35,20 +31,13 @@ namespace FlowerGarden.Tests
 
 		public static void Wait(double seconds)
 		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (DateTime.Now < end)
-			{
-				Thread.Sleep(15);
-				Host.Frames(1);
-			}
+			Host.Frames((int)(seconds * 60));
 		}
 
 		public static bool Until(Func<bool> condition, double seconds)
 		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!condition() && DateTime.Now < end)
+			for (int frames = (int)(seconds * 60); !condition() && frames > 0; --frames)
 			{
-				Thread.Sleep(15);
 				Host.Frames(1);
 			}
 			return condition();
@@ -97,6 +86,30 @@ namespace FlowerGarden.Tests
 				Finger(TouchPhase.Moved, x1 + (x2 - x1) * i / 8, y1 + (y2 - y1) * i / 8);
 			}
 			Finger(TouchPhase.Ended, x2, y2);
+		}
+
+		/// <summary>From plant care to the garden tab, once the slide is over.</summary>
+		public static void ToGarden()
+		{
+			UIView tabs = ((UIViewController)F(GameRun.Root, "m_tabBarController")).view;
+			Tap(At(PlantCareButton.Overview), 0);
+			Assert.True(Until(() => tabs.x == 0, 1));
+		}
+
+		/// <summary>Taps a pot of the garden; a planted one opens in plant care.</summary>
+		public static void OpenPot(Vec2 pot)
+		{
+			Tap(pot, 0);
+			Assert.True(Until(() => (int)F(GameRun.Root, "m_currentTab") == -1, 1));
+		}
+
+		/// <summary>Opens the fertilizer popup and taps one of its buttons.</summary>
+		public static void Fertilizer(string button)
+		{
+			Tap(At(PlantCareButton.Fertilizer), 0);
+			Assert.True(Until(() => CareView.IsFertilizerDisplayed() && CareView.view.userInteractionEnabled, 1));
+			Tap((UIView)F(F(CareView, "m_fertilizerViewController"), button), 0);
+			Until(() => !CareView.IsFertilizerDisplayed(), 1);
 		}
 
 		public static object F(object o, string name)
@@ -159,7 +172,7 @@ namespace FlowerGarden.Tests
 		/// <summary>Taps button i of the alert on top (0 cancel, 1 the other).</summary>
 		public static void AnswerAlert(int i)
 		{
-			Tap(((UIView)F(UIAlertView.TouchHandler(), "backgroundView")).subviews[i], 0.2);
+			Tap(((UIView)F(UIAlertView.TouchHandler(), "backgroundView")).subviews[i], 0);
 		}
 	}
 
@@ -184,7 +197,7 @@ namespace FlowerGarden.Tests
 				StatisticsUtils.SetGardenDisplayedFlag(ref d.m_gameState.m_stats, GardenId.Initial, true);
 				StatisticsUtils.SetGardenDisplayedFlag(ref d.m_gameState.m_stats, GardenId.Outdoor, true);
 			});
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.5);
+			Play.ToGarden();
 			Assert.Equal((int)TabName.Garden, GameRun.Root.GetActiveTab());
 
 			Play.Drag(420, 400, 80, 400);
@@ -210,7 +223,7 @@ namespace FlowerGarden.Tests
 			Assert.True(data.m_garden.m_plantGroups[0].m_active);
 			Assert.False(data.m_garden.m_plantGroups[4].m_active);
 
-			Play.Tap(Pot(0), 0.5);
+			Play.OpenPot(Pot(0));
 			Assert.Equal(-1, GameRun.Root.GetActiveTab());
 			Assert.Equal(0, Play.CareView.GetCurrentPot());
 			Host.Quit();
@@ -237,20 +250,25 @@ namespace FlowerGarden.Tests
 			Play.Wait(0.5);
 			Assert.True(pot.m_water.m_current > water + 0.1f);
 			// Leaving the pot finishes the growth at once.
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
+			Play.ToGarden();
 			Assert.True(pot.m_age > age + 0.5f);
 			Assert.False(PlantGroupUtils.IsDry(pot));
 
-			// A day away without water: the launch brings the water up to date.
-			pot.m_water.m_lastWateringTime -= 86400.0;
-			pot.m_water.m_lastWateringLevel = pot.m_water.m_current;
-			SerializationUtils.SavePlantGroup(pot, 4);
+			// A day away without water: the next launch brings the water up to date.
 			Host.Quit();
-			GameRun.Restart();
-			pot = GameRun.Data.m_garden.m_plantGroups[4];
-			Assert.True(PlantGroupUtils.IsDry(pot));
-			Assert.True(pot.m_water.m_waterState < 0.0f);
-			Host.Quit();
+			TimeUtils.s_timeOffsetInHours = 24;
+			try
+			{
+				GameRun.Restart();
+				pot = GameRun.Data.m_garden.m_plantGroups[4];
+				Assert.True(PlantGroupUtils.IsDry(pot));
+				Assert.True(pot.m_water.m_waterState < 0.0f);
+				Host.Quit();
+			}
+			finally
+			{
+				TimeUtils.s_timeOffsetInHours = 0;
+			}
 		}
 
 		[Fact]
@@ -262,27 +280,36 @@ namespace FlowerGarden.Tests
 			int dust = data.m_gameState.m_colorDustCount;
 			float age = pot.m_age;
 
-			Play.Tap(Play.At(PlantCareButton.Fertilizer), 0.5);
-			Assert.True(Play.CareView.IsFertilizerDisplayed());
-			Play.Tap((UIView)Play.F(Play.F(Play.CareView, "m_fertilizerViewController"), "m_fertilizeButton"), 0.4);
+			Play.Fertilizer("m_fertilizeButton");
 			Assert.Equal(fertilizer - 1, data.m_gameState.m_fertilizerCount);
 			Assert.Equal(1, pot.m_fertilizerUseCount);
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
+			Play.ToGarden();
 			Assert.Equal(Math.Min(age + 24.0f, PlantGroupUtils.GetAgeForFullyGrown(pot)), pot.m_age, 3);
 
-			Play.Tap(Pot(4), 0.5);
+			// The pot is now fully grown: the fertilizer is refused, the Color Dust taken.
+			Play.OpenPot(Pot(4));
 			float red = pot.m_growthInfos[0].m_petal.m_colorInnerR.b;
-			Play.Tap(Play.At(PlantCareButton.Fertilizer), 0.5);
-			Play.Tap((UIView)Play.F(Play.F(Play.CareView, "m_fertilizerViewController"), "m_colorDustButton"), 0.4);
+			Play.Tap(Play.At(PlantCareButton.Fertilizer), 0.4);
+			object popup = Play.F(Play.CareView, "m_fertilizerViewController");
+			Play.Tap((UIView)Play.F(popup, "m_fertilizeButton"), 0);
+			Assert.Equal(fertilizer - 1, data.m_gameState.m_fertilizerCount);
+			Play.Tap((UIView)Play.F(popup, "m_colorDustButton"), 0);
 			Assert.Equal(dust - 1, data.m_gameState.m_colorDustCount);
 			Assert.Equal(1, pot.m_colorDustCount);
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
+			Play.Until(() => !Play.CareView.IsFertilizerDisplayed(), 1);
+			Play.ToGarden();
 			// Every flower of the pot takes the one new colour.
 			Assert.NotEqual(red, pot.m_growthInfos[0].m_petal.m_colorInnerR.b);
 			for (int i = 1; i < pot.m_count; ++i)
 			{
 				Assert.Equal(pot.m_growthInfos[0].m_petal.m_colorInnerR.b, pot.m_growthInfos[i].m_petal.m_colorInnerR.b);
 			}
+
+			// An empty bottle offers the Flower Shop instead.
+			GameStateUtils.ChangeFertilizerTotal(ref data.m_gameState, -data.m_gameState.m_fertilizerCount);
+			Play.OpenPot(Pot(4));
+			Play.Fertilizer("m_shopButton");
+			Assert.Equal((int)TabName.Shop, GameRun.Root.GetActiveTab());
 			Host.Quit();
 		}
 
@@ -294,22 +321,39 @@ namespace FlowerGarden.Tests
 			FlowerActionController actions = (FlowerActionController)Play.F(Play.CareView, "m_flowerActionController");
 			int plants = PlantGroupUtils.GetPlantCount(pot);
 
-			// Panel buttons: 1 scissors, 2 trash the flower, 3 trash the pot.
-			Play.Tap(Play.Flower(pot, 0), 0.4);
-			Assert.Equal(FlowerActionControllerState.Active, actions.GetState());
-			Play.Tap(Play.At(actions.m_buttons[1]), 1.2);
+			Func<bool> open = () => actions.GetState() == FlowerActionControllerState.Active;
+			Func<bool> done = () => actions.GetState() == FlowerActionControllerState.Inactive;
+
+			// Panel buttons: 1 scissors, 2 trash the flower, 3 trash the pot. A full bouquet (16)
+			// takes no flower.
+			data.m_bouquet.m_flowerCount = 16;
+			Play.Tap(Play.Flower(pot, 0), 0);
+			Assert.True(Play.Until(open, 1));
+			Play.Tap(Play.At(actions.m_buttons[1]), 0);
+			Assert.True(Play.Until(UIAlertView.IsDisplayed, 1));
+			Play.AnswerAlert(0);
+			Assert.Equal(plants, PlantGroupUtils.GetPlantCount(pot));
+			data.m_bouquet.m_flowerCount = 0;
+
+			Play.Tap(Play.Flower(pot, 0), 0);
+			Assert.True(Play.Until(open, 1));
+			Play.Tap(Play.At(actions.m_buttons[1]), 0);
+			Assert.True(Play.Until(done, 2));
 			Assert.Equal(1, data.m_bouquet.m_flowerCount);
 			Assert.Equal(plants - 1, PlantGroupUtils.GetPlantCount(pot));
 
-			Play.Tap(Play.Flower(pot, 1), 0.4);
-			Play.Tap(Play.At(actions.m_buttons[2]), 0.9);
+			Play.Tap(Play.Flower(pot, 1), 0);
+			Assert.True(Play.Until(open, 1));
+			Play.Tap(Play.At(actions.m_buttons[2]), 0);
+			Assert.True(Play.Until(done, 2));
 			Assert.Equal(plants - 2, PlantGroupUtils.GetPlantCount(pot));
 			Assert.Equal(1, data.m_bouquet.m_flowerCount);
 
-			Play.Tap(Play.Flower(pot, 2), 0.4);
-			Play.Tap(Play.At(actions.m_buttons[3]), 0.2);
+			Play.Tap(Play.Flower(pot, 2), 0);
+			Assert.True(Play.Until(open, 1));
+			Play.Tap(Play.At(actions.m_buttons[3]), 0.1);
 			Play.AnswerAlert(1);
-			Play.Wait(0.9);
+			Assert.True(Play.Until(done, 2));
 			Assert.Equal(0, PlantGroupUtils.GetPlantCount(pot));
 			Assert.False(pot.m_active);
 			Host.Quit();
@@ -332,7 +376,7 @@ namespace FlowerGarden.Tests
 
 			// The bouquet's tag is the text field: its text, digits too, stays after a pause and a
 			// later launch.
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
+			Play.ToGarden();
 			Play.Tap(180, 768, 0.6);
 			BouquetViewController bouquet = (BouquetViewController)Play.F(GameRun.Root, "m_bouquetViewController");
 			float yOffset = Convert.ToSingle(Play.F(Play.F(bouquet, "m_touchHandler"), "m_touchYOffset"));
@@ -376,9 +420,9 @@ namespace FlowerGarden.Tests
 
 			// The game's random stream, stubbed: a ladybug comes (roll 0), a rare one (0.99), on
 			// the rim (0.4), when the pot is next opened; touching it pays one credit, once.
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
+			Play.ToGarden();
 			data.m_random.StubPercentages(new float[] { 0f, 0.99f, 0.4f, 0.5f, 0f }, 5);
-			Play.Tap(Pot(4), 0.4);
+			Play.OpenPot(Pot(4));
 			Ladybug ladybug = (Ladybug)Play.F(Play.Care, "m_ladybug");
 			Assert.True(ladybug.active);
 			Vec2 at = Play.Project(LadybugUtils.GetLadybugCenterWS(ladybug, data.m_garden.m_groupInstance.m_transform));
@@ -396,17 +440,19 @@ namespace FlowerGarden.Tests
 		{
 			AppData data = Play.Launch();
 			const int daisy = 2, marigold = 11;   // Marigold unlocks once a pot of Daisy has grown
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
-			Play.Tap(Pot(3), 0.8);
+			Play.ToGarden();
+			Play.Tap(Pot(3), 0);
 			SeedsViewController seeds = (SeedsViewController)Play.F(GameRun.Root, "m_seedsViewController");
+			Assert.True(Play.Until(() => Play.F(seeds, "m_activityIndicator") == null && seeds.view.userInteractionEnabled, 2));
 			Assert.Equal((int)TabName.Seeds, GameRun.Root.GetActiveTab());
 			Assert.Equal(3, seeds.m_potToPlant);
 
 			SeedPacketButton[] packets = (SeedPacketButton[])Play.F(seeds, "m_packets");
 			int[] seedOf = (int[])Play.F(seeds, "m_seedForPacket");
-			Play.Tap(packets[Array.IndexOf(seedOf, daisy)], 0.8);
-			Assert.True(seeds.IsSeedDisplayed());
-			Play.Tap(((SeedPacketInfo)Play.F(seeds, "m_infoView")).m_plantSeedButton, 0.5);
+			Play.Tap(packets[Array.IndexOf(seedOf, daisy)], 0);
+			Assert.True(Play.Until(() => seeds.IsSeedDisplayed() && seeds.view.userInteractionEnabled, 2));
+			Play.Tap(((SeedPacketInfo)Play.F(seeds, "m_infoView")).m_plantSeedButton, 0);
+			Assert.True(Play.Until(() => (int)Play.F(GameRun.Root, "m_currentTab") == -1, 1));
 			PlantGroup pot = data.m_garden.m_plantGroups[3];
 			Assert.True(pot.m_active);
 			Assert.Equal(daisy, pot.m_plantInfos[0].m_seedIndex);
@@ -416,18 +462,129 @@ namespace FlowerGarden.Tests
 			Assert.False(data.m_gameState.m_packets[marigold].m_unlocked);
 			while (!pot.m_fullyGrown && data.m_gameState.m_fertilizerCount > 0)
 			{
-				Play.Tap(Play.At(PlantCareButton.Fertilizer), 0.4);
-				Play.Tap((UIView)Play.F(Play.F(Play.CareView, "m_fertilizerViewController"), "m_fertilizeButton"), 0.3);
-				Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
-				Play.Tap(Pot(3), 0.4);
+				Play.Fertilizer("m_fertilizeButton");
+				Play.ToGarden();
+				Play.OpenPot(Pot(3));
 			}
 			Assert.Equal(1, data.m_gameState.m_stats.m_potsGrownCount[daisy]);
-			Play.Tap(Play.At(PlantCareButton.Overview), 0.4);
+			Play.ToGarden();
 			Assert.True(data.m_gameState.m_packets[marigold].m_unlocked);
 			Assert.True(data.m_gameState.m_packets[marigold].m_new);
 			Assert.Equal(1u << marigold, GameStateUtils.GetUnlockedSeedsFromKeychain(0) & (1u << marigold));
 			Assert.Equal("1", seeds.tabBarItem.badgeValue);
 			Host.Quit();
+		}
+
+		[Fact]
+		public void WithoutExtraPotsTheStarterGardenCantBeRearrangedNorOverfilled()
+		{
+			AppData data = Play.Launch(d =>
+			{
+				foreach (int i in new[] { 3, 5 })
+				{
+					PlantGroupUtils.Create(ref d.m_garden.m_plantGroups[i], ref d.m_seeds.m_seeds[0], 0f, d.m_random, TimeUtils.GetAbsoluteTime());
+					SerializationUtils.SavePlantGroup(d.m_garden.m_plantGroups[i], i);
+				}
+			});
+			Play.ToGarden();
+			Play.Tap(172, 20, 0.3);
+			Play.Finger(TouchPhase.Began, Pot(4).x, Pot(4).y);
+			Play.Wait(0.2);
+			Assert.Null(Play.F(Play.Overview, "m_selectedPot"));
+			Play.Finger(TouchPhase.Ended, Pot(4).x, Pot(4).y);
+			Assert.True(Play.Until(() => Play.MessageShown, 1));   // "Can't move this pot"
+			Play.Tap(240, 400, 0.4);
+			Play.Tap(36, 20, 0.3);
+
+			// Every pot planted: a seed packet offers the Flower Shop in place of planting.
+			Play.Tap(300, 768, 1);
+			SeedsViewController seeds = (SeedsViewController)Play.F(GameRun.Root, "m_seedsViewController");
+			Play.Tap(((SeedPacketButton[])Play.F(seeds, "m_packets"))[0], 0.8);
+			SeedPacketInfo info = (SeedPacketInfo)Play.F(seeds, "m_infoView");
+			Assert.True(info.m_plantSeedButton.hidden);
+			Assert.False(info.m_shopButton.hidden);
+			Host.Quit();
+		}
+
+		/// <summary>The water effect as the watering controller drives it, counted.</summary>
+		class Effect : WaterEffect
+		{
+			public int updates;
+			public override void Start() { }
+			public override void Stop(bool immediately) { }
+			public override void Update(float dt) { ++updates; }
+		}
+
+		[Fact]
+		public void WaterIsJudgedWhenPouringStopsAndDriesByTheClock()
+		{
+			CubicInterpolator age = new CubicInterpolator(0);
+			WaterInfo water = new WaterInfo(0);   // dry below 1, overwatered above 9
+			water.m_current = 8.5f;
+			WateringController can = new WateringController(new Effect(), age);
+			can.Start(ref water, 4, 10f, 40f);
+			Assert.False(can.Fertilize(ref water, 10f, 40f, 24f));   // one action at a time
+			for (int i = 0; i < 42; ++i)
+			{
+				if (i == 30)
+				{
+					can.Stop(ref water);
+				}
+				can.Update(ref water, 0.1f, 100.0, ref age);
+			}
+			Assert.Equal(WateringState.ChangingWaterState, can.GetState());
+			Assert.Equal(SoundId.Overwatered, can.PopSoundToPlay());
+			Assert.False(age.m_active);   // drowned, no growth
+
+			// A seedling takes no more than the overwater level; fertilizer stops at fully grown.
+			water.m_current = 8.5f;
+			can = new WateringController(new Effect(), age);
+			can.Start(ref water, 4, 0f, 40f);
+			for (int i = 0; i < 30; ++i)
+			{
+				can.Update(ref water, 0.1f, 100.0, ref age);
+			}
+			Assert.Equal(water.m_overwaterLevel, water.m_current);
+			can = new WateringController(new Effect(), age);
+			Assert.True(can.Fertilize(ref water, 30f, 40f, 24f));
+			can.TerminateAction(ref water, 100.0, ref age);
+			Assert.Equal(40f, age.m_current);
+
+			// Drying counts from the last watering: a clock gone back dries nothing, a long absence
+			// empties the pot but no further.
+			PlantGroup pot = new PlantGroup();
+			pot.m_active = true;
+			pot.m_water = new WaterInfo(0);
+			pot.m_water.m_current = pot.m_water.m_lastWateringLevel = 5f;
+			pot.m_water.m_lastWateringTime = 1000000.0;
+			PlantGroupUtils.UpdateWater(pot, 900000.0, 1f);
+			Assert.Equal(5f, pot.m_water.m_current);
+			PlantGroupUtils.UpdateWater(pot, 900000.0 + 30 * 86400.0, 1f);
+			Assert.Equal(0f, pot.m_water.m_current);
+			Assert.Equal(-1f, pot.m_water.m_waterState);
+		}
+
+		[Fact]
+		public void TheWaterEffectAdvancesOnceAFrame()
+		{
+			Play.Launch();
+			WaterEffectImpl drops = (WaterEffectImpl)Play.F(Play.Care, "m_waterEffect");
+			drops.Start();
+			// 150 drops a second: one frame of 0.1 s pours 15.
+			Play.Care.GetType().GetMethod("DoFrame").Invoke(Play.Care, new object[] { 0.1f, TimeUtils.GetAbsoluteTime(), 0f });
+			Assert.Equal(15, drops.m_dropCount);
+			drops.Stop(true);
+			Host.Quit();
+		}
+
+		[Theory]
+		[InlineData(0, 100, 0.0f)]
+		[InlineData(5700, 6700, 0.0f)]
+		[InlineData(6200, 6700, 0.5f)]
+		public void CreditsComeAtTheTablesLevelsThenEveryThousandPoints(int points, int next, float progress)
+		{
+			Assert.Equal(next, CreditTableUtils.GetPointsForNextCredit(points));
+			Assert.Equal(progress, CreditTableUtils.GetCurrentPercentage(points), 3);
 		}
 
 		[Fact]

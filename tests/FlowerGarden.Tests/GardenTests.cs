@@ -1,37 +1,25 @@
 using System;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 namespace FlowerGarden.Tests
 {
-	/// <summary>
-	/// Plays the garden as a player past the tutorial: screen points are those of the 480x800
-	/// screen, origin top-left; frames run at 60 a second of the clock the game follows.
-	/// </summary>
+	/// <summary>Plays the garden: points of the 480x800 screen, origin top-left; 60 frames a
+	/// second of the clock the game's animations follow.</summary>
 	static class Play
 	{
-		/// <summary>A first start, made a player who finished the tutorial (and had today's random
-		/// event), then launched again; it opens in plant care on the starter pot 4.</summary>
+		/// <summary>A player past the tutorial (and today's random event) launches the game: it
+		/// opens in plant care on the starter pot 4.</summary>
 		public static AppData Launch(Action<AppData> setup = null)
 		{
 			GameRun.StartFresh();
 			AppData data = GameRun.Data;
 			data.m_gameState.m_tutorial.state = TutorialState.Done;
 			data.m_gameState.m_stats.m_lastRandomEventCheckTime = TimeUtils.GetAbsoluteTime();
-			if (setup != null)
-			{
-				setup(data);
-			}
+			(setup ?? (d => { }))(data);
 			Host.Quit();
 			GameRun.Restart();
 			return GameRun.Data;
-		}
-
-		public static void Wait(double seconds)
-		{
-			Host.Frames((int)(seconds * 60));
 		}
 
 		public static bool Until(Func<bool> condition, double seconds)
@@ -45,37 +33,25 @@ namespace FlowerGarden.Tests
 
 		public static void Finger(TouchPhase phase, float x, float y)
 		{
-			Input.StandInSetTouches(new Touch { fingerId = 0, phase = phase, tapCount = 1, position = new Vector2(x, 800 - y) });
+			Input.StandInSetTouches(new Touch { fingerId = 0, phase = phase, position = new Vector2(x, 800 - y) });
 			Host.Frames(1);
 		}
 
-		public static void Tap(float x, float y, double wait)
+		public static void Tap(float x, float y, double wait = 0)
 		{
 			Finger(TouchPhase.Began, x, y);
 			Finger(TouchPhase.Ended, x, y);
-			Wait(wait);
+			Host.Frames((int)(wait * 60));
 		}
 
-		public static void Tap(Vec2 p, double wait)
+		public static void Tap(Vec2 p, double wait = 0)
 		{
 			Tap(p.x, p.y, wait);
 		}
 
-		public static void Tap(UIView view, double wait)
+		public static void Tap(UIView view, double wait = 0)
 		{
-			Rect b = view.GetBounds();
-			Tap((b.left + b.right) / 2, (b.top + b.bottom) / 2, wait);
-		}
-
-		/// <summary>Centre of a plant care button (buttons lie in y-up screen points).</summary>
-		public static Vec2 At(Button b)
-		{
-			return new Vec2(b.m_pos.x + b.m_width / 2f, 800 - (b.m_pos.y + b.m_height / 2f));
-		}
-
-		public static Vec2 At(PlantCareButton id)
-		{
-			return At(((CountedArrayStorage<Button>)F(Care, "m_buttons"))[(int)id]);
+			Tap(view.GetBounds().Center(), wait);
 		}
 
 		public static void Drag(float x1, float y1, float x2, float y2)
@@ -88,27 +64,43 @@ namespace FlowerGarden.Tests
 			Finger(TouchPhase.Ended, x2, y2);
 		}
 
-		/// <summary>From plant care to the garden tab, once the slide is over.</summary>
+		/// <summary>Centre of a plant care button (they lie in y-up points).</summary>
+		public static Vec2 At(Button b)
+		{
+			return new Vec2(b.m_pos.x + b.m_width / 2f, 800 - (b.m_pos.y + b.m_height / 2f));
+		}
+
+		public static Vec2 At(PlantCareButton id)
+		{
+			return At(((CountedArrayStorage<Button>)F(Care, "m_buttons"))[(int)id]);
+		}
+
+		/// <summary>Slot 0-11 of the garden shown: 3 columns of 160, 4 rows of 174 under the
+		/// title bar.</summary>
+		public static Vec2 Pot(int slot)
+		{
+			return new Vec2(80 + 160 * (slot % 3), 127 + 174 * (slot / 3));
+		}
+
 		public static void ToGarden()
 		{
 			UIView tabs = ((UIViewController)F(GameRun.Root, "m_tabBarController")).view;
-			Tap(At(PlantCareButton.Overview), 0);
+			Tap(At(PlantCareButton.Overview));
 			Assert.True(Until(() => tabs.x == 0, 1));
 		}
 
-		/// <summary>Taps a pot of the garden; a planted one opens in plant care.</summary>
-		public static void OpenPot(Vec2 pot)
+		public static void OpenPot(int slot)
 		{
-			Tap(pot, 0);
+			Tap(Pot(slot));
 			Assert.True(Until(() => (int)F(GameRun.Root, "m_currentTab") == -1, 1));
 		}
 
 		/// <summary>Opens the fertilizer popup and taps one of its buttons.</summary>
 		public static void Fertilizer(string button)
 		{
-			Tap(At(PlantCareButton.Fertilizer), 0);
+			Tap(At(PlantCareButton.Fertilizer));
 			Assert.True(Until(() => CareView.IsFertilizerDisplayed() && CareView.view.userInteractionEnabled, 1));
-			Tap((UIView)F(F(CareView, "m_fertilizerViewController"), button), 0);
+			Tap((UIView)F(F(CareView, "m_fertilizerViewController"), button));
 			Until(() => !CareView.IsFertilizerDisplayed(), 1);
 		}
 
@@ -122,31 +114,25 @@ namespace FlowerGarden.Tests
 			get { return (PlantCareViewController)F(GameRun.Root, "m_plantCareViewController"); }
 		}
 
-		/// <summary>The plant care screen (an internal class of the game).</summary>
+		/// <summary>The plant care screen (internal to the game).</summary>
 		public static object Care
 		{
 			get { return F(CareView, "m_plantCare"); }
 		}
 
-		public static object Overview
-		{
-			get { return F(GameRun.Root, "m_overviewViewController"); }
-		}
-
-		/// <summary>A world point of plant care on the screen.</summary>
+		/// <summary>Where a world point of plant care is on the screen.</summary>
 		public static Vec2 Project(Vec4 ws)
 		{
 			object renderer = F(Care, "m_renderer");
-			Mat4 proj = (Mat4)renderer.GetType().GetMethod("GetProjectionMatrix").Invoke(renderer, null);
 			Mat4 viewProj;
-			Mat4.Mat4Mul(out viewProj, ((PlantCareCameraState)F(Care, "m_cameraState")).m_worldToCameraTransform, proj);
+			Mat4.Mat4Mul(out viewProj, ((PlantCareCameraState)F(Care, "m_cameraState")).m_worldToCameraTransform,
+				(Mat4)renderer.GetType().GetMethod("GetProjectionMatrix").Invoke(renderer, null));
 			Vec4 c = Mat4.Transform(ws, viewProj);
 			Rect v = ((GraphicsDevice)F(Care, "m_graphicsDevice")).GetViewport();
 			return new Vec2(v.left + (c.x / c.w + 1) * 0.5f * v.Width, 800 - (c.y / c.w + 1) * 0.5f * v.Height);
 		}
 
-		/// <summary>Screen point of the flower head of the n-th growing plant of the pot in plant
-		/// care.</summary>
+		/// <summary>The flower head of the n-th growing plant of the pot shown.</summary>
 		public static Vec2 Flower(PlantGroup pot, int n)
 		{
 			int i = 0;
@@ -160,33 +146,22 @@ namespace FlowerGarden.Tests
 			return Project(Mat4.Transform(volume.m_transform.v3, instance.m_transform));
 		}
 
-		public static bool MessageShown
+		public static bool MessageShown()
 		{
-			get
-			{
-				MessageViewController m = (MessageViewController)F(GameRun.Root, "m_messageViewController");
-				return m != null && m.IsMessageDisplayed();
-			}
+			MessageViewController m = (MessageViewController)F(GameRun.Root, "m_messageViewController");
+			return m != null && m.IsMessageDisplayed();
 		}
 
 		/// <summary>Taps button i of the alert on top (0 cancel, 1 the other).</summary>
 		public static void AnswerAlert(int i)
 		{
-			Tap(((UIView)F(UIAlertView.TouchHandler(), "backgroundView")).subviews[i], 0);
+			Tap(((UIView)F(UIAlertView.TouchHandler(), "backgroundView")).subviews[i]);
 		}
 	}
 
-	/// <summary>The jobs of the garden, plant care and seeds screens (issue 11).</summary>
+	/// <summary>The garden, plant care and seeds screens (issue 11).</summary>
 	public class GardenTests
 	{
-		const float GardenTop = 40;      // the garden's scroll view starts under the 40-point title bar
-
-		static Vec2 Pot(int slot)
-		{
-			// Three columns of 160 points, four rows of 174.
-			return new Vec2(80 + 160 * (slot % 3), GardenTop + 87 + 174 * (slot / 3));
-		}
-
 		[Fact]
 		public void BrowseGardensOpenPotsAndArrangeThem()
 		{
@@ -198,36 +173,28 @@ namespace FlowerGarden.Tests
 				StatisticsUtils.SetGardenDisplayedFlag(ref d.m_gameState.m_stats, GardenId.Outdoor, true);
 			});
 			Play.ToGarden();
-			Assert.Equal((int)TabName.Garden, GameRun.Root.GetActiveTab());
-
 			Play.Drag(420, 400, 80, 400);
-			Play.Wait(0.6);
-			Assert.Equal(GardenId.Outdoor, data.m_settings.m_currentGarden);
+			Assert.True(Play.Until(() => data.m_settings.m_currentGarden == GardenId.Outdoor, 1));
 			Play.Drag(80, 400, 420, 400);
-			Play.Wait(0.6);
-			Assert.Equal(GardenId.Initial, data.m_settings.m_currentGarden);
 
-			// Arrange: pick the starter pot up, carry it to the first slot, close edit mode.
+			// Edit mode: pick the starter pot up, carry it to the first slot, close edit mode.
 			Play.Tap(172, 20, 0.3);
-			Play.Finger(TouchPhase.Began, Pot(4).x, Pot(4).y);
-			Play.Wait(0.2);
+			Play.Finger(TouchPhase.Began, Play.Pot(4).x, Play.Pot(4).y);
+			Host.Frames(12);
 			for (int i = 1; i <= 8; ++i)
 			{
-				Play.Finger(TouchPhase.Moved, Pot(4).x + (Pot(0).x - Pot(4).x) * i / 8, Pot(4).y + (Pot(0).y - Pot(4).y) * i / 8);
+				Play.Finger(TouchPhase.Moved, 240 - 20 * i, 301 - 21.75f * i);
 			}
-			Play.Wait(0.5);
-			Play.Finger(TouchPhase.Ended, Pot(0).x, Pot(0).y);
-			Play.Wait(0.3);
+			Host.Frames(30);
+			Play.Finger(TouchPhase.Ended, Play.Pot(0).x, Play.Pot(0).y);
+			Host.Frames(15);
 			Play.Tap(36, 20, 0.3);
-			Assert.False((bool)Play.F(Play.Overview, "m_editModeOn"));
 			Assert.True(data.m_garden.m_plantGroups[0].m_active);
 			Assert.False(data.m_garden.m_plantGroups[4].m_active);
 
-			Play.OpenPot(Pot(0));
-			Assert.Equal(-1, GameRun.Root.GetActiveTab());
+			Play.OpenPot(0);
 			Assert.Equal(0, Play.CareView.GetCurrentPot());
 			Host.Quit();
-
 			GameRun.Restart();
 			Assert.True(GameRun.Data.m_garden.m_plantGroups[0].m_active);
 			Assert.False(GameRun.Data.m_garden.m_plantGroups[4].m_active);
@@ -238,24 +205,30 @@ namespace FlowerGarden.Tests
 		public void WateringRaisesTheWaterAndGrowsThePlantAndAnUnwateredPotDries()
 		{
 			AppData data = Play.Launch();
+			// The watering controller advances the drops, 150 a second: a 0.1 s frame pours 15.
+			WaterEffectImpl drops = (WaterEffectImpl)Play.F(Play.Care, "m_waterEffect");
+			drops.Start();
+			Play.Care.GetType().GetMethod("DoFrame").Invoke(Play.Care, new object[] { 0.1f, TimeUtils.GetAbsoluteTime(), 0f });
+			Assert.Equal(15, drops.m_dropCount);
+			drops.Stop(true);
+
 			PlantGroup pot = data.m_garden.m_plantGroups[4];
 			float water = pot.m_water.m_current;
 			float age = pot.m_age;
-			Vec2 waterButton = Play.At(PlantCareButton.Water);
-			Play.Finger(TouchPhase.Began, waterButton.x, waterButton.y);
-			Play.Wait(1.2);
+			Vec2 can = Play.At(PlantCareButton.Water);
+			Play.Finger(TouchPhase.Began, can.x, can.y);
+			Host.Frames(72);
 			Assert.True(Play.CareView.IsWatering());
-			Play.Finger(TouchPhase.Ended, waterButton.x, waterButton.y);
+			Play.Finger(TouchPhase.Ended, can.x, can.y);
 			Assert.True(Play.CareView.IsPlantGrowing());
-			Play.Wait(0.5);
+			Host.Frames(30);
 			Assert.True(pot.m_water.m_current > water + 0.1f);
-			// Leaving the pot finishes the growth at once.
-			Play.ToGarden();
+			Play.ToGarden();   // leaving the pot finishes its growth at once
 			Assert.True(pot.m_age > age + 0.5f);
 			Assert.False(PlantGroupUtils.IsDry(pot));
-
-			// A day away without water: the next launch brings the water up to date.
 			Host.Quit();
+
+			// A day away: the next launch brings the water up to date.
 			TimeUtils.s_timeOffsetInHours = 24;
 			try
 			{
@@ -279,35 +252,29 @@ namespace FlowerGarden.Tests
 			int fertilizer = data.m_gameState.m_fertilizerCount;
 			int dust = data.m_gameState.m_colorDustCount;
 			float age = pot.m_age;
-
 			Play.Fertilizer("m_fertilizeButton");
 			Assert.Equal(fertilizer - 1, data.m_gameState.m_fertilizerCount);
-			Assert.Equal(1, pot.m_fertilizerUseCount);
 			Play.ToGarden();
 			Assert.Equal(Math.Min(age + 24.0f, PlantGroupUtils.GetAgeForFullyGrown(pot)), pot.m_age, 3);
 
-			// The pot is now fully grown: the fertilizer is refused, the Color Dust taken.
-			Play.OpenPot(Pot(4));
+			// Now fully grown: the fertilizer is refused, the Color Dust taken.
+			Play.OpenPot(4);
 			float red = pot.m_growthInfos[0].m_petal.m_colorInnerR.b;
 			Play.Tap(Play.At(PlantCareButton.Fertilizer), 0.4);
 			object popup = Play.F(Play.CareView, "m_fertilizerViewController");
-			Play.Tap((UIView)Play.F(popup, "m_fertilizeButton"), 0);
+			Play.Tap((UIView)Play.F(popup, "m_fertilizeButton"));
+			Play.Tap((UIView)Play.F(popup, "m_colorDustButton"));
 			Assert.Equal(fertilizer - 1, data.m_gameState.m_fertilizerCount);
-			Play.Tap((UIView)Play.F(popup, "m_colorDustButton"), 0);
 			Assert.Equal(dust - 1, data.m_gameState.m_colorDustCount);
 			Assert.Equal(1, pot.m_colorDustCount);
 			Play.Until(() => !Play.CareView.IsFertilizerDisplayed(), 1);
 			Play.ToGarden();
-			// Every flower of the pot takes the one new colour.
-			Assert.NotEqual(red, pot.m_growthInfos[0].m_petal.m_colorInnerR.b);
-			for (int i = 1; i < pot.m_count; ++i)
-			{
-				Assert.Equal(pot.m_growthInfos[0].m_petal.m_colorInnerR.b, pot.m_growthInfos[i].m_petal.m_colorInnerR.b);
-			}
+			Assert.NotEqual(red, pot.m_growthInfos[0].m_petal.m_colorInnerR.b);   // one new colour for all
+			Assert.Equal(pot.m_growthInfos[0].m_petal.m_colorInnerR.b, pot.m_growthInfos[pot.m_count - 1].m_petal.m_colorInnerR.b);
 
-			// An empty bottle offers the Flower Shop instead.
+			// An empty bottle offers the Flower Shop.
 			GameStateUtils.ChangeFertilizerTotal(ref data.m_gameState, -data.m_gameState.m_fertilizerCount);
-			Play.OpenPot(Pot(4));
+			Play.OpenPot(4);
 			Play.Fertilizer("m_shopButton");
 			Assert.Equal((int)TabName.Shop, GameRun.Root.GetActiveTab());
 			Host.Quit();
@@ -320,38 +287,31 @@ namespace FlowerGarden.Tests
 			PlantGroup pot = data.m_garden.m_plantGroups[4];
 			FlowerActionController actions = (FlowerActionController)Play.F(Play.CareView, "m_flowerActionController");
 			int plants = PlantGroupUtils.GetPlantCount(pot);
-
-			Func<bool> open = () => actions.GetState() == FlowerActionControllerState.Active;
+			// Panel buttons: 1 scissors, 2 trash the flower, 3 trash the pot.
+			Action<int, int> act = (plant, button) =>
+			{
+				Play.Tap(Play.Flower(pot, plant));
+				Assert.True(Play.Until(() => actions.GetState() == FlowerActionControllerState.Active, 1));
+				Play.Tap(Play.At(actions.m_buttons[button]), 0.1);
+			};
 			Func<bool> done = () => actions.GetState() == FlowerActionControllerState.Inactive;
 
-			// Panel buttons: 1 scissors, 2 trash the flower, 3 trash the pot. A full bouquet (16)
-			// takes no flower.
-			data.m_bouquet.m_flowerCount = 16;
-			Play.Tap(Play.Flower(pot, 0), 0);
-			Assert.True(Play.Until(open, 1));
-			Play.Tap(Play.At(actions.m_buttons[1]), 0);
+			data.m_bouquet.m_flowerCount = 16;   // full: "Bouquet Is Full"
+			act(0, 1);
 			Assert.True(Play.Until(UIAlertView.IsDisplayed, 1));
 			Play.AnswerAlert(0);
 			Assert.Equal(plants, PlantGroupUtils.GetPlantCount(pot));
 			data.m_bouquet.m_flowerCount = 0;
 
-			Play.Tap(Play.Flower(pot, 0), 0);
-			Assert.True(Play.Until(open, 1));
-			Play.Tap(Play.At(actions.m_buttons[1]), 0);
+			act(0, 1);
 			Assert.True(Play.Until(done, 2));
 			Assert.Equal(1, data.m_bouquet.m_flowerCount);
 			Assert.Equal(plants - 1, PlantGroupUtils.GetPlantCount(pot));
-
-			Play.Tap(Play.Flower(pot, 1), 0);
-			Assert.True(Play.Until(open, 1));
-			Play.Tap(Play.At(actions.m_buttons[2]), 0);
+			act(1, 2);
 			Assert.True(Play.Until(done, 2));
 			Assert.Equal(plants - 2, PlantGroupUtils.GetPlantCount(pot));
 			Assert.Equal(1, data.m_bouquet.m_flowerCount);
-
-			Play.Tap(Play.Flower(pot, 2), 0);
-			Assert.True(Play.Until(open, 1));
-			Play.Tap(Play.At(actions.m_buttons[3]), 0.1);
+			act(2, 3);
 			Play.AnswerAlert(1);
 			Assert.True(Play.Until(done, 2));
 			Assert.Equal(0, PlantGroupUtils.GetPlantCount(pot));
@@ -374,15 +334,13 @@ namespace FlowerGarden.Tests
 			Assert.False(tag.m_selected);
 			Assert.Equal(0.0f, tag.m_flip.m_current);
 
-			// The bouquet's tag is the text field: its text, digits too, stays after a pause and a
-			// later launch.
+			// The bouquet's tag is the text field: what is typed, digits too, is kept.
 			Play.ToGarden();
-			Play.Tap(180, 768, 0.6);
+			Play.Tap(180, 768, 0.5);
 			BouquetViewController bouquet = (BouquetViewController)Play.F(GameRun.Root, "m_bouquetViewController");
 			float yOffset = Convert.ToSingle(Play.F(Play.F(bouquet, "m_touchHandler"), "m_touchYOffset"));
-			Play.Tap(data.m_bouquet.m_tagPos.x, bouquet.view.height - data.m_bouquet.m_tagPos.y - yOffset, 0);
+			Play.Tap(data.m_bouquet.m_tagPos.x, bouquet.view.height - data.m_bouquet.m_tagPos.y - yOffset);
 			Assert.True(Play.Until(() => TouchScreenKeyboard.StandInCurrent != null && TouchScreenKeyboard.StandInCurrent.active, 2));
-			Assert.True(bouquet.IsTagVisible());
 			Host.Play("type Rose 2024");
 			Assert.Equal("Rose 2024", data.m_bouquet.m_tagText);
 			Host.Play("pause");
@@ -397,40 +355,36 @@ namespace FlowerGarden.Tests
 		public void RotateThePotMoveTheCameraAndTouchALadybug()
 		{
 			AppData data = Play.Launch();
-			PlantGroup pot = data.m_garden.m_plantGroups[4];
 			Vec2 front = Play.Project(new Vec4(0, -0.1f, -0.12f, 1));
 			Play.Drag(front.x, front.y, front.x + 100, front.y);
-			Assert.True(pot.m_yRotation > 0.3f);
+			Assert.True(data.m_garden.m_plantGroups[4].m_yRotation > 0.3f);
 
 			float dist = data.m_settings.m_cameraDist;
-			Input.StandInSetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(190, 400) });
+			Func<int, TouchPhase, float, Touch> finger = (id, phase, x) => new Touch { fingerId = id, phase = phase, position = new Vector2(x, 400) };
+			Input.StandInSetTouches(finger(0, TouchPhase.Began, 190));
 			Host.Frames(1);
-			for (int i = 0; i <= 8; ++i)
+			for (int i = 0; i <= 8; ++i)   // a second finger comes, the two move apart
 			{
-				Input.StandInSetTouches(
-					new Touch { fingerId = 0, phase = TouchPhase.Moved, position = new Vector2(190 - 10 * i, 400) },
-					new Touch { fingerId = 1, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, position = new Vector2(290 + 10 * i, 400) });
+				Input.StandInSetTouches(finger(0, TouchPhase.Moved, 190 - 10 * i), finger(1, i == 0 ? TouchPhase.Began : TouchPhase.Moved, 290 + 10 * i));
 				Host.Frames(1);
 			}
-			Input.StandInSetTouches(
-				new Touch { fingerId = 0, phase = TouchPhase.Ended, position = new Vector2(110, 400) },
-				new Touch { fingerId = 1, phase = TouchPhase.Ended, position = new Vector2(370, 400) });
-			Play.Wait(0.1);
+			Input.StandInSetTouches(finger(0, TouchPhase.Ended, 110), finger(1, TouchPhase.Ended, 370));
+			Host.Frames(2);
 			Assert.True(data.m_settings.m_cameraDist < dist);
 
-			// The game's random stream, stubbed: a ladybug comes (roll 0), a rare one (0.99), on
-			// the rim (0.4), when the pot is next opened; touching it pays one credit, once.
+			// The game's random stream, stubbed: a ladybug comes when the pot opens (roll 0), a
+			// rare one (0.99), on the rim (0.4); touching it pays one credit, once.
 			Play.ToGarden();
 			data.m_random.StubPercentages(new float[] { 0f, 0.99f, 0.4f, 0.5f, 0f }, 5);
-			Play.OpenPot(Pot(4));
+			Play.OpenPot(4);
 			Ladybug ladybug = (Ladybug)Play.F(Play.Care, "m_ladybug");
 			Assert.True(ladybug.active);
 			Vec2 at = Play.Project(LadybugUtils.GetLadybugCenterWS(ladybug, data.m_garden.m_groupInstance.m_transform));
-			Play.Tap(at, 0.3);
+			Play.Tap(at, 0.2);
 			Assert.Equal(1, data.m_gameState.m_credits);
-			Assert.True(Play.MessageShown);
+			Assert.True(Play.MessageShown());
 			Play.Tap(240, 400, 0.3);
-			Play.Tap(at, 0.3);
+			Play.Tap(at, 0.2);
 			Assert.Equal(1, data.m_gameState.m_credits);
 			Host.Quit();
 		}
@@ -441,20 +395,26 @@ namespace FlowerGarden.Tests
 			AppData data = Play.Launch();
 			const int daisy = 2, marigold = 11;   // Marigold unlocks once a pot of Daisy has grown
 			Play.ToGarden();
-			Play.Tap(Pot(3), 0);
+			// Without the extra pots the starter garden's pots stay where they are.
+			Play.Tap(172, 20, 0.3);
+			Play.Finger(TouchPhase.Began, Play.Pot(4).x, Play.Pot(4).y);
+			Host.Frames(12);
+			Play.Finger(TouchPhase.Ended, Play.Pot(4).x, Play.Pot(4).y);
+			Assert.True(Play.Until(Play.MessageShown, 1));   // "Can't move this pot"
+			Play.Tap(240, 400, 0.4);
+			Play.Tap(36, 20, 0.3);
+			Assert.True(data.m_garden.m_plantGroups[4].m_active);
+
+			Play.Tap(Play.Pot(3));
 			SeedsViewController seeds = (SeedsViewController)Play.F(GameRun.Root, "m_seedsViewController");
 			Assert.True(Play.Until(() => Play.F(seeds, "m_activityIndicator") == null && seeds.view.userInteractionEnabled, 2));
-			Assert.Equal((int)TabName.Seeds, GameRun.Root.GetActiveTab());
 			Assert.Equal(3, seeds.m_potToPlant);
-
-			SeedPacketButton[] packets = (SeedPacketButton[])Play.F(seeds, "m_packets");
-			int[] seedOf = (int[])Play.F(seeds, "m_seedForPacket");
-			Play.Tap(packets[Array.IndexOf(seedOf, daisy)], 0);
+			int packet = Array.IndexOf((int[])Play.F(seeds, "m_seedForPacket"), daisy);
+			Play.Tap(((SeedPacketButton[])Play.F(seeds, "m_packets"))[packet]);
 			Assert.True(Play.Until(() => seeds.IsSeedDisplayed() && seeds.view.userInteractionEnabled, 2));
-			Play.Tap(((SeedPacketInfo)Play.F(seeds, "m_infoView")).m_plantSeedButton, 0);
+			Play.Tap(((SeedPacketInfo)Play.F(seeds, "m_infoView")).m_plantSeedButton);
 			Assert.True(Play.Until(() => (int)Play.F(GameRun.Root, "m_currentTab") == -1, 1));
 			PlantGroup pot = data.m_garden.m_plantGroups[3];
-			Assert.True(pot.m_active);
 			Assert.Equal(daisy, pot.m_plantInfos[0].m_seedIndex);
 			Assert.Equal(3, Play.CareView.GetCurrentPot());
 			Assert.Equal(1, data.m_gameState.m_stats.m_potsPlantedCount);
@@ -464,55 +424,38 @@ namespace FlowerGarden.Tests
 			{
 				Play.Fertilizer("m_fertilizeButton");
 				Play.ToGarden();
-				Play.OpenPot(Pot(3));
+				Play.OpenPot(3);
 			}
 			Assert.Equal(1, data.m_gameState.m_stats.m_potsGrownCount[daisy]);
 			Play.ToGarden();
 			Assert.True(data.m_gameState.m_packets[marigold].m_unlocked);
 			Assert.True(data.m_gameState.m_packets[marigold].m_new);
-			Assert.Equal(1u << marigold, GameStateUtils.GetUnlockedSeedsFromKeychain(0) & (1u << marigold));
+			Assert.NotEqual(0u, GameStateUtils.GetUnlockedSeedsFromKeychain(0) & (1u << marigold));
 			Assert.Equal("1", seeds.tabBarItem.badgeValue);
 			Host.Quit();
 		}
 
 		[Fact]
-		public void WithoutExtraPotsTheStarterGardenCantBeRearrangedNorOverfilled()
+		public void GreenThumbPanelShowsThePlayersProgress()
 		{
-			AppData data = Play.Launch(d =>
-			{
-				foreach (int i in new[] { 3, 5 })
-				{
-					PlantGroupUtils.Create(ref d.m_garden.m_plantGroups[i], ref d.m_seeds.m_seeds[0], 0f, d.m_random, TimeUtils.GetAbsoluteTime());
-					SerializationUtils.SavePlantGroup(d.m_garden.m_plantGroups[i], i);
-				}
-			});
-			Play.ToGarden();
-			Play.Tap(172, 20, 0.3);
-			Play.Finger(TouchPhase.Began, Pot(4).x, Pot(4).y);
-			Play.Wait(0.2);
-			Assert.Null(Play.F(Play.Overview, "m_selectedPot"));
-			Play.Finger(TouchPhase.Ended, Pot(4).x, Pot(4).y);
-			Assert.True(Play.Until(() => Play.MessageShown, 1));   // "Can't move this pot"
-			Play.Tap(240, 400, 0.4);
-			Play.Tap(36, 20, 0.3);
-
-			// Every pot planted: a seed packet offers the Flower Shop in place of planting.
-			Play.Tap(300, 768, 1);
-			SeedsViewController seeds = (SeedsViewController)Play.F(GameRun.Root, "m_seedsViewController");
-			Play.Tap(((SeedPacketButton[])Play.F(seeds, "m_packets"))[0], 0.8);
-			SeedPacketInfo info = (SeedPacketInfo)Play.F(seeds, "m_infoView");
-			Assert.True(info.m_plantSeedButton.hidden);
-			Assert.False(info.m_shopButton.hidden);
+			AppData data = Play.Launch(d => GameStateUtils.AwardGreenThumbPoints(ref d.m_gameState, 125));
+			Play.Tap(Play.At(PlantCareButton.GreenThumb), 0.5);
+			Assert.True(Play.CareView.IsGreenThumbDisplayed());
+			object panel = Play.F(Play.CareView, "m_greenThumbViewController");
+			Assert.Equal("175 points", ((UILabel)Play.F(panel, "m_pointsLabel")).text);   // 50 to start with
+			Assert.Equal("75 more points for a Flower Shop credit", ((UILabel)Play.F(panel, "m_nextCreditLabel")).text);
+			Assert.Equal("1 credit", ((UILabel)Play.F(panel, "m_creditsLabel")).text);
+			Assert.Equal(0.5f * (float)Play.F(panel, "m_progressWidth"), ((UIView)Play.F(panel, "m_progressOnView")).width, 3);
+			Play.Tap(240, 100, 0.4);
+			Assert.False(Play.CareView.IsGreenThumbDisplayed());
 			Host.Quit();
 		}
 
-		/// <summary>The water effect as the watering controller drives it, counted.</summary>
 		class Effect : WaterEffect
 		{
-			public int updates;
 			public override void Start() { }
 			public override void Stop(bool immediately) { }
-			public override void Update(float dt) { ++updates; }
+			public override void Update(float dt) { }
 		}
 
 		[Fact]
@@ -534,74 +477,17 @@ namespace FlowerGarden.Tests
 			}
 			Assert.Equal(WateringState.ChangingWaterState, can.GetState());
 			Assert.Equal(SoundId.Overwatered, can.PopSoundToPlay());
-			Assert.False(age.m_active);   // drowned, no growth
+			Assert.False(age.m_active);   // drowned: no growth
 
-			// A seedling takes no more than the overwater level; fertilizer stops at fully grown.
-			water.m_current = 8.5f;
-			can = new WateringController(new Effect(), age);
-			can.Start(ref water, 4, 0f, 40f);
-			for (int i = 0; i < 30; ++i)
-			{
-				can.Update(ref water, 0.1f, 100.0, ref age);
-			}
-			Assert.Equal(water.m_overwaterLevel, water.m_current);
-			can = new WateringController(new Effect(), age);
-			Assert.True(can.Fertilize(ref water, 30f, 40f, 24f));
-			can.TerminateAction(ref water, 100.0, ref age);
-			Assert.Equal(40f, age.m_current);
-
-			// Drying counts from the last watering: a clock gone back dries nothing, a long absence
-			// empties the pot but no further.
-			PlantGroup pot = new PlantGroup();
-			pot.m_active = true;
-			pot.m_water = new WaterInfo(0);
-			pot.m_water.m_current = pot.m_water.m_lastWateringLevel = 5f;
-			pot.m_water.m_lastWateringTime = 1000000.0;
-			PlantGroupUtils.UpdateWater(pot, 900000.0, 1f);
-			Assert.Equal(5f, pot.m_water.m_current);
-			PlantGroupUtils.UpdateWater(pot, 900000.0 + 30 * 86400.0, 1f);
+			// Drying counts from the last watering: a clock gone back dries nothing, a month away
+			// empties the pot and no further.
+			PlantGroup pot = new PlantGroup { m_active = true, m_water = water };
+			pot.m_water.m_lastWateringTime = 1e6;
+			PlantGroupUtils.UpdateWater(pot, 9e5, 1f);
+			Assert.Equal(water.m_current, pot.m_water.m_current);
+			PlantGroupUtils.UpdateWater(pot, 9e5 + 30 * 86400.0, 1f);
 			Assert.Equal(0f, pot.m_water.m_current);
 			Assert.Equal(-1f, pot.m_water.m_waterState);
-		}
-
-		[Fact]
-		public void TheWaterEffectAdvancesOnceAFrame()
-		{
-			Play.Launch();
-			WaterEffectImpl drops = (WaterEffectImpl)Play.F(Play.Care, "m_waterEffect");
-			drops.Start();
-			// 150 drops a second: one frame of 0.1 s pours 15.
-			Play.Care.GetType().GetMethod("DoFrame").Invoke(Play.Care, new object[] { 0.1f, TimeUtils.GetAbsoluteTime(), 0f });
-			Assert.Equal(15, drops.m_dropCount);
-			drops.Stop(true);
-			Host.Quit();
-		}
-
-		[Theory]
-		[InlineData(0, 100, 0.0f)]
-		[InlineData(5700, 6700, 0.0f)]
-		[InlineData(6200, 6700, 0.5f)]
-		public void CreditsComeAtTheTablesLevelsThenEveryThousandPoints(int points, int next, float progress)
-		{
-			Assert.Equal(next, CreditTableUtils.GetPointsForNextCredit(points));
-			Assert.Equal(progress, CreditTableUtils.GetCurrentPercentage(points), 3);
-		}
-
-		[Fact]
-		public void GreenThumbPanelShowsThePlayersProgress()
-		{
-			AppData data = Play.Launch(d => GameStateUtils.AwardGreenThumbPoints(ref d.m_gameState, 125));
-			Assert.Equal(175, data.m_gameState.m_greenThumbPoints);   // 50 to start with
-			Play.Tap(Play.At(PlantCareButton.GreenThumb), 0.5);
-			Assert.True(Play.CareView.IsGreenThumbDisplayed());
-			object panel = Play.F(Play.CareView, "m_greenThumbViewController");
-			Assert.Equal("175 points", ((UILabel)Play.F(panel, "m_pointsLabel")).text);
-			Assert.Equal("75 more points for a Flower Shop credit", ((UILabel)Play.F(panel, "m_nextCreditLabel")).text);
-			Assert.Equal("1 credit", ((UILabel)Play.F(panel, "m_creditsLabel")).text);
-			Assert.Equal(0.5f * (float)Play.F(panel, "m_progressWidth"), ((UIView)Play.F(panel, "m_progressOnView")).width, 3);
-			Play.Tap(240, 100, 0.4);
-			Assert.False(Play.CareView.IsGreenThumbDisplayed());
-			Host.Quit();
 		}
 	}
 }

@@ -566,13 +566,18 @@ namespace FlowerGarden
 			if( curTime >= TrashFinalAnimationTime )
 			{
 				Bouquet bouquet = m_appData.m_bouquet;
-				// Unordered removal: the last flower is moved into the removed slot, so flower
-				// order is not kept.
+				// Unordered removal: the last flower, with its water state, color dust and age, is
+				// moved into the removed slot, so flower order is not kept.
 				if( bouquet.m_selectedFlower < bouquet.m_flowerCount - 1)
 				{
 					bouquet.m_flowers[bouquet.m_selectedFlower] = bouquet.m_flowers[bouquet.m_flowerCount - 1];
+					bouquet.m_waterStates[bouquet.m_selectedFlower] = bouquet.m_waterStates[bouquet.m_flowerCount - 1];
+					bouquet.m_colorDustInFlowers[bouquet.m_selectedFlower] = bouquet.m_colorDustInFlowers[bouquet.m_flowerCount - 1];
+					bouquet.m_flowerAgePercentages[bouquet.m_selectedFlower] = bouquet.m_flowerAgePercentages[bouquet.m_flowerCount - 1];
 				}
 				bouquet.m_flowerCount--;
+				// The freed slot no longer holds a flower; CountDriedFlowers scans all 16 slots.
+				bouquet.m_waterStates[bouquet.m_flowerCount] = BouquetFlowerWaterState.Invalid;
 				bouquet.m_selectedFlower = -1;
 				CompleteAction();
 			}

@@ -69,7 +69,7 @@ public class NewsChecker
     {
         // The cache buster in the query keeps intermediate caches from serving an old count.
         string cacheBuster = ServerUtils.GetCacheBuster();
-        string url = string.Format("{0}/news/count.plist?t={1}", "http://news.example", cacheBuster);
+        string url = string.Format("{0}/news/count.plist?t={1}", ServerUtils.ServerUrl("http://news.example"), cacheBuster);
         try
         {
             HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
@@ -119,7 +119,7 @@ public class NewsChecker
             return;
         }
         
-        ConnectionDidFinishLoading(response);
+        Main.ExecuteOnMainThread.Enqueue(() => ConnectionDidFinishLoading(response));
     }
 
     private void ConnectionDidFinishLoading(string response)

@@ -148,7 +148,7 @@ public class NewsViewController : UIViewController, UIWebViewDelegate
     private void SlideInAnimationEnded(System.Object context)
     {
         string cacheBuster = ServerUtils.GetCacheBuster();
-        string url = string.Format("{0}/news/news.html?t={1}", "http://news.example", cacheBuster);
+        string url = string.Format("{0}/news/news.html?t={1}", ServerUtils.ServerUrl("http://news.example"), cacheBuster);
 
         Rect r = m_webViewBackground.GetBounds();
         

@@ -27,7 +27,7 @@ public class PromoCodeRedeemer
         
         m_productId = ProductId.Invalid;
 	
-		string url = "https://flowers.example/Shop/promocode.php";
+		string url = ServerUtils.ServerUrl("https://flowers.example/Shop/promocode.php");
 
 		try
 		{
@@ -185,7 +185,7 @@ public class PromoCodeRedeemer
 								
 					string errstr = Loc.NSLocalizedString("Promo code failed", null);
 					thestring = Loc.NSLocalizedString(thestring, null);
-					m_delegate.PromoCodeError(errstr, thestring);
+					Main.ExecuteOnMainThread.Enqueue(() => m_delegate.PromoCodeError(errstr, thestring));
 					
 					return;
 				}
@@ -231,7 +231,7 @@ public class PromoCodeRedeemer
     void GenericServerError()
     {
         CleanupConnection();
-        m_delegate.PromoCodeError("Promo code failed", "Please wait a few minutes and try again.");
+        Main.ExecuteOnMainThread.Enqueue(() => m_delegate.PromoCodeError("Promo code failed", "Please wait a few minutes and try again."));
 	}
 
 	void ConnectionDidFailWithError()

@@ -1,0 +1,125 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace FlowerGarden.Tests
+{
+	/// <summary>
+	/// The menu's screens (settings, player info, credits, feedback, privacy) and the news, reached by
+	/// touch as a player who has finished the tutorial reaches them.
+	/// </summary>
+	public class SettingsTests
+	{
+		/// <summary>
+		/// A later launch after the tutorial, on the Garden tab. Server addresses go to a loopback
+		/// port (nothing listens there unless the test starts the server on it).
+		/// </summary>
+		static OverviewViewController StartOnGarden(int serverPort = 0)
+		{
+			Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + (serverPort > 0 ? serverPort : FreePort()));
+			GameRun.StartFresh();
+			GameRun.Data.m_gameState.m_tutorial.state = TutorialState.Done;
+			// No random event message on the next launch.
+			GameRun.Data.m_gameState.m_stats.m_lastRandomEventCheckTime = TimeUtils.GetAbsoluteTime();
+			Host.Quit();
+			GameRun.Restart();
+			// The plant care screen's overview button (bottom-left) leads to the garden.
+			Host.Play("tap 37 755");
+			Settle();
+			return (OverviewViewController)GameRun.Field(GameRun.Root, "m_overviewViewController");
+		}
+
+		/// <summary>Opens the menu and one of its screens; returns the screen's controller.</summary>
+		static object OpenMenuScreen(OverviewViewController overview, string button, string controller)
+		{
+			if (!(bool)GameRun.Field(overview, "m_inMenu"))
+			{
+				Tap((UIView)GameRun.Field(overview, "m_menuButton"));
+				Settle();
+			}
+			MenuViewController menu = (MenuViewController)GameRun.Field(overview, "m_menuViewController");
+			Tap((UIView)GameRun.Field(menu, button));
+			Settle();
+			return GameRun.Field(menu, controller);
+		}
+
+		static void Tap(UIView view)
+		{
+			Vec2 c = view.GetHitBounds().Center();
+			Host.Play(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", c.x, c.y));
+		}
+
+		/// <summary>The game's animations run on the clock: frames for half a second of real time.</summary>
+		static void Settle(double seconds = 0.5)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (watch.Elapsed.TotalSeconds < seconds)
+			{
+				Host.Frames(1);
+				Thread.Sleep(15);
+			}
+		}
+
+		/// <summary>What the stand-ins write on standard output while the action runs.</summary>
+		static string Output(Action action)
+		{
+			TextWriter previous = Console.Out;
+			StringWriter writer = new StringWriter();
+			Console.SetOut(writer);
+			try { action(); }
+			finally { Console.SetOut(previous); }
+			return writer.ToString();
+		}
+
+		static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		[Fact]
+		public void SettingsChangeVolumeMusicAndNotificationsAndKeepThem()
+		{
+			OverviewViewController overview = StartOnGarden();
+			SettingsViewController screen = (SettingsViewController)OpenMenuScreen(overview, "m_settingsButton", "m_settingsViewController");
+			UISlider slider = (UISlider)GameRun.Field(screen, "m_volume");
+			Vec2 handle = slider.HandleRect().Center();
+			Rect track = slider.GetBounds();
+			Host.Play(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {1}", handle.x, handle.y, track.left + track.Width * 0.3f));
+			float volume = slider.value;
+			Assert.InRange(volume, 0.05f, 0.5f);
+			Assert.Equal(volume, Sound.s_masterVolume);
+			Assert.Equal(volume, GameRun.Data.m_audioSystem.volumeFactor);
+
+			Tap((UIView)GameRun.Field(screen, "m_noteButton"));
+			AmbientSound ambient = ((Resources)GameRun.Field(GameRun.Main.App, "m_resources")).m_ambientSound;
+			Assert.Equal(BackgroundMusicMode.Music, GameRun.Field(ambient, "m_mode"));
+			Tap((UIView)GameRun.Field(screen, "m_localNotifications"));
+			// A tap below the panel closes the menu.
+			Host.Play("tap 240 700");
+			Settle();
+			Assert.False((bool)GameRun.Field(overview, "m_inMenu"));
+
+			EtceteraAndroid.clearScheduledNotifications();
+			Host.Quit();
+			Assert.Empty(EtceteraAndroid.scheduledNotifications);
+
+			GameRun.Restart();
+			Settings settings = GameRun.Data.m_settings;
+			Assert.Equal(volume, settings.m_volume);
+			Assert.Equal(volume, Sound.s_masterVolume);
+			Assert.Equal(BackgroundMusicMode.Music, settings.m_backgroundMusicMode);
+			Assert.False(settings.m_localNotifications);
+			Host.Quit();
+		}
+	}
+}

@@ -2,10 +2,13 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace FlowerGarden.Tests
@@ -120,6 +123,115 @@ namespace FlowerGarden.Tests
 			Assert.Equal(BackgroundMusicMode.Music, settings.m_backgroundMusicMode);
 			Assert.False(settings.m_localNotifications);
 			Host.Quit();
+		}
+
+		[Fact]
+		public void PlayerNameIsTypedAndKept()
+		{
+			OverviewViewController overview = StartOnGarden();
+			PlayerInfoViewController screen = (PlayerInfoViewController)OpenMenuScreen(overview, "m_playerButton", "m_playerInfoViewController");
+			UITextField name = (UITextField)GameRun.Field(screen, "m_name");
+			Tap(name);
+			Assert.Equal(UnityEngine.TouchScreenKeyboardType.Default, UnityEngine.TouchScreenKeyboard.StandInCurrent.type);
+			Host.Play("type Rosa");
+			Assert.Equal("Rosa", name.text);
+			Host.Play("tap 240 700");
+			Settle();
+			Assert.Equal("Rosa", GameRun.Data.m_settings.m_userName);
+			Host.Quit();
+
+			GameRun.Restart();
+			Assert.Equal("Rosa", GameRun.Data.m_settings.m_userName);
+			Host.Quit();
+		}
+
+		[Fact]
+		public void CreditsFeedbackAndPrivacyOpenTheirPages()
+		{
+			OverviewViewController overview = StartOnGarden();
+			string opened = Output(() =>
+			{
+				object credits = OpenMenuScreen(overview, "m_creditsButton", "m_creditsViewController");
+				Tap((UIView)GameRun.Field(credits, "m_logo"));
+				Tap((UIView)GameRun.Field(credits, "m_logo2"));
+				Host.Play("tap 240 790");
+				Settle();
+				object feedback = OpenMenuScreen(overview, "m_feedbackButton", "m_feedbackViewController");
+				Tap((UIView)GameRun.Field(feedback, "m_warningSign"));
+				Host.Play("tap 240 790");
+				Settle();
+				object privacy = OpenMenuScreen(overview, "m_privacyButton", "m_privacyViewController");
+				Tap((UIView)GameRun.Field(privacy, "m_warningSign"));
+			});
+			string[] urls = opened.Split('\n').Where(l => l.StartsWith("Application.OpenURL: ")).Select(l => l.Substring(21).Trim()).ToArray();
+			Assert.Equal(new[] { "http://petalworks.example", "http://www.lanvanor.example",
+				"http://www.petalworks.example/flower-garden-android-support",
+				"http://www.privacy-pages.example/flowergarden/privacy_policy.htm" }, urls);
+			Host.Quit();
+		}
+
+		[Fact]
+		public void NewsCountShowsTheBadgeAndTheNewsScreenOpensThePage()
+		{
+			int port = FreePort();
+			using (Process server = StartServer(port))
+			{
+				try
+				{
+					OverviewViewController overview = StartOnGarden(port);
+					UIView badge = (UIView)GameRun.Field(overview, "m_newsAlertImage");
+					Stopwatch watch = Stopwatch.StartNew();
+					while (badge.hidden && watch.Elapsed.TotalSeconds < 10)
+					{
+						Settle(0.1);
+					}
+					Assert.False(badge.hidden);
+
+					string shown = Output(() =>
+					{
+						Tap((UIView)GameRun.Field(overview, "m_newsButtonView"));
+						Settle();
+					});
+					string page = Regex.Match(shown, "inlineWebViewShow url=(\\S+)").Groups[1].Value;
+					Assert.StartsWith("http://127.0.0.1:" + port + "/news/news.html?t=", page);
+					using (HttpClient client = new HttpClient())
+					{
+						Assert.Contains("Share your bouquets", client.GetStringAsync(page).Result);
+					}
+					Assert.True(badge.hidden);
+					Assert.Equal(2, GameRun.Data.m_settings.m_lastReadNews);
+					Host.Quit();
+				}
+				finally
+				{
+					server.Kill(true);
+				}
+			}
+		}
+
+		/// <summary>The server stand-in (built with the solution) on a loopback port, once it listens.</summary>
+		static Process StartServer(int port)
+		{
+			DirectoryInfo tfm = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+			DirectoryInfo root = tfm;
+			while (!File.Exists(Path.Combine(root.FullName, "FlowerGarden.slnx")))
+			{
+				root = root.Parent;
+			}
+			string dll = Path.Combine(root.FullName, "stubs", "Server", "bin", tfm.Parent.Name, tfm.Name, "FlowerGardenServer.dll");
+			ProcessStartInfo info = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
+			foreach (string arg in new[] { dll, "--port", port.ToString(), "--state", Path.Combine(Path.GetTempPath(), "fg-tests", "server-" + port) })
+			{
+				info.ArgumentList.Add(arg);
+			}
+			Process server = Process.Start(info);
+			Task<string> line = server.StandardOutput.ReadLineAsync();
+			if (!line.Wait(TimeSpan.FromSeconds(20)) || line.Result == null || !line.Result.Contains("listening"))
+			{
+				server.Kill(true);
+				throw new InvalidOperationException("the server stand-in did not start: " + dll);
+			}
+			return server;
 		}
 	}
 }

@@ -23,13 +23,17 @@ namespace FlowerGarden.Tests
 		/// A later launch after the tutorial, on the Garden tab. Server addresses go to a loopback
 		/// port (nothing listens there unless the test starts the server on it).
 		/// </summary>
-		static OverviewViewController StartOnGarden(int serverPort = 0)
+		static OverviewViewController StartOnGarden(int serverPort = 0, Action<Settings> before = null)
 		{
 			Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + (serverPort > 0 ? serverPort : FreePort()));
 			GameRun.StartFresh();
 			GameRun.Data.m_gameState.m_tutorial.state = TutorialState.Done;
 			// No random event message on the next launch.
 			GameRun.Data.m_gameState.m_stats.m_lastRandomEventCheckTime = TimeUtils.GetAbsoluteTime();
+			if (before != null)
+			{
+				before(GameRun.Data.m_settings);
+			}
 			Host.Quit();
 			GameRun.Restart();
 			// The plant care screen's overview button (bottom-left) leads to the garden.
@@ -173,45 +177,142 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void NewsCountShowsTheBadgeAndTheNewsScreenOpensThePage()
 		{
-			int port = FreePort();
-			using (Process server = StartServer(port))
+			WithServer(port =>
 			{
-				try
+				OverviewViewController overview = StartOnGarden(port);
+				UIView badge = (UIView)GameRun.Field(overview, "m_newsAlertImage");
+				Stopwatch watch = Stopwatch.StartNew();
+				while (badge.hidden && watch.Elapsed.TotalSeconds < 10)
 				{
-					OverviewViewController overview = StartOnGarden(port);
-					UIView badge = (UIView)GameRun.Field(overview, "m_newsAlertImage");
-					Stopwatch watch = Stopwatch.StartNew();
-					while (badge.hidden && watch.Elapsed.TotalSeconds < 10)
-					{
-						Settle(0.1);
-					}
-					Assert.False(badge.hidden);
+					Settle(0.1);
+				}
+				Assert.False(badge.hidden);
+				Settle(0.3);
+				Assert.InRange(GameRun.Data.m_settings.m_nextTimeToCheckForNews - TimeUtils.GetAbsoluteTime(), 3.9 * 3600, 4 * 3600);
 
-					string shown = Output(() =>
-					{
-						Tap((UIView)GameRun.Field(overview, "m_newsButtonView"));
-						Settle();
-					});
-					string page = Regex.Match(shown, "inlineWebViewShow url=(\\S+)").Groups[1].Value;
-					Assert.StartsWith("http://127.0.0.1:" + port + "/news/news.html?t=", page);
-					using (HttpClient client = new HttpClient())
-					{
-						Assert.Contains("Share your bouquets", client.GetStringAsync(page).Result);
-					}
-					Assert.True(badge.hidden);
-					Assert.Equal(2, GameRun.Data.m_settings.m_lastReadNews);
-					Host.Quit();
-				}
-				finally
+				string shown = Output(() =>
 				{
-					server.Kill(true);
+					Tap((UIView)GameRun.Field(overview, "m_newsButtonView"));
+					Settle();
+				});
+				string page = Regex.Match(shown, "inlineWebViewShow url=(\\S+)").Groups[1].Value;
+				Assert.StartsWith("http://127.0.0.1:" + port + "/news/news.html?t=", page);
+				using (HttpClient client = new HttpClient())
+				{
+					Assert.Contains("Share your bouquets", client.GetStringAsync(page).Result);
 				}
-			}
+				Assert.True(badge.hidden);
+				Assert.Equal(2, GameRun.Data.m_settings.m_lastReadNews);
+				Host.Quit();
+			});
 		}
 
-		/// <summary>The server stand-in (built with the solution) on a loopback port, once it listens.</summary>
-		static Process StartServer(int port)
+		[Fact]
+		public void NewsBadgeStaysOffWhenAllIsReadOrTheServerIsDown()
 		{
+			// Server down: no badge, and the next launch asks again.
+			OverviewViewController overview = StartOnGarden();
+			Settle(1.6);
+			Assert.True(((UIView)GameRun.Field(overview, "m_newsAlertImage")).hidden);
+			Assert.Equal(0, GameRun.Data.m_settings.m_nextTimeToCheckForNews);
+			Host.Quit();
+
+			WithServer(port =>
+			{
+				overview = StartOnGarden(port, settings => settings.m_lastReadNews = 2);
+				Stopwatch watch = Stopwatch.StartNew();
+				while (GameRun.Data.m_settings.m_nextTimeToCheckForNews == 0 && watch.Elapsed.TotalSeconds < 10)
+				{
+					Settle(0.1);
+				}
+				Assert.NotEqual(0, GameRun.Data.m_settings.m_nextTimeToCheckForNews);
+				Assert.True(((UIView)GameRun.Field(overview, "m_newsAlertImage")).hidden);
+				Host.Quit();
+			});
+		}
+
+		[Fact]
+		public void VacationModeStopsWateringRemindersAndIsOfferedOffAtTheNextLaunch()
+		{
+			OverviewViewController overview = StartOnGarden();
+			SettingsViewController screen = (SettingsViewController)OpenMenuScreen(overview, "m_settingsButton", "m_settingsViewController");
+			Tap((UIView)GameRun.Field(screen, "m_vacationMode"));
+			Host.Play("tap 240 700");
+			Settle();
+			EtceteraAndroid.clearScheduledNotifications();
+			Host.Quit();
+			Assert.Empty(EtceteraAndroid.scheduledNotifications);
+
+			GameRun.Restart();
+			Assert.True(GameRun.Data.m_settings.m_vacationMode);
+			Settle(2.3);
+			Assert.True(UIAlertView.IsDisplayed());
+			UIView alert = (UIView)GameRun.Field(UIAlertView.TouchHandler(), "backgroundView");
+			Tap(alert.subviews[1]);
+			Assert.False(UIAlertView.IsDisplayed());
+			Assert.False(GameRun.Data.m_settings.m_vacationMode);
+			Host.Quit();
+		}
+
+		[Fact]
+		public void PlayerNameMayBeEmptiedAndACancelledEntryKeepsIt()
+		{
+			OverviewViewController overview = StartOnGarden(0, settings => settings.m_userName = "Rosa");
+			PlayerInfoViewController screen = (PlayerInfoViewController)OpenMenuScreen(overview, "m_playerButton", "m_playerInfoViewController");
+			UITextField name = (UITextField)GameRun.Field(screen, "m_name");
+			Assert.Equal("Rosa", name.text);
+			Tap(name);
+			UnityEngine.TouchScreenKeyboard.StandInCurrent.StandInType("Lily");
+			UnityEngine.TouchScreenKeyboard.StandInCurrent.StandInCancel();
+			Host.Frames(1);
+			Assert.Equal("Rosa", name.text);
+			Tap(name);
+			Host.Play("type");
+			Host.Play("tap 240 700");
+			Settle();
+			Host.Quit();
+			GameRun.Restart();
+			Assert.Equal(string.Empty, GameRun.Data.m_settings.m_userName);
+			Host.Quit();
+		}
+
+		[Theory]
+		[InlineData("rosa@garden.example", true)]
+		[InlineData("", false)]
+		[InlineData("rosa@garden", false)]
+		[InlineData("rosa garden@x.example", false)]
+		[InlineData("@garden.example", false)]
+		public void EmailAddressesAreCheckedForTextAnAtAndADot(string address, bool valid)
+		{
+			Assert.Equal(valid, ServerUtils.IsEmailValid(address));
+		}
+
+		[Fact]
+		public void DamagedSettingsFileFallsBackToDefaults()
+		{
+			GameRun.StartFresh();
+			GameRun.Data.m_settings.m_userName = "Rosa";
+			GameRun.Data.m_settings.m_backgroundMusicMode = BackgroundMusicMode.Music;
+			Host.Quit();
+			string path = GameRun.SavePath("Settings.bin");
+			byte[] saved = File.ReadAllBytes(path);
+			File.WriteAllBytes(path, saved.Take(saved.Length / 2).ToArray());
+
+			GameRun.Restart();
+			Settings settings = GameRun.Data.m_settings;
+			Assert.Equal(string.Empty, settings.m_userName);
+			Assert.Equal(BackgroundMusicMode.Ambient, settings.m_backgroundMusicMode);
+			Assert.Equal(0.8f, settings.m_volume);
+			Host.Quit();
+		}
+
+		/// <summary>
+		/// Runs the test with the server stand-in (built with the solution) listening on a free
+		/// loopback port, and stops it after.
+		/// </summary>
+		static void WithServer(Action<int> test)
+		{
+			int port = FreePort();
 			DirectoryInfo tfm = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
 			DirectoryInfo root = tfm;
 			while (!File.Exists(Path.Combine(root.FullName, "FlowerGarden.slnx")))
@@ -225,13 +326,17 @@ namespace FlowerGarden.Tests
 				info.ArgumentList.Add(arg);
 			}
 			Process server = Process.Start(info);
-			Task<string> line = server.StandardOutput.ReadLineAsync();
-			if (!line.Wait(TimeSpan.FromSeconds(20)) || line.Result == null || !line.Result.Contains("listening"))
+			try
+			{
+				Task<string> line = server.StandardOutput.ReadLineAsync();
+				Assert.True(line.Wait(TimeSpan.FromSeconds(20)) && line.Result != null && line.Result.Contains("listening"), "the server stand-in did not start: " + dll);
+				test(port);
+			}
+			finally
 			{
 				server.Kill(true);
-				throw new InvalidOperationException("the server stand-in did not start: " + dll);
+				server.Dispose();
 			}
-			return server;
 		}
 	}
 }

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -38,7 +37,7 @@ namespace FlowerGarden.Tests
 			GameRun.Restart();
 			// The plant care screen's overview button (bottom-left) leads to the garden.
 			Host.Play("tap 37 755");
-			Settle();
+			Host.Frames(30);
 			return (OverviewViewController)GameRun.Field(GameRun.Root, "m_overviewViewController");
 		}
 
@@ -48,11 +47,11 @@ namespace FlowerGarden.Tests
 			if (!(bool)GameRun.Field(overview, "m_inMenu"))
 			{
 				Tap((UIView)GameRun.Field(overview, "m_menuButton"));
-				Settle();
+				Host.Frames(30);
 			}
 			MenuViewController menu = (MenuViewController)GameRun.Field(overview, "m_menuViewController");
 			Tap((UIView)GameRun.Field(menu, button));
-			Settle();
+			Host.Frames(30);
 			return GameRun.Field(menu, controller);
 		}
 
@@ -60,17 +59,6 @@ namespace FlowerGarden.Tests
 		{
 			Vec2 c = view.GetHitBounds().Center();
 			Host.Play(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", c.x, c.y));
-		}
-
-		/// <summary>The game's animations run on the clock: frames for half a second of real time.</summary>
-		static void Settle(double seconds = 0.5)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (watch.Elapsed.TotalSeconds < seconds)
-			{
-				Host.Frames(1);
-				Thread.Sleep(15);
-			}
 		}
 
 		/// <summary>What the stand-ins write on standard output while the action runs.</summary>
@@ -113,7 +101,7 @@ namespace FlowerGarden.Tests
 			Tap((UIView)GameRun.Field(screen, "m_localNotifications"));
 			// A tap below the panel closes the menu.
 			Host.Play("tap 240 700");
-			Settle();
+			Host.Frames(30);
 			Assert.False((bool)GameRun.Field(overview, "m_inMenu"));
 
 			EtceteraAndroid.clearScheduledNotifications();
@@ -140,7 +128,7 @@ namespace FlowerGarden.Tests
 			Host.Play("type Rosa");
 			Assert.Equal("Rosa", name.text);
 			Host.Play("tap 240 700");
-			Settle();
+			Host.Frames(30);
 			Assert.Equal("Rosa", GameRun.Data.m_settings.m_userName);
 			Host.Quit();
 
@@ -159,11 +147,11 @@ namespace FlowerGarden.Tests
 				Tap((UIView)GameRun.Field(credits, "m_logo"));
 				Tap((UIView)GameRun.Field(credits, "m_logo2"));
 				Host.Play("tap 240 790");
-				Settle();
+				Host.Frames(30);
 				object feedback = OpenMenuScreen(overview, "m_feedbackButton", "m_feedbackViewController");
 				Tap((UIView)GameRun.Field(feedback, "m_warningSign"));
 				Host.Play("tap 240 790");
-				Settle();
+				Host.Frames(30);
 				object privacy = OpenMenuScreen(overview, "m_privacyButton", "m_privacyViewController");
 				Tap((UIView)GameRun.Field(privacy, "m_warningSign"));
 			});
@@ -184,16 +172,16 @@ namespace FlowerGarden.Tests
 				Stopwatch watch = Stopwatch.StartNew();
 				while (badge.hidden && watch.Elapsed.TotalSeconds < 10)
 				{
-					Settle(0.1);
+					Host.Frames(6);
 				}
 				Assert.False(badge.hidden);
-				Settle(0.3);
+				Host.Frames(18);
 				Assert.InRange(GameRun.Data.m_settings.m_nextTimeToCheckForNews - TimeUtils.GetAbsoluteTime(), 3.9 * 3600, 4 * 3600);
 
 				string shown = Output(() =>
 				{
 					Tap((UIView)GameRun.Field(overview, "m_newsButtonView"));
-					Settle();
+					Host.Frames(30);
 				});
 				string page = Regex.Match(shown, "inlineWebViewShow url=(\\S+)").Groups[1].Value;
 				Assert.StartsWith("http://127.0.0.1:" + port + "/news/news.html?t=", page);
@@ -212,7 +200,7 @@ namespace FlowerGarden.Tests
 		{
 			// Server down: no badge, and the next launch asks again.
 			OverviewViewController overview = StartOnGarden();
-			Settle(1.6);
+			Host.Frames(96);
 			Assert.True(((UIView)GameRun.Field(overview, "m_newsAlertImage")).hidden);
 			Assert.Equal(0, GameRun.Data.m_settings.m_nextTimeToCheckForNews);
 			Host.Quit();
@@ -223,7 +211,7 @@ namespace FlowerGarden.Tests
 				Stopwatch watch = Stopwatch.StartNew();
 				while (GameRun.Data.m_settings.m_nextTimeToCheckForNews == 0 && watch.Elapsed.TotalSeconds < 10)
 				{
-					Settle(0.1);
+					Host.Frames(6);
 				}
 				Assert.NotEqual(0, GameRun.Data.m_settings.m_nextTimeToCheckForNews);
 				Assert.True(((UIView)GameRun.Field(overview, "m_newsAlertImage")).hidden);
@@ -238,14 +226,14 @@ namespace FlowerGarden.Tests
 			SettingsViewController screen = (SettingsViewController)OpenMenuScreen(overview, "m_settingsButton", "m_settingsViewController");
 			Tap((UIView)GameRun.Field(screen, "m_vacationMode"));
 			Host.Play("tap 240 700");
-			Settle();
+			Host.Frames(30);
 			EtceteraAndroid.clearScheduledNotifications();
 			Host.Quit();
 			Assert.Empty(EtceteraAndroid.scheduledNotifications);
 
 			GameRun.Restart();
 			Assert.True(GameRun.Data.m_settings.m_vacationMode);
-			Settle(2.3);
+			Host.Frames(140);
 			Assert.True(UIAlertView.IsDisplayed());
 			UIView alert = (UIView)GameRun.Field(UIAlertView.TouchHandler(), "backgroundView");
 			Tap(alert.subviews[1]);
@@ -269,7 +257,7 @@ namespace FlowerGarden.Tests
 			Tap(name);
 			Host.Play("type");
 			Host.Play("tap 240 700");
-			Settle();
+			Host.Frames(30);
 			Host.Quit();
 			GameRun.Restart();
 			Assert.Equal(string.Empty, GameRun.Data.m_settings.m_userName);

@@ -15,6 +15,16 @@ namespace FlowerGarden.Tests
 	{
 		public static string SaveFolder { get; private set; }
 
+		static GameRun()
+		{
+			// No test calls the game's own server addresses: unless a test starts the server
+			// stand-in, they point at a closed port on this machine.
+			if (Environment.GetEnvironmentVariable(ServerUtils.ServerSetting) == null)
+			{
+				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:9");
+			}
+		}
+
 		/// <summary>Starts the game on an empty save folder (a first start).</summary>
 		public static void StartFresh()
 		{

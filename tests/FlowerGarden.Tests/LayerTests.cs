@@ -147,6 +147,13 @@ namespace FlowerGarden.Tests
 			Assert.Equal(font.MeasureString(" ").X, font.MeasureString("\u4e00").X); // unknown glyph: a space
 			Assert.True(font.MeasureString("\u20ac").X > 0);                          // the euro sign is in the font
 
+			// Text is queued with the engine's text material.
+			var queue = (DrawQueue)GameRun.Field(GameRun.Main, "drawQueue");
+			queue.Flush();
+			Renderer.Instance.DrawText(new SpriteBatch(Renderer.Instance.Device), font, "Hi", XnaVector2.Zero, Microsoft.Xna.Framework.Color.White, true, null);
+			queue.Flush();
+			Assert.Equal(MaterialID.Text, Assert.Single(queue.LastFrameCalls).MaterialID);
+
 			string text = "Water your flowers every day and they will bloom in many colors";
 			List<string> lines = Renderer.Instance.BreakMultiLine(font, text, 200f);
 			Assert.True(lines.Count > 1);

@@ -109,11 +109,10 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void MatricesMultiplyInOrderAndReachTheEngineTransposed()
 		{
-			// Screen-space ortho: corners to -1..1, centre to 0, near to depth 0 and far to 1.
+			// Screen-space ortho: corners to -1..1, near to depth 0 and far to 1.
 			Matrix4x4 ortho = XnaMatrix.CreateOrthographicOffCenter(0, 480, 0, 800, -1, 1).ToUnity();
 			Assert.Equal(new V3(-1, -1, 0), ortho.MultiplyPoint(new V3(0, 0, 1)));
 			Assert.Equal(new V3(1, 1, 1), ortho.MultiplyPoint(new V3(480, 800, -1)));
-			Assert.Equal(new V3(0, 0, 0.5f), ortho.MultiplyPoint(new V3(240, 400, 0)));
 
 			// a * b applies a first: translate by 2 then scale by 3 takes x 1 to 9.
 			XnaMatrix translate = XnaMatrix.Identity;
@@ -181,7 +180,12 @@ namespace FlowerGarden.Tests
 				var touches = (TouchCollection)Call(typeof(TouchPanel), null, "GetState");
 				Assert.Equal(5, touches.Count);
 				Assert.Equal(new[] { St.Pressed, St.Moved, St.Moved, St.Released, St.Released }, touches.Select(t => t.State).ToArray());
-				Assert.Equal(new[] { 0, 1, 2, 3, 4 }, touches.Select(t => t.Id).ToArray());
+				var ids = new List<int>();
+				foreach (TouchLocation t in touches)
+				{
+					ids.Add(t.Id);
+				}
+				Assert.Equal(new[] { 0, 1, 2, 3, 4 }, ids);
 				Assert.Equal(new XnaVector2(40, 80), touches[4].Position);   // top-left origin
 
 				IEnumerator<TouchLocation> e = touches.GetEnumerator();

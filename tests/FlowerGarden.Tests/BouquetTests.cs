@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -9,16 +8,6 @@ namespace FlowerGarden.Tests
 {
 	public class BouquetTests
 	{
-		// The game's frame time and its UI animations follow the wall clock, so frames are paced.
-		static void Wait(int frames)
-		{
-			for (int i = 0; i < frames; ++i)
-			{
-				Thread.Sleep(20);
-				Host.Frames(1);
-			}
-		}
-
 		static void Tap(float x, float y)
 		{
 			Host.Play("tap " + x + " " + y);
@@ -36,23 +25,23 @@ namespace FlowerGarden.Tests
 			GameRun.StartFresh();
 			Host.Play("pause");
 			Host.Play("resume");
-			Wait(10);
+			Host.Frames(12);
 			for (int i = 0; i < count; ++i)
 			{
 				Tap(240, 400);	// a flower in the pot
-				Wait(15);
+				Host.Frames(18);
 				Tap(91, 736);	// scissors
-				Wait(55);
+				Host.Frames(66);
 			}
 			Tap(37, 755);	// garden
-			Wait(25);
+			Host.Frames(30);
 		}
 
 		static Bouquet StartWithCutFlowers(int count)
 		{
 			StartInGarden(count);
 			Tap(180, 768);	// Bouquet tab
-			Wait(5);
+			Host.Frames(6);
 			Assert.Equal((int)TabName.Bouquet, GameRun.Root.GetActiveTab());
 			return GameRun.Data.m_bouquet;
 		}
@@ -83,7 +72,7 @@ namespace FlowerGarden.Tests
 			float yRot = bouquet.m_yRot;
 			Host.Play("drag 100 400 300 400");
 			Assert.NotEqual(yRot, bouquet.m_yRot);
-			Wait(40);
+			Host.Frames(48);
 
 			// A tap on a flower selects it.
 			for (int y = 200; y <= 500 && bouquet.m_selectedFlower == -1; y += 20)
@@ -92,7 +81,7 @@ namespace FlowerGarden.Tests
 			}
 			int selected = bouquet.m_selectedFlower;
 			Assert.NotEqual(-1, selected);
-			Wait(20);
+			Host.Frames(24);
 
 			// Dragging moves and turns the selected flower.
 			BouquetFlower before = bouquet.m_flowers[selected];
@@ -107,7 +96,7 @@ namespace FlowerGarden.Tests
 			}
 			float[] kept = bouquet.m_flowerAgePercentages.Take(3).Where((a, i) => i != selected).ToArray();
 			Tap(151, 672);
-			Wait(50);
+			Host.Frames(60);
 			Assert.Equal(2, bouquet.m_flowerCount);
 			Assert.Equal(-1, bouquet.m_selectedFlower);
 			Assert.Equal(kept.OrderBy(a => a), bouquet.m_flowerAgePercentages.Take(2).OrderBy(a => a));
@@ -130,20 +119,20 @@ namespace FlowerGarden.Tests
 		{
 			Bouquet bouquet = StartWithCutFlowers(0);
 			Tap(47, 47);	// background button
-			Wait(15);
+			Host.Frames(18);
 			Host.Play("drag 300 656 150 656");
-			Wait(15);
+			Host.Frames(18);
 			Assert.Equal(1, bouquet.m_backgroundIndex);
 			Assert.Equal(256, bouquet.m_background.Width);
 
 			// Background 8 needs 800 green thumb points.
 			Tap(240, 300);	// dismiss
-			Wait(15);
+			Host.Frames(18);
 			BouquetVC.SetBackground(7);
 			Tap(47, 47);
-			Wait(15);
+			Host.Frames(18);
 			Host.Play("drag 300 656 150 656");
-			Wait(15);
+			Host.Frames(18);
 			Assert.Equal(7, bouquet.m_backgroundIndex);
 
 			Host.Play("pause");
@@ -159,30 +148,30 @@ namespace FlowerGarden.Tests
 			Bouquet bouquet = StartWithCutFlowers(2);
 			int points = GameRun.Data.m_gameState.m_greenThumbPoints;
 			Tap(270, 683);	// the tag
-			Wait(50);
+			Host.Frames(60);
 			Host.Play("type Happy birthday");
-			Wait(25);
+			Host.Frames(30);
 			Assert.Equal("Happy birthday", bouquet.m_tagText);
 
 			// Sending asks for the player's name first.
 			string output = CaptureOutput(() =>
 			{
 				Tap(380, 28);	// Share
-				Wait(5);
+				Host.Frames(6);
 				Tap(240, 435);	// OK
-				Wait(30);
+				Host.Frames(36);
 			});
 			Assert.DoesNotContain("ShareImage", output);
 			Tap(240, 107);	// name field
 			Host.Play("type Alice");
 			Tap(380, 28);	// Done
-			Wait(30);
+			Host.Frames(36);
 			Assert.Equal("Alice", GameRun.Data.m_settings.m_userName);
 
 			output = CaptureOutput(() =>
 			{
 				Tap(380, 28);	// Share
-				Wait(5);
+				Host.Frames(6);
 			});
 			string path = GameRun.SavePath("BouquetImage.jpg");
 			Assert.Contains("[AndroidShareIntent] ShareImage file=\"" + path + "\"", output);
@@ -206,7 +195,7 @@ namespace FlowerGarden.Tests
 			AppData data = GameRun.Data;
 			Bouquet bouquet = data.m_bouquet;
 			data.m_gameState.m_timeOfNextRequest = data.m_gameTime - 1;
-			Wait(2);
+			Host.Frames(2);
 			BouquetRequest request = data.m_bouquetRequest;
 			Assert.True(request.active);
 			Assert.True(BouquetRequestUtils.IsValid(request, data.m_seeds));
@@ -226,22 +215,22 @@ namespace FlowerGarden.Tests
 
 			object overview = GameRun.Field(GameRun.Root, "m_overviewViewController");
 			Tap(444, 25);	// request button
-			Wait(20);
+			Host.Frames(24);
 			object requestVC = GameRun.Field(overview, "m_requestViewController");
 			Assert.True(((UIButton)GameRun.Field(requestVC, "m_redeemButton")).hidden);
 			Tap(348, 514);	// where Redeem would be
-			Wait(2);
+			Host.Frames(2);
 			Assert.True(data.m_bouquetRequest.active);
 			Tap(240, 700);	// outside the panel
-			Wait(20);
+			Host.Frames(24);
 
 			info.m_seedIndex = request.seedIndices[0];
 			bouquet.Add(info, BouquetFlowerWaterState.Normal, 1f, 0, data.m_random);
 			int points = data.m_gameState.m_greenThumbPoints;
 			Tap(444, 25);
-			Wait(20);
+			Host.Frames(24);
 			Tap(348, 514);	// Redeem
-			Wait(2);
+			Host.Frames(2);
 			Assert.False(data.m_bouquetRequest.active);
 			Assert.Equal(points + request.rewardPoints, data.m_gameState.m_greenThumbPoints);
 			Assert.Equal(1, data.m_gameState.m_stats.m_requestsInARow);

@@ -482,9 +482,9 @@ namespace Microsoft.Xna.Framework.Graphics
 			if (BlendState == BlendState.NonPremultiplied) matId = MaterialID.NonPremultiplied;
 			if(tx2d != null)	//フォントのテクスチャかどうか
 			{
-				// Font textures are recognised by texture name (the droid font atlases, such as
-				// droid14_0 and droid20bold_0), and this overrides every earlier material choice.
-				if(tx2d.name.StartsWith("droid"))
+				// Font textures are recognised by texture name, and this overrides every earlier
+				// material choice.
+				if(tx2d.name == "droid" || tx2d.name == "droidbold")
 					matId = MaterialID.Text;
 			}
 	

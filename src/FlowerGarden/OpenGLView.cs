@@ -143,6 +143,7 @@ namespace FlowerGarden
 					m_singleTouchEvent = new SingleTouchEvent();
 				Vector2 pos = touch.Position;
 					m_singleTouchEvent.m_startPos = m_singleTouchEvent.m_pos = new Vec2( pos.X, pos.Y );
+					m_singleTouchEvent.m_timestamp = UnityEngine.Time.time;
 
 					m_touchHandler.TouchBegan( m_singleTouchEvent );
 
@@ -210,6 +211,7 @@ namespace FlowerGarden
 						Vec2 pos2 = new Vec2( pos.X, pos.Y );
 						m_singleTouchEvent.m_delta = pos2 - m_singleTouchEvent.m_pos;
 						m_singleTouchEvent.m_pos = pos2;
+						m_singleTouchEvent.m_timestamp = UnityEngine.Time.time;
 						
 						m_touchHandler.TouchMoved( m_singleTouchEvent );
 
@@ -270,6 +272,7 @@ namespace FlowerGarden
 						Vec2 pos2 = new Vec2( pos.X, pos.Y );
 						m_singleTouchEvent.m_delta = pos2 - m_singleTouchEvent.m_pos;
 						m_singleTouchEvent.m_pos = pos2;
+						m_singleTouchEvent.m_timestamp = UnityEngine.Time.time;
 					
 						m_touchHandler.TouchEnded( m_singleTouchEvent );
 

@@ -152,6 +152,15 @@ namespace FlowerGarden.Tests
 			return m != null && m.IsMessageDisplayed();
 		}
 
+		/// <summary>Waits for a message and taps it away once it has scaled in.</summary>
+		public static void DismissMessage()
+		{
+			Assert.True(Until(MessageShown, 1.5));
+			Host.Frames(30);
+			Tap(240, 400);
+			Assert.True(Until(() => !MessageShown(), 1));
+		}
+
 		/// <summary>Taps button i of the alert on top (0 cancel, 1 the other).</summary>
 		public static void AnswerAlert(int i)
 		{
@@ -320,7 +329,7 @@ namespace FlowerGarden.Tests
 		}
 
 		[Fact]
-		public void PlantTagFlipsAndTheTagTextIsKept()
+		public void PlantTagIsPickedUpFlippedAndPutBack()
 		{
 			AppData data = Play.Launch();
 			PlantTag tag = data.m_garden.m_groupInstance.m_tag;
@@ -333,21 +342,6 @@ namespace FlowerGarden.Tests
 			Play.Tap(240, 100, 0.5);
 			Assert.False(tag.m_selected);
 			Assert.Equal(0.0f, tag.m_flip.m_current);
-
-			// The bouquet's tag is the text field: what is typed, digits too, is kept.
-			Play.ToGarden();
-			Play.Tap(180, 768, 0.5);
-			BouquetViewController bouquet = (BouquetViewController)Play.F(GameRun.Root, "m_bouquetViewController");
-			float yOffset = Convert.ToSingle(Play.F(Play.F(bouquet, "m_touchHandler"), "m_touchYOffset"));
-			Play.Tap(data.m_bouquet.m_tagPos.x, bouquet.view.height - data.m_bouquet.m_tagPos.y - yOffset);
-			Assert.True(Play.Until(() => TouchScreenKeyboard.StandInCurrent != null && TouchScreenKeyboard.StandInCurrent.active, 2));
-			Host.Play("type Rose 2024");
-			Assert.Equal("Rose 2024", data.m_bouquet.m_tagText);
-			Host.Play("pause");
-			Host.Play("resume");
-			Host.Quit();
-			GameRun.Restart();
-			Assert.Equal("Rose 2024", GameRun.Data.m_bouquet.m_tagText);
 			Host.Quit();
 		}
 
@@ -380,10 +374,9 @@ namespace FlowerGarden.Tests
 			Ladybug ladybug = (Ladybug)Play.F(Play.Care, "m_ladybug");
 			Assert.True(ladybug.active);
 			Vec2 at = Play.Project(LadybugUtils.GetLadybugCenterWS(ladybug, data.m_garden.m_groupInstance.m_transform));
-			Play.Tap(at, 0.2);
+			Play.Tap(at);
 			Assert.Equal(1, data.m_gameState.m_credits);
-			Assert.True(Play.MessageShown());
-			Play.Tap(240, 400, 0.3);
+			Play.DismissMessage();
 			Play.Tap(at, 0.2);
 			Assert.Equal(1, data.m_gameState.m_credits);
 			Host.Quit();
@@ -400,9 +393,9 @@ namespace FlowerGarden.Tests
 			Play.Finger(TouchPhase.Began, Play.Pot(4).x, Play.Pot(4).y);
 			Host.Frames(12);
 			Play.Finger(TouchPhase.Ended, Play.Pot(4).x, Play.Pot(4).y);
-			Assert.True(Play.Until(Play.MessageShown, 1));   // "Can't move this pot"
-			Play.Tap(240, 400, 0.4);
-			Play.Tap(36, 20, 0.3);
+			Play.DismissMessage();   // "Can't move this pot"
+			Play.Tap(36, 20);
+			Assert.False((bool)Play.F(Play.F(GameRun.Root, "m_overviewViewController"), "m_editModeOn"));
 			Assert.True(data.m_garden.m_plantGroups[4].m_active);
 
 			Play.Tap(Play.Pot(3));

@@ -27,7 +27,7 @@ public class PromoCodeRedeemer
         
         m_productId = ProductId.Invalid;
 	
-		string url = "https://flowers.example/Shop/promocode.php";
+		string url = ServerUtils.ServerUrl("https://flowers.example/Shop/promocode.php");
 
 		try
 		{

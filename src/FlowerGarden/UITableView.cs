@@ -125,7 +125,7 @@ namespace FlowerGarden
 			if (tableHeaderView != null) {
 				tableHeaderView.Draw(graphicsDevice, drawOffset);
 				// Sections are pushed down by the header height, but drawOffset is not, so
-				// TouchBegan does not skip the header.
+				// TouchBegan skips the header itself.
 				offset.y += tableHeaderView.frame.Height;
 			}
 
@@ -185,6 +185,9 @@ namespace FlowerGarden
 			
 			// Determine what was touched
 			Vec2 relativePos = touchEvent.m_pos - drawOffset;
+			if (tableHeaderView != null) {
+				relativePos.y -= tableHeaderView.frame.Height;
+			}
 
 			for(int i = 0; i < sections.Length; i++)
 			{

@@ -1,0 +1,348 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Xunit;
+
+namespace FlowerGarden.Tests
+{
+	/// <summary>
+	/// The flower shop (prices, purchases, credits, restore, promo codes) and achievements, played
+	/// with taps from the game's start.
+	/// </summary>
+	public class ShopTests
+	{
+		const string WinterSeeds = "flowergarden.lite.winterseeds";
+		const string Fertilizer = "flowergarden.lite.fertilizer";
+
+		[Fact]
+		public void ShopListsStorePricesRefusesUnpaidPurchaseAndSellsForCredits()
+		{
+			Start();
+			Play("tap 420 770");
+			ShopViewController shop = Shop;
+			Assert.Equal(new[] { 8, 6, 4 }, (int[])GameRun.Field(shop, "m_productCountInSection"));
+			ShopCell first = (ShopCell)Section(shop, 0).cells[0];
+			Assert.Equal(GoogleIAB.PlaceholderPrice, first.price);
+			WaitForIdle();
+
+			// Row 0 of Plant Care is the smallest Color Dust; the store takes no payment.
+			Play("tap 240 150");
+			UIButton buy = (UIButton)GameRun.Field(ProductView(shop), "m_buyButton");
+			Assert.Equal("Buy: " + GoogleIAB.PlaceholderPrice, buy.title);
+			int dust = GameRun.Data.m_gameState.m_colorDustCount;
+			Play(TapAt(buy));
+			Assert.Equal("Purchase failed | Please, try again later.", AlertText());
+			Assert.Equal(dust, GameRun.Data.m_gameState.m_colorDustCount);
+			Host.Play(TapAt(AlertButton(0)));
+			Assert.Null(AlertText());
+
+			// With a credit earned (as a rare ladybug gives one) the same item is bought with it.
+			GameStateUtils.ChangeCreditTotal(ref GameRun.Data.m_gameState, 1);
+			Play("key Escape");
+			Play("tap 240 150");
+			Assert.Equal("Buy: 1 credit", buy.title);
+			Play(TapAt(buy));
+			Assert.Equal("Would you like to use 1 credit to get this item for free? | ", AlertText());
+			Play(TapAt(AlertButton(1)));
+			Assert.Equal(dust + 20, GameRun.Data.m_gameState.m_colorDustCount);
+			Assert.Equal(0, GameRun.Data.m_gameState.m_credits);
+			Host.Quit();
+		}
+
+		[Fact]
+		public void RefusedPurchaseLeavesTheProductLockedAcrossStarts()
+		{
+			Start();
+			WaitForIdle();
+			// The way the garden's "buy" links open a product page.
+			GameRun.Root.SetActiveTab(TabName.Shop, (int)ProductId.SeedsWinter);
+			Settle();
+			UIButton buy = (UIButton)GameRun.Field(ProductView(Shop), "m_buyButton");
+			Assert.Equal(ProductId.SeedsWinter, ((ShopProduct)GameRun.Field(ProductView(Shop), "m_product")).m_id);
+			Play(TapAt(buy));
+			Assert.Equal("Purchase failed | Please, try again later.", AlertText());
+			Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
+			Assert.False(GameRun.Data.m_seeds.m_groups[2].m_available);
+			Assert.Equal("Buy: " + GoogleIAB.PlaceholderPrice, buy.title);
+
+			Host.Quit();
+			GameRun.Restart();
+			Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
+			Assert.False(GameRun.Data.m_seeds.m_groups[2].m_available);
+			Host.Quit();
+		}
+
+		[Fact]
+		public void RestoreAsksTheStoreAndRestoresOnlyWhatItOwns()
+		{
+			Start();
+			ShopSettingsViewController settings = OpenShopSettings();
+			UIView restore = (UIView)GameRun.Field(settings, "m_restorePurchasesButton");
+			int fertilizer = GameRun.Data.m_gameState.m_fertilizerCount;
+			Play(TapAt(restore));
+			ProgressViewController progress = (ProgressViewController)GameRun.Field(settings, "m_progressViewController");
+			Assert.Equal("Nothing to restore", GameRun.Field(progress, "m_text"));
+			Assert.Equal(0u, GameRun.Data.m_gameState.m_purchases.m_products);
+			WaitForIdle();
+
+			try
+			{
+				// Bought before on another device: a seed pack, and fertilizer not yet consumed.
+				GoogleIAB.TestRecordOwned(WinterSeeds);
+				GoogleIAB.TestRecordOwned(Fertilizer);
+				Play(TapAt(restore));
+				Assert.Equal("Success | Purchases restored.", AlertText());
+				Assert.True(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
+				Assert.True(GameRun.Data.m_seeds.m_groups[2].m_available);
+				Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsLove, GameRun.Data.m_gameState));
+				Assert.Equal(fertilizer + 20, GameRun.Data.m_gameState.m_fertilizerCount);
+				Assert.Empty(Array.FindAll(GoogleIAB.TestOwnedSkus(), s => s == Fertilizer));
+			}
+			finally
+			{
+				GoogleIAB.TestReset();
+			}
+			Host.Quit();
+		}
+
+		[Fact]
+		public void PromoCodeTheServerAcceptsGrantsItsProductOthersShowTheFailure()
+		{
+			using (ServerProcess server = new ServerProcess())
+			{
+				Start();
+				ShopSettingsViewController settings = OpenShopSettings();
+				UIView field = (UIView)GameRun.Field(settings, "m_promoCodeField");
+				UIView redeem = (UIView)GameRun.Field(settings, "m_redeemPromoCodeButton");
+
+				foreach (string code in new[] { "", "NOSUCHCODE" })
+				{
+					Play(TapAt(field));
+					Play("type " + code);
+					Play(TapAt(redeem));
+					WaitFor(() => AlertText() != null);
+					Assert.Equal("Promo code failed | Invalid promo code", AlertText());
+					Play(TapAt(AlertButton(0)));
+					WaitForIdle();
+				}
+
+				int fertilizer = GameRun.Data.m_gameState.m_fertilizerCount;
+				Play(TapAt(field));
+				Play("type FERTILIZE5");
+				Play(TapAt(redeem));
+				WaitFor(() => GameRun.Data.m_gameState.m_fertilizerCount != fertilizer);
+				Assert.Equal(fertilizer + 5, GameRun.Data.m_gameState.m_fertilizerCount);
+				Assert.Null(AlertText());
+				Host.Quit();
+			}
+		}
+
+		[Fact]
+		public void AchievementIsCountedAnnouncedListedAndKept()
+		{
+			Start();
+			AchievementProcessor proc = GameRun.Data.m_achievementProcessor;
+			int addict = Array.FindIndex(proc.m_table.m_infos, i => i.gameCenterId == "addict");
+			// Ten launches within a day earn the hidden "addict" achievement.
+			for (int i = 0; i < 9; ++i)
+			{
+				Assert.False(GameRun.Data.m_achievementProcessor.m_state.m_completed[addict]);
+				Host.Quit();
+				GameRun.Restart();
+			}
+			Host.Frames(1);
+			proc = GameRun.Data.m_achievementProcessor;
+			Assert.True(proc.m_state.m_completed[addict]);
+			Assert.True(proc.m_displayingAchievementAlert);
+			Assert.True(HasLabel(GameRun.Root.view, "Achievement Unlocked"));
+
+			object overview = GameRun.Field(GameRun.Root, "m_overviewViewController");
+			Play(TapAt((UIView)GameRun.Field(overview, "m_menuButton")));
+			object menu = GameRun.Field(overview, "m_menuViewController");
+			Play(TapAt((UIView)GameRun.Field(menu, "m_achievementsButton")));
+			object list = GameRun.Field(menu, "m_achievementsViewController");
+			Assert.Equal("1 of 21 Achievements (10 points)", ((UILabel)GameRun.Field(list, "m_headerSubtitleLabel")).text);
+			UITableView table = (UITableView)GameRun.Field(list, "m_tableView");
+			Assert.Equal(21, Section(table, 0).cells.Length);
+			Assert.Contains(Section(table, 0).cells, c => ((AchievementCell)c).completed);
+
+			Host.Quit();
+			GameRun.Restart();
+			Assert.True(GameRun.Data.m_achievementProcessor.m_state.m_completed[addict]);
+			Host.Quit();
+		}
+
+		//
+		//      Helpers
+		//
+
+		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+
+		/// <summary>
+		/// A first start with the tutorial ended (leaving the game and coming back ends it) and the
+		/// garden shown. The game's singletons from earlier runs in this process are dropped first,
+		/// as a new process would have them: the keychain read from the old save folder, the billing
+		/// set-up and its listeners, open alerts and animations.
+		/// </summary>
+		static void Start()
+		{
+			typeof(KeychainUtils).GetField("s_keychain", Static).SetValue(null, null);
+			typeof(ShopCatalogPriceDownloader).GetField("m_billingInitialized", Static).SetValue(null, false);
+			typeof(ShopCatalogPriceDownloader).GetField("m_billingSupported", Static).SetValue(null, false);
+			foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(Static))
+			{
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+					f.SetValue(null, null);
+			}
+			object alerts = typeof(UIAlertView).GetField("alertViews", Static).GetValue(null);
+			alerts.GetType().GetMethod("Clear").Invoke(alerts, null);
+			((IList)GameRun.Field(UIAnimationPlayer.Instance, "animations")).Clear();
+			GoogleIAB.TestReset();
+
+			GameRun.StartFresh();
+			Host.Play("pause");
+			Host.Play("resume");
+			Play("key Escape");
+		}
+
+		/// <summary>
+		/// The shop's panels take touches only while no animation or timer runs; the launch's
+		/// review prompt timer runs 5 s.
+		/// </summary>
+		static void WaitForIdle()
+		{
+			WaitFor(() => !UIAnimationPlayer.Instance.HasAnimations());
+		}
+
+		/// <summary>Runs frames until the condition holds (at most 10 s; the UI runs on the wall clock).</summary>
+		static void WaitFor(Func<bool> done)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!done() && watch.ElapsedMilliseconds < 10000)
+			{
+				Thread.Sleep(50);
+				Host.Frames(1);
+			}
+		}
+
+		/// <summary>Lets a screen's slide (at most 0.4 s) end; timers (animations with no tracks) go on.</summary>
+		static void Settle()
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			do
+			{
+				Thread.Sleep(20);
+				Host.Frames(1);
+			} while (((IList)GameRun.Field(UIAnimationPlayer.Instance, "animations")).Cast<UIAnimation>().Any(a => a.TrackCount > 0) && watch.ElapsedMilliseconds < 1000);
+		}
+
+		static void Play(string line)
+		{
+			Host.Play(line);
+			Settle();
+		}
+
+		static string TapAt(UIView view)
+		{
+			Rect r = view.GetHitBounds();
+			return "tap " + (r.left + r.right) / 2 + " " + (r.top + r.bottom) / 2;
+		}
+
+		static ShopViewController Shop
+		{
+			get { return (ShopViewController)GameRun.Field(GameRun.Root, "m_shopViewController"); }
+		}
+
+		static ShopProductViewController ProductView(ShopViewController shop)
+		{
+			return (ShopProductViewController)GameRun.Field(shop, "m_productViewController");
+		}
+
+		static UITableViewSection Section(object tableOwner, int section)
+		{
+			UITableView table = tableOwner as UITableView ?? (UITableView)GameRun.Field(tableOwner, "m_tableView");
+			return ((UITableViewSection[])GameRun.Field(table, "sections"))[section];
+		}
+
+		static ShopSettingsViewController OpenShopSettings()
+		{
+			Play("tap 420 770");
+			WaitForIdle();
+			Play(TapAt((UIView)GameRun.Field(Shop, "m_settingsButton")));
+			return (ShopSettingsViewController)GameRun.Field(Shop, "m_settingsViewController");
+		}
+
+		static bool HasLabel(UIView view, string text)
+		{
+			return (view is UILabel && ((UILabel)view).text == text) || view.subviews.Exists(v => HasLabel(v, text));
+		}
+
+		/// <summary>"title | message" of the alert on top, or null.</summary>
+		static string AlertText()
+		{
+			object alert = UIAlertView.TouchHandler();
+			return alert == null ? null : GameRun.Field(alert, "title") + " | " + GameRun.Field(alert, "message");
+		}
+
+		static UIView AlertButton(int index)
+		{
+			return ((UIView)GameRun.Field(UIAlertView.TouchHandler(), "backgroundView")).subviews[index];
+		}
+
+		/// <summary>
+		/// The server stand-in (stubs/Server, built with the solution) on a free loopback port, its
+		/// state in a temporary folder; FLOWERGARDEN_SERVER points the game at it until disposed.
+		/// </summary>
+		sealed class ServerProcess : IDisposable
+		{
+			readonly Process m_process;
+
+			public ServerProcess()
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+
+				DirectoryInfo output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+				DirectoryInfo root = output;
+				while (!File.Exists(Path.Combine(root.FullName, "FlowerGarden.slnx")))
+					root = root.Parent;
+				string dll = Path.Combine(root.FullName, "stubs", "Server", "bin", output.Parent.Name, output.Name, "FlowerGardenServer.dll");
+				Assert.True(File.Exists(dll), "build the solution first: " + dll);
+				string state = Path.Combine(Path.GetTempPath(), "fg-tests", "server-" + Guid.NewGuid().ToString("N"));
+
+				ProcessStartInfo info = new ProcessStartInfo("dotnet");
+				info.ArgumentList.Add(dll);
+				info.ArgumentList.Add("--port");
+				info.ArgumentList.Add(port.ToString());
+				info.ArgumentList.Add("--state");
+				info.ArgumentList.Add(state);
+				info.RedirectStandardOutput = true;
+				info.UseShellExecute = false;
+				ManualResetEventSlim listening = new ManualResetEventSlim();
+				m_process = new Process { StartInfo = info };
+				m_process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening")) listening.Set(); };
+				m_process.Start();
+				m_process.BeginOutputReadLine();
+				Assert.True(listening.Wait(15000), "the server stand-in did not start");
+				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + port);
+			}
+
+			public void Dispose()
+			{
+				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, null);
+				if (!m_process.HasExited)
+					m_process.Kill();
+				m_process.WaitForExit(5000);
+				m_process.Dispose();
+			}
+		}
+	}
+}

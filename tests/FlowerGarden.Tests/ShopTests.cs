@@ -15,7 +15,7 @@ namespace FlowerGarden.Tests
 	/// The flower shop (prices, purchases, credits, restore, promo codes) and achievements, played
 	/// with taps from the game's start.
 	/// </summary>
-	public class ShopTests
+	public class ShopTests : IDisposable
 	{
 		const string WinterSeeds = "flowergarden.lite.winterseeds";
 		const string Fertilizer = "flowergarden.lite.fertilizer";
@@ -31,8 +31,10 @@ namespace FlowerGarden.Tests
 			Assert.Equal(GoogleIAB.PlaceholderPrice, first.price);
 			WaitForIdle();
 
-			// Row 0 of Plant Care is the smallest Color Dust; the store takes no payment.
-			Play("tap 240 150");
+			// Row 0 of Plant Care, the smallest Color Dust, is drawn from y 90 to 210 (below the
+			// table's header and the section's); the store takes no payment.
+			Play("tap 240 200");
+			Assert.Equal(ProductId.ColorDust1, ((ShopProduct)GameRun.Field(ProductView(shop), "m_product")).m_id);
 			UIButton buy = (UIButton)GameRun.Field(ProductView(shop), "m_buyButton");
 			Assert.Equal("Buy: " + GoogleIAB.PlaceholderPrice, buy.title);
 			int dust = GameRun.Data.m_gameState.m_colorDustCount;
@@ -91,23 +93,17 @@ namespace FlowerGarden.Tests
 			Assert.Equal(0u, GameRun.Data.m_gameState.m_purchases.m_products);
 			WaitForIdle();
 
-			try
-			{
-				// Bought before on another device: a seed pack, and fertilizer not yet consumed.
-				GoogleIAB.TestRecordOwned(WinterSeeds);
-				GoogleIAB.TestRecordOwned(Fertilizer);
-				Play(TapAt(restore));
-				Assert.Equal("Success | Purchases restored.", AlertText());
-				Assert.True(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
-				Assert.True(GameRun.Data.m_seeds.m_groups[2].m_available);
-				Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsLove, GameRun.Data.m_gameState));
-				Assert.Equal(fertilizer + 20, GameRun.Data.m_gameState.m_fertilizerCount);
-				Assert.Empty(Array.FindAll(GoogleIAB.TestOwnedSkus(), s => s == Fertilizer));
-			}
-			finally
-			{
-				GoogleIAB.TestReset();
-			}
+			// Bought before on another device: a seed pack, and fertilizer not yet consumed
+			// (Dispose calls GoogleIAB.TestReset).
+			GoogleIAB.TestRecordOwned(WinterSeeds);
+			GoogleIAB.TestRecordOwned(Fertilizer);
+			Play(TapAt(restore));
+			Assert.Equal("Success | Purchases restored.", AlertText());
+			Assert.True(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
+			Assert.True(GameRun.Data.m_seeds.m_groups[2].m_available);
+			Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsLove, GameRun.Data.m_gameState));
+			Assert.Equal(fertilizer + 20, GameRun.Data.m_gameState.m_fertilizerCount);
+			Assert.DoesNotContain(Fertilizer, GoogleIAB.TestOwnedSkus());
 			Host.Quit();
 		}
 
@@ -181,6 +177,16 @@ namespace FlowerGarden.Tests
 		//
 		//      Helpers
 		//
+
+		/// <summary>
+		/// Leaves no paid store answer and no keychain of these saves (purchases, credits) to the
+		/// tests that run next in this process.
+		/// </summary>
+		public void Dispose()
+		{
+			GoogleIAB.TestReset();
+			typeof(KeychainUtils).GetField("s_keychain", Static).SetValue(null, null);
+		}
 
 		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 

@@ -178,27 +178,33 @@ namespace FlowerGarden.Tests
 		//      Helpers
 		//
 
-		/// <summary>
-		/// Leaves no paid store answer and no keychain of these saves (purchases, credits) to the
-		/// tests that run next in this process.
-		/// </summary>
 		public void Dispose()
 		{
+			Clean();
+		}
+
+		/// <summary>
+		/// Leaves no paid store answer, open alert, running animation or touch to the game started
+		/// next in this process.
+		/// </summary>
+		static void Clean()
+		{
 			GoogleIAB.TestReset();
-			typeof(KeychainUtils).GetField("s_keychain", Static).SetValue(null, null);
+			object alerts = typeof(UIAlertView).GetField("alertViews", Static).GetValue(null);
+			alerts.GetType().GetMethod("Clear").Invoke(alerts, null);
+			((IList)GameRun.Field(UIAnimationPlayer.Instance, "animations")).Clear();
+			UIView.touchTarget = null;
 		}
 
 		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 
 		/// <summary>
 		/// A first start with the tutorial ended (leaving the game and coming back ends it) and the
-		/// garden shown. The game's singletons from earlier runs in this process are dropped first,
-		/// as a new process would have them: the keychain read from the old save folder, the billing
-		/// set-up and its listeners, open alerts and animations.
+		/// garden shown. The billing set-up and its listeners from earlier runs in this process are
+		/// dropped first, as a new process would have none.
 		/// </summary>
 		static void Start()
 		{
-			typeof(KeychainUtils).GetField("s_keychain", Static).SetValue(null, null);
 			typeof(ShopCatalogPriceDownloader).GetField("m_billingInitialized", Static).SetValue(null, false);
 			typeof(ShopCatalogPriceDownloader).GetField("m_billingSupported", Static).SetValue(null, false);
 			foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(Static))
@@ -206,11 +212,7 @@ namespace FlowerGarden.Tests
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType))
 					f.SetValue(null, null);
 			}
-			object alerts = typeof(UIAlertView).GetField("alertViews", Static).GetValue(null);
-			alerts.GetType().GetMethod("Clear").Invoke(alerts, null);
-			((IList)GameRun.Field(UIAnimationPlayer.Instance, "animations")).Clear();
-			GoogleIAB.TestReset();
-
+			Clean();
 			GameRun.StartFresh();
 			Host.Play("pause");
 			Host.Play("resume");
@@ -302,12 +304,13 @@ namespace FlowerGarden.Tests
 		}
 
 		/// <summary>
-		/// The server stand-in (stubs/Server, built with the solution) on a free loopback port, its
+		/// The server stand-in (stubs/Server, built with the tests) on a free loopback port, its
 		/// state in a temporary folder; FLOWERGARDEN_SERVER points the game at it until disposed.
 		/// </summary>
 		sealed class ServerProcess : IDisposable
 		{
 			readonly Process m_process;
+			readonly string m_setting = Environment.GetEnvironmentVariable(ServerUtils.ServerSetting);
 
 			public ServerProcess()
 			{
@@ -343,7 +346,7 @@ namespace FlowerGarden.Tests
 
 			public void Dispose()
 			{
-				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, null);
+				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, m_setting);
 				if (!m_process.HasExited)
 					m_process.Kill();
 				m_process.WaitForExit(5000);

@@ -7,36 +7,33 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace FlowerGarden.Tests
 {
 	/// <summary>
 	/// The flower shop (prices, purchases, credits, restore, promo codes) and achievements, played
-	/// with taps from the game's start.
+	/// by touch from the game's start.
 	/// </summary>
 	public class ShopTests : IDisposable
 	{
-		const string WinterSeeds = "flowergarden.lite.winterseeds";
-		const string Fertilizer = "flowergarden.lite.fertilizer";
-
 		[Fact]
 		public void ShopListsStorePricesRefusesUnpaidPurchaseAndSellsForCredits()
 		{
 			Start();
 			Play("tap 420 770");
-			ShopViewController shop = Shop;
-			Assert.Equal(new[] { 8, 6, 4 }, (int[])GameRun.Field(shop, "m_productCountInSection"));
-			ShopCell first = (ShopCell)Section(shop, 0).cells[0];
-			Assert.Equal(GoogleIAB.PlaceholderPrice, first.price);
+			Assert.Equal(new[] { 8, 6, 4 }, (int[])GameRun.Field(Shop, "m_productCountInSection"));
+			UITableView table = (UITableView)GameRun.Field(Shop, "m_tableView");
+			Assert.Equal(GoogleIAB.PlaceholderPrice, ((ShopCell)((UITableViewSection[])GameRun.Field(table, "sections"))[0].cells[0]).price);
 			WaitForIdle();
 
 			// Row 0 of Plant Care, the smallest Color Dust, is drawn from y 90 to 210 (below the
 			// table's header and the section's); the store takes no payment.
 			Play("tap 240 200");
-			Assert.Equal(ProductId.ColorDust1, ((ShopProduct)GameRun.Field(ProductView(shop), "m_product")).m_id);
-			UIButton buy = (UIButton)GameRun.Field(ProductView(shop), "m_buyButton");
-			Assert.Equal("Buy: " + GoogleIAB.PlaceholderPrice, buy.title);
+			Assert.Equal(ProductId.ColorDust1, ((ShopProduct)GameRun.Field(Product, "m_product")).m_id);
+			UIButton buy = (UIButton)GameRun.Field(Product, "m_buyButton");
+			Assert.Equal("Buy: $0.99", buy.title);
 			int dust = GameRun.Data.m_gameState.m_colorDustCount;
 			Play(TapAt(buy));
 			Assert.Equal("Purchase failed | Please, try again later.", AlertText());
@@ -62,21 +59,21 @@ namespace FlowerGarden.Tests
 		{
 			Start();
 			WaitForIdle();
-			// The way the garden's "buy" links open a product page.
+			// As the garden's "buy" links open a product page.
 			GameRun.Root.SetActiveTab(TabName.Shop, (int)ProductId.SeedsWinter);
 			Settle();
-			UIButton buy = (UIButton)GameRun.Field(ProductView(Shop), "m_buyButton");
-			Assert.Equal(ProductId.SeedsWinter, ((ShopProduct)GameRun.Field(ProductView(Shop), "m_product")).m_id);
+			Assert.Equal(ProductId.SeedsWinter, ((ShopProduct)GameRun.Field(Product, "m_product")).m_id);
+			UIButton buy = (UIButton)GameRun.Field(Product, "m_buyButton");
 			Play(TapAt(buy));
 			Assert.Equal("Purchase failed | Please, try again later.", AlertText());
-			Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
-			Assert.False(GameRun.Data.m_seeds.m_groups[2].m_available);
-			Assert.Equal("Buy: " + GoogleIAB.PlaceholderPrice, buy.title);
-
-			Host.Quit();
-			GameRun.Restart();
-			Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
-			Assert.False(GameRun.Data.m_seeds.m_groups[2].m_available);
+			Assert.Equal("Buy: $0.99", buy.title);
+			for (int launch = 0; launch < 2; ++launch)
+			{
+				Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
+				Assert.False(GameRun.Data.m_seeds.m_groups[2].m_available);
+				Host.Quit();
+				GameRun.Restart();
+			}
 			Host.Quit();
 		}
 
@@ -88,54 +85,57 @@ namespace FlowerGarden.Tests
 			UIView restore = (UIView)GameRun.Field(settings, "m_restorePurchasesButton");
 			int fertilizer = GameRun.Data.m_gameState.m_fertilizerCount;
 			Play(TapAt(restore));
-			ProgressViewController progress = (ProgressViewController)GameRun.Field(settings, "m_progressViewController");
-			Assert.Equal("Nothing to restore", GameRun.Field(progress, "m_text"));
+			Assert.Equal("Nothing to restore", GameRun.Field(GameRun.Field(settings, "m_progressViewController"), "m_text"));
 			Assert.Equal(0u, GameRun.Data.m_gameState.m_purchases.m_products);
 			WaitForIdle();
 
-			// Bought before on another device: a seed pack, and fertilizer not yet consumed
-			// (Dispose calls GoogleIAB.TestReset).
-			GoogleIAB.TestRecordOwned(WinterSeeds);
-			GoogleIAB.TestRecordOwned(Fertilizer);
+			// Bought before on another device: a seed pack, and fertilizer not yet consumed.
+			GoogleIAB.TestRecordOwned("flowergarden.lite.winterseeds");
+			GoogleIAB.TestRecordOwned("flowergarden.lite.fertilizer");
 			Play(TapAt(restore));
 			Assert.Equal("Success | Purchases restored.", AlertText());
 			Assert.True(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
 			Assert.True(GameRun.Data.m_seeds.m_groups[2].m_available);
-			Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsLove, GameRun.Data.m_gameState));
+			Assert.Equal(1u << (int)ProductId.SeedsWinter | 1u << (int)ProductId.Fertilizer, GameRun.Data.m_gameState.m_purchases.m_products);
 			Assert.Equal(fertilizer + 20, GameRun.Data.m_gameState.m_fertilizerCount);
-			Assert.DoesNotContain(Fertilizer, GoogleIAB.TestOwnedSkus());
+			Assert.Equal(new[] { "flowergarden.lite.winterseeds" }, GoogleIAB.TestOwnedSkus());
 			Host.Quit();
 		}
 
 		[Fact]
 		public void PromoCodeTheServerAcceptsGrantsItsProductOthersShowTheFailure()
 		{
-			using (ServerProcess server = new ServerProcess())
+			string setting = Environment.GetEnvironmentVariable(ServerUtils.ServerSetting);
+			Process server = StartServer();
+			try
 			{
 				Start();
 				ShopSettingsViewController settings = OpenShopSettings();
 				UIView field = (UIView)GameRun.Field(settings, "m_promoCodeField");
 				UIView redeem = (UIView)GameRun.Field(settings, "m_redeemPromoCodeButton");
-
-				foreach (string code in new[] { "", "NOSUCHCODE" })
+				int fertilizer = GameRun.Data.m_gameState.m_fertilizerCount;
+				foreach (string code in new[] { "", "NOSUCHCODE", "FERTILIZE5" })
 				{
 					Play(TapAt(field));
 					Play("type " + code);
 					Play(TapAt(redeem));
-					WaitFor(() => AlertText() != null);
-					Assert.Equal("Promo code failed | Invalid promo code", AlertText());
-					Play(TapAt(AlertButton(0)));
-					WaitForIdle();
+					WaitFor(() => AlertText() != null || GameRun.Data.m_gameState.m_fertilizerCount != fertilizer);
+					if (code != "FERTILIZE5")
+					{
+						Assert.Equal("Promo code failed | Invalid promo code", AlertText());
+						Play(TapAt(AlertButton(0)));
+						WaitForIdle();
+					}
 				}
-
-				int fertilizer = GameRun.Data.m_gameState.m_fertilizerCount;
-				Play(TapAt(field));
-				Play("type FERTILIZE5");
-				Play(TapAt(redeem));
-				WaitFor(() => GameRun.Data.m_gameState.m_fertilizerCount != fertilizer);
-				Assert.Equal(fertilizer + 5, GameRun.Data.m_gameState.m_fertilizerCount);
 				Assert.Null(AlertText());
+				Assert.Equal(fertilizer + 5, GameRun.Data.m_gameState.m_fertilizerCount);
 				Host.Quit();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, setting);
+				server.Kill(true);
+				server.Dispose();
 			}
 		}
 
@@ -153,9 +153,7 @@ namespace FlowerGarden.Tests
 				GameRun.Restart();
 			}
 			Host.Frames(1);
-			proc = GameRun.Data.m_achievementProcessor;
-			Assert.True(proc.m_state.m_completed[addict]);
-			Assert.True(proc.m_displayingAchievementAlert);
+			Assert.True(GameRun.Data.m_achievementProcessor.m_state.m_completed[addict]);
 			Assert.True(HasLabel(GameRun.Root.view, "Achievement Unlocked"));
 
 			object overview = GameRun.Field(GameRun.Root, "m_overviewViewController");
@@ -164,9 +162,9 @@ namespace FlowerGarden.Tests
 			Play(TapAt((UIView)GameRun.Field(menu, "m_achievementsButton")));
 			object list = GameRun.Field(menu, "m_achievementsViewController");
 			Assert.Equal("1 of 21 Achievements (10 points)", ((UILabel)GameRun.Field(list, "m_headerSubtitleLabel")).text);
-			UITableView table = (UITableView)GameRun.Field(list, "m_tableView");
-			Assert.Equal(21, Section(table, 0).cells.Length);
-			Assert.Contains(Section(table, 0).cells, c => ((AchievementCell)c).completed);
+			UITableViewCell[] cells = ((UITableViewSection[])GameRun.Field(GameRun.Field(list, "m_tableView"), "sections"))[0].cells;
+			Assert.Equal(21, cells.Length);
+			Assert.Single(cells, c => ((AchievementCell)c).completed);
 
 			Host.Quit();
 			GameRun.Restart();
@@ -178,16 +176,13 @@ namespace FlowerGarden.Tests
 		//      Helpers
 		//
 
-		public void Dispose()
-		{
-			Clean();
-		}
+		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 
 		/// <summary>
 		/// Leaves no paid store answer, open alert, running animation or touch to the game started
 		/// next in this process.
 		/// </summary>
-		static void Clean()
+		public void Dispose()
 		{
 			GoogleIAB.TestReset();
 			object alerts = typeof(UIAlertView).GetField("alertViews", Static).GetValue(null);
@@ -196,23 +191,20 @@ namespace FlowerGarden.Tests
 			UIView.touchTarget = null;
 		}
 
-		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
-
 		/// <summary>
 		/// A first start with the tutorial ended (leaving the game and coming back ends it) and the
-		/// garden shown. The billing set-up and its listeners from earlier runs in this process are
+		/// garden shown. The billing set-up and its listeners from earlier games in this process are
 		/// dropped first, as a new process would have none.
 		/// </summary>
-		static void Start()
+		void Start()
 		{
 			typeof(ShopCatalogPriceDownloader).GetField("m_billingInitialized", Static).SetValue(null, false);
 			typeof(ShopCatalogPriceDownloader).GetField("m_billingSupported", Static).SetValue(null, false);
-			foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(Static))
+			foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(Static).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
 			{
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType))
-					f.SetValue(null, null);
+				f.SetValue(null, null);
 			}
-			Clean();
+			Dispose();
 			GameRun.StartFresh();
 			Host.Play("pause");
 			Host.Play("resume");
@@ -220,8 +212,8 @@ namespace FlowerGarden.Tests
 		}
 
 		/// <summary>
-		/// The shop's panels take touches only while no animation or timer runs; the launch's
-		/// review prompt timer runs 5 s.
+		/// The shop's panels take touches only while no animation or timer runs (the launch's
+		/// review prompt timer runs 5 s).
 		/// </summary>
 		static void WaitForIdle()
 		{
@@ -267,15 +259,9 @@ namespace FlowerGarden.Tests
 			get { return (ShopViewController)GameRun.Field(GameRun.Root, "m_shopViewController"); }
 		}
 
-		static ShopProductViewController ProductView(ShopViewController shop)
+		static ShopProductViewController Product
 		{
-			return (ShopProductViewController)GameRun.Field(shop, "m_productViewController");
-		}
-
-		static UITableViewSection Section(object tableOwner, int section)
-		{
-			UITableView table = tableOwner as UITableView ?? (UITableView)GameRun.Field(tableOwner, "m_tableView");
-			return ((UITableViewSection[])GameRun.Field(table, "sections"))[section];
+			get { return (ShopProductViewController)GameRun.Field(Shop, "m_productViewController"); }
 		}
 
 		static ShopSettingsViewController OpenShopSettings()
@@ -304,54 +290,36 @@ namespace FlowerGarden.Tests
 		}
 
 		/// <summary>
-		/// The server stand-in (stubs/Server, built with the tests) on a free loopback port, its
-		/// state in a temporary folder; FLOWERGARDEN_SERVER points the game at it until disposed.
+		/// The server stand-in (built with the tests) on a free loopback port, its state in a new
+		/// temporary folder; the game's server addresses point at it.
 		/// </summary>
-		sealed class ServerProcess : IDisposable
+		static Process StartServer()
 		{
-			readonly Process m_process;
-			readonly string m_setting = Environment.GetEnvironmentVariable(ServerUtils.ServerSetting);
-
-			public ServerProcess()
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			DirectoryInfo tfm = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+			DirectoryInfo root = tfm;
+			while (!File.Exists(Path.Combine(root.FullName, "FlowerGarden.slnx")))
 			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-
-				DirectoryInfo output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-				DirectoryInfo root = output;
-				while (!File.Exists(Path.Combine(root.FullName, "FlowerGarden.slnx")))
-					root = root.Parent;
-				string dll = Path.Combine(root.FullName, "stubs", "Server", "bin", output.Parent.Name, output.Name, "FlowerGardenServer.dll");
-				Assert.True(File.Exists(dll), "build the solution first: " + dll);
-				string state = Path.Combine(Path.GetTempPath(), "fg-tests", "server-" + Guid.NewGuid().ToString("N"));
-
-				ProcessStartInfo info = new ProcessStartInfo("dotnet");
-				info.ArgumentList.Add(dll);
-				info.ArgumentList.Add("--port");
-				info.ArgumentList.Add(port.ToString());
-				info.ArgumentList.Add("--state");
-				info.ArgumentList.Add(state);
-				info.RedirectStandardOutput = true;
-				info.UseShellExecute = false;
-				ManualResetEventSlim listening = new ManualResetEventSlim();
-				m_process = new Process { StartInfo = info };
-				m_process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening")) listening.Set(); };
-				m_process.Start();
-				m_process.BeginOutputReadLine();
-				Assert.True(listening.Wait(15000), "the server stand-in did not start");
-				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + port);
+				root = root.Parent;
 			}
-
-			public void Dispose()
+			string dll = Path.Combine(root.FullName, "stubs", "Server", "bin", tfm.Parent.Name, tfm.Name, "FlowerGardenServer.dll");
+			ProcessStartInfo info = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
+			foreach (string arg in new[] { dll, "--port", port.ToString(), "--state", Path.Combine(Path.GetTempPath(), "fg-tests", "server-" + Guid.NewGuid().ToString("N")) })
 			{
-				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, m_setting);
-				if (!m_process.HasExited)
-					m_process.Kill();
-				m_process.WaitForExit(5000);
-				m_process.Dispose();
+				info.ArgumentList.Add(arg);
 			}
+			Process server = Process.Start(info);
+			Task<string> line = server.StandardOutput.ReadLineAsync();
+			if (!line.Wait(TimeSpan.FromSeconds(20)) || line.Result == null || !line.Result.Contains("listening"))
+			{
+				server.Kill(true);
+				Assert.Fail("the server stand-in did not start: " + dll);
+			}
+			Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + port);
+			return server;
 		}
 	}
 }

@@ -237,7 +237,6 @@ namespace FlowerGarden.Tests
 			Stopwatch watch = Stopwatch.StartNew();
 			do
 			{
-				Thread.Sleep(20);
 				Host.Frames(1);
 			} while (((IList)GameRun.Field(UIAnimationPlayer.Instance, "animations")).Cast<UIAnimation>().Any(a => a.TrackCount > 0) && watch.ElapsedMilliseconds < 1000);
 		}

@@ -121,14 +121,14 @@ public static class Host
 	/// <summary>Runs frames at the engine's pace: the game's animations follow the clock.</summary>
 	public static void Frames(int count)
 	{
+		Stopwatch clock = Stopwatch.StartNew();
 		for (int i = 0; i < count && !Application.StandInQuitRequested; ++i)
 		{
-			Stopwatch frame = Stopwatch.StartNew();
 			Time.StandInAdvance(FrameTime);
 			mainObject.SendMessage("Update");
 			Input.StandInEndFrame();
-			int rest = (int)(FrameTime * 1000 - frame.ElapsedMilliseconds);
-			if (rest > 0)
+			TimeSpan rest = TimeSpan.FromSeconds((i + 1) * FrameTime) - clock.Elapsed;
+			if (rest > TimeSpan.Zero)
 			{
 				Thread.Sleep(rest);
 			}

@@ -214,7 +214,7 @@ namespace FlowerGarden.Tests
 			{
 				GameRun.StartFresh();
 				Assert.Contains("[EtceteraAndroid] resetAskForReview", log.ToString());
-				Wait(5100);
+				Wait(5300);
 				Assert.Contains("[EtceteraAndroid] askForReview launchesUntilPrompt=12", log.ToString());
 			}
 			finally

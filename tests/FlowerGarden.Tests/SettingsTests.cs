@@ -24,7 +24,7 @@ namespace FlowerGarden.Tests
 		/// </summary>
 		static OverviewViewController StartOnGarden(int serverPort = 0, Action<Settings> before = null)
 		{
-			Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + (serverPort > 0 ? serverPort : FreePort()));
+			Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + (serverPort > 0 ? serverPort : ServerRun.FreePort()));
 			GameRun.StartFresh();
 			GameRun.Data.m_gameState.m_tutorial.state = TutorialState.Done;
 			// No random event message on the next launch.
@@ -70,15 +70,6 @@ namespace FlowerGarden.Tests
 			try { action(); }
 			finally { Console.SetOut(previous); }
 			return writer.ToString();
-		}
-
-		static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 
 		[Fact]
@@ -295,36 +286,15 @@ namespace FlowerGarden.Tests
 		}
 
 		/// <summary>
-		/// Runs the test with the server stand-in (built with the solution) listening on a free
-		/// loopback port, and stops it after.
+		/// Runs the test with the server stand-in listening on a free loopback port, and stops it after.
 		/// </summary>
 		static void WithServer(Action<int> test)
 		{
-			int port = FreePort();
-			DirectoryInfo tfm = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-			DirectoryInfo root = tfm;
-			while (!File.Exists(Path.Combine(root.FullName, "FlowerGarden.slnx")))
+			using (ServerRun server = new ServerRun())
 			{
-				root = root.Parent;
-			}
-			string dll = Path.Combine(root.FullName, "stubs", "Server", "bin", tfm.Parent.Name, tfm.Name, "FlowerGardenServer.dll");
-			ProcessStartInfo info = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
-			foreach (string arg in new[] { dll, "--port", port.ToString(), "--state", Path.Combine(Path.GetTempPath(), "fg-tests", "server-" + port) })
-			{
-				info.ArgumentList.Add(arg);
-			}
-			Process server = Process.Start(info);
-			try
-			{
-				Task<string> line = server.StandardOutput.ReadLineAsync();
-				Assert.True(line.Wait(TimeSpan.FromSeconds(20)) && line.Result != null && line.Result.Contains("listening"), "the server stand-in did not start: " + dll);
-				test(port);
-			}
-			finally
-			{
-				server.Kill(true);
-				server.Dispose();
+				test(server.Port);
 			}
 		}
+
 	}
 }

@@ -16,7 +16,7 @@ namespace FlowerGarden.Tests
 	/// The flower shop (prices, purchases, credits, restore, promo codes) and achievements, played
 	/// by touch from the game's start.
 	/// </summary>
-	public class ShopTests : IDisposable
+	public class ShopTests
 	{
 		[Fact]
 		public void ShopListsStorePricesRefusesUnpaidPurchaseAndSellsForCredits()
@@ -105,9 +105,8 @@ namespace FlowerGarden.Tests
 		[Fact]
 		public void PromoCodeTheServerAcceptsGrantsItsProductOthersShowTheFailure()
 		{
-			string setting = Environment.GetEnvironmentVariable(ServerUtils.ServerSetting);
-			Process server = StartServer();
-			try
+			// The code is the test's own: the shipped server data grants nothing.
+			using (new ServerRun("{ \"promoCodes\": [ { \"code\": \"FERTILIZE5\", \"productId\": 3, \"amount\": 5 } ] }"))
 			{
 				Start();
 				ShopSettingsViewController settings = OpenShopSettings();
@@ -130,12 +129,6 @@ namespace FlowerGarden.Tests
 				Assert.Null(AlertText());
 				Assert.Equal(fertilizer + 5, GameRun.Data.m_gameState.m_fertilizerCount);
 				Host.Quit();
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, setting);
-				server.Kill(true);
-				server.Dispose();
 			}
 		}
 
@@ -179,32 +172,11 @@ namespace FlowerGarden.Tests
 		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 
 		/// <summary>
-		/// Leaves no paid store answer, open alert, running animation or touch to the game started
-		/// next in this process.
-		/// </summary>
-		public void Dispose()
-		{
-			GoogleIAB.TestReset();
-			object alerts = typeof(UIAlertView).GetField("alertViews", Static).GetValue(null);
-			alerts.GetType().GetMethod("Clear").Invoke(alerts, null);
-			((IList)GameRun.Field(UIAnimationPlayer.Instance, "animations")).Clear();
-			UIView.touchTarget = null;
-		}
-
-		/// <summary>
 		/// A first start with the tutorial ended (leaving the game and coming back ends it) and the
-		/// garden shown. The billing set-up and its listeners from earlier games in this process are
-		/// dropped first, as a new process would have none.
+		/// garden shown.
 		/// </summary>
 		void Start()
 		{
-			typeof(ShopCatalogPriceDownloader).GetField("m_billingInitialized", Static).SetValue(null, false);
-			typeof(ShopCatalogPriceDownloader).GetField("m_billingSupported", Static).SetValue(null, false);
-			foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(Static).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-			{
-				f.SetValue(null, null);
-			}
-			Dispose();
 			GameRun.StartFresh();
 			Host.Play("pause");
 			Host.Play("resume");
@@ -286,39 +258,6 @@ namespace FlowerGarden.Tests
 		static UIView AlertButton(int index)
 		{
 			return ((UIView)GameRun.Field(UIAlertView.TouchHandler(), "backgroundView")).subviews[index];
-		}
-
-		/// <summary>
-		/// The server stand-in (built with the tests) on a free loopback port, its state in a new
-		/// temporary folder; the game's server addresses point at it.
-		/// </summary>
-		static Process StartServer()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			DirectoryInfo tfm = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-			DirectoryInfo root = tfm;
-			while (!File.Exists(Path.Combine(root.FullName, "FlowerGarden.slnx")))
-			{
-				root = root.Parent;
-			}
-			string dll = Path.Combine(root.FullName, "stubs", "Server", "bin", tfm.Parent.Name, tfm.Name, "FlowerGardenServer.dll");
-			ProcessStartInfo info = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
-			foreach (string arg in new[] { dll, "--port", port.ToString(), "--state", Path.Combine(Path.GetTempPath(), "fg-tests", "server-" + Guid.NewGuid().ToString("N")) })
-			{
-				info.ArgumentList.Add(arg);
-			}
-			Process server = Process.Start(info);
-			Task<string> line = server.StandardOutput.ReadLineAsync();
-			if (!line.Wait(TimeSpan.FromSeconds(20)) || line.Result == null || !line.Result.Contains("listening"))
-			{
-				server.Kill(true);
-				Assert.Fail("the server stand-in did not start: " + dll);
-			}
-			Environment.SetEnvironmentVariable(ServerUtils.ServerSetting, "http://127.0.0.1:" + port);
-			return server;
 		}
 	}
 }

@@ -1,13 +1,8 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace FlowerGarden.Tests
@@ -168,8 +163,6 @@ namespace FlowerGarden.Tests
 		//
 		//      Helpers
 		//
-
-		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 
 		/// <summary>
 		/// A first start with the tutorial ended (leaving the game and coming back ends it) and the

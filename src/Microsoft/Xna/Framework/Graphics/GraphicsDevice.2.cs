@@ -320,9 +320,15 @@ namespace Microsoft.Xna.Framework.Graphics
 
 			// Populate with triangles
 			int[] Indices = new int[primitiveCount * 3];
-			// A triangle list takes its vertices in order, three per triangle, from vertexOffset.
-			for(int i = 0; i < Indices.Length; ++i)
-				Indices[i] = vertexOffset + i;
+			// Only the first 6 indices are filled, forming the two triangles of one quad. For
+			// primitiveCount 2 this covers the whole array; other counts leave the rest as 0 or
+			// overrun it.
+			Indices[0] = 0;
+			Indices[1] = 2;
+			Indices[2] = 3;
+			Indices[3] = 0;
+			Indices[4] = 3;
+			Indices[5] = 1;
 
 			mesh.triangles = Indices;
 

@@ -1,9 +1,6 @@
 // Stand-in for the Unity engine (not on these machines): textures, render textures and meshes. The renderer is not rebuilt: nothing is drawn, but every object keeps what it is given. Texture2D
 // keeps its pixels for real (rows bottom-up as in Unity; PNG/JPEG decoded with StbImageSharp), a RenderTexture
 // holds pixels that nothing draws into (clear), and ReadPixels copies from the active one.
-//
-// Stand-in extras (not Unity API, for the host program and tests):
-//   mesh.StandInIsDynamic    true once MarkDynamic() was called on the mesh.
 using System;
 using System.Collections.Generic;
 using StbImageSharp;
@@ -397,8 +394,6 @@ namespace UnityEngine
 
         public int vertexCount { get { return meshVertices.Length; } }
 
-        public bool StandInIsDynamic { get; private set; }
-
         /// <summary>
         /// Setting fewer vertices than the triangles use is refused. When the count changes, the other attributes
         /// are resized to it (kept where they overlap, zero beyond).
@@ -489,10 +484,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A hint that the mesh changes often; kept (StandInIsDynamic) and otherwise without effect.</summary>
+        /// <summary>A hint that the mesh changes often; without effect here.</summary>
         public void MarkDynamic()
         {
-            StandInIsDynamic = true;
         }
 
         /// <summary>Removes all vertex data and indices.</summary>

@@ -7,8 +7,6 @@
 //   Input.StandInSetTouches(params Touch[] touches)      the touches of this frame (copied), as Input.touches reports them.
 //   Input.StandInSetKeys(params KeyCode[] held)          the keys held down this frame (replaces the held set).
 //   Input.StandInSetKey(KeyCode key, bool held)          holds or releases one key.
-//   Input.StandInSetMouse(Vector3 position, bool leftButtonHeld)  mouse position (pixels, origin bottom-left) and button 0.
-//   Input.StandInSetMouseButton(int button, bool held)   holds or releases mouse button 0, 1 or 2.
 //   Input.StandInSetAcceleration(Vector3 acceleration)   the accelerometer reading (in g; (0, 0, -1) lying flat face up).
 //   Input.StandInEndFrame()                              ends the frame: keys and buttons held now count as held
 //       before (so GetKeyDown/GetMouseButtonDown turn false), Ended/Canceled touches are dropped and Began/Moved
@@ -204,23 +202,6 @@ namespace UnityEngine
             {
                 if (held) heldKeys.Add(key); else heldKeys.Remove(key);
             }
-        }
-
-        /// <summary>Stand-in extra: mouse position and whether the left button is held.</summary>
-        public static void StandInSetMouse(Vector3 position, bool leftButtonHeld)
-        {
-            lock (sync)
-            {
-                mouse = position;
-                mouseHeld[0] = leftButtonHeld;
-            }
-        }
-
-        /// <summary>Stand-in extra: holds or releases a mouse button.</summary>
-        public static void StandInSetMouseButton(int button, bool held)
-        {
-            CheckButton(button);
-            lock (sync) { mouseHeld[button] = held; }
         }
 
         /// <summary>Stand-in extra: the accelerometer reading.</summary>

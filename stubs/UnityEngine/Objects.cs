@@ -7,7 +7,6 @@
 //
 // Stand-in extras (not Unity API, for the host program and tests):
 //   GameObject.StandInClearScene()  forgets every scene object, so a new run starts from an empty scene.
-//   Camera.StandInRenderCount       how many times Render() was called on this camera.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -331,12 +330,8 @@ namespace UnityEngine
 
         public Rect pixelRect { get; set; }
 
-        /// <summary>Stand-in extra: number of Render() calls on this camera.</summary>
-        public int StandInRenderCount { get; private set; }
-
         public void Render()
         {
-            StandInRenderCount++;
         }
     }
 

@@ -17,22 +17,13 @@ public class GoogleIAB
     const int ResponseItemNotOwned = 8;
 
     static readonly object s_lock = new object();
-    static bool s_billingSupported = true;
-    // Skus a test has paid for: the next purchase of each succeeds once.
-    static readonly List<string> s_paidSkus = new List<string>();
     // Skus owned and not yet consumed: the inventory reports them.
     static readonly List<string> s_ownedSkus = new List<string>();
 
     public static void init(string publicKey)
     {
-        bool supported;
-        lock (s_lock)
-            supported = s_billingSupported;
-        PluginLog.Write("GoogleIAB", "init publicKey=" + PluginLog.Quote(publicKey) + " -> " + (supported ? "billing supported" : "billing not supported"));
-        if (supported)
-            GoogleIABManager.BillingSupported();
-        else
-            GoogleIABManager.BillingNotSupported("Billing service unavailable on device. (response: 3:Billing Unavailable)");
+        PluginLog.Write("GoogleIAB", "init publicKey=" + PluginLog.Quote(publicKey) + " -> billing supported");
+        GoogleIABManager.BillingSupported();
     }
 
     public static void setAutoVerifySignatures(bool shouldVerify)
@@ -65,23 +56,12 @@ public class GoogleIAB
     public static void purchaseProduct(string sku)
     {
         bool owned;
-        bool paid;
         lock (s_lock)
-        {
             owned = s_ownedSkus.Contains(sku);
-            paid = !owned && s_paidSkus.Remove(sku);
-            if (paid)
-                s_ownedSkus.Add(sku);
-        }
         if (owned)
         {
             PluginLog.Write("GoogleIAB", "purchaseProduct " + sku + " -> failed: already owned");
             GoogleIABManager.PurchaseFailed("Unable to buy item (response: 7:Item Already Owned)", ResponseItemAlreadyOwned);
-        }
-        else if (paid)
-        {
-            PluginLog.Write("GoogleIAB", "purchaseProduct " + sku + " -> succeeded (paid by a test)");
-            GoogleIABManager.PurchaseSucceeded(new GooglePurchase(sku));
         }
         else
         {
@@ -109,13 +89,6 @@ public class GoogleIAB
 
     // For tests only: nothing in the game, the run or its settings calls these.
 
-    /// <summary>For tests: records that the player paid for the sku; its next purchase succeeds.</summary>
-    public static void TestRecordPaid(string sku)
-    {
-        lock (s_lock)
-            s_paidSkus.Add(sku);
-    }
-
     /// <summary>For tests: records the sku as bought before (e.g. on another device); the inventory
     /// reports it until it is consumed.</summary>
     public static void TestRecordOwned(string sku)
@@ -134,21 +107,10 @@ public class GoogleIAB
             return s_ownedSkus.ToArray();
     }
 
-    /// <summary>For tests: whether init reports billing as supported (it does unless a test says not).</summary>
-    public static void TestSetBillingSupported(bool supported)
-    {
-        lock (s_lock)
-            s_billingSupported = supported;
-    }
-
-    /// <summary>For tests: back to a store where nothing is paid or owned and billing is supported.</summary>
+    /// <summary>For tests: back to a store where nothing is owned.</summary>
     public static void TestReset()
     {
         lock (s_lock)
-        {
-            s_paidSkus.Clear();
             s_ownedSkus.Clear();
-            s_billingSupported = true;
-        }
     }
 }

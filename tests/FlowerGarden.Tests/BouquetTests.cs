@@ -147,6 +147,11 @@ namespace FlowerGarden.Tests
 		{
 			Bouquet bouquet = StartWithCutFlowers(2);
 			int points = GameRun.Data.m_gameState.m_greenThumbPoints;
+			// A long press on the tag edits nothing; a tap does.
+			UnityEngine.TouchScreenKeyboard keyboard = UnityEngine.TouchScreenKeyboard.StandInCurrent;
+			Host.Play("hold 270 683 30");
+			Host.Frames(60);
+			Assert.Same(keyboard, UnityEngine.TouchScreenKeyboard.StandInCurrent);
 			Tap(270, 683);	// the tag
 			Host.Frames(60);
 			Host.Play("type Happy birthday");

@@ -42,11 +42,6 @@ public class DrawQueue
 	public int PendingCount { get { return calls.Count; } }
 
 	/// <summary>
-	/// Render-target draws queued since the last Flush.
-	/// </summary>
-	public int PendingRTCount { get { return rtCalls.Count; } }
-
-	/// <summary>
 	/// An empty mesh for a screen draw, or null once the frame's mesh budget is used up.
 	/// </summary>
 	public Mesh GetMesh()

@@ -437,17 +437,11 @@ namespace UnityEngine
             set { SetChannel(ref meshUv, value, "uv"); }
         }
 
-        /// <summary>The second texture coordinate set (older Unity's name for uv2).</summary>
+        /// <summary>The second texture coordinate set.</summary>
         public Vector2[] uv1
         {
             get { return Copy(meshUv2); }
             set { SetChannel(ref meshUv2, value, "uv1"); }
-        }
-
-        public Vector2[] uv2
-        {
-            get { return Copy(meshUv2); }
-            set { SetChannel(ref meshUv2, value, "uv2"); }
         }
 
         public Color32[] colors32

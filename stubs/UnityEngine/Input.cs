@@ -9,7 +9,7 @@
 //   Input.StandInSetKey(KeyCode key, bool held)          holds or releases one key.
 //   Input.StandInSetAcceleration(Vector3 acceleration)   the accelerometer reading (in g; (0, 0, -1) lying flat face up).
 //   Input.StandInEndFrame()                              ends the frame: keys and buttons held now count as held
-//       before (so GetKeyDown/GetMouseButtonDown turn false), Ended/Canceled touches are dropped and Began/Moved
+//       before (so GetMouseButtonDown turns false), Ended/Canceled touches are dropped and Began/Moved
 //       touches become Stationary with zero delta, as a finger that stays put would be reported next frame.
 //   Input.StandInReset()                                 no touches, keys, buttons; mouse at 0; acceleration (0, 0, -1).
 //   Screen.StandInSetSize(int width, int height, float dpi)  the screen in pixels and its density (0 = unknown).
@@ -123,28 +123,10 @@ namespace UnityEngine
             get { lock (sync) { return currentTouches.Length; } }
         }
 
-        public static Touch GetTouch(int index)
-        {
-            lock (sync)
-            {
-                if (index < 0 || index >= currentTouches.Length)
-                {
-                    throw new ArgumentException("Index out of bounds.");
-                }
-                return currentTouches[index];
-            }
-        }
-
         /// <summary>True while the key is held down.</summary>
         public static bool GetKey(KeyCode key)
         {
             lock (sync) { return heldKeys.Contains(key); }
-        }
-
-        /// <summary>True during the frame the key went down.</summary>
-        public static bool GetKeyDown(KeyCode key)
-        {
-            lock (sync) { return heldKeys.Contains(key) && !heldKeysBefore.Contains(key); }
         }
 
         /// <summary>True during the frame the button went down (0 left, 1 right, 2 middle).</summary>
@@ -349,20 +331,16 @@ namespace UnityEngine
     {
         static float delta;
         static float total;
-        static int frames;
 
         public static float deltaTime { get { return delta; } }
 
         public static float time { get { return total; } }
-
-        public static int frameCount { get { return frames; } }
 
         /// <summary>Stand-in extra: a new frame begins deltaTime seconds after the previous one.</summary>
         public static void StandInAdvance(float deltaTime)
         {
             delta = deltaTime;
             total += deltaTime;
-            frames++;
         }
     }
 }

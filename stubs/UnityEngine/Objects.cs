@@ -343,11 +343,6 @@ namespace UnityEngine
             Write(null, message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Write("Warning: ", message);
-        }
-
         public static void LogError(object message)
         {
             Write("Error: ", message);

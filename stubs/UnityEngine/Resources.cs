@@ -16,10 +16,6 @@ namespace UnityEngine
         internal AsyncOperation()
         {
         }
-
-        public bool isDone { get { return true; } }
-
-        public float progress { get { return 1f; } }
     }
 
     public static class Resources

@@ -239,14 +239,7 @@ namespace FlowerGarden
 				SetVertex(ref vertices[v + 1], sparkle, cos - sin, sin + cos, 1.0f, 0.0f, color);
 				SetVertex(ref vertices[v + 2], sparkle, -cos + sin, -sin - cos, 0.0f, 1.0f, color);
 				SetVertex(ref vertices[v + 3], sparkle, cos + sin, sin - cos, 1.0f, 1.0f, color);
-
-				int n = (start + written) * 6;
-				indices[n + 0] = (short)(v + 0);
-				indices[n + 1] = (short)(v + 2);
-				indices[n + 2] = (short)(v + 3);
-				indices[n + 3] = (short)(v + 0);
-				indices[n + 4] = (short)(v + 3);
-				indices[n + 5] = (short)(v + 1);
+				PrimitiveDrawUtils.SetQuadIndices(indices, start + written);
 				++written;
 			}
 		}

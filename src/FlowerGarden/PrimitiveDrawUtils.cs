@@ -131,6 +131,22 @@ namespace FlowerGarden
             LanvaNor.Renderer.Instance.DrawIndexedQuads(quadsPosition, quadsUv, indices, effect, quadCount);
         }
         
+        /// <summary>
+        /// The two triangles of quad number quad, whose corners are its four vertices in the order
+        /// top-left, top-right, bottom-left, bottom-right.
+        /// </summary>
+        public static void SetQuadIndices(short[] indices, int quad)
+        {
+            int v = quad * 4;
+            int n = quad * 6;
+            indices[n + 0] = (short)(v + 0);
+            indices[n + 1] = (short)(v + 2);
+            indices[n + 2] = (short)(v + 3);
+            indices[n + 3] = (short)(v + 0);
+            indices[n + 4] = (short)(v + 3);
+            indices[n + 5] = (short)(v + 1);
+        }
+
         public static void DrawIndexedVertices<T>(T[] vertices, int vertexCount, short[] indices, int primitiveCount, Texture texture) where T : struct, Microsoft.Xna.Framework.Graphics.IVertexComponents
         {
 			MGBasicEffect effect = LanvaNor.Renderer.Instance.GetEffect("TextureNoLight") as MGBasicEffect; 

@@ -153,14 +153,7 @@ namespace FlowerGarden
 				SetVertex(ref vertices[v + 1], drop.m_pos.x + hw, drop.m_pos.y + hh, drop.m_z, 1.0f, 0.0f, color);
 				SetVertex(ref vertices[v + 2], drop.m_pos.x - hw, drop.m_pos.y - hh, drop.m_z, 0.0f, 1.0f, color);
 				SetVertex(ref vertices[v + 3], drop.m_pos.x + hw, drop.m_pos.y - hh, drop.m_z, 1.0f, 1.0f, color);
-
-				int n = (start + i) * 6;
-				indices[n + 0] = (short)(v + 0);
-				indices[n + 1] = (short)(v + 2);
-				indices[n + 2] = (short)(v + 3);
-				indices[n + 3] = (short)(v + 0);
-				indices[n + 4] = (short)(v + 3);
-				indices[n + 5] = (short)(v + 1);
+				PrimitiveDrawUtils.SetQuadIndices(indices, start + i);
 			}
 		}
 

@@ -289,8 +289,8 @@ namespace FlowerGarden
         	for(int potIndex = 0; potIndex < 48; ++potIndex)
 			{
 				int loadResult = SerializationUtils.LoadPlantGroup(ref garden.m_plantGroups[potIndex], potIndex);
-				// Only the first load result that is not -1 is kept, scanning pots in index order.
-				if(loadResult != -1 && lastIndex == -1)
+				// Only the first pot that loads (a result above 0) is kept, scanning pots in index order.
+				if(loadResult > 0 && lastIndex == -1)
 				{
 					lastIndex = loadResult;
 				}
@@ -326,7 +326,7 @@ namespace FlowerGarden
 			if(lastIndex <= 0)
 			{
 				FlowerGardenUtils.SetUpDefaultGarden(m_appData.m_garden, m_appData.m_seeds, m_appData.m_random);
-				SerializationUtils.SavePlantGroup(m_appData.m_garden.m_plantGroups[0], 0);
+				SerializationUtils.SavePlantGroup(m_appData.m_garden.m_plantGroups[4], 4);
 			}
 
 			// Groups 3 to 5 are enabled on every launch, whatever was saved.

@@ -562,6 +562,8 @@ namespace FlowerGarden
 			button.SetBackgroundImage( emptyPotImage, UIControlState.UIControlStateNormal );
 			button.AddTarget( this, PotClicked, UIControlEvents.UIControlEventTouchUpInside );
 			button.multipleTouchEnabled = false;
+			// Buttons start hidden; SetAlphaForPotsInPage shows those of the pages placed in the view.
+			button.alpha = 0;
 			m_potButtons[buttonIndex] = button;
 		}
 	}

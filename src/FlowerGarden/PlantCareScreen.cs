@@ -201,9 +201,9 @@ namespace FlowerGarden
 		{
 			m_lastUpdateTime = localTime;
 
-			// Tutorial button gating is only recomputed while the tutorial runs, so afterwards
-			// buttons keep their final states.
-			if (m_appData.m_gameState.m_tutorial.state < TutorialState.End)
+			// Tutorial button gating is recomputed while the tutorial runs and at its end step, so
+			// afterwards buttons keep their final, enabled states.
+			if (m_appData.m_gameState.m_tutorial.state <= TutorialState.End)
 			{
 				UpdateButtons();
 			}

@@ -305,7 +305,7 @@ namespace FlowerGarden
 			// The new group starts with a random water level between 10 and 40.
 			float water = random.GetFloat(10, 40);
 			
-			PlantGroupUtils.Create(ref neighborGroup, 
+			PlantGroupUtils.Create(ref garden.m_plantGroups[neighborPotIndex], 
 				numPlants, 
 				ref seed,
 				water, 

@@ -397,6 +397,8 @@ namespace FlowerGarden.Tests
 			Play.Tap(36, 20);
 			Assert.False((bool)Play.F(Play.F(GameRun.Root, "m_overviewViewController"), "m_editModeOn"));
 			Assert.True(data.m_garden.m_plantGroups[4].m_active);
+			Play.Tap(Play.Pot(0), 0.3);   // a slot of the extra pots, not bought: nothing opens
+			Assert.Equal(TabName.Garden, (TabName)Play.F(GameRun.Root, "m_currentTab"));
 
 			Play.Tap(Play.Pot(3));
 			SeedsViewController seeds = (SeedsViewController)Play.F(GameRun.Root, "m_seedsViewController");

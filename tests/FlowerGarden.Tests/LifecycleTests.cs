@@ -57,9 +57,8 @@ namespace FlowerGarden.Tests
 			Assert.Equal(-1, GameRun.Root.GetActiveTab());
 			Assert.Equal(Pot(4).m_water.m_dryLevel + 1f, Pot(4).m_water.m_current, 3);
 			double created = Pot(4).m_creationTime;
-			Host.Quit();
 
-			GameRun.Restart();
+			GameRun.Restart();   // the first session ended without a pause or quit
 			Assert.Equal(created, Pot(4).m_creationTime);
 			Assert.False(Pot(0).m_active);
 			Host.Quit();
@@ -262,6 +261,17 @@ namespace FlowerGarden.Tests
 
 			GameRun.Restart();
 			Assert.Equal(rolled, GameRun.Data.m_gameState.m_stats.m_lastRandomEventCheckTime);
+
+			// Another day, a roll of 0.65 spreads the grown starter pot into its fourth empty
+			// neighbour, pot 5, and plant care turns to it.
+			Pot(4).m_age = PlantGroupUtils.GetAgeForFullyGrown(Pot(4));
+			GameRun.Data.m_gameState.m_stats.m_lastRandomEventCheckTime = GameRun.Data.m_gameTime - 2 * 86400;
+			GameRun.Data.m_random.StubPercentages(new float[] { 0.65f, 0f, 0.99f }, 3);
+			Play.CareView.TabViewControllerDidAppear();
+			Assert.True(Pot(5).m_active);
+			Wait(1100);
+			Assert.Equal(Loc.NSLocalizedString("random_newflowers_title", null), MessageTitle);
+			Assert.Equal(5, Play.CareView.GetCurrentPot());
 			Host.Quit();
 		}
 
@@ -275,6 +285,19 @@ namespace FlowerGarden.Tests
 			Host.Play("tap 240 400");
 			Assert.Equal(TutorialState.PressWaterButton, GameRun.Data.m_gameState.m_tutorial.state);
 
+			// The last step: the grown plant ends the tutorial, a tap closes it, and plant care's
+			// Garden button leads out.
+			GameRun.Data.m_gameState.m_tutorial.state = TutorialState.WaitingForFertilizerGrowthToEnd;
+			Assert.True(Play.Until(() => GameRun.Data.m_gameState.m_tutorial.state == TutorialState.DoneGrowing, 1));
+			Wait(500);
+			Host.Play("tap 240 400");
+			Assert.Equal(TutorialState.Done, GameRun.Data.m_gameState.m_tutorial.state);
+			Wait(500);                                   // the card has faded out
+			Assert.True(((CountedArrayStorage<Button>)Play.F(Play.Care, "m_buttons"))[(int)PlantCareButton.GreenThumb].m_active);
+			Play.ToGarden();
+
+			// Coming back from the background ends the tutorial at any step.
+			GameRun.Data.m_gameState.m_tutorial.state = TutorialState.PressWaterButton;
 			Host.Play("pause");
 			Host.Play("resume");
 			Host.Frames(1);

@@ -72,6 +72,16 @@ public static class Host
 			}
 			Touch(TouchPhase.Ended, N(a[2]), N(a[3]));
 			break;
+		case "pinch":
+			Touch(TouchPhase.Began, N(a[0]), N(a[1]), N(a[2]), N(a[3]));
+			for (int i = 1; i <= 10; ++i)
+			{
+				float f = i / 10f;
+				Touch(TouchPhase.Moved, N(a[0]) + (N(a[4]) - N(a[0])) * f, N(a[1]) + (N(a[5]) - N(a[1])) * f,
+					N(a[2]) + (N(a[6]) - N(a[2])) * f, N(a[3]) + (N(a[7]) - N(a[3])) * f);
+			}
+			Touch(TouchPhase.Ended, N(a[4]), N(a[5]), N(a[6]), N(a[7]));
+			break;
 		case "hold":
 			Touch(TouchPhase.Began, N(a[0]), N(a[1]));
 			Frames((int)N(a[2]));
@@ -112,9 +122,15 @@ public static class Host
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
-	static void Touch(TouchPhase phase, float x, float y)
+	/// <summary>One frame of fingers 0, 1, … at the points (x, y), (x, y), ….</summary>
+	static void Touch(TouchPhase phase, params float[] xy)
 	{
-		Input.StandInSetTouches(new Touch { fingerId = 0, phase = phase, tapCount = 1, position = new Vector2(x, Height - y) });
+		Touch[] touches = new Touch[xy.Length / 2];
+		for (int i = 0; i < touches.Length; ++i)
+		{
+			touches[i] = new Touch { fingerId = i, phase = phase, position = new Vector2(xy[2 * i], Height - xy[2 * i + 1]) };
+		}
+		Input.StandInSetTouches(touches);
 		Frames(1);
 	}
 

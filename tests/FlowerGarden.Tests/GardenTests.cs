@@ -354,16 +354,8 @@ namespace FlowerGarden.Tests
 			Assert.True(data.m_garden.m_plantGroups[4].m_yRotation > 0.3f);
 
 			float dist = data.m_settings.m_cameraDist;
-			Func<int, TouchPhase, float, Touch> finger = (id, phase, x) => new Touch { fingerId = id, phase = phase, position = new Vector2(x, 400) };
-			Input.StandInSetTouches(finger(0, TouchPhase.Began, 190));
+			Host.Play("pinch 190 400 290 400 110 400 370 400");   // two fingers move apart
 			Host.Frames(1);
-			for (int i = 0; i <= 8; ++i)   // a second finger comes, the two move apart
-			{
-				Input.StandInSetTouches(finger(0, TouchPhase.Moved, 190 - 10 * i), finger(1, i == 0 ? TouchPhase.Began : TouchPhase.Moved, 290 + 10 * i));
-				Host.Frames(1);
-			}
-			Input.StandInSetTouches(finger(0, TouchPhase.Ended, 110), finger(1, TouchPhase.Ended, 370));
-			Host.Frames(2);
 			Assert.True(data.m_settings.m_cameraDist < dist);
 
 			// The game's random stream, stubbed: a ladybug comes when the pot opens (roll 0), a

@@ -250,7 +250,7 @@ namespace FlowerGarden.Tests
 			Assert.Equal(Pot(4).m_water.m_overwaterLevel - 1f, Pot(4).m_water.m_current);
 			Wait(1100);
 			Assert.True(Messages.IsMessageDisplayed());
-			Assert.Equal(Loc.NSLocalizedString("random_overnightrain_title", null), MessageTitle);
+			Assert.Equal("Overnight Rain", MessageTitle);
 			Wait(500);                                   // the card has scaled in
 			Host.Play("tap 240 100");
 			Wait(300);
@@ -282,6 +282,7 @@ namespace FlowerGarden.Tests
 			Host.Frames(1);
 			Assert.True(GameRun.Root.IsTutorialDisplayed());
 			Assert.Equal(TutorialState.Welcome, GameRun.Data.m_gameState.m_tutorial.state);
+			Assert.Equal("Welcome to your garden: tap anywhere to begin.", ((UILabel)GameRun.Field(GameRun.Field(GameRun.Root, "m_tutorialViewController"), "m_messageLabel")).text);
 			Host.Play("tap 240 400");
 			Assert.Equal(TutorialState.PressWaterButton, GameRun.Data.m_gameState.m_tutorial.state);
 

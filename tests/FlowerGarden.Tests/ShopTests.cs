@@ -20,7 +20,9 @@ namespace FlowerGarden.Tests
 			Play("tap 420 770");
 			Assert.Equal(new[] { 8, 6, 4 }, (int[])GameRun.Field(Shop, "m_productCountInSection"));
 			UITableView table = (UITableView)GameRun.Field(Shop, "m_tableView");
-			Assert.Equal(GoogleIAB.PlaceholderPrice, ((ShopCell)((UITableViewSection[])GameRun.Field(table, "sections"))[0].cells[0]).price);
+			ShopCell row = (ShopCell)((UITableViewSection[])GameRun.Field(table, "sections"))[0].cells[0];
+			Assert.Equal(GoogleIAB.PlaceholderPrice, row.price);
+			Assert.Equal("Small Color Dust Pack", row.name);
 			WaitForIdle();
 
 			// Row 0 of Plant Care, the smallest Color Dust, is drawn from y 90 to 210 (below the

@@ -9,6 +9,6 @@ namespace FlowerGarden
 	{
 		Dahlia = 5,
 		Carnation = 6,
-		Clover = 7
+		Clover = 8
 	}
 }

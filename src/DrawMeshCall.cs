@@ -9,8 +9,4 @@ public class DrawMeshCall
 	}
 
 	public DrawMeshData Data { get; private set; }
-
-	public UnityEngine.Mesh Mesh { get { return Data.mesh; } }
-
-	public MaterialID MaterialID { get { return Data.materialId; } }
 }

@@ -18,28 +18,8 @@ public class DrawQueue
 	readonly Stack<Mesh> freeMeshes = new Stack<Mesh>();
 	List<Mesh> frameMeshes = new List<Mesh>();
 	List<Mesh> shownMeshes = new List<Mesh>();
+	// The screen draws of the last flushed frame, in drawing order.
 	List<DrawMeshCall> lastFrameCalls = new List<DrawMeshCall>();
-	List<DrawMeshCall> lastFrameRTCalls = new List<DrawMeshCall>();
-
-	/// <summary>
-	/// Number of frames flushed so far.
-	/// </summary>
-	public int FrameCount { get; private set; }
-
-	/// <summary>
-	/// The screen draws of the last flushed frame, in drawing order.
-	/// </summary>
-	public IList<DrawMeshCall> LastFrameCalls { get { return lastFrameCalls; } }
-
-	/// <summary>
-	/// The render-target draws of the last flushed frame, in drawing order.
-	/// </summary>
-	public IList<DrawMeshCall> LastFrameRTCalls { get { return lastFrameRTCalls; } }
-
-	/// <summary>
-	/// Screen draws queued since the last Flush.
-	/// </summary>
-	public int PendingCount { get { return calls.Count; } }
 
 	/// <summary>
 	/// An empty mesh for a screen draw, or null once the frame's mesh budget is used up.
@@ -84,14 +64,12 @@ public class DrawQueue
 	}
 
 	/// <summary>
-	/// Ends the frame: the queued draws become LastFrameCalls and LastFrameRTCalls (what the
-	/// engine shows), the queues are emptied, and the meshes of the frame before are returned to
-	/// the pool.
+	/// Ends the frame: the queued screen draws become lastFrameCalls (what the engine shows),
+	/// the queues are emptied, and the meshes of the frame before are returned to the pool.
 	/// </summary>
 	public void Flush()
 	{
 		lastFrameCalls = new List<DrawMeshCall>(calls);
-		lastFrameRTCalls = new List<DrawMeshCall>(rtCalls);
 		calls.Clear();
 		rtCalls.Clear();
 
@@ -101,6 +79,5 @@ public class DrawQueue
 		}
 		shownMeshes = frameMeshes;
 		frameMeshes = new List<Mesh>();
-		FrameCount++;
 	}
 }

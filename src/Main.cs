@@ -21,11 +21,6 @@ public class Main : MonoBehaviour
 	TimeSpan totalTime;
 	bool paused;
 
-	public FlowerGardenApp App
-	{
-		get { return app; }
-	}
-
 	void Start()
 	{
 		drawQueue = new DrawQueue();

@@ -118,7 +118,7 @@ namespace FlowerGarden
         private void SendBouquetInfoToServer()
         {
             string relativeURL = "emailbouquet.php";
-            string url = ServerUtils.ServerUrl("http://flowers.bouquetshare.example/") + relativeURL;
+            string url = "http://flowers.bouquetshare.example/" + relativeURL;
 
             try
             {
@@ -241,7 +241,7 @@ namespace FlowerGarden
         private void SendBouquetToServer()
         {
             string relativeURL = "upload.php";
-            string url = ServerUtils.ServerUrl("http://flowers.bouquetshare.example/") + relativeURL;
+            string url = "http://flowers.bouquetshare.example/" + relativeURL;
 
             try
             {
@@ -291,7 +291,7 @@ namespace FlowerGarden
                 m_sendError = true;
                 string title = Loc.NSLocalizedString("Couldn't send the bouquet", null);
                 string message = Loc.NSLocalizedString("Please check that the email address is valid and try again in a few minutes.", null);
-                Main.ExecuteOnMainThread.Enqueue(() => DisplayError(title, message));
+                DisplayError(title, message);
             }
             else
             {
@@ -306,7 +306,7 @@ namespace FlowerGarden
         {
             string title = Loc.NSLocalizedString("Couldn't send the bouquet", null);
             string message = Loc.NSLocalizedString("Please check the internet connection and try again.", null);
-            Main.ExecuteOnMainThread.Enqueue(() => DisplayError(title, message));
+            DisplayError(title, message);
         }
 
         private void DisplayError(string title, string message)

@@ -11,21 +11,14 @@ namespace FlowerGarden
 		public static float ScreenHeight;
 		public static float TabBarHeight;
 
-		public static Rect Background;
-		public static Rect DeleteBouquet;
-		public static Rect DeleteFlower;
-		public static Rect DeletePot;
 		public static Rect Fertilizer;
 		public static Rect FertilizerShell;
 		public static Rect GreenThumb;
-		public static Rect Help;
 		public static Rect IconGlow;
-		public static Rect BackgroundButton;
 		public static Rect OverviewButton;
 		public static Rect OverviewCurrent;
 		public static Rect OverviewEmpty;
 		public static Rect OverviewFull;
-		public static Rect Scissors;
 		public static Rect WaterButton;
 		public static Rect WaterMeterIndicator;
 		public static Rect WaterMeterScale;
@@ -61,21 +54,14 @@ namespace FlowerGarden
 
 		public static void LoadGuiResourcesFromSpritePage(SpritePage page)
 		{
-			Background = Region(page, SpriteId.Background);
-			DeleteBouquet = Region(page, SpriteId.DeleteBouquet);
-			DeleteFlower = Region(page, SpriteId.DeleteFlower);
-			DeletePot = Region(page, SpriteId.DeletePot);
 			Fertilizer = Region(page, SpriteId.Fertilizer);
 			FertilizerShell = Region(page, SpriteId.FertilizerShell);
 			GreenThumb = Region(page, SpriteId.GreenThumb);
-			Help = Region(page, SpriteId.Help);
 			IconGlow = Region(page, SpriteId.IconGlow);
-			BackgroundButton = Region(page, SpriteId.BackgroundButton);
 			OverviewButton = Region(page, SpriteId.OverviewButton);
 			OverviewCurrent = Region(page, SpriteId.OverviewCurrent);
 			OverviewEmpty = Region(page, SpriteId.OverviewEmpty);
 			OverviewFull = Region(page, SpriteId.OverviewFull);
-			Scissors = Region(page, SpriteId.Scissors);
 			WaterButton = Region(page, SpriteId.WaterButton);
 			WaterMeterIndicator = Region(page, SpriteId.WaterMeterIndicator);
 			WaterMeterScale = Region(page, SpriteId.WaterMeterScale);

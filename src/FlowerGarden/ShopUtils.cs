@@ -18,7 +18,7 @@ namespace FlowerGarden
 
         public void CreateServerRequest()
         {
-            string serverAddress = ServerUtils.ServerUrl("http://shop-server.example/") + m_action;
+            string serverAddress = "http://shop-server.example/" + m_action;
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(serverAddress);

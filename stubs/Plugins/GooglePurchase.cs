@@ -8,9 +8,4 @@ public class GooglePurchase
     }
 
     public string productId { get; private set; }
-
-    public override string ToString()
-    {
-        return "GooglePurchase(" + productId + ")";
-    }
 }

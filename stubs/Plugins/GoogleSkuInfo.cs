@@ -10,9 +10,4 @@ public class GoogleSkuInfo
 
     public string productId { get; private set; }
     public string price { get; private set; }
-
-    public override string ToString()
-    {
-        return "GoogleSkuInfo(" + productId + ", " + price + ")";
-    }
 }

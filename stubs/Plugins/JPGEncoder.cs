@@ -3,7 +3,6 @@
 using System;
 using System.Buffers;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using JpegLibrary;
 
 public class JPGEncoder
@@ -14,12 +13,10 @@ public class JPGEncoder
     // Rows top to bottom, 3 bytes (R, G, B) a pixel.
     byte[] m_rgb;
     byte[] m_bytes;
-    Thread m_thread;
 
     /// <summary>
-    /// Reads the texture's pixels at once (the engine's objects belong to the calling thread).
-    /// quality: 1 to 100. blocking: encode now on the calling thread; otherwise on a worker thread,
-    /// and GetBytes waits for it.
+    /// Reads the texture's pixels and encodes them now, on the calling thread. quality: 1 to 100.
+    /// blocking: the only caller passes true, so there is no background encoding.
     /// </summary>
     public JPGEncoder(UnityEngine.Texture2D texture, float quality, bool blocking)
     {
@@ -43,22 +40,11 @@ public class JPGEncoder
             }
         }
 
-        if (blocking)
-        {
-            Encode();
-        }
-        else
-        {
-            m_thread = new Thread(Encode);
-            m_thread.IsBackground = true;
-            m_thread.Start();
-        }
+        Encode();
     }
 
     public byte[] GetBytes()
     {
-        if (m_thread != null)
-            m_thread.Join();
         return m_bytes;
     }
 

@@ -1,9 +1,8 @@
-// Stand-in for the Unity engine (not on these machines): Application (save folder, platform, language, URLs,
-// quitting), RuntimePlatform, SystemLanguage and SystemInfo. The app runs as on an Android phone.
+// Stand-in for the Unity engine (not on these machines): Application (save folder, language, URLs,
+// quitting), SystemLanguage and SystemInfo. The app runs as on an Android phone set to English.
 //
 // Stand-in extras (not Unity API, for the host program and tests):
 //   Application.StandInQuitRequested     set once Application.Quit() has been called.
-//   Application.StandInSystemLanguage    the language Application.systemLanguage reports (English unless set).
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -11,27 +10,15 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        Android = 11
-    }
-
     public enum SystemLanguage
     {
-        English = 10,
-        French = 14,
-        German = 15,
-        Spanish = 34,
-        Unknown = 42
+        English = 10
     }
 
     public static class Application
     {
         /// <summary>Stand-in extra: true once Quit() was called; the host reads it to stop its loop.</summary>
         public static bool StandInQuitRequested;
-
-        /// <summary>Stand-in extra: the language reported by systemLanguage.</summary>
-        public static SystemLanguage StandInSystemLanguage = SystemLanguage.English;
 
         /// <summary>
         /// The folder for saved data: the UNITY_PERSISTENT_DATA_PATH environment variable if set, else
@@ -52,14 +39,9 @@ namespace UnityEngine
             }
         }
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.Android; }
-        }
-
         public static SystemLanguage systemLanguage
         {
-            get { return StandInSystemLanguage; }
+            get { return SystemLanguage.English; }
         }
 
         /// <summary>No browser here: the request is written to standard output.</summary>

@@ -32,7 +32,6 @@ namespace UnityEngine
         int w;
         int h;
         Color32[] pixels;
-        bool mipChain;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
@@ -47,8 +46,6 @@ namespace UnityEngine
             }
             w = width;
             h = height;
-            this.format = format;
-            this.mipChain = mipChain;
             pixels = new Color32[width * height];
             name = "";
         }
@@ -63,25 +60,6 @@ namespace UnityEngine
         {
             get { return h; }
             set { throw new NotSupportedException("Can't set the height of a Texture2D."); }
-        }
-
-        public TextureFormat format { get; private set; }
-
-        public int mipmapCount
-        {
-            get
-            {
-                if (!mipChain)
-                {
-                    return 1;
-                }
-                int count = 1;
-                for (int size = Math.Max(w, h); size > 1; size >>= 1)
-                {
-                    count++;
-                }
-                return count;
-            }
         }
 
         /// <summary>All pixels of a mip level as floats, row by row from the bottom row up.</summary>
@@ -182,8 +160,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Decodes PNG or JPEG bytes into this texture, which takes the image's size (PNG gives ARGB32, JPEG gives
-        /// RGB24). Returns false and leaves the texture as it was when the bytes are not an image.
+        /// Decodes PNG or JPEG bytes into this texture, which takes the image's size. Returns false and leaves the
+        /// texture as it was when the bytes are not an image.
         /// </summary>
         public bool LoadImage(byte[] data, bool markNonReadable = false)
         {
@@ -206,7 +184,6 @@ namespace UnityEngine
             }
             w = image.Width;
             h = image.Height;
-            format = IsJpeg(data) ? TextureFormat.RGB24 : TextureFormat.ARGB32;
             pixels = new Color32[w * h];
             byte[] rgba = image.Data;
             // Image files store the top row first; Unity's pixel arrays start at the bottom row.
@@ -223,11 +200,6 @@ namespace UnityEngine
             return true;
         }
 
-        static bool IsJpeg(byte[] data)
-        {
-            return data.Length >= 2 && data[0] == 0xFF && data[1] == 0xD8;
-        }
-
         void CheckSetLevel(int length, int miplevel)
         {
             if (miplevel != 0)
@@ -241,44 +213,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Level 0 is the kept pixels; each further level is a 2x2 box filter of the one above.</summary>
+        /// <summary>The kept pixels; this stand-in keeps only mip level 0.</summary>
         Color32[] GetLevel(int miplevel, out int mw, out int mh)
         {
-            if (miplevel < 0 || miplevel >= mipmapCount)
+            if (miplevel != 0)
             {
-                throw new ArgumentException("Invalid mip level " + miplevel + " for a texture with " + mipmapCount + " levels.");
+                throw new ArgumentException("This stand-in keeps only mip level 0; read the pixels of level 0.");
             }
-            Color32[] level = pixels;
             mw = w;
             mh = h;
-            for (int i = 0; i < miplevel; i++)
-            {
-                int nw = Math.Max(1, mw >> 1);
-                int nh = Math.Max(1, mh >> 1);
-                var next = new Color32[nw * nh];
-                for (int y = 0; y < nh; y++)
-                {
-                    for (int x = 0; x < nw; x++)
-                    {
-                        int r = 0, g = 0, b = 0, a = 0, n = 0;
-                        for (int dy = 0; dy < 2; dy++)
-                        {
-                            for (int dx = 0; dx < 2; dx++)
-                            {
-                                int sx = Math.Min(x * 2 + dx, mw - 1);
-                                int sy = Math.Min(y * 2 + dy, mh - 1);
-                                Color32 c = level[sy * mw + sx];
-                                r += c.r; g += c.g; b += c.b; a += c.a; n++;
-                            }
-                        }
-                        next[y * nw + x] = new Color32((byte)(r / n), (byte)(g / n), (byte)(b / n), (byte)(a / n));
-                    }
-                }
-                level = next;
-                mw = nw;
-                mh = nh;
-            }
-            return level;
+            return pixels;
         }
     }
 
@@ -297,10 +241,6 @@ namespace UnityEngine
             this.depth = depth;
             this.format = format;
             name = "";
-        }
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
-        {
         }
 
         public override int width

@@ -8,10 +8,10 @@
 //   Input.StandInSetKeys(params KeyCode[] held)          the keys held down this frame (replaces the held set).
 //   Input.StandInSetKey(KeyCode key, bool held)          holds or releases one key.
 //   Input.StandInSetAcceleration(Vector3 acceleration)   the accelerometer reading (in g; (0, 0, -1) lying flat face up).
-//   Input.StandInEndFrame()                              ends the frame: keys and buttons held now count as held
-//       before (so GetMouseButtonDown turns false), Ended/Canceled touches are dropped and Began/Moved
-//       touches become Stationary with zero delta, as a finger that stays put would be reported next frame.
-//   Input.StandInReset()                                 no touches, keys, buttons; mouse at 0; acceleration (0, 0, -1).
+//   Input.StandInEndFrame()                              ends the frame: keys held now count as held before,
+//       Ended/Canceled touches are dropped and Began/Moved touches become Stationary, as a finger that stays
+//       put would be reported next frame.
+//   Input.StandInReset()                                 no touches, keys; mouse at 0; acceleration (0, 0, -1).
 //   Screen.StandInSetSize(int width, int height, float dpi)  the screen in pixels and its density (0 = unknown).
 //   Time.StandInAdvance(float deltaTime)                 starts a new frame deltaTime seconds after the last one.
 //   TouchScreenKeyboard.StandInCurrent                   the keyboard opened last (null before any Open).
@@ -36,9 +36,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -85,16 +82,7 @@ namespace UnityEngine
         Y = 121,
         Z = 122,
         Delete = 127,
-        Keypad0 = 256,
-        Keypad1 = 257,
-        Keypad2 = 258,
-        Keypad3 = 259,
-        Keypad4 = 260,
         Keypad5 = 261,
-        Keypad6 = 262,
-        Keypad7 = 263,
-        Keypad8 = 264,
-        Keypad9 = 265,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
@@ -106,9 +94,6 @@ namespace UnityEngine
         static readonly object sync = new object();
         static Touch[] currentTouches = new Touch[0];
         static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> heldKeysBefore = new HashSet<KeyCode>();
-        static readonly bool[] mouseHeld = new bool[3];
-        static readonly bool[] mouseHeldBefore = new bool[3];
         static Vector3 mouse;
         static Vector3 accel = new Vector3(0f, 0f, -1f);
 
@@ -118,22 +103,17 @@ namespace UnityEngine
             get { lock (sync) { return (Touch[])currentTouches.Clone(); } }
         }
 
-        public static int touchCount
-        {
-            get { lock (sync) { return currentTouches.Length; } }
-        }
-
         /// <summary>True while the key is held down.</summary>
         public static bool GetKey(KeyCode key)
         {
             lock (sync) { return heldKeys.Contains(key); }
         }
 
-        /// <summary>True during the frame the button went down (0 left, 1 right, 2 middle).</summary>
+        /// <summary>True during the frame the button went down (0 left, 1 right, 2 middle); no button goes down here.</summary>
         public static bool GetMouseButtonDown(int button)
         {
             CheckButton(button);
-            lock (sync) { return mouseHeld[button] && !mouseHeldBefore[button]; }
+            return false;
         }
 
         /// <summary>Mouse position in pixels, origin at the bottom-left; z is 0.</summary>
@@ -193,16 +173,13 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Stand-in extra: ends the frame. Held keys and buttons become "held before"; ended and cancelled
-        /// touches go away; touches that began or moved become stationary with no delta.
+        /// Stand-in extra: ends the frame. Ended and cancelled
+        /// touches go away; touches that began or moved become stationary.
         /// </summary>
         public static void StandInEndFrame()
         {
             lock (sync)
             {
-                heldKeysBefore.Clear();
-                heldKeysBefore.UnionWith(heldKeys);
-                Array.Copy(mouseHeld, mouseHeldBefore, mouseHeld.Length);
                 var next = new List<Touch>(currentTouches.Length);
                 foreach (var t in currentTouches)
                 {
@@ -212,7 +189,6 @@ namespace UnityEngine
                     }
                     var stay = t;
                     stay.phase = TouchPhase.Stationary;
-                    stay.deltaPosition = Vector2.zero;
                     next.Add(stay);
                 }
                 currentTouches = next.ToArray();
@@ -226,9 +202,6 @@ namespace UnityEngine
             {
                 currentTouches = new Touch[0];
                 heldKeys.Clear();
-                heldKeysBefore.Clear();
-                Array.Clear(mouseHeld, 0, mouseHeld.Length);
-                Array.Clear(mouseHeldBefore, 0, mouseHeldBefore.Length);
                 mouse = Vector3.zero;
                 accel = new Vector3(0f, 0f, -1f);
             }
@@ -253,7 +226,6 @@ namespace UnityEngine
         {
             currentText = text ?? "";
             type = keyboardType;
-            active = true;
         }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default,
@@ -273,8 +245,6 @@ namespace UnityEngine
             set { currentText = value ?? ""; }
         }
 
-        public bool active { get; set; }
-
         public bool done { get; private set; }
 
         public bool wasCanceled { get; private set; }
@@ -292,14 +262,12 @@ namespace UnityEngine
         public void StandInSubmit()
         {
             done = true;
-            active = false;
         }
 
         /// <summary>Stand-in extra: the user cancelled.</summary>
         public void StandInCancel()
         {
             wasCanceled = true;
-            active = false;
         }
     }
 

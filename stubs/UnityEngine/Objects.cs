@@ -16,39 +16,12 @@ namespace UnityEngine
 {
     public class Object
     {
-        bool destroyed;
-
         public string name { get; set; }
 
-        /// <summary>Marks the object destroyed; a GameObject leaves the scene with its components.</summary>
-        public static void Destroy(Object obj)
-        {
-            DestroyImmediate(obj);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj == null)
-            {
-                return;
-            }
-            obj.OnStandInDestroy();
-            obj.destroyed = true;
-        }
-
-        internal virtual void OnStandInDestroy()
-        {
-        }
-
-        // As in Unity, a destroyed object compares equal to null and reads as false.
+        // Nothing is destroyed here, so only a null reference compares equal to null.
         static bool IsNull(Object o)
         {
-            return ReferenceEquals(o, null) || o.destroyed;
-        }
-
-        public static implicit operator bool(Object exists)
-        {
-            return !IsNull(exists);
+            return ReferenceEquals(o, null);
         }
 
         public static bool operator ==(Object x, Object y)
@@ -93,24 +66,12 @@ namespace UnityEngine
         static readonly List<GameObject> scene = new List<GameObject>();
         readonly List<Component> components = new List<Component>();
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
             lock (scene)
             {
                 scene.Add(this);
-            }
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components)
-            {
-                AddComponent(type);
             }
         }
 
@@ -138,8 +99,6 @@ namespace UnityEngine
                 scene.Clear();
             }
         }
-
-        public GameObject gameObject { get { return this; } }
 
         /// <summary>The Camera component of this object, or null (Unity's legacy shortcut).</summary>
         public Camera camera { get { return GetComponent<Camera>(); } }
@@ -172,18 +131,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components)
-            {
-                if (type.IsInstanceOfType(c))
-                {
-                    return c;
-                }
-            }
-            return null;
         }
 
         public void SendMessage(string methodName)
@@ -266,23 +213,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        internal void RemoveComponent(Component component)
-        {
-            components.Remove(component);
-        }
-
-        internal override void OnStandInDestroy()
-        {
-            lock (scene)
-            {
-                scene.Remove(this);
-            }
-            foreach (var c in components.ToArray())
-            {
-                Object.DestroyImmediate(c);
-            }
-        }
     }
 
     public class Component : Object
@@ -293,14 +223,6 @@ namespace UnityEngine
         {
             get { return owner; }
             internal set { owner = value; name = value != null ? value.name : null; }
-        }
-
-        internal override void OnStandInDestroy()
-        {
-            if (owner != null)
-            {
-                owner.RemoveComponent(this);
-            }
         }
     }
 

@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine (not on these machines): Resources (loading the game's content files), TextAsset,
 // AudioClip and AudioSource. Resources.Load("Content/Foo") reads <root>/Content/Foo.<any extension> (or the file
-// named exactly so), where root is the UNITY_RESOURCES environment variable if set, else the Resources folder
-// beside the program. By extension: .png/.jpg/.jpeg give a Texture2D (decoded), .wav/.ogg/.mp3 an AudioClip (name
-// and length; there is no playback), anything else a TextAsset (bytes; text as UTF-8).
+// named exactly so), where root is the Resources folder beside the program. By extension: .png/.jpg/.jpeg give a
+// Texture2D (decoded), .wav an AudioClip (name and length; there is no playback), anything else a TextAsset
+// (bytes; text as UTF-8).
 // AudioSource keeps its settings and what it was asked to play; no sound is made.
 using System;
 using System.Collections.Generic;
@@ -25,15 +25,7 @@ namespace UnityEngine
 
         static string Root
         {
-            get
-            {
-                string root = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
-                if (string.IsNullOrEmpty(root))
-                {
-                    root = Path.Combine(AppContext.BaseDirectory, "Resources");
-                }
-                return root;
-            }
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
         }
 
         /// <summary>The asset at path (no extension needed), or null when there is none.</summary>
@@ -182,8 +174,6 @@ namespace UnityEngine
                 case ".jpeg":
                     return typeof(Texture2D);
                 case ".wav":
-                case ".ogg":
-                case ".mp3":
                     return typeof(AudioClip);
                 default:
                     return typeof(TextAsset);
@@ -220,7 +210,7 @@ namespace UnityEngine
             }
             if (kind == typeof(AudioClip))
             {
-                return AudioClip.StandInFromFile(assetName, Path.GetExtension(file).ToLowerInvariant(), bytes);
+                return AudioClip.StandInFromFile(assetName, bytes);
             }
             return new TextAsset(assetName, bytes);
         }
@@ -251,11 +241,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(data, start, data.Length - start);
             }
         }
-
-        public override string ToString()
-        {
-            return text;
-        }
     }
 
     /// <summary>A sound's name and length, read from its file header; the samples are not decoded.</summary>
@@ -282,17 +267,12 @@ namespace UnityEngine
 
         public int frequency { get; private set; }
 
-        internal static AudioClip StandInFromFile(string clipName, string extension, byte[] data)
+        internal static AudioClip StandInFromFile(string clipName, byte[] data)
         {
             int samples = 0, channels = 0, frequency = 0;
             try
             {
-                switch (extension)
-                {
-                    case ".wav": ReadWav(data, out samples, out channels, out frequency); break;
-                    case ".ogg": ReadOgg(data, out samples, out channels, out frequency); break;
-                    case ".mp3": ReadMp3(data, out samples, out channels, out frequency); break;
-                }
+                ReadWav(data, out samples, out channels, out frequency);
             }
             catch (IndexOutOfRangeException)
             {
@@ -335,69 +315,6 @@ namespace UnityEngine
                     break;
                 }
                 pos = body + size + (size & 1);
-            }
-        }
-
-        // Ogg Vorbis: the identification header gives channels and rate; the granule position of the last page
-        // is the sample count.
-        static void ReadOgg(byte[] d, out int samples, out int channels, out int frequency)
-        {
-            samples = 0; channels = 0; frequency = 0;
-            for (int i = 0; i + 16 <= d.Length; i++)
-            {
-                if (d[i] == 1 && d[i + 1] == 'v' && d[i + 2] == 'o' && d[i + 3] == 'r' && d[i + 4] == 'b' && d[i + 5] == 'i' && d[i + 6] == 's')
-                {
-                    channels = d[i + 11];
-                    frequency = BitConverter.ToInt32(d, i + 12);
-                    break;
-                }
-            }
-            for (int i = d.Length - 14; i >= 0; i--)
-            {
-                if (d[i] == 'O' && d[i + 1] == 'g' && d[i + 2] == 'g' && d[i + 3] == 'S')
-                {
-                    long granule = BitConverter.ToInt64(d, i + 6);
-                    if (granule > 0)
-                    {
-                        samples = (int)Math.Min(granule, int.MaxValue);
-                    }
-                    break;
-                }
-            }
-        }
-
-        // MPEG audio: the first frame header gives rate, channels and bitrate; the length is estimated from the
-        // audio bytes at that bitrate (exact for constant-bitrate files).
-        static void ReadMp3(byte[] d, out int samples, out int channels, out int frequency)
-        {
-            samples = 0; channels = 0; frequency = 0;
-            int pos = 0;
-            if (d.Length >= 10 && d[0] == 'I' && d[1] == 'D' && d[2] == '3')
-            {
-                pos = 10 + ((d[6] & 0x7F) << 21 | (d[7] & 0x7F) << 14 | (d[8] & 0x7F) << 7 | (d[9] & 0x7F));
-            }
-            int[] bitratesV1L3 = { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320, 0 };
-            int[] bitratesV2L3 = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
-            int[] ratesV1 = { 44100, 48000, 32000, 0 };
-            for (; pos + 4 <= d.Length; pos++)
-            {
-                if (d[pos] != 0xFF || (d[pos + 1] & 0xE0) != 0xE0)
-                {
-                    continue;
-                }
-                int version = (d[pos + 1] >> 3) & 3; // 3 = MPEG1, 2 = MPEG2, 0 = MPEG2.5
-                int bitrateIndex = d[pos + 2] >> 4;
-                int rateIndex = (d[pos + 2] >> 2) & 3;
-                if (version == 1 || bitrateIndex == 0 || bitrateIndex == 15 || rateIndex == 3)
-                {
-                    continue;
-                }
-                int bitrate = (version == 3 ? bitratesV1L3[bitrateIndex] : bitratesV2L3[bitrateIndex]) * 1000;
-                frequency = ratesV1[rateIndex] / (version == 3 ? 1 : version == 2 ? 2 : 4);
-                channels = (d[pos + 3] >> 6) == 3 ? 1 : 2;
-                double seconds = (d.Length - pos) * 8.0 / bitrate;
-                samples = (int)(seconds * frequency);
-                return;
             }
         }
     }

@@ -131,8 +131,9 @@ namespace FlowerGarden.Tests
 			Assert.All(Enumerable.Range(1, 5), g => Assert.Equal(6, seeds.m_groups[g].m_count));
 
 			// The reader refuses a newer version, another kind of file and a cut file.
-			string saved = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
-			string dir = Path.Combine(TempDir(), "S");
+			// The files go into the copied Resources folder, where the game reads its seeds.
+			string folder = "fg-test-" + Guid.NewGuid().ToString("N");
+			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", folder);
 			byte[] good = File.ReadAllBytes(Path.Combine(ContentDir, "Seeds", "00_Default", "Seed00bin"));
 			byte[] newer = (byte[])good.Clone(), other = (byte[])good.Clone();
 			newer[4] = 3;
@@ -145,13 +146,12 @@ namespace FlowerGarden.Tests
 			}
 			try
 			{
-				Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.GetDirectoryName(dir));
-				var results = Enumerable.Range(0, 5).Select(i => { Seed seed = new Seed(0); return SerializationUtils.LoadSeed(ref seed, i, "S", true); });
+				var results = Enumerable.Range(0, 5).Select(i => { Seed seed = new Seed(0); return SerializationUtils.LoadSeed(ref seed, i, folder, true); });
 				Assert.Equal(new[] { true, false, false, false, false }, results.ToArray());
 			}
 			finally
 			{
-				Environment.SetEnvironmentVariable("UNITY_RESOURCES", saved);
+				Directory.Delete(dir, true);
 			}
 		}
 	}

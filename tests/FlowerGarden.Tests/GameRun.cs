@@ -71,12 +71,12 @@ namespace FlowerGarden.Tests
 
 		public static AppData Data
 		{
-			get { return (AppData)Field(Main.App, "m_appData"); }
+			get { return (AppData)Field(Field(Main, "app"), "m_appData"); }
 		}
 
 		public static RootViewController Root
 		{
-			get { return (RootViewController)Field(Main.App, "m_rootViewController"); }
+			get { return (RootViewController)Field(Field(Main, "app"), "m_rootViewController"); }
 		}
 
 		/// <summary>A private field of the game's own objects.</summary>

@@ -114,14 +114,6 @@ namespace FlowerGarden.Tests
 			Assert.Equal(new V3(-1, -1, 0), ortho.MultiplyPoint(new V3(0, 0, 1)));
 			Assert.Equal(new V3(1, 1, 1), ortho.MultiplyPoint(new V3(480, 800, -1)));
 
-			// a * b applies a first: translate by 2 then scale by 3 takes x 1 to 9.
-			XnaMatrix translate = XnaMatrix.Identity;
-			translate.M41 = 2;
-			XnaMatrix scale = XnaMatrix.Identity;
-			scale.M11 = 3;
-			Assert.Equal(9f, (translate * scale).ToUnity().MultiplyPoint(new V3(1, 0, 0)).x);
-			Assert.Equal(5f, (scale * translate).ToUnity().MultiplyPoint(new V3(1, 0, 0)).x);
-
 			// The game's own matrices reach the engine as the same transform.
 			Mat4 m;
 			Mat4.Mat4Mul(out m, new Mat4(Mat4.Axis.XAxis, 0.3f), new Mat4(Mat4.Axis.YAxis, -1.1f, new Vec4(1, 2, 3)));
@@ -151,7 +143,7 @@ namespace FlowerGarden.Tests
 			queue.Flush();
 			Renderer.Instance.DrawText(new SpriteBatch(Renderer.Instance.Device), font, "Hi", XnaVector2.Zero, Microsoft.Xna.Framework.Color.White, true, null);
 			queue.Flush();
-			Assert.Equal(MaterialID.Text, Assert.Single(queue.LastFrameCalls).MaterialID);
+			Assert.Equal(MaterialID.Text, Assert.Single((List<DrawMeshCall>)GameRun.Field(queue, "lastFrameCalls")).Data.materialId);
 
 			string text = "Water your flowers every day and they will bloom in many colors";
 			List<string> lines = Renderer.Instance.BreakMultiLine(font, text, 200f);
@@ -255,16 +247,16 @@ namespace FlowerGarden.Tests
 				device.BlendState = blend;
 				device.DrawQuad(new V3[4], new UnityEngine.Vector2[4]);
 			}
-			Assert.Equal(6, queue.PendingCount);
+			Assert.Equal(6, ((List<DrawMeshCall>)GameRun.Field(queue, "calls")).Count);
 			queue.Flush();
 
-			IList<DrawMeshCall> calls = queue.LastFrameCalls;
-			Assert.Equal(planter.vb.m_count, calls[0].Mesh.vertexCount);
-			Assert.Equal(indices.Take(planter.ib.m_count), calls[0].Mesh.triangles);
-			Assert.Equal(used, calls[1].Mesh.vertexCount);
-			Assert.Equal(indices.Skip(3).Take(6), calls[1].Mesh.triangles);
+			IList<DrawMeshCall> calls = (List<DrawMeshCall>)GameRun.Field(queue, "lastFrameCalls");
+			Assert.Equal(planter.vb.m_count, calls[0].Data.mesh.vertexCount);
+			Assert.Equal(indices.Take(planter.ib.m_count), calls[0].Data.mesh.triangles);
+			Assert.Equal(used, calls[1].Data.mesh.vertexCount);
+			Assert.Equal(indices.Skip(3).Take(6), calls[1].Data.mesh.triangles);
 			Assert.Equal(new[] { MaterialID.Default, MaterialID.AlphaBlendZOn, MaterialID.Additive, MaterialID.Shadows },
-				calls.Skip(2).Select(c => c.MaterialID));
+				calls.Skip(2).Select(c => c.Data.materialId));
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace FlowerGarden.Tests
 		{
 			GameRun.StartFresh();
 			DrawQueue queue = (DrawQueue)GameRun.Field(GameRun.Main, "drawQueue");
-			Assert.Equal("Default", queue.LastFrameCalls[0].Data.mainTexture.name);
+			Assert.Equal("Default", ((System.Collections.Generic.List<DrawMeshCall>)GameRun.Field(queue, "lastFrameCalls"))[0].Data.mainTexture.name);
 			Assert.Equal(-1, GameRun.Root.GetActiveTab());
 			Assert.Equal(Pot(4).m_water.m_dryLevel + 1f, Pot(4).m_water.m_current, 3);
 			double created = Pot(4).m_creationTime;

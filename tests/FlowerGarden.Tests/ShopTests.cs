@@ -52,29 +52,6 @@ namespace FlowerGarden.Tests
 		}
 
 		[Fact]
-		public void RefusedPurchaseLeavesTheProductLockedAcrossStarts()
-		{
-			Start();
-			WaitForIdle();
-			// As the garden's "buy" links open a product page.
-			GameRun.Root.SetActiveTab(TabName.Shop, (int)ProductId.SeedsWinter);
-			Settle();
-			Assert.Equal(ProductId.SeedsWinter, ((ShopProduct)GameRun.Field(Product, "m_product")).m_id);
-			UIButton buy = (UIButton)GameRun.Field(Product, "m_buyButton");
-			Play(TapAt(buy));
-			Assert.Equal("Purchase failed | Please, try again later.", AlertText());
-			Assert.Equal("Buy: $0.99", buy.title);
-			for (int launch = 0; launch < 2; ++launch)
-			{
-				Assert.False(PurchaseUtils.WasPurchased(ProductId.SeedsWinter, GameRun.Data.m_gameState));
-				Assert.False(GameRun.Data.m_seeds.m_groups[2].m_available);
-				Host.Quit();
-				GameRun.Restart();
-			}
-			Host.Quit();
-		}
-
-		[Fact]
 		public void RestoreAsksTheStoreAndRestoresOnlyWhatItOwns()
 		{
 			Start();

@@ -40,11 +40,6 @@ namespace Microsoft.Xna.Framework
 		public TimeSpan InactiveSleepTime { get; set; }
 
 		/// <summary>
-		/// True once Exit has been called.
-		/// </summary>
-		public bool ExitRequested { get { return exitRequested; } }
-
-		/// <summary>
 		/// Asks the engine to quit (once). The engine then sends the script its quit message,
 		/// which is where the game saves.
 		/// </summary>

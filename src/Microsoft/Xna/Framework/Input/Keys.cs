@@ -53,12 +53,11 @@ namespace Microsoft.Xna.Framework.Input
 	}
 
 	/// <summary>
-	/// Gamepad buttons as bit flags.
+	/// Gamepad buttons as bit flags (GamePadState.IsButtonDown's type; the game names none).
 	/// </summary>
 	[System.Flags]
 	public enum Buttons
 	{
-		Back = 32
 	}
 
 	/// <summary>

@@ -14,7 +14,6 @@ public class DrawQueue
 	public const int MaxMeshesPerFrame = 4096;
 
 	readonly List<DrawMeshCall> calls = new List<DrawMeshCall>();
-	readonly List<DrawMeshCall> rtCalls = new List<DrawMeshCall>();
 	readonly Stack<Mesh> freeMeshes = new Stack<Mesh>();
 	List<Mesh> frameMeshes = new List<Mesh>();
 	List<Mesh> shownMeshes = new List<Mesh>();
@@ -58,9 +57,11 @@ public class DrawQueue
 		calls.Add(call);
 	}
 
+	/// <summary>
+	/// Render-target draws are not kept: nothing here shows them.
+	/// </summary>
 	public void EnqueueRTMesh(DrawMeshCall call)
 	{
-		rtCalls.Add(call);
 	}
 
 	/// <summary>
@@ -71,7 +72,6 @@ public class DrawQueue
 	{
 		lastFrameCalls = new List<DrawMeshCall>(calls);
 		calls.Clear();
-		rtCalls.Clear();
 
 		foreach (Mesh mesh in shownMeshes)
 		{

@@ -65,22 +65,8 @@ public static class Host
 			Touch(TouchPhase.Ended, N(a[0]), N(a[1]));
 			break;
 		case "drag":
-			Touch(TouchPhase.Began, N(a[0]), N(a[1]));
-			for (int i = 1; i <= 10; ++i)
-			{
-				Touch(TouchPhase.Moved, N(a[0]) + (N(a[2]) - N(a[0])) * i / 10f, N(a[1]) + (N(a[3]) - N(a[1])) * i / 10f);
-			}
-			Touch(TouchPhase.Ended, N(a[2]), N(a[3]));
-			break;
 		case "pinch":
-			Touch(TouchPhase.Began, N(a[0]), N(a[1]), N(a[2]), N(a[3]));
-			for (int i = 1; i <= 10; ++i)
-			{
-				float f = i / 10f;
-				Touch(TouchPhase.Moved, N(a[0]) + (N(a[4]) - N(a[0])) * f, N(a[1]) + (N(a[5]) - N(a[1])) * f,
-					N(a[2]) + (N(a[6]) - N(a[2])) * f, N(a[3]) + (N(a[7]) - N(a[3])) * f);
-			}
-			Touch(TouchPhase.Ended, N(a[4]), N(a[5]), N(a[6]), N(a[7]));
+			Slide(Array.ConvertAll(a, N));
 			break;
 		case "hold":
 			Touch(TouchPhase.Began, N(a[0]), N(a[1]));
@@ -120,6 +106,23 @@ public static class Host
 	static float N(string s)
 	{
 		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>Fingers go down at the first half of the points, move in 10 frames to the second half, and lift.</summary>
+	static void Slide(float[] p)
+	{
+		int n = p.Length / 2;
+		Touch(TouchPhase.Began, p[..n]);
+		for (int i = 1; i <= 10; ++i)
+		{
+			float[] at = new float[n];
+			for (int k = 0; k < n; ++k)
+			{
+				at[k] = p[k] + (p[n + k] - p[k]) * i / 10f;
+			}
+			Touch(TouchPhase.Moved, at);
+		}
+		Touch(TouchPhase.Ended, p[n..]);
 	}
 
 	/// <summary>One frame of fingers 0, 1, … at the points (x, y), (x, y), ….</summary>

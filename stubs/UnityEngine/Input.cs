@@ -8,10 +8,9 @@
 //   Input.StandInSetKeys(params KeyCode[] held)          the keys held down this frame (replaces the held set).
 //   Input.StandInSetKey(KeyCode key, bool held)          holds or releases one key.
 //   Input.StandInSetAcceleration(Vector3 acceleration)   the accelerometer reading (in g; (0, 0, -1) lying flat face up).
-//   Input.StandInEndFrame()                              ends the frame: keys held now count as held before,
-//       Ended/Canceled touches are dropped and Began/Moved touches become Stationary, as a finger that stays
-//       put would be reported next frame.
-//   Input.StandInReset()                                 no touches, keys; mouse at 0; acceleration (0, 0, -1).
+//   Input.StandInEndFrame()                              ends the frame: Ended/Canceled touches are dropped and
+//       Began/Moved touches become Stationary, as a finger that stays put would be reported next frame.
+//   Input.StandInReset()                                 no touches, keys; acceleration (0, 0, -1).
 //   Screen.StandInSetSize(int width, int height, float dpi)  the screen in pixels and its density (0 = unknown).
 //   Time.StandInAdvance(float deltaTime)                 starts a new frame deltaTime seconds after the last one.
 //   TouchScreenKeyboard.StandInCurrent                   the keyboard opened last (null before any Open).
@@ -94,7 +93,6 @@ namespace UnityEngine
         static readonly object sync = new object();
         static Touch[] currentTouches = new Touch[0];
         static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>();
-        static Vector3 mouse;
         static Vector3 accel = new Vector3(0f, 0f, -1f);
 
         /// <summary>A copy of this frame's touches.</summary>
@@ -116,10 +114,10 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>Mouse position in pixels, origin at the bottom-left; z is 0.</summary>
+        /// <summary>Mouse position in pixels, origin at the bottom-left; there is no mouse here, so (0, 0, 0).</summary>
         public static Vector3 mousePosition
         {
-            get { lock (sync) { return mouse; } }
+            get { return Vector3.zero; }
         }
 
         public static Vector3 acceleration
@@ -173,8 +171,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Stand-in extra: ends the frame. Ended and cancelled
-        /// touches go away; touches that began or moved become stationary.
+        /// Stand-in extra: ends the frame. Ended and cancelled touches go away; touches that began or
+        /// moved become stationary.
         /// </summary>
         public static void StandInEndFrame()
         {
@@ -202,7 +200,6 @@ namespace UnityEngine
             {
                 currentTouches = new Touch[0];
                 heldKeys.Clear();
-                mouse = Vector3.zero;
                 accel = new Vector3(0f, 0f, -1f);
             }
         }

@@ -72,7 +72,12 @@ namespace FlowerGarden.Tests
 
 		public static Vec2 At(PlantCareButton id)
 		{
-			return At(((CountedArrayStorage<Button>)F(Care, "m_buttons"))[(int)id]);
+			return At(Button(id));
+		}
+
+		public static Button Button(PlantCareButton id)
+		{
+			return ((CountedArrayStorage<Button>)F(Care, "m_buttons"))[(int)id];
 		}
 
 		/// <summary>Slot 0-11 of the garden shown: 3 columns of 160, 4 rows of 174 under the

@@ -246,7 +246,7 @@ namespace FlowerGarden.Tests
 			// A day later, a roll of 0.5 brings overnight rain.
 			GameRun.Data.m_gameState.m_stats.m_lastRandomEventCheckTime = GameRun.Data.m_gameTime - 2 * 86400;
 			GameRun.Data.m_random.StubPercentages(new float[] { 0.5f }, 1);
-			((PlantCareViewController)GameRun.Field(GameRun.Root, "m_plantCareViewController")).TabViewControllerDidAppear();
+			Play.CareView.TabViewControllerDidAppear();
 			Assert.Equal(Pot(4).m_water.m_overwaterLevel - 1f, Pot(4).m_water.m_current);
 			Wait(1100);
 			Assert.True(Messages.IsMessageDisplayed());
@@ -294,7 +294,7 @@ namespace FlowerGarden.Tests
 			Host.Play("tap 240 400");
 			Assert.Equal(TutorialState.Done, GameRun.Data.m_gameState.m_tutorial.state);
 			Wait(500);                                   // the card has faded out
-			Assert.True(((CountedArrayStorage<Button>)Play.F(Play.Care, "m_buttons"))[(int)PlantCareButton.GreenThumb].m_active);
+			Assert.True(Play.Button(PlantCareButton.GreenThumb).m_active);
 			Play.ToGarden();
 
 			// Coming back from the background ends the tutorial at any step.

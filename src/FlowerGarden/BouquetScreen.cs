@@ -273,7 +273,7 @@ namespace FlowerGarden
                 WindUtils.Update(1F / 60F, ref m_wind, m_random);
 
                 // Calculate total force
-                Vec2 windForce = m_wind.m_dir * m_wind.m_intensity + rotationForce;
+                Vec2 windForce = m_wind.m_dir * m_wind.m_intensity;
                 Vec2 totalForce = windForce + rotationForce;
 
                 // Simulate plants

@@ -586,10 +586,12 @@ namespace FlowerGarden
 		private void CompleteAction()
 		{
 			// Only buttons 0 to 3 are switched off here.
-			m_buttons[0].SetActive(false);
-			m_buttons[1].SetActive(false);
-			m_buttons[2].SetActive(false);
-			m_buttons[3].SetActive(false);
+			for( int i = 0; i < 4; ++i )
+			{
+				Button button = m_buttons[i];
+				button.SetActive(false);
+				m_buttons[i] = button;
+			}
 			
 			m_pot = null;
 			

@@ -319,6 +319,7 @@ namespace FlowerGarden.Tests
 
 			act(0, 1);
 			Assert.True(Play.Until(done, 2));
+			Assert.False(actions.m_buttons[1].m_active);
 			Assert.Equal(1, data.m_bouquet.m_flowerCount);
 			Assert.Equal(plants - 1, PlantGroupUtils.GetPlantCount(pot));
 			act(1, 2);

@@ -85,18 +85,25 @@ public class NewsChecker
     }
 
     /// <summary>
-    /// Runs on a network thread; exceptions from EndGetRequestStream are not caught here.
+    /// Runs on a network thread; network exceptions from EndGetRequestStream are caught here.
     /// </summary>
     private void GetRequestStreamCallback(IAsyncResult asynchronousResult)
     {
-        HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
-        
-        // End the operation, and close the stream
-        Stream postStream = request.EndGetRequestStream(asynchronousResult);
-        postStream.Close();
+        try
+        {
+            HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
+            
+            // End the operation, and close the stream
+            Stream postStream = request.EndGetRequestStream(asynchronousResult);
+            postStream.Close();
 
-        // Start the asynchronous operation to get the response
-        request.BeginGetResponse(new AsyncCallback(GetResponseCallback), request);
+            // Start the asynchronous operation to get the response
+            request.BeginGetResponse(new AsyncCallback(GetResponseCallback), request);
+        }
+        catch (System.Net.WebException e)
+        {
+            ConnectionDidFailWithError(e);
+        }
     }
 
     private void GetResponseCallback(IAsyncResult asynchronousResult)

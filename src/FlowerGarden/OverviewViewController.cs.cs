@@ -424,6 +424,7 @@ namespace FlowerGarden
 		    m_menuViewController.view.RemoveFromSuperview();
 		    m_menuViewController.ViewDidDisappear( false );
 		    m_menuViewController = null;
+		    m_inMenu = false;
 		}
 		if( m_newsViewController != null )
 		{

@@ -57,7 +57,7 @@ public class Queue<T> : NonCopyable where T : IEquatable<T>
 		int count = m_count;
 		for (int i=0; i<count; i++) 
         {
-			if(element.Equals(m_storage[i]))
+			if(element.Equals(m_storage[(m_headIndex + i) % m_capacity]))
 				return i;
 		}
 		return -1;

@@ -233,6 +233,9 @@ namespace FlowerGarden {
 			LanvaNor.Renderer.Instance.UnloadTexture(m_clouds);
 			m_clouds = null;
 			
+			LanvaNor.Renderer.Instance.UnloadTexture(m_moon);
+			m_moon = null;
+			
 			LanvaNor.Renderer.Instance.UnloadTexture(m_greenhouseBackground);
 			m_greenhouseBackground = null;
 			

@@ -172,7 +172,7 @@ namespace FlowerGarden
 
 	public class SeedUtils
 	{
-		private static string[] PlantCare = new string[] {Loc.NSLocalizedString("Piece of cake", null), Loc.NSLocalizedString("Easy", null), Loc.NSLocalizedString("Moderate", null), Loc.NSLocalizedString("Easy", null), Loc.NSLocalizedString("Experts only", null)}; 
+		private static string[] PlantCare = new string[] {Loc.NSLocalizedString("Piece of cake", null), Loc.NSLocalizedString("Easy", null), Loc.NSLocalizedString("Moderate", null), Loc.NSLocalizedString("Difficult", null), Loc.NSLocalizedString("Experts only", null)}; 
 		private static string[] AmountFromSeed = new string[] {Loc.NSLocalizedString("Only one", null), Loc.NSLocalizedString("A couple", null), Loc.NSLocalizedString("A few", null), Loc.NSLocalizedString("Many", null), Loc.NSLocalizedString("Lots and lots", null)}; 
 		
 		/// <summary>

@@ -1053,7 +1053,7 @@ namespace FlowerGarden
 						this.m_buttonContainerView.AddSubview(packetButton);
 					}
 					
-					if (!isDeveloperDefaultState)
+					if (packetButton != null && !isDeveloperDefaultState)
 					{
 						Vec2 packetPos = packetButton.center;
 						

@@ -180,7 +180,7 @@ namespace FlowerGarden {
 				product.m_productName = "fertilizer3_gift";
 				product.m_consumable = true;
 				product.m_hidden = true;
-				product.m_fertilizerDoses = 80;
+				product.m_fertilizerDoses = 200;
 				product.m_credits = 6;
 				product.m_giftId = ProductId.Fertilizer3Gift;
 				product.m_getPriceFromStore = false;

@@ -585,6 +585,7 @@ namespace FlowerGarden
             // input is not blocked.
             if (DeviceParams.IsiPad)
             {
+                m_productViewController.view.x = m_tableView.width + 1;
             }
             else
             {

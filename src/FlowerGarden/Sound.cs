@@ -34,9 +34,12 @@ namespace FlowerGarden
 
         ~Sound()
         {
-            // The finalizer calls Stop, which stops the shared player even if a different Sound is
-            // playing.
-            Unload();
+            // The finalizer releases only this Sound's song and leaves the shared player alone.
+            if (m_player != null)
+            {
+                m_player.Dispose();
+                m_player = null;
+            }
         }
         
         //

@@ -89,7 +89,7 @@ namespace FlowerGarden
                 float borderWidth = layer.borderWidth;
 
                 // top
-                var bframe = Rect.CGRectMake(dst.left, dst.top, dst.Width, borderWidth);
+                var bframe = Rect.CGRectMake(dst.left, dst.top - borderWidth, dst.Width, borderWidth);
                 ScreenSpaceRenderer.RenderUIImage(bframe, uvs, whiteTex, graphicsDevice,
                                           GraphicsState.BlendingType.Alpha, borderColor);
 

@@ -265,9 +265,9 @@ namespace FlowerGarden
                         }
                         spriteBatch.DrawString(font, s, xnaPosition, xnaTextColor, 0, Microsoft.Xna.Framework.Vector2.Zero,
                                                drawScale, SpriteEffects.None, 0);
-                        // Moves down by the drawn height, which includes the parent's scale, while
-                        // the alignment above uses only this view's scale.
-                        dstPos.y += font.MeasureString(s).Y * drawScale;
+                        // Moves down by the line height at this view's scale, as the alignment
+                        // above does; the parent's scale is applied to the position.
+                        dstPos.y += font.MeasureString(s).Y * scale;
 
                     }
                 }

@@ -90,7 +90,7 @@ namespace FlowerGarden
 			
 			// Characters are removed from the end until the width is within frame width minus 20;
 			// a zero width skips trimming.
-			if(!multiLine && frame.Width > 0)
+			if(!multiLine && frame.Width > 0 && str != null)
 			{
 				// oh so here multiLine is false, we need to chop
 				

@@ -130,7 +130,8 @@ namespace FlowerGarden
 			}
 			
 			// Index was found before detaching; if the view is already in this list before
-			// belowSubview, removing it moves everything, so the insert lands one place later.
+			// belowSubview, removing it moves everything, so the index is moved one place back.
+			AdjustIndexForDetach(view, ref index);
 			RemoveFromPreviousSuperview(view);
 			subviews.Insert(index, view);
 			view.superview = this;
@@ -155,9 +156,22 @@ namespace FlowerGarden
 				index = subviews.Count;
 			}
 			
+			AdjustIndexForDetach(view, ref index);
 			RemoveFromPreviousSuperview(view);			
 			subviews.Insert(index, view);
 			view.superview = this;
+		}
+		
+		private void AdjustIndexForDetach(UIView view, ref int index)
+		{
+			if(view.superview == this)
+			{
+				int current = subviews.IndexOf(view);
+				if(current >= 0 && current < index)
+				{
+					index--;
+				}
+			}
 		}
 		
 		private void RemoveFromPreviousSuperview(UIView view)

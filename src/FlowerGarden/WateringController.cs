@@ -206,6 +206,11 @@ namespace FlowerGarden
 		{
 			// The states are checked in order without else, so one call can run stopping, then
 			// growth start, then fast-forward, and finish every pending step at once.
+			if(m_state == WateringState.Watering)
+			{
+				Stop(ref waterInfo);
+			}
+
 			if(m_state == WateringState.WateringStopping)
 			{
 				m_state = ProcessWateringStopped(ref waterInfo, time, ref ageInterpolator);

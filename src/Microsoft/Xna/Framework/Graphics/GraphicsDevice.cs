@@ -68,6 +68,7 @@ namespace Microsoft.Xna.Framework.Graphics {
         float[] coords = new float[MaxChrs * quadCoords];
         float[] customUvs = new float[MaxChrs * quadUvs];
         int currentChr = 0;
+        Color queuedColor;
         int maxNbChrs;
 
         public SpriteBatch(GraphicsDevice graphicsDevice) {
@@ -200,6 +201,12 @@ namespace Microsoft.Xna.Framework.Graphics {
                 return;
             }
 
+            if (currentChr > 0 && !color.Equals(queuedColor)) {
+                LanvaNor.Renderer.Instance.DiffuseColor = queuedColor;
+                FlowerGarden.PrimitiveDrawUtils.DrawQuadsInternal(coords, customUvs, font.Texture, currentChr);
+                currentChr = 0;
+            }
+            queuedColor = color;
             LanvaNor.Renderer.Instance.DiffuseColor = color;
             Vector2 currentPosition = position;
             // The shared buffers hold MaxChrs quads in total, so each call only takes what is left
@@ -246,7 +253,8 @@ namespace Microsoft.Xna.Framework.Graphics {
                 currentPosition.X += measure.X;
             }
             // The running count is the offset the next AddDrawString writes at and the quad count
-            // RenderStrings draws; only RenderStrings resets it.
+            // RenderStrings draws; RenderStrings resets it, and so does a change of colour, which
+            // first draws the quads already queued in the previous colour.
             currentChr += nbChars;
         }
 

@@ -26,9 +26,9 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 			int count = data.Length;
 
-			// The array only grows, so after a shorter upload Indices.Length can exceed the real
-			// count and the leftover tail is kept.
-			if (count > Indices.Length) Indices = new int[count];
+			// The array is reallocated whenever the size differs, so Indices.Length always
+			// matches the real count.
+			if (count != Indices.Length) Indices = new int[count];
 
 			for (int i = 0; i < count; ++i)
 				Indices[i] = data[i];

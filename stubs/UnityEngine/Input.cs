@@ -107,8 +107,8 @@ namespace UnityEngine
             lock (sync) { return heldKeys.Contains(key); }
         }
 
-        /// <summary>True during the frame the button went down (0 left, 1 right, 2 middle); no button goes down here.</summary>
-        public static bool GetMouseButtonDown(int button)
+        /// <summary>True while the button is held (0 left, 1 right, 2 middle); no button is held here.</summary>
+        public static bool GetMouseButton(int button)
         {
             CheckButton(button);
             return false;

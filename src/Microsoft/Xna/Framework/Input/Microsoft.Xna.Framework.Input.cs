@@ -95,11 +95,11 @@ namespace Microsoft.Xna.Framework.Input
     {
         internal static MouseState GetState()
         {
-            // GetMouseButtonDown is true only in the frame the button goes down, so a held button
-            // reads as Released afterwards.
+            // GetMouseButton is true for every frame the button is held, so a held button
+            // reads as Pressed.
             return new MouseState
             {
-                LeftButton = UnityEngine.Input.GetMouseButtonDown(0) ? ButtonState.Pressed : ButtonState.Released,
+                LeftButton = UnityEngine.Input.GetMouseButton(0) ? ButtonState.Pressed : ButtonState.Released,
                 X = (int)UnityEngine.Input.mousePosition.x,
                 Y = LanvaNor.Renderer.Instance.FullHeight - (int)UnityEngine.Input.mousePosition.y
             };

@@ -82,10 +82,10 @@ namespace FlowerGarden
                 // The first field is read but never stored; only the numeric fields reach the
                 // frame.
                 string symbol = values[0];
-                int idNumber = int.Parse(values[1]);
-                int left = int.Parse(values[2]);
-                int top = int.Parse(values[3]);
-                int dim = int.Parse(values[4]);
+                int x = int.Parse(values[1]);
+                int y = int.Parse(values[2]);
+                int width = int.Parse(values[3]);
+                int height = int.Parse(values[4]);
                 
                 Frame frame = new Frame();
 
@@ -93,11 +93,11 @@ namespace FlowerGarden
                 {
                     //note: In OpenGL, textures have their origin in the lower left-hand corner of the image.
                     //So we need to flip the texture vertically
-                    frame.region = new Rect(left - dim, left, idNumber, idNumber + top);
+                    frame.region = new Rect(y - height, y, x, x + width);
                 }
                 else
                 {
-                    frame.region = new Rect(left, left - dim, idNumber, idNumber + top);
+                    frame.region = new Rect(y, y - height, x, x + width);
                 }
 
                 // The storage was created for MaxFramesPerPage entries, so a file should list no

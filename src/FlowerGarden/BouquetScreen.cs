@@ -300,22 +300,22 @@ namespace FlowerGarden
                 windStrength = m_wind.m_amplitudes[1] / 10;
             }
 
-            Vec2 noGravity = new Vec2(1000F, 0);
+            Vec2 noFingerPos = new Vec2(1000F, 0);
 
             PlantSimulation.SimulateStem(
                 dt, ref state.m_stem, info.m_stemInfo, totalForce);
 
             PlantSimulation.SimulatePetals(
                 dt, ref state.m_petals, state.m_stem, info.m_petalInfo,
-                desc.m_petals, 50, windStrength, noGravity, 0);
+                desc.m_petals, 50, windStrength, noFingerPos, 0);
            
             PlantSimulation.SimulatePetals(
                 dt, ref state.m_sepals, state.m_stem, info.m_sepalInfo,
-                desc.m_sepals, 0, 0, noGravity, 0);
+                desc.m_sepals, 0, 0, noFingerPos, 0);
 
             PlantSimulation.SimulatePetals(
                 dt, ref state.m_leaves, state.m_stem, info.m_foliageInfo.m_leafInfo,
-                desc.m_leaves, 50, windStrength, noGravity, 0);
+                desc.m_leaves, 50, windStrength, noFingerPos, 0);
         }
 
         public void Render(bool drawButtons, bool drawTag, float greenThumbPercentage, float greenThumbGlow, float backgroundGlow)

@@ -173,7 +173,7 @@ namespace FlowerGarden.Tests
 		}
 	}
 
-	/// <summary>The garden, plant care and seeds screens (issue 11).</summary>
+	/// <summary>The garden, plant care and seeds screens.</summary>
 	public class GardenTests
 	{
 		[Fact]

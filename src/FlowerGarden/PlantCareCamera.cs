@@ -273,11 +273,11 @@ namespace FlowerGarden
 		    if(System.Math.Abs(input.m_pinchDelta) > 0.0001f)
 		    {
 		        // Pinch delta is scaled down by 20 before it drives the dolly.
-		        float steroseopicDeltaNorm = input.m_pinchDelta / 20.0f;
+		        float pinchDeltaNorm = input.m_pinchDelta / 20.0f;
 		        // Zoom is proportional to the current distance, so each pinch changes distance by
 		        // the same fraction wherever the camera is; a positive delta moves the camera
 		        // closer.
-		        state.m_dist -= dt * parameters.m_dollyAccelerationFactor * state.m_dist * steroseopicDeltaNorm;
+		        state.m_dist -= dt * parameters.m_dollyAccelerationFactor * state.m_dist * pinchDeltaNorm;
 		        // Clamping after the multiply keeps dist positive and inside the range, which the
 		        // next frame's normalized distance relies on.
 		        state.m_dist = Clamp.Do(parameters.m_distanceRange, state.m_dist);

@@ -73,7 +73,7 @@ namespace FlowerGarden
 
 		// Gui
 		Vec2 m_cloudPos;
-		CountedArrayStorage<Button> m_buttons = new CountedArrayStorage<Button>(9);
+		CountedArrayStorage<Button> m_buttons = new CountedArrayStorage<Button>((int)PlantCareButton.Count);
 
 		float m_creditGlowAngle; 
 
@@ -155,15 +155,10 @@ namespace FlowerGarden
 			m_cameraParams.m_rotationSpeed = 1.8f;
 			m_cameraParams.m_translationSpeed = 3.0f;
 			m_cameraParams.m_dollyAccelerationFactor = 1.5f;
-			// Camera distance range and x-rotation range reuse the touch constants FlickTimeout
-			// (0.4) and TouchSelectionThreshold (0.3) as plain numbers, so the distance range is
-			// 0.4..0.86 and x-rotation 0.3..0.9. Changing those touch constants also moves these
-			// camera limits.
-			m_cameraParams.m_distanceRange = new Range(FlickTimeout, 0.86f);
-			m_cameraParams.m_xRotRange = new Range(TouchSelectionThreshold, 0.9f);
-			// Overwrites the 1.8 rotation speed set above, so the effective rotation speed is 0.4
-			// (FlickTimeout).
-			m_cameraParams.m_rotationSpeed = FlickTimeout;
+			m_cameraParams.m_distanceRange = new Range(0.4f, 0.86f);
+			m_cameraParams.m_xRotRange = new Range(0.3f, 0.9f);
+			// Overwrites the 1.8 rotation speed set above, so the effective rotation speed is 0.4.
+			m_cameraParams.m_rotationSpeed = 0.4f;
 			m_cameraParams.m_defaultLookAt = PlantCameraParams.DefaultLookAt;
 
 			m_cameraState.m_lookAt = PlantCameraParams.DefaultLookAt;
@@ -330,12 +325,11 @@ namespace FlowerGarden
 			// Day 5% and night 1%, halved for pots under 85% grown. For example, a young pot at
 			// night gets a 0.5% chance.
 			float baseLadybugChance = isDay ? 0.05f : 0.010f;
-			float ladybugChance = baseLadybugChance;
 			
 			float growthPercentage = PlantGroupUtils.GetGrowthPercentage(newGroup);
 			float ladybugChanceModifier = (growthPercentage < 0.85f) ? 0.5f : 1.0f;
 			
-			if (m_appData.m_random.GetFloat(0.0f, 1.0f) < ladybugChance * ladybugChanceModifier)
+			if (m_appData.m_random.GetFloat(0.0f, 1.0f) < baseLadybugChance * ladybugChanceModifier)
 			{
 				m_ladybug.active = true;
 				LadybugUtils.SetRandom(ref m_ladybug, ref m_appData.m_random);
@@ -542,7 +536,7 @@ namespace FlowerGarden
 
 			// The reposition button only shows once the camera is more than 0.05 away from the
 			// defaults (0.62 and 0.6) that the reposition button restores.
-			bool isModified = System.Math.Abs(m_cameraState.m_dist - 0.62f) > 0.05f || System.Math.Abs(m_cameraState.m_xRot - 0.6f) > 0.05f;
+			bool isModified = System.Math.Abs(m_cameraState.m_dist - PlantCameraParams.DefaultDist) > 0.05f || System.Math.Abs(m_cameraState.m_xRot - PlantCameraParams.DefaultXRot) > 0.05f;
 			Button cameraButton = m_buttons[(int)PlantCareButton.Reposition];
 			cameraButton.m_active = isModified;
 			m_buttons[(int)PlantCareButton.Reposition] = cameraButton;
@@ -558,10 +552,9 @@ namespace FlowerGarden
 			}
 
 			float absRotationalSpeed = System.Math.Abs(instance.m_potRotationalSpeed);
-			// The start/loop/stop sound thresholds reuse FlickTimeout (0.4) and
-			// TouchSelectionThreshold (0.3) as speeds. The gap between them gives hysteresis, so
+			// The gap between the start/loop and stop speed thresholds gives hysteresis, so
 			// the sound neither restarts nor stops while the speed sits between 0.3 and 0.4.
-			if (absRotationalSpeed > PlantCareScreen.FlickTimeout)
+			if (absRotationalSpeed > 0.4f)
 			{
 				float sign = Sign.Do(instance.m_potRotationalSpeed);
 				// Handle -1 means no rotation sound, 0 means the start clip is playing, and 1
@@ -583,7 +576,7 @@ namespace FlowerGarden
 					AudioSystemUtils.Play(m_resources.m_potRotationLoop, SoundInfo.SoundInfos[(int)SoundId.PotRotationLoop].volume, Vec2.Zero, audioSystem);
 				}
 			}
-			else if (absRotationalSpeed < TouchSelectionThreshold)
+			else if (absRotationalSpeed < 0.3f)
 			{
 				if (m_potRotationSoundHandle != -1)
 				{
@@ -710,7 +703,7 @@ namespace FlowerGarden
 
 			// Assumes the water level runs 0..10. For example, 5 puts the indicator halfway along
 			// its track.
-			float waterMeterValue = group.m_water.m_current / 10.0f;
+			float waterMeterValue = group.m_water.m_current / PlantParams.MaxWaterAmount;
 			float waterMeterX = Lerp.Do(GuiElementsDest.WaterMeterIndicatorX.min, GuiElementsDest.WaterMeterIndicatorX.max, waterMeterValue);
 			Button waterIndicatorButton = this.m_buttons[(int)PlantCareButton.WaterIndicator];
 			waterIndicatorButton.m_pos.x = waterMeterX;
@@ -794,21 +787,21 @@ namespace FlowerGarden
 		{
 			// Simulate using fixed timestep
 			m_remainingDt += dt;
-			// The step is the constant SubtractGroundWaterRate, 1/60 of a second, and the block
+			// The step is 1/60 of a second, and the block
 			// below runs exactly once per frame whatever dt is. m_remainingDt grows by dt and
 			// shrinks by 1/60 each frame, so it is carried but never read here.
-			const float t = PlantCareScreen.SubtractGroundWaterRate;
+			const float fixedTimestep = 1.0f / 60.0f;
 			{
 				Vec2 windDirPS = Vec2.Rotate(group.m_yRotation, m_wind.m_dir);
 				Vec2 xForcePS = Vec2.Rotate(group.m_yRotation, new Vec2(-8.0f * xForce, 0.0f));
 
-				WindUtils.Update(t, ref m_wind, m_appData.m_random);
+				WindUtils.Update(fixedTimestep, ref m_wind, m_appData.m_random);
 
 				for (int i = 0; i < group.m_count; i++)
 				{
-					SimulatePlant(t, ref instance.m_states[i], instance.m_descriptions[i], group.m_plantInfos[i], windDirPS, xForcePS);
+					SimulatePlant(fixedTimestep, ref instance.m_states[i], instance.m_descriptions[i], group.m_plantInfos[i], windDirPS, xForcePS);
 				}
-				m_remainingDt -= t;
+				m_remainingDt -= fixedTimestep;
 			}
 		}
 
@@ -818,9 +811,7 @@ namespace FlowerGarden
 			if (state.m_timeToChangeLocalWind <= 0.0f)
 			{
 				state.m_localWindFreq = m_appData.m_random.GetFloat(1.0f, 2.0f);
-				// The upper bound reuses FlickTimeout (0.4), so local wind amplitude is drawn from
-				// -0.4 to 0.4.
-				state.m_localWindAmplitude = m_appData.m_random.GetFloat(-0.4f, FlickTimeout);
+				state.m_localWindAmplitude = m_appData.m_random.GetFloat(-0.4f, 0.4f);
 				// A whole number of cycles (1 to 4) at the chosen frequency. For example, freq 2
 				// and count 3 give 1.5 s until the next change.
 				state.m_timeToChangeLocalWind = m_appData.m_random.GetInt(1, 5) / state.m_localWindFreq;
@@ -881,12 +872,12 @@ namespace FlowerGarden
 			WaterInfo water = group.m_water;
 			if (water.m_beingWatered == true)
 			{
-				// Gloss is capped at FlickTimeout (0.4), not 1. At AddGlossRate = 1/(2.5*2) = 0.2
+				// Gloss is capped at MaxExtraLeafGloss (0.4), not 1. At AddGlossRate = 1/(2.5*2) = 0.2
 				// per second, the cap is reached after 2 s of watering.
-				water.m_extraGloss = System.Math.Min(water.m_extraGloss + PlantCareScreen.AddGlossRate * dt, PlantCareScreen.FlickTimeout);
+				water.m_extraGloss = System.Math.Min(water.m_extraGloss + PlantCareScreen.AddGlossRate * dt, PlantParams.MaxExtraLeafGloss);
 				// AddGroundWaterRate is 0.25 per second, so ground water reaches 1 after 4 s of
 				// watering and drains at 1/60 per second, taking 60 s to empty.
-				water.m_extraGroundWater = System.Math.Min(water.m_extraGroundWater + PlantCareScreen.AddGroundWaterRate * dt, 1.0f);
+				water.m_extraGroundWater = System.Math.Min(water.m_extraGroundWater + PlantCareScreen.AddGroundWaterRate * dt, PlantParams.MaxExtraGroundWater);
 			}
 			else
 			{
@@ -910,9 +901,9 @@ namespace FlowerGarden
 			if (m_ageInterpolator.m_active == true)
 			{
 				m_ageInterpolator.Update(dt);
-				float originalAge = m_ageInterpolator.m_current;
+				float age = m_ageInterpolator.m_current;
 
-				PlantGroupUtils.SetAge(originalAge, ref group, ref m_appData.m_gameState, m_appData.m_seeds, m_appData.m_achievementProcessor);
+				PlantGroupUtils.SetAge(age, ref group, ref m_appData.m_gameState, m_appData.m_seeds, m_appData.m_achievementProcessor);
 			}
 		}
 
@@ -933,7 +924,7 @@ namespace FlowerGarden
 			// result.
 			float invScreenScaler = 1.0f / DeviceParams.ScreenScale * DeviceParams.ScreenScaleMin;
 
-			m_buttons.Resize(9);
+			m_buttons.Resize((int)PlantCareButton.Count);
 
 			Button overviewButton = new Button(true, (int)PlantCareButton.Overview, GuiElementsDest.Overview, GuiElementsSrc.OverviewButton);
 			overviewButton.m_blending = GraphicsState.BlendingType.PreMulAlpha;
@@ -984,13 +975,13 @@ namespace FlowerGarden
 		{
 			// Pots are paged in 12s. For example, pot 27 is tab 3 on page 2, and slots 24..35 are
 			// reported.
-			int tabIndex = m_currentPot % 12;
-			int gardenPageIndex = m_currentPot / 12;
-			int firstPlantIndex = gardenPageIndex * 12;
+			int tabIndex = m_currentPot % FlowerGardenUtils.NrPlantGroupsPerGarden;
+			int gardenPageIndex = m_currentPot / FlowerGardenUtils.NrPlantGroupsPerGarden;
+			int firstPlantIndex = gardenPageIndex * FlowerGardenUtils.NrPlantGroupsPerGarden;
 
 			PlantGroup[] plants = m_appData.m_garden.m_plantGroups;
 
-			for (int i = 0; i < 12; i++)
+			for (int i = 0; i < FlowerGardenUtils.NrPlantGroupsPerGarden; i++)
 			{
 				if (i == tabIndex)
 				{
@@ -1022,10 +1013,10 @@ namespace FlowerGarden
 			for (int i = 0; i < m_buttons.GetCount(); i++)
 			{
 				Button button = m_buttons[i];
-				bool behavior = ButtonUtils.HandleTouchBegan(ref button, newPos);
+				bool pressed = ButtonUtils.HandleTouchBegan(ref button, newPos);
 				m_buttons[i] = button;
 
-				if (behavior)
+				if (pressed)
 				{
 					m_touchState = PlantCareTouchState.GUI;
 
@@ -1063,11 +1054,11 @@ namespace FlowerGarden
 			m_touchState = PlantCareTouchState.WaitingForMovement;
 			bool isTouchingPot = IsFingerTouchingPot();
 			bool isTouchingTag = IsFingerTouchingTag();
-			bool isTouchingLadyBag = IsFingerTouchingLadybug();
+			bool isTouchingLadybug = IsFingerTouchingLadybug();
 
 			// what do we think it could be
 			m_possibleNextTouchState = PossibleNone;
-			if (isTouchingLadyBag)
+			if (isTouchingLadybug)
 			{
 				m_possibleNextTouchState |= PossibleLadybug;
 			}
@@ -1252,7 +1243,7 @@ namespace FlowerGarden
 
 		private void HandleWorldTouchMoved(SingleTouchEvent touchEvent)
 		{
-			if (((uint)m_possibleNextTouchState & PossibleFlick) != 0)
+			if ((m_possibleNextTouchState & PossibleFlick) != 0)
 			{
 				// Waits 0.2 s before judging a flick. For example, an 80-pixel move in 0.1 s = 800
 				// px/s counts as a flick once checked, but only after 0.2 s has passed.
@@ -1271,7 +1262,7 @@ namespace FlowerGarden
 				}
 			}
 
-			if (((uint)m_possibleNextTouchState & PossiblePot) != 0)
+			if ((m_possibleNextTouchState & PossiblePot) != 0)
 			{
 				m_touchState = PlantCareTouchState.Pot;
 			}
@@ -1314,11 +1305,11 @@ namespace FlowerGarden
 				case PlantCareTouchState.WaitingForMovement:
 					// A tap with no movement still resolves to a ladybug or tag action, in that
 					// priority, before falling back to selecting a plant.
-					if (((uint)m_possibleNextTouchState & PossibleLadybug) != 0)
+					if ((m_possibleNextTouchState & PossibleLadybug) != 0)
 					{
 						HandleLadybugTouchEnded(touchEvent.m_pos);
 					}
-					else if (((uint)m_possibleNextTouchState & PossibleTag) != 0)
+					else if ((m_possibleNextTouchState & PossibleTag) != 0)
 					{ 
 						HandleTagTouchEnded();
 					}
@@ -1328,7 +1319,7 @@ namespace FlowerGarden
 					}
 					break;
 				case PlantCareTouchState.EvaluatingMovement:
-					if (((uint)m_possibleNextTouchState & PossibleFlick) != 0)
+					if ((m_possibleNextTouchState & PossibleFlick) != 0)
 					{ 
 						HandleFlickTouchEnded(touchEvent);
 					}
@@ -1416,11 +1407,11 @@ namespace FlowerGarden
 					// of 10 from 10 to 150. For example, 0.5 gives 7, which gives 70 points. The
 					// Max makes 10 the floor.
 					int levelMultiplier = (int)(randLevel * 15.0f);
-					int wateringLevel = System.Math.Max(10, levelMultiplier * 10);
+					int points = System.Math.Max(10, levelMultiplier * 10);
 
-					GameStateUtils.AwardGreenThumbPoints(ref m_appData.m_gameState, wateringLevel);
+					GameStateUtils.AwardGreenThumbPoints(ref m_appData.m_gameState, points);
 
-					m_parentViewController.DisplayGreenThumbAward(wateringLevel, pos);
+					m_parentViewController.DisplayGreenThumbAward(points, pos);
 					break;
 				}
 			}
@@ -1428,7 +1419,7 @@ namespace FlowerGarden
 
 		private int CalculateUncommonRewardCount(Random random)
 		{
-			const float threeRandomCutoff = 0.05f;
+			const float threeRewardsCutoff = 0.05f;
 			const float twoRewardsCutoff = 0.3f;
 
 			int numRewards = 1;
@@ -1436,7 +1427,7 @@ namespace FlowerGarden
 			float exactQuantityArb = random.GetFloat(0.0f, 1.0f);
 
 			// 5% chance of 3 rewards.
-			if (exactQuantityArb < threeRandomCutoff)
+			if (exactQuantityArb < threeRewardsCutoff)
 			{
 				numRewards = 3;
 			}
@@ -1478,8 +1469,7 @@ namespace FlowerGarden
 				return;
 			}
 
-			float distThreshold = PlantCareScreen.FlickDistThreshold;
-			if (System.Math.Abs(dx) <= distThreshold)
+			if (System.Math.Abs(dx) <= PlantCareScreen.FlickDistThreshold)
 			{
 				return;
 			}
@@ -1537,10 +1527,10 @@ namespace FlowerGarden
 			for (int i = 0; i < m_buttons.GetCount(); i++)
 			{
 				Button button = m_buttons[i];
-				bool behavior = ButtonUtils.HandleTouchEnded(ref button, pos, startPos);
+				bool tapped = ButtonUtils.HandleTouchEnded(ref button, pos, startPos);
 				m_buttons[i] = button;
 
-				if (behavior)
+				if (tapped)
 				{
 					PlantGroup group = m_appData.m_garden.m_plantGroups[m_currentPot];
 					HandleButtonPush(button.m_id, group);
@@ -1556,7 +1546,7 @@ namespace FlowerGarden
 				{
 					StopLoopingSounds();
 					AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.DashboardOpening], SoundInfo.SoundInfos[(int)SoundId.DashboardOpening].volume, Vec2.Zero, m_appData.m_audioSystem);
-					int currentRoom = m_currentPot / 12;  
+					int currentRoom = m_currentPot / FlowerGardenUtils.NrPlantGroupsPerGarden;  
 					if (m_rootViewController != null)
 					{
 						m_rootViewController.SetActiveTab(TabName.Garden, currentRoom);
@@ -1582,8 +1572,8 @@ namespace FlowerGarden
 					m_cameraInterp.initialDist = m_cameraState.m_dist;
 					m_cameraInterp.initialxRot = m_cameraState.m_xRot;
 					m_cameraInterp.finalLookAt = PlantCameraParams.DefaultLookAt;
-					m_cameraInterp.finalDist = 0.62f;
-					m_cameraInterp.finalxRot = 0.6f;
+					m_cameraInterp.finalDist = PlantCameraParams.DefaultDist;
+					m_cameraInterp.finalxRot = PlantCameraParams.DefaultXRot;
 					break;
 				}
 
@@ -1602,12 +1592,12 @@ namespace FlowerGarden
 				for (int i = 0; i < m_buttons.GetCount(); i++)
 				{
 					Button button = m_buttons[i];
-					bool behavior = ButtonUtils.HandleTouchEnded(ref button, pos, startPos);
+					bool tapped = ButtonUtils.HandleTouchEnded(ref button, pos, startPos);
 					m_buttons[i] = button;
 
 					// Only the water button acts on cancel, so watering stops and no other button
 					// fires.
-					if (behavior && i == (int)PlantCareButton.Water)
+					if (tapped && i == (int)PlantCareButton.Water)
 					{
 						PlantGroup group = m_appData.m_garden.m_plantGroups[m_currentPot];
 						HandleButtonPush(button.m_id, group);
@@ -1665,7 +1655,7 @@ namespace FlowerGarden
 			// saving.
 			m_currentPot = -1;
 			// Copies the active flag for all 48 pots, which is 4 garden pages of 12.
-			for (int i = 0; i < 48; i++)
+			for (int i = 0; i < PlantGroupUtils.MaxPlantGroupCount; i++)
 			{
 				m_navigationController.m_activePots[i] = m_appData.m_garden.m_plantGroups[i].m_active;
 			}
@@ -1729,7 +1719,7 @@ namespace FlowerGarden
 			if (m_touchState == PlantCareTouchState.WaitingForMovement)
 			{
 				// Disable flicking after a certain amount of time.
-				if (((uint)m_possibleNextTouchState & PossibleFlick) != 0)
+				if ((m_possibleNextTouchState & PossibleFlick) != 0)
 				{
 					// The same 0.2 s cutoff applies while the finger is still, so a touch that
 					// rests drops its flick option without having moved.

@@ -71,7 +71,7 @@ namespace FlowerGarden
 			m_greenThumbPercentage = 0.0f;
 			m_greenThumbGlow = 0.0f;
 			// Twelve pot states, each starting at the enum's zero value.
-			m_pots = new PotState.Enum[12];
+			m_pots = new PotState.Enum[FlowerGardenUtils.NrPlantGroupsPerGarden];
 			m_lightingInfo = new LightingInfo( 0 );
 			m_ladybug = new Ladybug();
 		}

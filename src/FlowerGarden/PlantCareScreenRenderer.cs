@@ -156,12 +156,12 @@ namespace FlowerGarden
             {
                 // Button indices are fixed: 0 overview, 1 to 4 water meter, 5 and 6 fertilizer, 7
                 // green thumb, 8 camera.
-                RenderOverviewButton (state.m_buttons[0],                       state.m_pots, resources);
+                RenderOverviewButton (state.m_buttons[(int)PlantCareButton.Overview], state.m_pots, resources);
                 RenderWaterMeter     (state.m_buttons,                          state.m_pot,  resources);
                 RenderFertilizer     (state.m_buttons,                          resources);
 
-                if(state.m_buttons[7].m_active) PlantRenderer.RenderGreenThumb(state.m_buttons[7], state.m_greenThumbPercentage, state.m_greenThumbGlow, m_graphicsDevice, resources);
-                RenderCameraButton(state.m_buttons[8], resources);
+                if(state.m_buttons[(int)PlantCareButton.GreenThumb].m_active) PlantRenderer.RenderGreenThumb(state.m_buttons[(int)PlantCareButton.GreenThumb], state.m_greenThumbPercentage, state.m_greenThumbGlow, m_graphicsDevice, resources);
+                RenderCameraButton(state.m_buttons[(int)PlantCareButton.Camera], resources);
             }
 
             if(m_renderTag && state.m_instance.m_tag.m_selected)
@@ -339,8 +339,7 @@ namespace FlowerGarden
             // cross-fades the second background over the first.
             if(backgroundBlendFactor != 0.0f)
             {
-                float cosFactor = backgroundBlendFactor;
-                PrimitiveDrawUtils.DrawQuad(vertices, uv, resources.m_background2, resources.m_background1, cosFactor);
+                PrimitiveDrawUtils.DrawQuad(vertices, uv, resources.m_background2, resources.m_background1, backgroundBlendFactor);
             }
             else
             {
@@ -506,27 +505,27 @@ namespace FlowerGarden
 
         void RenderFertilizer(CountedArray<Button> buttons, Resources resources)
         {
-            ButtonUtils.RenderButton(buttons[6], m_graphicsDevice, resources);
-            ButtonUtils.RenderButton(buttons[5], m_graphicsDevice, resources);
+            ButtonUtils.RenderButton(buttons[(int)PlantCareButton.FertilizerShell], m_graphicsDevice, resources);
+            ButtonUtils.RenderButton(buttons[(int)PlantCareButton.Fertilizer], m_graphicsDevice, resources);
         }
 
         void RenderWaterMeter(CountedArray<Button> buttons, PlantGroup group, Resources resources)
         {
-            // The whole meter, frame included, is hidden when the indicator button (index 3) is
+            // The whole meter, frame included, is hidden when the shell button is
             // inactive.
-            if(buttons[3].m_active == false) return;
+            if(buttons[(int)PlantCareButton.WaterMeterShell].m_active == false) return;
 
-            ButtonUtils.RenderButton(buttons[1],    m_graphicsDevice, resources);
+            ButtonUtils.RenderButton(buttons[(int)PlantCareButton.WaterMeterScale],    m_graphicsDevice, resources);
             RenderWaterMeterScale(group, resources);
-            // Alpha testing is on only for the indicator quad. Its transparent texels are
+            // Alpha testing is on only for the shell quad. Its transparent texels are
             // discarded instead of blended.
             LanvaNor.Renderer.Instance.Device.AlphaTesting = true;
-            Button indicator = buttons[3];
-            CustomRenderQuad(indicator.m_pos, indicator.m_srcRect, resources.m_guiElements.texture, m_graphicsDevice, indicator.m_blending, indicator.m_alpha, true);
+            Button shell = buttons[(int)PlantCareButton.WaterMeterShell];
+            CustomRenderQuad(shell.m_pos, shell.m_srcRect, resources.m_guiElements.texture, m_graphicsDevice, shell.m_blending, shell.m_alpha, true);
             LanvaNor.Renderer.Instance.Device.AlphaTesting = false;
-            Button handle = buttons[2];
-            CustomRenderQuad(handle.m_pos, handle.m_srcRect, resources.m_guiElements.texture, m_graphicsDevice, handle.m_blending, handle.m_alpha, true);
-            ButtonUtils.RenderButton(buttons[4],   m_graphicsDevice, resources);
+            Button indicator = buttons[(int)PlantCareButton.WaterMeterIndicator];
+            CustomRenderQuad(indicator.m_pos, indicator.m_srcRect, resources.m_guiElements.texture, m_graphicsDevice, indicator.m_blending, indicator.m_alpha, true);
+            ButtonUtils.RenderButton(buttons[(int)PlantCareButton.Water],   m_graphicsDevice, resources);
         }
 
         void CustomRenderQuad(Vec2 pos, Rect srcRect, Texture texture, GraphicsDevice device, GraphicsState.BlendingType blending,
@@ -575,10 +574,10 @@ namespace FlowerGarden
                 pos.right = pos.left + scale * GuiElementsSrc.WaterMeterSegmentMiddle.Width;
                 color     = GetSegmentColor(i, group.m_water);
                 ScreenSpaceRenderer.RenderQuad(pos, src, resources.m_guiElements.texture, m_graphicsDevice, GraphicsState.BlendingType.Alpha, color);
-                float addans = GuiElementsSrc.WaterMeterSegmentMiddle.Width + gap;
-                pos.left += scale * addans;
-                src.left += addans;
-                src.right += addans;
+                float segmentStep = GuiElementsSrc.WaterMeterSegmentMiddle.Width + gap;
+                pos.left += scale * segmentStep;
+                src.left += segmentStep;
+                src.right += segmentStep;
             }
 
             pos.right = pos.left + scale * GuiElementsSrc.WaterMeterSegmentEnd.Width;
@@ -602,14 +601,13 @@ namespace FlowerGarden
         void RenderFlower(PlantModel model, PlantSimulationState state, PlantInfo info,
                           Mat4 worldToView, Mat4 potTransform, Texture sphericalMap, LightingInfo lighting)
         {
+            Mat4 plantToPot;
+            PlantUtils.GetPlantToWorldTransform(out plantToPot, info);
             Mat4 plantToWorld;
-            PlantUtils.GetPlantToWorldTransform(out plantToWorld, info);
-            Mat4 plantToView;
             // The plant is placed first by its own layout in the pot, then by the pot transform.
-            // The result is the plant-to-world matrix, despite the variable's name.
-            Mat4.Mat4Mul(out plantToView, plantToWorld, potTransform);
+            Mat4.Mat4Mul(out plantToWorld, plantToPot, potTransform);
 
-            PlantRenderer.Render(m_graphicsDevice, plantToView, worldToView, m_projectionMatrix, model, state, info, sphericalMap, lighting, m_plantOptions);
+            PlantRenderer.Render(m_graphicsDevice, plantToWorld, worldToView, m_projectionMatrix, model, state, info, sphericalMap, lighting, m_plantOptions);
         }
     
 
@@ -661,11 +659,10 @@ namespace FlowerGarden
                 // The shadow quad spans petal length plus arrangement radius on each side of the
                 // centre. It is lifted to y = 0.001 so it does not fight with the ground surface.
                 float radius = info.m_petalInfo.m_length + info.m_petalArrangement.m_radius;
-                float halfSize = radius;
-                vertices[0] = -halfSize;  vertices[ 1] = 0.001f;  vertices[ 2] =  halfSize;
-                vertices[3] =  halfSize;  vertices[ 4] = 0.001f;  vertices[ 5] =  halfSize;
-                vertices[6] = -halfSize;  vertices[ 7] = 0.001f;  vertices[ 8] = -halfSize;
-                vertices[9] =  halfSize;  vertices[10] = 0.001f;  vertices[11] = -halfSize;
+                vertices[0] = -radius;  vertices[ 1] = 0.001f;  vertices[ 2] =  radius;
+                vertices[3] =  radius;  vertices[ 4] = 0.001f;  vertices[ 5] =  radius;
+                vertices[6] = -radius;  vertices[ 7] = 0.001f;  vertices[ 8] = -radius;
+                vertices[9] =  radius;  vertices[10] = 0.001f;  vertices[11] = -radius;
 
                 Mat4 transform;
                 GetPlantShadowToWorldTransform(out transform, instance.m_transform, instance.m_models[i], info);
@@ -763,10 +760,6 @@ namespace FlowerGarden
 
             m_graphicsDevice.SetDepthMask(false);
 
-            float[] verts   = tagVerts;
-            float[] uvs     = tagUvs;
-            short[] indices = tagIndices;
-
             GraphicsState state = new GraphicsState(GraphicsState.Type.Default);
             state.m_proj            = m_projectionMatrix;
             state.m_objToView       = finalTrans;
@@ -778,7 +771,7 @@ namespace FlowerGarden
             // The device flag is set only around the tag draw and cleared right after, so other
             // draws are unaffected.
             LanvaNor.Renderer.Instance.Device.IsTagInfo = true;
-            PrimitiveDrawUtils.DrawIndexedQuads(verts, uvs, indices, resources.m_tagInfoTexture, 2);
+            PrimitiveDrawUtils.DrawIndexedQuads(tagVerts, tagUvs, tagIndices, resources.m_tagInfoTexture, 2);
             LanvaNor.Renderer.Instance.Device.IsTagInfo = false;
 
             m_graphicsDevice.SetDepthMask(true);
@@ -803,7 +796,7 @@ namespace FlowerGarden
             if(!tag.m_tagSizeT.m_active)
             {
                 Rect.RectAtCenter(out tagContent, PlantTagUtils.GetTagFinalDestPos(),
-                    flipValue * 128.0f * DeviceParams.ScreenScaleMin, 256.0f * DeviceParams.ScreenScaleMin);
+                    flipValue * PlantTagParams.FinalDestWidth * DeviceParams.ScreenScaleMin, PlantTagParams.FinalDestHeight * DeviceParams.ScreenScaleMin);
             }
             else
             {
@@ -812,7 +805,7 @@ namespace FlowerGarden
                 float scale = Lerp.Do(0.2f, 1.0f, tag.m_tagSizeT.m_current);
                 Vec2 position = Lerp.Do(tag.m_startPos, PlantTagUtils.GetTagFinalDestPos(), tag.m_tagSizeT.m_current);
                 Rect.RectAtCenter(out tagContent, position,
-                    scale * 128.0f * DeviceParams.ScreenScaleMin, scale * 256.0f * DeviceParams.ScreenScaleMin);
+                    scale * PlantTagParams.FinalDestWidth * DeviceParams.ScreenScaleMin, scale * PlantTagParams.FinalDestHeight * DeviceParams.ScreenScaleMin);
             }
 
 

@@ -478,8 +478,7 @@ namespace FlowerGarden
 				return null;
 			}
 			
-			PlantGroup group = m_appData.m_garden.m_plantGroups[pot];
-			return group;
+			return m_appData.m_garden.m_plantGroups[pot];
 		}
 		
 		public bool IsWatering()

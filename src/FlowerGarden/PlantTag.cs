@@ -67,9 +67,7 @@ namespace FlowerGarden
 		public void Select(Vec2 startPosSS)
 		{
 			m_startPos = startPosSS;
-			// The background alpha runs up to FlipDuration (0.4), so the fade target is 0.4 and
-			// not a full alpha.
-			m_backgroundAlpha.Start(0.0f, FlipDuration, SelectDuration);
+			m_backgroundAlpha.Start(0.0f, 0.4f, SelectDuration);
 			m_tagSizeT.Start(0.0f, 1.0f, SelectDuration);
 			m_selected = true;
 		}

@@ -16,7 +16,7 @@ namespace FlowerGarden
 		public static int GetNewSeedCount(GameState gameState, Seeds seeds)
 		{
 			int count = 0;
-			for(int i=0; i<10; ++i)
+			for(int i=0; i<Seeds.MAX_GROUP_COUNT; ++i)
 			{
 				SeedGroup seedGroup = seeds.m_groups[i];
 				if(!seedGroup.m_available)
@@ -150,7 +150,7 @@ namespace FlowerGarden
     /// </summary>
     public static void CheckForUnlockedSeedsByDefault(ref GameState gameState, Seeds seeds)
     {
-      for(int i=0; i<128; ++i)
+      for(int i=0; i<Packets.MaxPacketCount; ++i)
       {
         // PacketState is copied here; a write to this copy would not reach gameState, so the array
         // element is written directly below.
@@ -172,7 +172,7 @@ namespace FlowerGarden
     {
       bool somethingUnlocked = false;
       
-      for(int i=0; i<128; ++i)
+      for(int i=0; i<Packets.MaxPacketCount; ++i)
       {
         // Check if the packet is already unlocked
         PacketState packetState = gameState.m_packets[i];
@@ -202,7 +202,7 @@ namespace FlowerGarden
     public static int GetUnlockedSeedCount(GameState gameState, Seeds seeds)
     {
       int count = 0;
-      for(int i=0; i<128; ++i)
+      for(int i=0; i<Packets.MaxPacketCount; ++i)
       {
         if(gameState.m_packets[i].m_unlocked && seeds.m_seeds[i].m_available)
           count++;
@@ -213,7 +213,7 @@ namespace FlowerGarden
 
     public static void UnlockAllSeeds(ref GameState gameState)
     {
-       for(int i=0; i<128; ++i)
+       for(int i=0; i<Packets.MaxPacketCount; ++i)
        {
          gameState.m_packets[i].m_unlocked = true;
        }
@@ -275,8 +275,8 @@ namespace FlowerGarden
       state.m_greenThumbPoints += points;
       string str = state.m_greenThumbPoints.ToString();
       KeychainUtils.SetKey(str, "greenthumb");
-      int complicationUnlockLimit = CreditTableUtils.GetPointsForNextCredit(prevPoints);
-      if(complicationUnlockLimit <= state.m_greenThumbPoints)
+      int pointsForNextCredit = CreditTableUtils.GetPointsForNextCredit(prevPoints);
+      if(pointsForNextCredit <= state.m_greenThumbPoints)
       {
         ChangeCreditTotal(ref state, 1);
       }
@@ -338,7 +338,7 @@ namespace FlowerGarden
     /// </summary>
     public static void UpdateFromUbiquitousState(ref GameState state, UbiquitousState ubiqState)
     {
-      for(int i=0; i<128; ++i)
+      for(int i=0; i<Packets.MaxPacketCount; ++i)
       {
         if(ubiqState.packetUnlocked[i])
           state.m_packets[i].m_unlocked = true;
@@ -349,7 +349,7 @@ namespace FlowerGarden
 
     public static void GetUbiquitousState(ref UbiquitousState ubiqState, GameState state)
     {
-      for(int i=0; i<128; ++i)
+      for(int i=0; i<Packets.MaxPacketCount; ++i)
       {
         ubiqState.packetUnlocked[i] = state.m_packets[i].m_unlocked;
       }
@@ -387,7 +387,7 @@ namespace FlowerGarden
       uint keychainPurchases = PurchaseUtils.GetPurchasedItemsFromKeychain();
       // The loop covers 23 catalog products, each matched to bit i and to (ProductId)i, so catalog
       // order must match the ProductId values.
-      for(int i=0; i < 23; ++i) {
+      for(int i=0; i < (int)ProductId.Count; ++i) {
         ShopProduct product = appData.m_shopCatalog.m_products[i];
         if(product.m_consumable)
           continue;

@@ -35,8 +35,7 @@ public class Loc
 
     private static void LoadLocFile(Dictionary<string, string> dictionary, string path, string filename)
     {
-        string prefix = path;
-        string f = Path.Combine(prefix, filename);
+        string f = Path.Combine(path, filename);
         // Resources.Load paths use forward slashes, so Windows separators from Path.Combine are
         // converted.
         f = f.Replace("\\", "/");

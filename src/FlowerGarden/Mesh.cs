@@ -72,8 +72,7 @@ namespace FlowerGarden
             // times 100 vertices gives 2400 bytes.
             int bufferSize = VertexDeclUtils.GetSizeInBytes(info.decl) * info.vertexCount;
             byte[] data = source.ReadBytes(bufferSize);
-            VertexBuffer vertexBuffer = new VertexBuffer(info.vertexCount, info.decl, data);
-            return vertexBuffer;
+            return new VertexBuffer(info.vertexCount, info.decl, data);
         }
 
         static IndexBuffer CreateIndexBuffer(BinaryReader source)
@@ -94,8 +93,7 @@ namespace FlowerGarden
 
             // Indices are 16-bit, so each takes 2 bytes. For example, 300 indices take 600 bytes.
             byte[] data = source.ReadBytes(info.indexCount * sizeof(UInt16));
-            IndexBuffer indexBuffer = new IndexBuffer(info.indexCount, data);
-            return indexBuffer;
+            return new IndexBuffer(info.indexCount, data);
         }
 
         /// <summary>

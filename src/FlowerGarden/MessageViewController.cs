@@ -48,8 +48,7 @@ public class MessageViewController : UIViewController, ITouchHandler
         m_background.AddSubview(m_mainView);
     
         m_logo = new UIImageView(Rect.Zero, "logo");
-        UIImage m = UIImageUtils.CreateUIImageFromFile("FlowerGardenSeed");
-        m_logo.image = m;
+        m_logo.image = UIImageUtils.CreateUIImageFromFile("FlowerGardenSeed");
         // Logo origin uses the card height for both x and y, while its size is a square tenth of
         // the card width.
         m_logo.frame = Rect.CGRectMake(height * 0.12f, height * 0.15f, width * 0.1f, width * 0.1f);

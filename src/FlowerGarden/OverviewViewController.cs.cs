@@ -53,13 +53,13 @@ namespace FlowerGarden
 			/// Room for 4 gardens of 4 rows by PotsPerRow pots: 48 buttons. Button index is page*12
 			/// + slot, while pot index is garden*12 + slot.
 			/// </summary>
-			UIButton[]      m_potButtons = new UIButton[ 4*4*PotsPerRow ];
+			UIButton[]      m_potButtons = new UIButton[ PlantGroupUtils.MaxPlantGroupCount ];
 			/// <summary>
 			/// Badges are indexed by pot index, not by button index.
 			/// </summary>
-			UIImageView[]   m_waterBadgeViews = new UIImageView[ 4*4*PotsPerRow ];
-			GardenId[]      m_pages = new GardenId[ 4 ];
-			GardenInfo[]    m_gardens = new GardenInfo[ 4 ];
+			UIImageView[]   m_waterBadgeViews = new UIImageView[ PlantGroupUtils.MaxPlantGroupCount ];
+			GardenId[]      m_pages = new GardenId[ (int)GardenId.NumGardens ];
+			GardenInfo[]    m_gardens = new GardenInfo[ (int)GardenId.NumGardens ];
 			
 			Vec2            TopLeftPotCenter = new Vec2( 55, 50 );
 			float           PotXSpacing = 105;
@@ -258,7 +258,7 @@ namespace FlowerGarden
         // scrollview containing gardens
         float sv_h = GardenHeight();
         float sv_w = DeviceParams.ScreenWidth;
-        Rect scrollFrame = Rect.CGRectMake( 0, (int)titleHeight, sv_w, sv_h);
+        Rect scrollFrame = Rect.CGRectMake( 0, titleHeight, sv_w, sv_h);
         m_scrollView.frame = scrollFrame;
         m_scrollView.x = (DeviceParams.ScreenWidth - sv_w) / 2;
         m_scrollView.pagingEnabled = true;
@@ -326,7 +326,7 @@ namespace FlowerGarden
 		m_newsChecker = null;
 		m_groundContainer = null;
 		m_overlayContainer = null;
-		for (int i=0; i<4; ++i)
+		for (int i=0; i<(int)GardenId.NumGardens; ++i)
 		{
 			m_gardens[i].m_groundImage = null;
 			m_gardens[i].m_overlayImage = null;
@@ -335,7 +335,7 @@ namespace FlowerGarden
 		m_frameBuffer.Dispose();
 		m_frameBuffer =  null;
 		
-		for (int i=0; i<(4*4*PotsPerRow); ++i) {
+		for (int i=0; i<PlantGroupUtils.MaxPlantGroupCount; ++i) {
 			m_waterBadgeViews[i] = null;
 			m_potButtons[i] = null;
 		}
@@ -444,7 +444,7 @@ namespace FlowerGarden
 	{
 	    // Without ExtraPots, the initial garden always shows immediately together with the
 	    // corner-pots button, and the fade-in never plays.
-	    if( (int)gardenId == 0 && !PurchaseUtils.WasPurchased(ProductId.ExtraPots,m_appData.m_gameState) )
+	    if( gardenId == GardenId.Initial && !PurchaseUtils.WasPurchased(ProductId.ExtraPots,m_appData.m_gameState) )
 	    {
 	        SetAlphaForPotsInPage( pageIndex, 1 );
 	        m_cornerPots.alpha = 1;
@@ -453,7 +453,7 @@ namespace FlowerGarden
 	    {
 	        // Once the initial garden's full pot set has been displayed, the corner-pots button
 	        // stays hidden.
-	        if( (int)gardenId == 0 && displayed )
+	        if( gardenId == GardenId.Initial && displayed )
 	            m_cornerPots.alpha = 0;
 	            
 	        if( displayed )
@@ -471,7 +471,7 @@ namespace FlowerGarden
 
     void PlayGardenPurchasedSound (object context)
 	{
-		AudioSystemUtils.Play(m_resources.m_sounds[20], SoundInfo.SoundInfos[20].volume, Vec2.Zero, m_appData.m_audioSystem);
+		AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.WateringSuccess], SoundInfo.SoundInfos[(int)SoundId.WateringSuccess].volume, Vec2.Zero, m_appData.m_audioSystem);
 	}
 
 	private void SetAlphaForPotsInPage( int pageIndex, float alpha )
@@ -557,7 +557,7 @@ namespace FlowerGarden
 	void CreatePotButtons()
 	{
 	    UIImage emptyPotImage = UIImageUtils.CreateUIImageFromFile("PotEmpty");
-		for( int buttonIndex=0; buttonIndex<(4*4*PotsPerRow); ++buttonIndex ) 
+		for( int buttonIndex=0; buttonIndex<PlantGroupUtils.MaxPlantGroupCount; ++buttonIndex ) 
 		{
 			UIButton button = new PotButton( Rect.CGRectMake(0,0,PotSize,PotSize), "potButton" );
 			button.SetBackgroundImage( emptyPotImage, UIControlState.UIControlStateNormal );
@@ -608,7 +608,7 @@ namespace FlowerGarden
 	
 	void CreateGardens( Rect frame )
 	{
-		for( int gardenId = 0; gardenId<4; ++gardenId )
+		for( int gardenId = 0; gardenId<(int)GardenId.NumGardens; ++gardenId )
 		{
 			GardenInfo gardenInfo = new GardenInfo(0);
 			gardenInfo.m_gardenId = (GardenId)gardenId;
@@ -642,7 +642,7 @@ namespace FlowerGarden
 
 	void SetInitialPotButtons()
 	{
-	    for( int potIndex=0; potIndex<(4*4*PotsPerRow); potIndex++ )
+	    for( int potIndex=0; potIndex<PlantGroupUtils.MaxPlantGroupCount; potIndex++ )
 	    {
 	        UpdatePotButton(potIndex);
 	    }
@@ -839,7 +839,7 @@ namespace FlowerGarden
 	    for( int i=0; i<potsPerGarden; ++i )
 	    {
 	        int index = pageIndex*potsPerGarden + i;
-	        UIView button = (UIView)m_potButtons[index];
+	        UIView button = m_potButtons[index];
 	        Vec2 center = GetCenterForButton(index);
 	        button.center = center;
 	        // The tag holds the global pot index. PotClicked and SlidePots use it to find the
@@ -965,8 +965,8 @@ namespace FlowerGarden
 	                // Their overlay view keeps no image.
 	                if( GardenOverlayNames[(int)gardenId] != null )
 	                {
-	                    groundImage = UIImageUtils.CreateUIImageFromFile( GardenOverlayNames[(int)gardenId] );
-	                    gardenInfo.m_overlayImage.image = groundImage;
+	                    UIImage overlayImage = UIImageUtils.CreateUIImageFromFile( GardenOverlayNames[(int)gardenId] );
+	                    gardenInfo.m_overlayImage.image = overlayImage;
 	                }
 	                gardenInfo.m_loaded = true;
 	                m_gardens[(int)gardenId] = gardenInfo;
@@ -1399,7 +1399,7 @@ namespace FlowerGarden
 	void BuyExtraPots()
 	{
     	AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.Click], SoundInfo.SoundInfos[(int)SoundId.Click].volume, Vec2.Zero, m_appData.m_audioSystem);
-        m_parentViewController.SetActiveTab( TabName.Shop, 2 );
+        m_parentViewController.SetActiveTab( TabName.Shop, (int)ProductId.ExtraPots );
     }
     
     // UIScrollViewDelegate
@@ -1460,7 +1460,7 @@ namespace FlowerGarden
         string name = "WaterBadge";
         UIImage badgeImage = UIImageUtils.CreateUIImageFromFile(name);
         
-        for( int i=0; i<(4*4*PotsPerRow); ++i )
+        for( int i=0; i<PlantGroupUtils.MaxPlantGroupCount; ++i )
         {
             UIImageView badgeView = new UIImageView( Rect.Zero, "waterbadge" );
 		    badgeView.image = badgeImage;
@@ -1477,7 +1477,7 @@ namespace FlowerGarden
         int potCount = FlowerGardenUtils.GetPotCountDryingInLessThan( m_appData.m_garden, 1800, m_appData.m_gameTime);  // 30 minutes
         tabBarItem.badgeValue = potCount > 0 ? potCount.ToString() : null;
 
-	    for( int potIndex=0; potIndex<(4*4*PotsPerRow); ++potIndex ) 
+	    for( int potIndex=0; potIndex<PlantGroupUtils.MaxPlantGroupCount; ++potIndex ) 
 	    {
 	        PlantGroup pot = m_appData.m_garden.m_plantGroups[potIndex];
 	        // Empty pots, and pots with a near-zero dry level, never show a badge.
@@ -1556,7 +1556,7 @@ namespace FlowerGarden
         if( m_editModeOn )
         {
             Random random = m_appData.m_random;
-            for( int potIndex=0; potIndex<(4*4*PotsPerRow); potIndex++ )
+            for( int potIndex=0; potIndex<PlantGroupUtils.MaxPlantGroupCount; potIndex++ )
             {
                 UIButton pot = m_potButtons[potIndex];
                 StartPotWobble( pot, random );
@@ -1575,7 +1575,7 @@ namespace FlowerGarden
             {
                 PotDeselected( m_selectedPot );
             }
-            for( int potIndex=0; potIndex<(4*4*PotsPerRow); potIndex++ )
+            for( int potIndex=0; potIndex<PlantGroupUtils.MaxPlantGroupCount; potIndex++ )
             {
                 UIButton pot = m_potButtons[potIndex];
                 StopPotWobble(pot);
@@ -1586,7 +1586,7 @@ namespace FlowerGarden
             UpdateToolbarButtons(true);
             // Rearranging reorders plant groups in memory, so every group is saved at its new
             // index when edit mode ends.
-            for( int potIndex=0; potIndex<(4*4*PotsPerRow); potIndex++ )
+            for( int potIndex=0; potIndex<PlantGroupUtils.MaxPlantGroupCount; potIndex++ )
             {
                 SerializationUtils.SavePlantGroup( m_appData.m_garden.m_plantGroups[potIndex], potIndex );
             }
@@ -1616,7 +1616,7 @@ namespace FlowerGarden
         animation.SetAnimationRepeatCount(-1);
         animation.SetAnimationDuration(0.12f);
         animation.SetAnimationDelay( random.GetFloat( 0, RowAnimDelay ) );
-        animation.AddParameter( (UIView)button, AnimatedParam.Transform, endTransform );
+        animation.AddParameter( button, AnimatedParam.Transform, endTransform );
         animation.CommitAnimations();
     }
     
@@ -1739,7 +1739,7 @@ namespace FlowerGarden
     void MakeRoomForSelectedPot()
     {
         // Get the pot
-        UIView pot = (UIView)m_selectedPot;
+        UIView pot = m_selectedPot;
         Vec2 posInScrollView = PointInScrollView( pot.center );
         
         // Get the coords corresponding to the pot
@@ -1749,8 +1749,8 @@ namespace FlowerGarden
             return;
 
         // Make room for the new slot
-        int index1 = coords.page*4*PotsPerRow + coords.col + coords.row*3;
-        int index2 = m_previousGridCoords.page*4*PotsPerRow + m_previousGridCoords.col + m_previousGridCoords.row*3;
+        int index1 = coords.page*4*PotsPerRow + coords.col + coords.row*PotsPerRow;
+        int index2 = m_previousGridCoords.page*4*PotsPerRow + m_previousGridCoords.col + m_previousGridCoords.row*PotsPerRow;
         // dir is +1 when the target slot lies before the old one, so the pots in between shift
         // forward. It is -1 in the opposite case. Equal coordinates were already rejected above.
         int dir = Sign.Do(index2-index1);
@@ -1803,24 +1803,24 @@ namespace FlowerGarden
         for( int i=0; i < potCount; ++i )
         {
             int potIndex = startPotIndex + i;
-            UIView pot = (UIView)pots[potIndex];
-            int col = potIndex % 3;
-            int col2 = potIndex % 12;
-            bool hmove = col2 == 0 || col2 == 11;
+            UIView pot = pots[potIndex];
+            int col = potIndex % PotsPerRow;
+            int slotInPage = potIndex % FlowerGardenUtils.NrPlantGroupsPerGarden;
+            bool hmove = slotInPage == 0 || slotInPage == FlowerGardenUtils.NrPlantGroupsPerGarden - 1;
             UIAnimation animation = new UIAnimation(pot);
     	    animation.SetAnimationDuration(RowAnimDuration);
     	    animation.SetAnimationDelay(delay);
     	    // The first slot of a page moving back, or the last slot (11) moving forward, crosses
     	    // a page boundary. Its centre is corrected when its animation finishes.
-    	    if( col2 == 0 && dir == -1 )
+    	    if( slotInPage == 0 && dir == -1 )
     	        animation.SetAnimationDidStopSelector( new UIAnimation.AnimationDidStopSelector(PotFinishedMovingToPreviousPage) );
-    	    else if( col2 == 11 && dir == 1 )
+    	    else if( slotInPage == FlowerGardenUtils.NrPlantGroupsPerGarden - 1 && dir == 1 )
     	        animation.SetAnimationDidStopSelector( new UIAnimation.AnimationDidStopSelector(PotFinishedMovingToNextPage) );
     	    // Pots at the first or last slot of a page, or pots that stay inside columns 0..2,
     	    // shift by one column. Any other pot would leave its row, so it hops back two columns
     	    // and moves one row. For example, with dir=+1 a pot in column 2 goes to column 0 of
     	    // the next row.
-    	    if( hmove || (col+dir >= 0 && col+dir < 3) )
+    	    if( hmove || (col+dir >= 0 && col+dir < PotsPerRow) )
     	    {
     	        float xOffset = dir * PotXSpacing;
     	        animation.AddParameter( pot, AnimatedParam.Center, Vec2.CGPointMake( pot.center.x+xOffset, pot.center.y ));
@@ -1908,7 +1908,7 @@ namespace FlowerGarden
 	        GardenId gardenId = m_pages[pageIndex];
 	        int startPotIndex = ((int)gardenId)*FlowerGardenUtils.NrPlantGroupsPerGarden;
 	        int startPotButtonIndex = pageIndex*FlowerGardenUtils.NrPlantGroupsPerGarden;
-            for( int potIndex=0; potIndex<12; potIndex++ )
+            for( int potIndex=0; potIndex<FlowerGardenUtils.NrPlantGroupsPerGarden; potIndex++ )
             {
         	    // After rearranging, each slot's tag is reset to the garden's pot index for that
         	    // slot, because SlidePots moved the plant groups to match.
@@ -1961,8 +1961,7 @@ namespace FlowerGarden
     {
         // This is the inverse of CalculateClosestGridCoords: the slot centre in scroll-view
         // coordinates.
-        Vec2 offset = TopLeftPotCenter + new Vec2( gridCoords.page * PageWidth + PotXSpacing * gridCoords.col, PotYSpacing * gridCoords.row );
-        return offset;
+        return TopLeftPotCenter + new Vec2( gridCoords.page * PageWidth + PotXSpacing * gridCoords.col, PotYSpacing * gridCoords.row );
     }
     
     void CalculateClosestGridCoords( out GridCoords coords, Vec2 pos, int pageCount, GameState gameState )

@@ -111,11 +111,11 @@ public struct PetalVertices
 }
 
 public class PetalGeometryCreator {
-    public delegate void CreateFunctor(ref Geometry<PetalVertex> geom, Mat4 m0, Mat4 m1, Mat4 m2, Mat4 m3, Vec4 v0, PetalSimulationState simul, PetalDescription desc, CountedArray<Vec2> v1, PetalInfo info);    
-    public delegate void CreateFunctorUnity(ref GeometryPetal geom, Mat4 m0, Mat4 m1, Mat4 m2, Mat4 m3, Vec4 v0, PetalSimulationState simul, PetalDescription desc, CountedArray<Vec2> v1, PetalInfo info);    
+    public delegate void CreateFunctor(ref Geometry<PetalVertex> geom, Mat4 petalToPlant, Mat4 left, Mat4 right, Mat4 spiralTrans, Vec4 eyePS, PetalSimulationState simul, PetalDescription desc, CountedArray<Vec2> shapePoints, PetalInfo info);    
+    public delegate void CreateFunctorUnity(ref GeometryPetal geom, Mat4 petalToPlant, Mat4 left, Mat4 right, Mat4 spiralTrans, Vec4 eyePS, PetalSimulationState simul, PetalDescription desc, CountedArray<Vec2> shapePoints, PetalInfo info);    
 
-    public delegate void CreatePetalsFunctor(ref PetalsModel model, Mat4 m0, Vec4 v0, CountedArray<PetalSimulationState> simul, CountedArray<PetalDescription> desc, CountedArray<Vec2> v1, PetalInfo info, CreateFunctor createFct);
-    public delegate void CreatePetalsFunctorUnity(ref PetalsModel model, Mat4 m0, Vec4 v0, CountedArray<PetalSimulationState> simul, CountedArray<PetalDescription> desc, CountedArray<Vec2> v1, PetalInfo info, CreateFunctorUnity createFct);    
+    public delegate void CreatePetalsFunctor(ref PetalsModel model, Mat4 flowerToPlant, Vec4 eyePS, CountedArray<PetalSimulationState> simul, CountedArray<PetalDescription> desc, CountedArray<Vec2> shapePoints, PetalInfo info, CreateFunctor createFct);
+    public delegate void CreatePetalsFunctorUnity(ref PetalsModel model, Mat4 flowerToPlant, Vec4 eyePS, CountedArray<PetalSimulationState> simul, CountedArray<PetalDescription> desc, CountedArray<Vec2> shapePoints, PetalInfo info, CreateFunctorUnity createFct);    
 
     public static void Create(ref Geometry<PetalVertex> geom, Mat4 petalToPlant, Mat4 left, Mat4 right, Mat4 spiralTrans, Vec4 eyePS, PetalSimulationState state, PetalDescription desc, CountedArray<Vec2> shapePoints, PetalInfo info)
     {
@@ -270,7 +270,7 @@ public class PetalGeometryCreator {
         PetalVertex[] data = vertices.GetData();
         vertices.Resize(startIndex + vertexCount);
         
-        Mat4 tmpTransform = petalToPlant;
+        Mat4 spineTransform = petalToPlant;
         
         // push triangle strip one by one
         for (int i = 0; i < shapePoints.GetCount(); ++i)
@@ -281,15 +281,15 @@ public class PetalGeometryCreator {
             petalSpiralCurvature.v3 = new Vec4(0, 0, deltaZ * info.m_length, 1.0f);
             
             Mat4 nextTransform;
-            Mat4.Mat4Mul(out nextTransform, petalSpiralCurvature, tmpTransform);
-            tmpTransform = nextTransform;
+            Mat4.Mat4Mul(out nextTransform, petalSpiralCurvature, spineTransform);
+            spineTransform = nextTransform;
             
             // m_left
-            Mat4 temp;
-            Mat4.Mat4Mul(out temp, left, tmpTransform);
+            Mat4 leftTransform;
+            Mat4.Mat4Mul(out leftTransform, left, spineTransform);
             
-            Vec4 pos = point.x * halfWidth * temp.v0 + temp.v3;
-            Vec4 normal = temp.v1;
+            Vec4 pos = point.x * halfWidth * leftTransform.v0 + leftTransform.v3;
+            Vec4 normal = leftTransform.v1;
             
             PetalVertex vertex = data[index];
             SetPos(ref vertex, pos);
@@ -299,8 +299,8 @@ public class PetalGeometryCreator {
             index++;
             
             // 
-            Vec4 pos2 = tmpTransform.v3;
-            Vec4 normal2 = tmpTransform.v1;
+            Vec4 pos2 = spineTransform.v3;
+            Vec4 normal2 = spineTransform.v1;
             
             vertex = data[index];
             SetPos(ref vertex, pos2);
@@ -310,11 +310,11 @@ public class PetalGeometryCreator {
             index++;
             
             // m_right
-            Mat4 temp2;
-            Mat4.Mat4Mul(out temp2, right, tmpTransform);
+            Mat4 rightTransform;
+            Mat4.Mat4Mul(out rightTransform, right, spineTransform);
             
-            Vec4 pos3 = -point.x * halfWidth * temp2.v0 + temp2.v3;
-            Vec4 normal3 = temp2.v1;
+            Vec4 pos3 = -point.x * halfWidth * rightTransform.v0 + rightTransform.v3;
+            Vec4 normal3 = rightTransform.v1;
             
             vertex = data[index];
             SetPos(ref vertex, pos3);
@@ -342,7 +342,7 @@ public class PetalGeometryCreator {
         int index = startIndex;
         vertices.count = startIndex + vertexCount;
         
-        Mat4 tmpTransform = petalToPlant;
+        Mat4 spineTransform = petalToPlant;
         
         // push triangle strip one by one
         for (int i = 0; i < shapePoints.GetCount(); ++i)
@@ -353,15 +353,15 @@ public class PetalGeometryCreator {
             petalSpiralCurvature.v3 = new Vec4(0, 0, deltaZ * info.m_length, 1.0f);
             
             Mat4 nextTransform;
-            Mat4.Mat4Mul(out nextTransform, petalSpiralCurvature, tmpTransform);
-            tmpTransform = nextTransform;
+            Mat4.Mat4Mul(out nextTransform, petalSpiralCurvature, spineTransform);
+            spineTransform = nextTransform;
             
             // m_left
-            Mat4 temp;
-            Mat4.Mat4Mul(out temp, left, tmpTransform);
+            Mat4 leftTransform;
+            Mat4.Mat4Mul(out leftTransform, left, spineTransform);
             
-            Vec4 pos = point.x * halfWidth * temp.v0 + temp.v3;
-            Vec4 normal = temp.v1;
+            Vec4 pos = point.x * halfWidth * leftTransform.v0 + leftTransform.v3;
+            Vec4 normal = leftTransform.v1;
             
             vertices.position[index] = new UnityEngine.Vector3(pos.x, pos.y, pos.z);
             vertices.uv[index] = new UnityEngine.Vector2(point.x, point.y);
@@ -374,8 +374,8 @@ public class PetalGeometryCreator {
             index++;
             
             // 
-            Vec4 pos2 = tmpTransform.v3;
-            Vec4 normal2 = tmpTransform.v1;
+            Vec4 pos2 = spineTransform.v3;
+            Vec4 normal2 = spineTransform.v1;
             
             vertices.position[index] = new UnityEngine.Vector3(pos2.x, pos2.y, pos2.z);
             vertices.uv[index] = new UnityEngine.Vector2(0, point.y);
@@ -387,11 +387,11 @@ public class PetalGeometryCreator {
             index++;
             
             // m_right
-            Mat4 temp2;
-            Mat4.Mat4Mul(out temp2, right, tmpTransform);
+            Mat4 rightTransform;
+            Mat4.Mat4Mul(out rightTransform, right, spineTransform);
             
-            Vec4 pos3 = -point.x * halfWidth * temp2.v0 + temp2.v3;
-            Vec4 normal3 = temp2.v1;
+            Vec4 pos3 = -point.x * halfWidth * rightTransform.v0 + rightTransform.v3;
+            Vec4 normal3 = rightTransform.v1;
             
             vertices.position[index] = new UnityEngine.Vector3(pos3.x, pos3.y, pos3.z);
             vertices.uv[index] = new UnityEngine.Vector2(point.x, point.y);

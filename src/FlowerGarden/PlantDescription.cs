@@ -28,12 +28,12 @@ namespace FlowerGarden
 		{
 			m_stem = new StemDescription(0);
 			m_stemJointIndex = 0;
-			m_leaves = new CountedArrayStorage<PetalDescription>(64);
-			m_leafShapePoints = new CountedArrayStorage<Vec2>(8);
-			m_petals = new CountedArrayStorage<PetalDescription>(64);
-			m_petalShapePoints = new CountedArrayStorage<Vec2>(8);
-			m_sepals = new CountedArrayStorage<PetalDescription>(20);
-			m_sepalShapePoints = new CountedArrayStorage<Vec2>(6);
+			m_leaves = new CountedArrayStorage<PetalDescription>(PlantParams.MaxLeavesPerPlant);
+			m_leafShapePoints = new CountedArrayStorage<Vec2>(PlantParams.MaxPointsPerPetalShape);
+			m_petals = new CountedArrayStorage<PetalDescription>(PlantParams.MaxPetalCountPerFlower);
+			m_petalShapePoints = new CountedArrayStorage<Vec2>(PlantParams.MaxPointsPerPetalShape);
+			m_sepals = new CountedArrayStorage<PetalDescription>(PlantParams.MaxSepalCountPerFlower);
+			m_sepalShapePoints = new CountedArrayStorage<Vec2>(PlantParams.MaxPointsPerSepalShape);
 			m_body = new FlowerBodyDescription(0);
 			m_head = new FlowerBodyDescription(0);
 		}

@@ -41,7 +41,7 @@ namespace FlowerGarden
 				Mat4 rot;
 				SetYAxisRotationPointingXToVector(out rot, curvatureAxis, angle);
 				StemJoint joint = new StemJoint(0);
-				float len = (i > 0) ? ((float)segmentLength) : 0;
+				float len = (i > 0) ? segmentLength : 0;
 				joint.m_offsetPS = Mat4.Rotate(new Vec4(0, len, 0, 1), rot);
 				joint.m_radius = info.m_radius;
 				desc.m_joints.Add(joint);
@@ -84,7 +84,7 @@ namespace FlowerGarden
 		{
 			descriptions.Resize(arrangement.m_count);
 	
-			float xyz = bodyLength - arrangement.m_distanceFromTip;
+			float attachHeight = bodyLength - arrangement.m_distanceFromTip;
 	
 			// Evenly spaced ring: with 5 petals the turn angle is 2π/5. A count of 0 skips the
 			// loop.
@@ -98,7 +98,7 @@ namespace FlowerGarden
 				for(int i = 0; i < arrangement.m_count; i++)
 				{
 					Mat4 turn = new Mat4(Mat4.Axis.YAxis, turnAngle * i);
-					Vec4 translation = new Vec4(0, xyz, arrangement.m_radius, 1);
+					Vec4 translation = new Vec4(0, attachHeight, arrangement.m_radius, 1);
 					fold.v3 = translation;
 					PetalDescription desc = descriptions[i];
 					Mat4.Mat4Mul(out desc.m_transformPS, fold, turn);
@@ -121,7 +121,7 @@ namespace FlowerGarden
 					Mat4 t;
 					Mat4Utils.BuildFastRotation(out t, Mat4.Axis.YAxis, arrangement.m_phyllotaxisAngle * i);
 					float newRadius = radius * UnityEngine.Mathf.Sqrt((float)i + (float)thresholdIndex);
-					Vec4 translation = new Vec4(0, xyz, newRadius, 1);
+					Vec4 translation = new Vec4(0, attachHeight, newRadius, 1);
 					// t01 runs 0 to 1 from the innermost to the outermost petal and blends
 					// insertion angle and curvature; a degenerate range uses the midpoint.
 					float t01 = angleRange > 0.00000001f ? (newRadius - thresholdAngle) / angleRange : 0.5f;

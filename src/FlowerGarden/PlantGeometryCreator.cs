@@ -54,7 +54,7 @@ namespace FlowerGarden
 			// create the individual components
 			StemGeometryCreator.Create(ref plantModel.m_stem, description.m_stem, createTube);
 			CreateFlower(ref plantModel.m_flower, eyePS, state, description, info, createPetals, createPetal, createBody, createTube);
-			CreateLeaves(ref plantModel.m_leaves, (CountedArray<PetalSimulationState>)state.m_leaves, (CountedArray<PetalDescription>)description.m_leaves, (CountedArray<Vec2>)description.m_leafShapePoints, info.m_foliageInfo, state.m_stem, eyePS, createPetal);
+			CreateLeaves(ref plantModel.m_leaves, state.m_leaves, description.m_leaves, description.m_leafShapePoints, info.m_foliageInfo, state.m_stem, eyePS, createPetal);
 		}
 		
 		static void Create(ref PlantModel plantModel, PlantSimulationState state, PlantDescription description, PlantInfo info, Vec4 eyePS, PetalGeometryCreator.CreatePetalsFunctorUnity createPetals, PetalGeometryCreator.CreateFunctorUnity createPetal, FlowerBodyGeometryCreator.CreateFunctorUnity createBody, ProceduralGeometry.CreateTubeFunctorUnity createTube)
@@ -62,7 +62,7 @@ namespace FlowerGarden
 			// create the individual components
 			StemGeometryCreator.Create(ref plantModel.m_stem, description.m_stem, createTube);
 			CreateFlower(ref plantModel.m_flower, eyePS, state, description, info, createPetals, createPetal, createBody, createTube);
-			CreateLeaves(ref plantModel.m_leaves, (CountedArray<PetalSimulationState>)state.m_leaves, (CountedArray<PetalDescription>)description.m_leaves, (CountedArray<Vec2>)description.m_leafShapePoints, info.m_foliageInfo, state.m_stem, eyePS, createPetal);
+			CreateLeaves(ref plantModel.m_leaves, state.m_leaves, description.m_leaves, description.m_leafShapePoints, info.m_foliageInfo, state.m_stem, eyePS, createPetal);
 		}
 		
 		static void CreateFlower(ref FlowerModel model, Vec4 eyePS, PlantSimulationState state, PlantDescription description, PlantInfo info, PetalGeometryCreator.CreatePetalsFunctor createPetals, PetalGeometryCreator.CreateFunctor createPetal, FlowerBodyGeometryCreator.CreateFunctor createBody, ProceduralGeometry.CreateTubeFunctor createTube)

@@ -89,8 +89,8 @@ namespace FlowerGarden
 		public bool m_active;
 
 		public int m_count;
-		public PlantGrowthInfo[] m_growthInfos = new PlantGrowthInfo[16];
-		public PlantInfo[] m_plantInfos = new PlantInfo[16];
+		public PlantGrowthInfo[] m_growthInfos = new PlantGrowthInfo[PlantParams.MaxPlantCount];
+		public PlantInfo[] m_plantInfos = new PlantInfo[PlantParams.MaxPlantCount];
 
 		public float m_age;
 		public float m_yRotation;
@@ -111,7 +111,7 @@ namespace FlowerGarden
 		{
 			// Every slot is filled up front so Read and Write can always walk all 16 entries, used
 			// or not.
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				m_growthInfos[i] = new PlantGrowthInfo(0);
 				m_plantInfos[i] = new PlantInfo(0);
@@ -132,12 +132,12 @@ namespace FlowerGarden
 
 			m_water.Write(writer);
 
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				m_growthInfos[i].Write(writer);
 			}
 
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				m_plantInfos[i].Write(writer);
 			}
@@ -163,12 +163,12 @@ namespace FlowerGarden
 
 			m_water.Read(reader);
 
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				m_growthInfos[i].Read(reader);
 			}
 
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				m_plantInfos[i].Read(reader);
 			}
@@ -488,7 +488,7 @@ namespace FlowerGarden
 		/// </summary>
 		public static GardenId GetGardenForPot(int potIndex)
 		{
-			int index = potIndex / 12;
+			int index = potIndex / MaxPlantGroupCountPerGarden;
 			return (GardenId)index;
 		}
 
@@ -646,8 +646,8 @@ namespace FlowerGarden
 			{
 				PlantInfo info = group.m_plantInfos[i];
 
-				float pos = Vec4.Length(info.m_pos);
-				if (pos > maxRadius)
+				float distFromCenter = Vec4.Length(info.m_pos);
+				if (distFromCenter > maxRadius)
 				{
 					Vec2 newPos = GetPositionForNewPlant(maxRadius, group, random);
 					group.m_plantInfos[i].m_pos = new Vec4(newPos.x, 0.0f, newPos.y, 1.0f);
@@ -720,8 +720,7 @@ namespace FlowerGarden
 
 			// Day hours dry 1/3 unit each and night hours 1/6, e.g. 6 day and 6 night hours with
 			// factor 1 dry 3 units.
-			float waterDried = dryFactor * ((0.33333334f * dayDelta) + (0.16666667f * nightDelta));
-			return waterDried;
+			return dryFactor * ((PlantParams.DayDryingRatePerHour * dayDelta) + (PlantParams.NightDryingRatePerHour * nightDelta));
 		}
 
 		/// <summary>

@@ -29,11 +29,11 @@ namespace FlowerGarden
 		/// </summary>
 		public PlantGroupInstance(int parameterless)
 		{
-			m_descriptions = new PlantDescription[16];
-			m_states = new PlantSimulationState[16];
-			m_models0 = new PlantModel[16];
-			m_models1 = new PlantModel[16];
-			for (int i = 0; i < 16; ++i)
+			m_descriptions = new PlantDescription[PlantParams.MaxPlantCount];
+			m_states = new PlantSimulationState[PlantParams.MaxPlantCount];
+			m_models0 = new PlantModel[PlantParams.MaxPlantCount];
+			m_models1 = new PlantModel[PlantParams.MaxPlantCount];
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				m_descriptions[i] = new PlantDescription(0);
 				m_states[i] = new PlantSimulationState(0);
@@ -53,7 +53,7 @@ namespace FlowerGarden
 
 		public void CreateResources()
 		{
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				PlantModelUtils.CreateMeshes(ref m_models0[i]);
 				PlantModelUtils.CreateMeshes(ref m_models1[i]);
@@ -63,7 +63,7 @@ namespace FlowerGarden
 
 		public void DestroyResources()
 		{
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				PlantModelUtils.DeleteResources(ref m_models0[i]);
 				PlantModelUtils.DeleteResources(ref m_models1[i]);
@@ -79,7 +79,7 @@ namespace FlowerGarden
 			m_potRotationalSpeed = 0.0f;
 			m_models = m_models0;
 
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < PlantParams.MaxPlantCount; ++i)
 			{
 				m_descriptions[i] = new PlantDescription(0);
 				m_states[i] = new PlantSimulationState(0);

@@ -60,8 +60,8 @@ namespace FlowerGarden
 			m_distanceFromStem = 0.0f;
 
 			m_pointCount = 0;
-			m_paramShapePoints = new Vec2[8];
-			for (int i = 0; i < 8; ++i)
+			m_paramShapePoints = new Vec2[PlantParams.MaxBodyShapePointCount];
+			for (int i = 0; i < PlantParams.MaxBodyShapePointCount; ++i)
 			{
 				m_paramShapePoints[i] = new Vec2(0.0f, 0.0f);
 			}
@@ -77,7 +77,7 @@ namespace FlowerGarden
 			writer.Write(m_distanceFromStem);
 
 			writer.Write(m_pointCount);
-			for (int i = 0; i < 8; ++i)
+			for (int i = 0; i < PlantParams.MaxBodyShapePointCount; ++i)
 			{
 				m_paramShapePoints[i].Write(writer);
 			}
@@ -93,7 +93,7 @@ namespace FlowerGarden
 			m_distanceFromStem = source.ReadSingle();
 
 			m_pointCount = source.ReadInt32();
-			for (int i = 0; i < 8; ++i)
+			for (int i = 0; i < PlantParams.MaxBodyShapePointCount; ++i)
 			{
 				m_paramShapePoints[i] = new Vec2(source.ReadSingle(), source.ReadSingle());
 			}
@@ -110,7 +110,7 @@ namespace FlowerGarden
 			this = source;
 			m_paramShapePoints = points;
 
-			for (int i = 0; i < 8; ++i)
+			for (int i = 0; i < PlantParams.MaxBodyShapePointCount; ++i)
 			{
 				m_paramShapePoints[i] = source.m_paramShapePoints[i];
 			}

@@ -59,10 +59,10 @@ namespace FlowerGarden
 			// skipped.
 			if (!dirtOnly)
 			{
-				Color puralColor = new Color(0.7f, 0.7f, 0.7f, 1.0f);
-				Renderer.Instance.SetMaterialAmbient(puralColor.ToVector3());
-				Color origColor = new Color(1.2f, 1.2f, 1.2f, 1.0f);
-				state.m_color = origColor;
+				Color ambientColor = new Color(0.7f, 0.7f, 0.7f, 1.0f);
+				Renderer.Instance.SetMaterialAmbient(ambientColor.ToVector3());
+				Color diffuseColor = new Color(1.2f, 1.2f, 1.2f, 1.0f);
+				state.m_color = diffuseColor;
 				// Lighting is switched on only around this draw and off right after, so later
 				// draws in the frame stay unlit.
 				Renderer.Instance.EnableLighting(true);
@@ -124,9 +124,9 @@ namespace FlowerGarden
 			}
 
 			// just render the bottom part
-			Rect srcRect = new Rect(button.m_pos.y - 1, button.m_pos.y - 1 + s * (button.m_srcRect.bottom - button.m_srcRect.top),
+			Rect shadowDest = new Rect(button.m_pos.y - 1, button.m_pos.y - 1 + s * (button.m_srcRect.bottom - button.m_srcRect.top),
 				button.m_pos.x + 1, button.m_pos.x + 1 + s * (button.m_srcRect.right - button.m_srcRect.left));
-			ScreenSpaceRenderer.RenderQuad(srcRect, button.m_srcRect, resources.m_guiElements.texture, graphicsDevice,
+			ScreenSpaceRenderer.RenderQuad(shadowDest, button.m_srcRect, resources.m_guiElements.texture, graphicsDevice,
 				GraphicsState.BlendingType.PreMulAlpha, new Color(0.0f, 0.0f, 0.0f, 0.5f));
 
 			ButtonUtils.RenderButton(button, graphicsDevice, resources);
@@ -169,10 +169,10 @@ namespace FlowerGarden
 				graphicsState.m_backFaceCullingOn = true;
 				graphicsState.m_color = info.m_stemInfo.m_color;
 				Renderer.Instance.SetMaterialAmbient(info.m_stemInfo.m_color.ToVector3());
-				Color puralColor = info.m_stemInfo.m_color;
-				puralColor.r *= 0.80f;
-				puralColor.g *= 0.80f;
-				puralColor.b *= 0.80f;
+				Color ambientColor = info.m_stemInfo.m_color;
+				ambientColor.r *= 0.80f;
+				ambientColor.g *= 0.80f;
+				ambientColor.b *= 0.80f;
 				Renderer.Instance.EnableLighting(true);
 				graphicsDevice.Render(PrimitiveType.TriangleList, model.m_stem.m_mesh.vb, model.m_stem.m_mesh.ib, graphicsState);
 				Renderer.Instance.EnableLighting(false);
@@ -229,15 +229,15 @@ namespace FlowerGarden
 				graphicsState.m_backFaceCullingOn = true;
 				graphicsState.m_color = info.m_headInfo.m_color;
 				FlowerBodyModel head = flower.m_head;
-				Color puralColor = info.m_headInfo.m_color;
-				puralColor.r *= 1.4f;
-				puralColor.g *= 1.4f;
-				puralColor.b *= 1.4f;
-				Renderer.Instance.SetMaterialAmbient(puralColor.ToVector3());
-				Color origColor = info.m_headInfo.m_color;
-				origColor.r *= 0.30f;
-				origColor.g *= 0.30f;
-				origColor.b *= 0.30f;
+				Color ambientColor = info.m_headInfo.m_color;
+				ambientColor.r *= 1.4f;
+				ambientColor.g *= 1.4f;
+				ambientColor.b *= 1.4f;
+				Renderer.Instance.SetMaterialAmbient(ambientColor.ToVector3());
+				Color diffuseColor = info.m_headInfo.m_color;
+				diffuseColor.r *= 0.30f;
+				diffuseColor.g *= 0.30f;
+				diffuseColor.b *= 0.30f;
 				Renderer.Instance.EnableLighting(true);
 				graphicsDevice.Render(PrimitiveType.TriangleList, head.m_mesh.vb, head.m_mesh.ib, graphicsState);
 				Renderer.Instance.EnableLighting(false);

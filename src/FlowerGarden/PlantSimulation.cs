@@ -15,7 +15,7 @@ namespace FlowerGarden
 		{
 			m_headPos = new Vec2(0.0f, 0.0f);
 			m_headVel = new Vec2(0.0f, 0.0f);
-			m_pose = new CountedArrayStorage<Mat4>(16);
+			m_pose = new CountedArrayStorage<Mat4>(PlantParams.MaxStemJointCount);
 		}
 
 		public void Init()
@@ -58,9 +58,9 @@ namespace FlowerGarden
 		public PlantSimulationState(int parameterless)
 		{
 			m_stem = new StemSimulationState(0);
-			m_leaves = new CountedArrayStorage<PetalSimulationState>(64);
-			m_petals = new CountedArrayStorage<PetalSimulationState>(64);
-			m_sepals = new CountedArrayStorage<PetalSimulationState>(20);
+			m_leaves = new CountedArrayStorage<PetalSimulationState>(PlantParams.MaxLeavesPerPlant);
+			m_petals = new CountedArrayStorage<PetalSimulationState>(PlantParams.MaxPetalCountPerFlower);
+			m_sepals = new CountedArrayStorage<PetalSimulationState>(PlantParams.MaxSepalCountPerFlower);
 			m_localWindFreq = 0.0f;
 			m_localWindAmplitude = 0.0f;
 			m_timeToChangeLocalWind = 0.0f;
@@ -212,10 +212,10 @@ namespace FlowerGarden
 			float mag = Vec2.Length(dir);
 			// When the touch point is right above the centre, a fixed +x direction is used so
 			// there is no division by zero.
-			Vec2 a_0 = mag > 0.0001f ? dir/mag : new Vec2(1.0f, 0.0f);
+			Vec2 pushDir = mag > 0.0001f ? dir/mag : new Vec2(1.0f, 0.0f);
 			// The force grows with the square of the overlap. For example, an overlap of 0.5 gives
 			// 1.5 × 1.5 × 10 = 22.5.
-			force = a_0*(1.0f + distInside)*(1.0f + distInside)*10.0f;
+			force = pushDir*(1.0f + distInside)*(1.0f + distInside)*10.0f;
 			return true;
 		}
 

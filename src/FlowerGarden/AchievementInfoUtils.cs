@@ -10,16 +10,16 @@ namespace FlowerGarden
 		/// and seeds. Completed entries are skipped, so each achievement fires at most once per
 		/// save.
 		/// </summary>
-		public static void CheckForNewCompletedAchievementsGeneric(AchievementProcessor gc, Statistics stats, GameState state, FlowerGarden garden, Seeds seeds, double localTime)
+		public static void CheckForNewCompletedAchievementsGeneric(AchievementProcessor proc, Statistics stats, GameState state, FlowerGarden garden, Seeds seeds, double localTime)
 		{
-			AchievementTable table = gc.m_table;
+			AchievementTable table = proc.m_table;
 			for (int i = 0; i < table.m_count; i++) {
-				if ( gc.m_state.m_completed[i] ) {
+				if ( proc.m_state.m_completed[i] ) {
 					continue;
 				}
 				AchievementInfo info = table.m_infos[i];
 				if ( IsAchievementCompleteGeneric(info, stats, state, garden, seeds, localTime) ) {
-					AchievementProcessorUtils.AchievementCompleted(gc, i);
+					AchievementProcessorUtils.AchievementCompleted(proc, i);
 				}
 			}
 		}
@@ -64,16 +64,16 @@ namespace FlowerGarden
 		/// Called when one pot finishes growing, so the rules see only that pot's group and not the
 		/// whole garden.
 		/// </summary>
-		public static void CheckForNewCompletedAchievementsAfterPotGrown(AchievementProcessor gc, PlantGroup group, double localTime)
+		public static void CheckForNewCompletedAchievementsAfterPotGrown(AchievementProcessor proc, PlantGroup group, double localTime)
 		{
-			AchievementTable table = gc.m_table;
+			AchievementTable table = proc.m_table;
 			for (int i = 0; i < table.m_count; i++) {
-				if ( gc.m_state.m_completed[i] ) {
+				if ( proc.m_state.m_completed[i] ) {
 					continue;
 				}
 				AchievementInfo info = table.m_infos[i];
 				if ( IsAchievementCompleteAfterPotGrown(info, group, localTime) ) {
-					AchievementProcessorUtils.AchievementCompleted(gc, i);
+					AchievementProcessorUtils.AchievementCompleted(proc, i);
 				}
 			}
 		}
@@ -142,8 +142,7 @@ namespace FlowerGarden
 						}
 						gardensFilled++;
 					}
-					bool allFull = ( gardensFilled >= gardensNeeded );
-					return allFull;
+					return gardensFilled >= gardensNeeded;
 				} else {
 					return false;
 				}
@@ -155,7 +154,7 @@ namespace FlowerGarden
 					// Counts are indexed by seed index, so every seedIndexA to D must be below
 					// 128. A count of zero in the rule means that slot is ignored, not that the
 					// seed must be absent.
-					int[] seedCounts = new int[128];
+					int[] seedCounts = new int[Seeds.MAX_SEED_COUNT];
 					FlowerGardenUtils.GetPotGrownArrayInGarden(garden, seedCounts, (GardenId) gardenID);
 					bool match = true;
 					if ( info.countA != 0 ) {
@@ -184,7 +183,7 @@ namespace FlowerGarden
 				// Check if the garden has this exact pattern.
 				GardenId gardenID = ( info.type == AchievementType.PlantGardenPatternGreenhouse)
 					? GardenId.Greenhouse : GardenId.Water;
-				int[] seedCounts = new int[128];
+				int[] seedCounts = new int[Seeds.MAX_SEED_COUNT];
 				FlowerGardenUtils.GetPotGrownArrayInGarden(garden, seedCounts, gardenID);
 				bool match = true;
 				if ( info.countA != 0 ) {
@@ -313,7 +312,7 @@ namespace FlowerGarden
 			switch( type ) {
 			case AchievementType.SendBouquetWithComposition:
 			{
-				int[] seedCounts = new int[128];
+				int[] seedCounts = new int[Seeds.MAX_SEED_COUNT];
 				BouquetUtils.CountFlowers(bouquet, seedCounts);
 				bool match = true;
 				if ( info.countA != 0 ) {
@@ -376,7 +375,7 @@ namespace FlowerGarden
 			}
 			case AchievementType.ValentinesDay:
 			{
-				int[] seedCounts = new int[128];
+				int[] seedCounts = new int[Seeds.MAX_SEED_COUNT];
 				BouquetUtils.CountFlowers(bouquet, seedCounts);
 				// Seed indexes 6, 7 and 64 are summed as pink carnations. Every flower must be one
 				// of these, and the bouquet must not be empty.

@@ -15,7 +15,7 @@ namespace FlowerGarden
 		/// Holds the indices of achievements waiting for their pop-up, shown in completion order,
 		/// with a capacity of 64.
 		/// </summary>
-		public QueueStorage<int> m_queuedAchievementAlerts = new QueueStorage<int>(64);
+		public QueueStorage<int> m_queuedAchievementAlerts = new QueueStorage<int>(FGParams.MaxAchievementCount);
 		public AudioSystem m_audioSystem;
 		public Resources m_resources;
 	}

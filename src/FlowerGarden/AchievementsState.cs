@@ -19,7 +19,7 @@ namespace FlowerGarden
 		{
 			// 64 slots are fixed; table indexes must stay below 64, or writes into m_completed
 			// fail.
-			m_completed = new bool[64];
+			m_completed = new bool[FGParams.MaxAchievementCount];
 			AchievementsStateUtils.Reset(this);
 		}
 		/// <summary>
@@ -28,13 +28,13 @@ namespace FlowerGarden
 		/// </summary>
 		public void Write(BinaryWriter writer)
 		{
-			for (int i = 0; i < 64; i++) {
+			for (int i = 0; i < FGParams.MaxAchievementCount; i++) {
 				writer.Write(m_completed[i]);
 			}
 		}
 		public void Read(BinaryReader reader)
 		{
-			for (int i = 0; i < 64; i++) {
+			for (int i = 0; i < FGParams.MaxAchievementCount; i++) {
 				m_completed[i] = reader.ReadBoolean();
 			}
 		}
@@ -43,7 +43,7 @@ namespace FlowerGarden
 	{
 		public static void Reset(AchievementsState state)
 		{
-			for (int i = 0; i < 64; i++) {
+			for (int i = 0; i < FGParams.MaxAchievementCount; i++) {
 				state.m_completed[i] = false;
 			}
 		}

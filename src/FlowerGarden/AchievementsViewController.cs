@@ -163,7 +163,7 @@ namespace FlowerGarden
 			// contents fade in only after the slide ends.
 			m_backgroundView.y = -m_backgroundView.frame.size.height;
 			UIAnimation animation = new UIAnimation();
-			animation.SetAnimationDuration(0.3f);
+			animation.SetAnimationDuration(FGParams.SlideInOutDuration);
 			animation.SetAnimationDidStopSelector(new UIAnimation.AnimationDidStopSelector(SlideInAnimationEnded));
 			animation.AddParameter(m_backgroundView, AnimatedParam.Y, 0f);
 			animation.CommitAnimations();

@@ -163,11 +163,11 @@ public class Bouquet : IReadFromStream, IWriteToStream
 
         // All per-flower arrays hold 16 slots; Add does not check the count, so a 17th flower
         // indexes past the end.
-        m_flowers = new BouquetFlower[16];
-        m_waterStates = new BouquetFlowerWaterState[16];
-        m_colorDustInFlowers = new int[16];
-        m_flowerAgePercentages = new float[16];
-        for (int i = 0; i < 16; ++i)
+        m_flowers = new BouquetFlower[PlantParams.MaxBouquetFlowerCount];
+        m_waterStates = new BouquetFlowerWaterState[PlantParams.MaxBouquetFlowerCount];
+        m_colorDustInFlowers = new int[PlantParams.MaxBouquetFlowerCount];
+        m_flowerAgePercentages = new float[PlantParams.MaxBouquetFlowerCount];
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_flowers[i] = new BouquetFlower(0);
         }
@@ -198,7 +198,7 @@ public class Bouquet : IReadFromStream, IWriteToStream
         m_recipientFbNameLength = 0;
         m_recipientPictureUrl = String.Empty;
         m_recipientPhoneNumber = String.Empty;
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_waterStates[i] = BouquetFlowerWaterState.Invalid;
             m_colorDustInFlowers[i] = 0;
@@ -212,7 +212,7 @@ public class Bouquet : IReadFromStream, IWriteToStream
         // Write.
         m_flowerCount = 0;
         m_selectedFlower = -1;
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_waterStates[i] = BouquetFlowerWaterState.Invalid;
             m_colorDustInFlowers[i] = 0;
@@ -276,7 +276,7 @@ public class Bouquet : IReadFromStream, IWriteToStream
         writer.Write(m_flowerCount);
         // All 16 flower slots are written regardless of m_flowerCount, so the record has a fixed
         // flower block.
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_flowers[i].Write(writer);
         }
@@ -296,18 +296,18 @@ public class Bouquet : IReadFromStream, IWriteToStream
         m_tagTransitionPos.Write(writer);
         writer.Write(m_dimValue);
 
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             writer.Write((Int32)m_waterStates[i]);
         }
         // The phone number sits after the water states, not beside the other recipient fields;
         // Read follows this order.
         writer.Write(m_recipientPhoneNumber);
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             writer.Write(m_colorDustInFlowers[i]);
         }
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             writer.Write(m_flowerAgePercentages[i]);
         }
@@ -324,7 +324,7 @@ public class Bouquet : IReadFromStream, IWriteToStream
         m_tagTextLength = reader.ReadInt32();
         m_tagText = reader.ReadString();
         m_flowerCount = reader.ReadInt32();
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_flowers[i].Read(reader);
         }
@@ -342,16 +342,16 @@ public class Bouquet : IReadFromStream, IWriteToStream
         m_tagSelected = reader.ReadBoolean();
         m_tagTransitionPos = new Vec2(reader.ReadSingle(), reader.ReadSingle());
         m_dimValue = reader.ReadSingle();
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_waterStates[i] = (BouquetFlowerWaterState)(reader.ReadInt32());
         }
         m_recipientPhoneNumber = reader.ReadString();
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_colorDustInFlowers[i] = reader.ReadInt32();
         }
-        for (int i = 0; i < 16; ++i)
+        for (int i = 0; i < PlantParams.MaxBouquetFlowerCount; ++i)
         {
             m_flowerAgePercentages[i] = reader.ReadSingle();
         }

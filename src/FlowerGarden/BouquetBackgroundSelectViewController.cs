@@ -55,7 +55,7 @@ public class BouquetBackgroundSelectViewController :
         for (int x = 0; x < BouquetParams.BackgroundTextureCount; ++x)
         {
             // load
-            UIImage ba = null;
+            UIImage thumbImage = null;
             int neededPoints = BouquetParams.BackgroundInfos[x].pointsToUnlock;
             // Unlock is rechecked from current points each time the view is built; nothing stores
             // the unlock.
@@ -65,17 +65,17 @@ public class BouquetBackgroundSelectViewController :
                 string name = BouquetParams.BackgroundInfos[x].name;
                 string imageName = System.IO.Path.Combine("BouquetBackgrounds", "BouquetBackgroundThumb" + name);
 
-                ba = UIImageUtils.CreateUIImageFromFile(imageName);
+                thumbImage = UIImageUtils.CreateUIImageFromFile(imageName);
 
             }
             else
             {
-                ba = lockedImage;
+                thumbImage = lockedImage;
             }
 
 			
             UIImageView iv = new UIImageView(Rect.Zero, "imgView");
-            iv.image = ba;
+            iv.image = thumbImage;
             // Tags start at 1 so no thumbnail uses tag 0 or collides with the badge tag 100 for
             // indices up to 98.
             iv.tag = x + 1;
@@ -88,10 +88,10 @@ public class BouquetBackgroundSelectViewController :
                 bool seenBefore = ((m_appData.m_gameState.m_stats.m_seenBouquetBackgroundFlags & (1 << (x - BouquetParams.UnlockedBackgroundCountByDefault))) != 0);
                 if (!seenBefore)
                 {
-                    UIImage ni = UIImageUtils.CreateUIImageFromFile("NewBadge");
+                    UIImage newBadgeImage = UIImageUtils.CreateUIImageFromFile("NewBadge");
                     UIImageView niView = new UIImageView(Rect.Zero, "newBadge");
                     niView.frame = Rect.CGRectMake(0, 0, width / 2, width / 3);
-                    niView.image = ni;
+                    niView.image = newBadgeImage;
                     niView.tag = NewBadgeTag;
                     iv.AddSubview(niView);
                 }
@@ -171,8 +171,8 @@ public class BouquetBackgroundSelectViewController :
         
         m_unlockLabel.alpha = 0;
         
-        Rect desc = Rect.CGRectMake(backgroundIndex * m_scrollView.width, 0, m_scrollView.width, m_scrollView.height);
-        m_scrollView.ScrollRectToVisible(desc, false);
+        Rect pageRect = Rect.CGRectMake(backgroundIndex * m_scrollView.width, 0, m_scrollView.width, m_scrollView.height);
+        m_scrollView.ScrollRectToVisible(pageRect, false);
         
         // Starts the bar below the view so the animation slides it up into place.
         m_bottomView.y = view.height;
@@ -234,8 +234,8 @@ public class BouquetBackgroundSelectViewController :
 			return;
 		
         // set seen
-        UIView cp = m_scrollView.subviews[currentPage];
-        UIView newBadge = cp.ViewWithTag(NewBadgeTag);
+        UIView pageView = m_scrollView.subviews[currentPage];
+        UIView newBadge = pageView.ViewWithTag(NewBadgeTag);
         if (newBadge != null)
         {
             newBadge.RemoveFromSuperview();
@@ -262,8 +262,7 @@ public class BouquetBackgroundSelectViewController :
         else
         {
             string text = Loc.NSLocalizedString("Earn {0} Green Thumb Points to unlock this background", "String indicating how many Green Thumb Points the user needs to unlock this background.");
-            string t = System.String.Format(text, neededPoints);
-            m_unlockLabel.text = t;
+            m_unlockLabel.text = System.String.Format(text, neededPoints);
             m_unlockLabel.height = m_unlockLabel.TextHeight() * 2.0f;
             // Fades in only when not already mostly visible, avoiding restarting the animation on
             // each snap.

@@ -88,7 +88,7 @@ namespace FlowerGarden
         {
             string bouquetEmailSubject = Loc.NSLocalizedString("{0} has sent you flowers", "String to indicate someone has sent the user flowers.");
             bouquetEmailSubject = String.Format(bouquetEmailSubject, m_settings.m_userName);
-            string devicesToAddress = m_bouquet.m_recipientEmail;
+            string toAddresses = m_bouquet.m_recipientEmail;
 
             string bcc = null;
             // The player's own address is added only when bcc is on and an address exists, so an
@@ -97,7 +97,7 @@ namespace FlowerGarden
             {
                 bcc = m_settings.m_email;
                 // The copy goes into the same comma-separated To list, so recipients can see it.
-                devicesToAddress += "," + bcc;
+                toAddresses += "," + bcc;
             }
 
             string bouquetEmailBody = Loc.NSLocalizedString("bouquet_email_tagline", null);
@@ -110,7 +110,7 @@ namespace FlowerGarden
             m_parent.RecordBouquetSent();
             m_parent.DisplayProgressView(false, true);
 
-            EtceteraAndroid.showEmailComposer(devicesToAddress, bouquetEmailSubject, body, true, localFilename);
+            EtceteraAndroid.showEmailComposer(toAddresses, bouquetEmailSubject, body, true, localFilename);
 
             m_parent.BouquetSent(BouquetSentStatus.Sent);
         }
@@ -146,10 +146,10 @@ namespace FlowerGarden
 
             string udid = DeviceParamsUtils.GetUniqueIdentifier();
             string version = VersionUtils.Get();
-            string userName = m_bouquet.m_recipientEmail;
+            string recipientEmail = m_bouquet.m_recipientEmail;
             // The checksum covers sender name, sender address and recipient address joined in this
             // order, so the server must join them the same way.
-            string data = m_settings.m_userName + m_settings.m_email + userName;
+            string data = m_settings.m_userName + m_settings.m_email + recipientEmail;
             byte[] dataBytes = Encoding.UTF8.GetBytes(data);
             ushort crc = ServerUtils.CRC16(dataBytes);
 
@@ -178,7 +178,7 @@ namespace FlowerGarden
 
             postStream.Write(multipartPrefix, 0, multipartPrefix.Length);
 
-            string mail_to = String.Format(multipartTextHeaderFormat, "mail_to", userName);
+            string mail_to = String.Format(multipartTextHeaderFormat, "mail_to", recipientEmail);
             byte[] mail_toData = Encoding.UTF8.GetBytes(mail_to);
             postStream.Write(mail_toData, 0, mail_toData.Length);
 

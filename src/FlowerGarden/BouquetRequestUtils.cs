@@ -40,7 +40,7 @@ namespace FlowerGarden
 
                 // 128 matches the flowerTypeCounts table in BouquetMeetsRequest, so an index
                 // outside it would overflow that array.
-                if ((index < 0) || (index >= 128))
+                if ((index < 0) || (index >= Seeds.MAX_SEED_COUNT))
                 {
                     return false;
                 }
@@ -79,7 +79,7 @@ namespace FlowerGarden
             // types to flowers in each plant type.
             //
 
-            int[] flowerTypeCounts = new int[128];
+            int[] flowerTypeCounts = new int[Seeds.MAX_SEED_COUNT];
             // Only flowers at least 70% grown are counted, so young flowers in the bouquet do not
             // satisfy the request.
             BouquetUtils.CountFlowersWithMinGrowthPercent(bouquet, flowerTypeCounts, BouquetRequestParams.MinAgePercentage);
@@ -187,11 +187,11 @@ namespace FlowerGarden
 
                 float popularity = packets[seedIndex].m_unlocked ? 1.0f : 1.2f;
 
-                int seedCount = SeedUtils.GetPlantCount(seed, random);
+                int plantCount = SeedUtils.GetPlantCount(seed, random);
 
                 // Example: 12 flowers over 2 plants gives 0.5*12/2 = 3; the result is never below
                 // 1.
-                int flowerCount = (int)Math.Max(1, 0.5f * request.flowerAmount[i] / seedCount);
+                int flowerCount = (int)Math.Max(1, 0.5f * request.flowerAmount[i] / plantCount);
 
                 float pointsPerType = popularity * rarity * grow * flowerCount;
                 points += pointsPerType;

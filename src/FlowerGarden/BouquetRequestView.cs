@@ -104,8 +104,8 @@ namespace FlowerGarden
                 _scale = PacketNameRect.Width * this.scale / stringSizeVec2.X;
 
             float widthOffsetToAdd = PacketNameRect.Width * this.scale - stringSizeVec2.X * _scale;
-            Rect tempRectClass = this.frame + offset + PacketNameRect.origin;
-            Rect rotateRect = tempRectClass - imageCenter;
+            Rect nameRect = this.frame + offset + PacketNameRect.origin;
+            Rect rotateRect = nameRect - imageCenter;
             // Half the leftover width moves the text start right to center it, converted back to
             // unscaled units.
             rotateRect.left += (int)(widthOffsetToAdd / this.scale / 2.0f);

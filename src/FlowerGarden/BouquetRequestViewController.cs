@@ -59,8 +59,8 @@ namespace FlowerGarden
 
 		private void InitUIKit() 
 		{
-			int screenWidth = (int)(DeviceParams.ScreenWidth);
-			int screenHeight = (int)(DeviceParams.ScreenHeight);
+			int screenWidth = DeviceParams.ScreenWidth;
+			int screenHeight = DeviceParams.ScreenHeight;
 			
 			int backgroundViewH = screenHeight * 7 / 10;
 			// This is ScreenScaleMin / 1.5 held within 1..2. A scale minimum of 3 gives 2, and one
@@ -246,21 +246,19 @@ namespace FlowerGarden
 		
 			// Load from string table
 			string key = string.Format("request_{0:000}", req.flavorTextIndex);
-			string t = Loc.NSLocalizedStringFromTable(key, "BouquetRequests", null);
-			m_message.text = t;
+			m_message.text = Loc.NSLocalizedStringFromTable(key, "BouquetRequests", null);
 
 			m_rewardLabel.hidden = false;
 			string pts = Loc.NSLocalizedString("Reward: {0} green thumb points", null);
-			string r = string.Format(pts, req.rewardPoints);
-			m_rewardLabel.text = r;
+			m_rewardLabel.text = string.Format(pts, req.rewardPoints);
 			
 			m_skipButton.hidden = false;
 			// Redeem is offered only when the current bouquet already satisfies the request.
 			// RedeemRequest checks this again before awarding anything.
 			m_redeemButton.hidden = !BouquetRequestUtils.BouquetMeetsRequest(m_appData.m_bouquetRequest, m_appData.m_bouquet);
 			
-			int screenWidth = (int)(DeviceParams.ScreenWidth);
-			int screenHeight = (int)(DeviceParams.ScreenHeight);
+			int screenWidth = DeviceParams.ScreenWidth;
+			int screenHeight = DeviceParams.ScreenHeight;
 			int backgroundViewH = screenHeight * 7 / 10;
 			
 			// Packets are built only once per active request. Later refreshes update the text and
@@ -281,7 +279,7 @@ namespace FlowerGarden
 				
 				// The array is indexed by seed index, so every seedIndex in the request must be
 				// below 128. Only flowers grown at least MinAgePercentage are counted.
-				int[] existingFlowers = new int[128];
+				int[] existingFlowers = new int[Seeds.MAX_SEED_COUNT];
 				BouquetUtils.CountFlowersWithMinGrowthPercent(m_appData.m_bouquet, existingFlowers, BouquetRequestParams.MinAgePercentage);
 				
 				for (int fTypeIndex = 0; fTypeIndex < req.flowerTypeCount; fTypeIndex++) 
@@ -442,7 +440,7 @@ namespace FlowerGarden
 			m_backgroundView.y = -m_backgroundView.frame.size.height;
 
 			UIAnimation animation = new UIAnimation();
-			animation.SetAnimationDuration(0.3f);
+			animation.SetAnimationDuration(FGParams.SlideInOutDuration);
 			
 			animation.AddParameter(m_backgroundButton, AnimatedParam.Alpha, 0.4f);
 			animation.AddParameter(m_backgroundView, AnimatedParam.Y, 0);
@@ -457,12 +455,12 @@ namespace FlowerGarden
 				UpdateUIWithInactiveRequest();
 			}
 			
-			AudioSystemUtils.Play(m_resources.m_sounds[8], SoundInfo.SoundInfos[8].volume, Vec2.Zero, m_audioSystem);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.BackgroundChange], SoundInfo.SoundInfos[(int)SoundId.BackgroundChange].volume, Vec2.Zero, m_audioSystem);
 		}
 		
 		public void Dismiss() 
 		{
-			float slideDuration = 0.3f;
+			float slideDuration = FGParams.SlideInOutDuration;
 
 			UIAnimation animation = new UIAnimation();
 			animation.SetAnimationDuration(slideDuration);
@@ -474,7 +472,7 @@ namespace FlowerGarden
 			animation.AddParameter(m_backgroundView, AnimatedParam.Y, - m_backgroundView.frame.size.height);
 			animation.CommitAnimations();
 			
-			AudioSystemUtils.Play(m_resources.m_sounds[8], SoundInfo.SoundInfos[8].volume, Vec2.Zero, m_audioSystem);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.BackgroundChange], SoundInfo.SoundInfos[(int)SoundId.BackgroundChange].volume, Vec2.Zero, m_audioSystem);
 		}
 		
 		private void SlideOutAnimationEnded(object context) 
@@ -510,7 +508,7 @@ namespace FlowerGarden
 			// Points and achievements are evaluated against the bouquet before it is reset further
 			// down. Moving Reset above these calls would check an empty bouquet.
 			GameStateUtils.AwardGreenThumbPoints(ref m_appData.m_gameState, m_appData.m_bouquetRequest.rewardPoints);
-			AudioSystemUtils.Play(m_resources.m_sounds[10], SoundInfo.SoundInfos[10].volume, Vec2.Zero, m_audioSystem);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.MailSuccess], SoundInfo.SoundInfos[(int)SoundId.MailSuccess].volume, Vec2.Zero, m_audioSystem);
 			AchievementInfoUtils.CheckForNewCompletedAchievementsAfterRequestRedeemed(m_achievementProc, m_appData.m_bouquet);
 			// The request is cleared and saved right after the reward, so the same request cannot
 			// be redeemed twice.

@@ -12,7 +12,7 @@ namespace FlowerGarden
         const float TagBorderY = -30;
         const float CameraYRotSpeed = 1F/3F;
         const float BackgroundAnimationDuration = 0.5F;
-        public CountedArrayStorage<Button> m_buttons = new CountedArrayStorage<Button>(3);
+        public CountedArrayStorage<Button> m_buttons = new CountedArrayStorage<Button>((int)BouquetButton.Count);
 
         Rect TextDestRect = new Rect(98, 10, 18, 218);
         
@@ -92,7 +92,7 @@ namespace FlowerGarden
             // The button scale is ScreenScaleMin / ScreenScale, so 1 and 2 give 0.5.
             float scale = 1 / DeviceParams.ScreenScale * DeviceParams.ScreenScaleMin;
             // Resize must come before the indexed stores below.
-            m_buttons.Resize(3);
+            m_buttons.Resize((int)BouquetButton.Count);
             
             // Sketch
             {
@@ -328,7 +328,7 @@ namespace FlowerGarden
             Rect vp = m_graphicsDevice.GetViewport();
             
             Mat4 projection;
-            BouquetUtils.ComputeProjection(out projection, vp, 0.1F);
+            BouquetUtils.ComputeProjection(out projection, vp, BouquetParams.FovY);
 
             Mat4 worldToView;
             BouquetUtils.ComputeWorldToView(out worldToView, m_bouquet);

@@ -342,13 +342,13 @@ public class BouquetTouchHandler : ITouchHandler
 				
 				switch (button.m_id)
 				{
-					case 4:
+					case (int)FlowerActionButton.RemoveFromBouquet:
 					{
 						m_flowerActionController.PerformAction(FlowerAction.RemoveFromBouquet);
 						break;
 					}
 					
-					case 5:
+					case (int)FlowerActionButton.TrashBouquet:
 					{
 						m_alertHandler.m_action = FlowerAction.TrashBouquet;
 						String msg = Loc.NSLocalizedString("Are you sure you want to throw away all the flowers in the bouquet?", "String asking the user to confirm they want to throw away all the flowers in the bouquet.");
@@ -399,18 +399,18 @@ public class BouquetTouchHandler : ITouchHandler
 	{
 		switch (id)
 		{
-			case 0:
-				AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
+			case (int)BouquetButton.BackgroundButton:
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audioSystem);
 				m_controller.BringUpBackgroundSelect();
 				break;
 					
-			case 1:
-				AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
+			case (int)BouquetButton.Help:
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audioSystem);
 				m_controller.BringUpHelp();
 				break;
 
-			case 2:
-				AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
+			case (int)BouquetButton.GreenThumb:
+				AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audioSystem);
 				m_controller.BringUpGreenThumb();
 				break;
 		}
@@ -428,7 +428,7 @@ public class BouquetTouchHandler : ITouchHandler
 		Rect viewport = m_controller.GetScaledViewport();
 
         Mat4 projection;
-		BouquetUtils.ComputeProjection(out projection, viewport, 0.1f);
+		BouquetUtils.ComputeProjection(out projection, viewport, BouquetParams.FovY);
 
 		// pos was already converted by TouchEnded and is converted again here, so the y flip is
 		// applied twice before the ray is cast.
@@ -502,11 +502,9 @@ public class BouquetTouchHandler : ITouchHandler
 		if (Math.Abs(touchEvent.m_deltaDist) > 2.0f)
 		{
 			const float DeltaDistScale = 200.0f;
-			const float MinDistance = 2.0f;
-			const float MaxDistance = 5.0f;
 			// Spreading the fingers shrinks m_dist, which zooms in. It stays within 2..5, so a 100
 			// change in spacing moves it by 0.5.
-			m_bouquet.m_dist = Clamp.Do(MinDistance, MaxDistance, m_bouquet.m_dist - touchEvent.m_deltaDist / DeltaDistScale);
+			m_bouquet.m_dist = Clamp.Do(BouquetParams.MinDist, BouquetParams.MaxDist, m_bouquet.m_dist - touchEvent.m_deltaDist / DeltaDistScale);
 		}
 		else // Rotate up and down
 		{
@@ -533,7 +531,7 @@ public class BouquetTouchHandler : ITouchHandler
 		if (timestamp - m_lastShakeTimestamp < MinTimeBetweenShakes)
 			return;
 		
-        AudioSystemUtils.Play(m_resources.m_sounds[7], SoundInfo.SoundInfos[7].volume, Vec2.Zero, m_audioSystem);
+        AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.BouquetShuffle], SoundInfo.SoundInfos[(int)SoundId.BouquetShuffle].volume, Vec2.Zero, m_audioSystem);
 		m_controller.m_shouldShuffle = true;
 		m_lastShakeTimestamp = timestamp;
 	}

@@ -26,11 +26,11 @@ namespace FlowerGarden {
         /// 6) of seenFlags marks background ii, so background 6 is bit 0 and 12 is bit 6.
         /// </summary>
         public static bool IsNewBackgroundAvailable(int currentPoints, uint seenFlags) {
-            for (int ii = 6; ii < 13; ii++) {
+            for (int ii = BouquetParams.UnlockedBackgroundCountByDefault; ii < BouquetParams.BackgroundTextureCount; ii++) {
                 int pointsToUnlock = BouquetParams.BackgroundInfos[ii].pointsToUnlock;
                 bool unlocked = pointsToUnlock <= currentPoints;
                 if (unlocked) {
-                    bool seen = ((int)seenFlags & (1 << (ii - 6))) != 0;
+                    bool seen = ((int)seenFlags & (1 << (ii - BouquetParams.UnlockedBackgroundCountByDefault))) != 0;
                     if (!seen) {
                         return true;
                     }
@@ -107,7 +107,7 @@ namespace FlowerGarden {
         public static void Shuffle(ref Bouquet bouquet, ref Random random) {
             int flowerCount = bouquet.m_flowerCount;
             // Copy out flowers, water states, color dust, and ages.
-            PlantInfo[] flowers = new PlantInfo[16];
+            PlantInfo[] flowers = new PlantInfo[PlantParams.MaxBouquetFlowerCount];
             BouquetFlowerWaterState[] waterStates = new BouquetFlowerWaterState[flowerCount];
             int[] colorDustInFlowers = new int[flowerCount];
             float[] flowerAgePercentages = new float[flowerCount];
@@ -169,7 +169,7 @@ namespace FlowerGarden {
         /// younger than growthPercent are not counted, and a threshold of 0 counts every flower.
         /// </summary>
         public static void CountFlowersWithMinGrowthPercent(Bouquet bouquet, int[] flowerCountArray, float growthPercent) {
-            for (int ii = 0; ii < 128; ii++) {
+            for (int ii = 0; ii < Seeds.MAX_SEED_COUNT; ii++) {
                 flowerCountArray[ii] = 0;
             }
             for (int ii = 0; ii < bouquet.m_flowerCount; ii++) {
@@ -186,7 +186,7 @@ namespace FlowerGarden {
             int drySum = 0;
             // Scans all 16 slots, not just m_flowerCount, so stale states beyond the count are
             // included.
-            for (int ii = 0; ii < 16; ii++) {
+            for (int ii = 0; ii < PlantParams.MaxBouquetFlowerCount; ii++) {
                 if (bouquet.m_waterStates[ii] == BouquetFlowerWaterState.Dry) {
                     drySum++;
                 }
@@ -196,7 +196,7 @@ namespace FlowerGarden {
 
         public static int CountOverwateredFlowers(Bouquet bouquet) {
             int overwateredSum = 0;
-            for (int ii = 0; ii < 16; ii++) {
+            for (int ii = 0; ii < PlantParams.MaxBouquetFlowerCount; ii++) {
                 if (bouquet.m_waterStates[ii] == BouquetFlowerWaterState.Overwater) {
                     overwateredSum++;
                 }

@@ -214,14 +214,13 @@ namespace FlowerGarden {
                 return;
             }
             
-            bool wasTransitioningTag = false;
-            // The bouquet simulation does not advance while the tag animates. Despite its name,
-            // wasTransitioningTag is true only when no transition is running.
+            bool updatedBouquet = false;
+            // The bouquet simulation does not advance while the tag animates.
             if (m_tagTransition != TagTransition.None) {
                 TransitionTag(dt);
             } else {
                 m_bouquetScreen.Update(dt);
-                wasTransitioningTag = true;
+                updatedBouquet = true;
             }
 
             // Glow is |cos| of an angle advancing 2 rad/s, giving a pulse period of about 1.57 s.
@@ -229,15 +228,15 @@ namespace FlowerGarden {
             GameState gameState = m_appData.m_gameState;
             float creditPercentage = CreditTableUtils.GetCurrentPercentage(gameState.m_greenThumbPoints);
             float creditGlowFactor = gameState.m_credits > 0 ? (float)Math.Abs(Math.Cos(m_creditGlowAngle)) : 0;
-            // The credit button animates only while the background picker is closed.
-            bool animateCreditButton = m_backgroundSelectViewController == null;
+            // The buttons are drawn only while the background picker is closed.
+            bool drawButtons = m_backgroundSelectViewController == null;
             bool bgButtonGlow= BouquetUtils.IsNewBackgroundAvailable(gameState.m_greenThumbPoints,
                                                                      gameState.m_stats.m_seenBouquetBackgroundFlags);
             float bgGlowFactor = bgButtonGlow ? (float)Math.Abs(Math.Cos(m_creditGlowAngle)) : 0;
-            m_bouquetScreen.Render(animateCreditButton, true, creditPercentage, creditGlowFactor, bgGlowFactor);
+            m_bouquetScreen.Render(drawButtons, true, creditPercentage, creditGlowFactor, bgGlowFactor);
             
             view.Draw(m_graphicsDevice, Vec2.Zero);
-            if (wasTransitioningTag) {
+            if (updatedBouquet) {
                 // Model buffers are swapped only on frames where Update ran.
                 PlantGroupInstanceUtils.SwapModels(ref m_appData.m_garden.m_groupInstance);
             }

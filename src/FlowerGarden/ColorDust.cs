@@ -25,8 +25,8 @@ namespace FlowerGarden
 			m_active = false;
 			m_time = 0.0f;
 			m_count = 0;
-			m_startInner = new Color[16];
-			m_startOuter = new Color[16];
+			m_startInner = new Color[PlantParams.MaxPlantCount];
+			m_startOuter = new Color[PlantParams.MaxPlantCount];
 			m_targetInner = Color.White;
 			m_targetOuter = Color.White;
 		}
@@ -192,7 +192,7 @@ namespace FlowerGarden
 				else
 				{
 					// Fades in and out over the sparkle's life: sin(pi t).
-					sparkle.alpha = (float) System.Math.Sin(t * 3.141592f);
+					sparkle.alpha = (float) System.Math.Sin(t * PureMath.PI);
 					sparkle.rot += sparkle.rotVel * dt;
 					++count;
 				}

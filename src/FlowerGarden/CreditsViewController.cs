@@ -243,7 +243,7 @@ namespace FlowerGarden
 			view.y = -view.frame.size.height;
 			
 			UIAnimation animation = new UIAnimation();
-			animation.SetAnimationDuration(0.3f);
+			animation.SetAnimationDuration(FGParams.SlideInOutDuration);
 			animation.SetAnimationDidStopSelector(new UIAnimation.AnimationDidStopSelector(m_parent.ViewControllerSlideInAnimationEnded));
 
 			animation.AddParameter(view, AnimatedParam.Y, 0);
@@ -258,7 +258,7 @@ namespace FlowerGarden
 		public void SlideOut()
 		{
 			UIAnimation animation = new UIAnimation();
-			animation.SetAnimationDuration(0.3f);
+			animation.SetAnimationDuration(FGParams.SlideInOutDuration);
 			animation.SetAnimationDidStopSelector(new UIAnimation.AnimationDidStopSelector(SlideOutAnimationEnded));
 
 			animation.AddParameter(view, AnimatedParam.Y, -view.frame.size.height);

@@ -114,9 +114,9 @@ namespace FlowerGarden
 			
 			m_rateMe = new UIButton(Rect.Zero, "rateMe");
 			m_rateMe.image = UIImageUtils.CreateUIImageFromFile("RateMe");
-			Texture staffTexture = m_rateMe.image.texture;
-			imageAspect = (float)staffTexture.Width/(float)staffTexture.Height;
-			width = Math.Min(staffTexture.Width, screenWidth/6);
+			Texture rateMeTexture = m_rateMe.image.texture;
+			imageAspect = (float)rateMeTexture.Width/(float)rateMeTexture.Height;
+			width = Math.Min(rateMeTexture.Width, screenWidth/6);
 			height = (int)(width/imageAspect);
 			// The rating button is placed at 60% of the panel height, with its two labels stacked
 			// below it.
@@ -194,7 +194,7 @@ namespace FlowerGarden
 			view.y = -view.frame.size.height;
 			
 			UIAnimation animation = new UIAnimation();
-			animation.SetAnimationDuration(0.3f);
+			animation.SetAnimationDuration(FGParams.SlideInOutDuration);
 			animation.SetAnimationDidStopSelector(new UIAnimation.AnimationDidStopSelector(m_parent.ViewControllerSlideInAnimationEnded));
 
 			animation.AddParameter(view, AnimatedParam.Y, 0);
@@ -206,7 +206,7 @@ namespace FlowerGarden
 		public void SlideOut()
 		{
 			UIAnimation animation = new UIAnimation();
-			animation.SetAnimationDuration(0.3f);
+			animation.SetAnimationDuration(FGParams.SlideInOutDuration);
 			animation.SetAnimationDidStopSelector(new UIAnimation.AnimationDidStopSelector(SlideOutAnimationEnded));
 
 			animation.AddParameter(view, AnimatedParam.Y, -view.frame.size.height);

@@ -448,7 +448,7 @@ namespace FlowerGarden
         
         private void UseFertilizer()
         {
-            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audioSystem);
             
             m_parent.ApplyFertilizer();
             Dismiss();
@@ -456,7 +456,7 @@ namespace FlowerGarden
         
         private void UseColorDust()
         {
-            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audioSystem);
             
             m_parent.ApplyColorDust();
             Dismiss();
@@ -467,7 +467,7 @@ namespace FlowerGarden
             // Any sender other than the fertilizer shop button maps to the color dust product.
             ProductId product_id = ((sender == m_shopButton) ? ProductId.Fertilizer : ProductId.ColorDust);
             
-            AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audioSystem);
             
             if (m_root != null)
             {

@@ -35,7 +35,7 @@ namespace FlowerGarden
 		/// Slot 0 is the panel background and slots 1 to 5 are the action buttons; the indices
 		/// match the ids passed to each Button.
 		/// </summary>
-		public CountedArrayStorage<Button> m_buttons = new CountedArrayStorage<Button>(6);
+		public CountedArrayStorage<Button> m_buttons = new CountedArrayStorage<Button>((int)FlowerActionButton.Count);
 		private AppData m_appData;
 		private Resources m_resources;
 		private uint m_actionFlags;
@@ -84,18 +84,18 @@ namespace FlowerGarden
 			m_state = FlowerActionControllerState.Inactive;
 			m_localTime = 0;
 
-			m_buttons.Resize(6);
+			m_buttons.Resize((int)FlowerActionButton.Count);
 
-			m_buttons[1] = new Button(false, 1, Vec2.Zero, m_resources.m_guiElements.frames[14].region);
-			m_buttons[2] = new Button(false, 2, Vec2.Zero, m_resources.m_guiElements.frames[2].region);
-			m_buttons[4] = new Button(false, 4, Vec2.Zero, m_resources.m_guiElements.frames[2].region);
-			m_buttons[3] = new Button(false, 3, Vec2.Zero, m_resources.m_guiElements.frames[3].region);
-			m_buttons[5] = new Button(false, 5, Vec2.Zero, m_resources.m_guiElements.frames[1].region);
+			m_buttons[(int)FlowerActionButton.Cut] = new Button(false, (int)FlowerActionButton.Cut, Vec2.Zero, m_resources.m_guiElements.frames[14].region);
+			m_buttons[(int)FlowerActionButton.Trash] = new Button(false, (int)FlowerActionButton.Trash, Vec2.Zero, m_resources.m_guiElements.frames[2].region);
+			m_buttons[(int)FlowerActionButton.RemoveFromBouquet] = new Button(false, (int)FlowerActionButton.RemoveFromBouquet, Vec2.Zero, m_resources.m_guiElements.frames[2].region);
+			m_buttons[(int)FlowerActionButton.TrashPot] = new Button(false, (int)FlowerActionButton.TrashPot, Vec2.Zero, m_resources.m_guiElements.frames[3].region);
+			m_buttons[(int)FlowerActionButton.TrashBouquet] = new Button(false, (int)FlowerActionButton.TrashBouquet, Vec2.Zero, m_resources.m_guiElements.frames[1].region);
 			// The background only frames the other buttons, so it takes no touches.
-			Button button = new Button(false, 0, Vec2.Zero, m_resources.m_guiElements.frames[0].region);
+			Button button = new Button(false, (int)FlowerActionButton.Background, Vec2.Zero, m_resources.m_guiElements.frames[0].region);
 			button.m_userInteractionEnabled = false;
 			button.m_blending = GraphicsState.BlendingType.PreMulAlpha;
-			m_buttons[0] = button;
+			m_buttons[(int)FlowerActionButton.Background] = button;
 		}
 		
 		public void EnterFlowerActionMode(PlantInfo selectedPlant, float potYRot, PlantGroup pot, int plantIndex, GetPlantInfo plantInfoGetter, SetPlantInfo plantInfoSetter, float panelOffset)
@@ -278,7 +278,7 @@ namespace FlowerGarden
 				case FlowerAction.Cut:
 					// With 16 or more flowers the cut is refused with an alert and the action ends
 					// at once, before any animation.
-					if( m_appData.m_bouquet.m_flowerCount >= 16 )
+					if( m_appData.m_bouquet.m_flowerCount >= PlantParams.MaxBouquetFlowerCount )
 					{
 						string title = Loc.NSLocalizedString("Bouquet Is Full", "String to indicate the bouquet is full.");
 						string message = Loc.NSLocalizedString("Send the bouquet or remove some flowers to make room for more.", "String to tell the user to send the bouquet or remove some flowers to make room for more.");

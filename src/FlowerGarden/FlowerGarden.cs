@@ -12,7 +12,7 @@ namespace	FlowerGarden
 	{
 		public FlowerGarden(int parameterless)
 		{
-			m_plantGroups = new PlantGroup[48];
+			m_plantGroups = new PlantGroup[PlantGroupUtils.MaxPlantGroupCount];
 			for( int i = 0; i < m_plantGroups.Length; ++i )
 			{
 				m_plantGroups[i] = new PlantGroup();
@@ -189,7 +189,7 @@ namespace	FlowerGarden
 		{
 			// The caller's array must hold at least 128 entries, and every seed index must be
 			// below that; it is cleared before counting.
-			for( int i = 0; i < 128; ++i )
+			for( int i = 0; i < Seeds.MAX_SEED_COUNT; ++i )
 			{
 				potCountArray[i] = 0;
 			}

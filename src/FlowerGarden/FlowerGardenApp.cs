@@ -285,14 +285,14 @@ namespace FlowerGarden
 			// either one are shared.
 			FlowerGarden garden = m_appData.m_garden;
 
-			int lastIndex = -1;
-        	for(int potIndex = 0; potIndex < 48; ++potIndex)
+			int firstLoadedVersion = -1;
+        	for(int potIndex = 0; potIndex < PlantGroupUtils.MaxPlantGroupCount; ++potIndex)
 			{
 				int loadResult = SerializationUtils.LoadPlantGroup(ref garden.m_plantGroups[potIndex], potIndex);
 				// Only the first pot that loads (a result above 0) is kept, scanning pots in index order.
-				if(loadResult > 0 && lastIndex == -1)
+				if(loadResult > 0 && firstLoadedVersion == -1)
 				{
-					lastIndex = loadResult;
+					firstLoadedVersion = loadResult;
 				}
 			}
 
@@ -323,7 +323,7 @@ namespace FlowerGarden
 
 			// Check if the game was just installed. If it was, initialize all the slots with
 			// a single plant type.
-			if(lastIndex <= 0)
+			if(firstLoadedVersion <= 0)
 			{
 				FlowerGardenUtils.SetUpDefaultGarden(m_appData.m_garden, m_appData.m_seeds, m_appData.m_random);
 				SerializationUtils.SavePlantGroup(m_appData.m_garden.m_plantGroups[4], 4);
@@ -387,7 +387,7 @@ namespace FlowerGarden
 			
 			// Schedule local notification.
 			float waterThreshold = !m_appData.m_settings.m_vacationMode ?
-				1800f : 0f;
+				FGParams.SecondsBeforeDryNotification : 0f;
 			int numPotsStarting = FlowerGardenUtils.GetPotCountDryingInLessThan(m_appData.m_garden, waterThreshold, m_appData.m_gameTime);
 			if(!m_appData.m_settings.m_vacationMode)
 			{
@@ -433,7 +433,7 @@ namespace FlowerGarden
 			if(m_appData.m_settings.m_vacationMode)
 			{
 				// m_overwaterLevel stays the same in any case.
-				for(int potIndex = 0; potIndex < 48; ++potIndex)
+				for(int potIndex = 0; potIndex < PlantGroupUtils.MaxPlantGroupCount; ++potIndex)
 				{
 					if(!m_appData.m_garden.m_plantGroups[potIndex].m_active)
 					{
@@ -454,13 +454,13 @@ namespace FlowerGarden
 			{
 				// All pots update their water before any of them grows, so growth sees this
 				// frame's water.
-				for(int potIndex = 0; potIndex < 48; ++potIndex)
+				for(int potIndex = 0; potIndex < PlantGroupUtils.MaxPlantGroupCount; ++potIndex)
 				{
 					float dryFactor = PlantGroupUtils.GetDryFactorForPotIndex(potIndex);
 					PlantGroupUtils.UpdateWater(m_appData.m_garden.m_plantGroups[potIndex], gameTime, dryFactor);
 				}
 				
-				for(int groupIndex = 0; groupIndex < 48; ++groupIndex)
+				for(int groupIndex = 0; groupIndex < PlantGroupUtils.MaxPlantGroupCount; ++groupIndex)
 				{	
 					PlantGroupUtils.Grow(ref m_appData.m_garden.m_plantGroups[groupIndex]);
 				}
@@ -470,8 +470,8 @@ namespace FlowerGarden
 		void AddWateringBadgeNotificationsStartingAt(int count)
 		{
 			int numScheduledPots = 0;
-			float[] scheduledTimes = new float[48];
-			for(int potIndex = 0; potIndex < 48; ++potIndex)
+			float[] scheduledTimes = new float[PlantGroupUtils.MaxPlantGroupCount];
+			for(int potIndex = 0; potIndex < PlantGroupUtils.MaxPlantGroupCount; ++potIndex)
 			{
 				PlantGroup group = m_appData.m_garden.m_plantGroups[potIndex];
 				
@@ -490,12 +490,12 @@ namespace FlowerGarden
 				float timeUntilDry = PlantGroupUtils.GetSecondsUntilDry(group, m_appData.m_gameTime, dryFactor);
 			
 				// Skip pots which will dry out before the warning threshold.
-				if(timeUntilDry <= 1800f)
+				if(timeUntilDry <= FGParams.SecondsBeforeDryNotification)
 				{
 					continue;
 				}
 				
-				scheduledTimes[numScheduledPots++] = timeUntilDry - 1800f;
+				scheduledTimes[numScheduledPots++] = timeUntilDry - FGParams.SecondsBeforeDryNotification;
 			}
 			
 			// Sort scheduled times.

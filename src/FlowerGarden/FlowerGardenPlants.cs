@@ -313,10 +313,8 @@ namespace FlowerGarden
 			m_divergenceAngle = 2.4085538f;
 			m_insertionAngle = 0.0f;
 			m_leafHeightOffset = 0.0f;
-			// 64 matches PlantParams.MaxLeavesPerPlant. Write, Read and Copy all assume exactly
-			// this length.
-			m_leafInstanceInfos = new LeafInfo[64];
-			for (int i = 0; i < 64; i++)
+			m_leafInstanceInfos = new LeafInfo[PlantParams.MaxLeavesPerPlant];
+			for (int i = 0; i < PlantParams.MaxLeavesPerPlant; i++)
 			{
 				m_leafInstanceInfos[i] = new LeafInfo(0);
 			}
@@ -336,7 +334,7 @@ namespace FlowerGarden
 			writer.Write(m_insertionAngle);
 			writer.Write(m_leafHeightOffset);
 			m_leafInfo.Write(writer);
-			for (int i = 0; i < 64; i++)
+			for (int i = 0; i < PlantParams.MaxLeavesPerPlant; i++)
 			{
 				m_leafInstanceInfos[i].Write(writer);
 			}
@@ -355,7 +353,7 @@ namespace FlowerGarden
 			m_insertionAngle = source.ReadSingle();
 			m_leafHeightOffset = source.ReadSingle();
 			m_leafInfo.Read(source);
-			for (int i = 0; i < 64; i++)
+			for (int i = 0; i < PlantParams.MaxLeavesPerPlant; i++)
 			{
 				m_leafInstanceInfos[i].Read(source);
 			}
@@ -371,7 +369,7 @@ namespace FlowerGarden
 			LeafInfo[] arr = m_leafInstanceInfos;
 			this = source;
 			m_leafInstanceInfos = arr;
-			for (int i = 0; i < 64; i++)
+			for (int i = 0; i < PlantParams.MaxLeavesPerPlant; i++)
 			{
 				m_leafInstanceInfos[i] = source.m_leafInstanceInfos[i];
 			}
@@ -833,7 +831,7 @@ namespace FlowerGarden
 		public const float BouncePos = 300f;
 
 		public int m_currentPot;
-		public bool[] m_activePots = new bool[48];
+		public bool[] m_activePots = new bool[PlantParams.MaxPlantPotCount];
 		public SpeedInterpolator m_scrollInterp;
 		private NavigationState m_state;
 		private SpeedInterpolator m_greenhouseInterp;

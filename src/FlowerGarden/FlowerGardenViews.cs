@@ -93,13 +93,13 @@ namespace FlowerGarden
                 break;
 
             case TutorialState.GoToOverviewScreen:
-                if (selectedTab == 0) {
+                if (selectedTab == (int)TabName.Garden) {
                     tutorial.state = TutorialState.GoToBouquetScreen;
                 }
                 break;
 
             case TutorialState.GoToBouquetScreen:
-                if (selectedTab == 1) {
+                if (selectedTab == (int)TabName.Bouquet) {
                     tutorial.state = TutorialState.EnterMessage;
                 }
                 break;
@@ -107,7 +107,7 @@ namespace FlowerGarden
             case TutorialState.EnterMessage:
                 if (inTagScreen) {
                     tutorial.state = TutorialState.WaitingForMessage;
-                } else if (selectedTab != 1) {
+                } else if (selectedTab != (int)TabName.Bouquet) {
                     tutorial.state = TutorialState.GoToBouquetScreen;
                 }
                 break;
@@ -130,7 +130,7 @@ namespace FlowerGarden
                 break;
 
             case TutorialState.GoToSeedsScreen:
-                if (selectedTab == 2) {
+                if (selectedTab == (int)TabName.Seeds) {
                     tutorial.state = TutorialState.TapPacket;
                 }
                 break;
@@ -324,7 +324,7 @@ namespace FlowerGarden
             float f = 1.0f + 0.05f*(float)Math.Sin(m_time * 6.0f); // frequency, amplitude
             // The angle is negated so that a positive degree value turns the hand the same way in
             // screen space.
-            Mat4 rot = new Mat4(Mat4.Axis.ZAxis, - m_handRotationInDeg * (3.141592f/180f));
+            Mat4 rot = new Mat4(Mat4.Axis.ZAxis, - m_handRotationInDeg * (PureMath.PI/180f));
             Mat4 scale = Mat4.Identity;
             scale.v0.x = scale.v1.y = f;
             Mat4.Mat4Mul(out m_handImage.transform, rot, scale);
@@ -542,7 +542,7 @@ namespace FlowerGarden
 
             // The transform is rebuilt because it was reset to identity above and the rotation may
             // have changed.
-            rot = new Mat4(Mat4.Axis.ZAxis, - m_handRotationInDeg * (3.141592f/180f));
+            rot = new Mat4(Mat4.Axis.ZAxis, - m_handRotationInDeg * (PureMath.PI/180f));
             scale = Mat4.Identity;
             scale.v0.x = scale.v1.y = f;
             Mat4.Mat4Mul(out m_handImage.transform, rot, scale);

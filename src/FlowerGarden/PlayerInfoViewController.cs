@@ -60,9 +60,8 @@ namespace FlowerGarden
                                                     "Label for a check box in the player info view for the user to indicate whether the app should send a copy of each bouquet to the user.");
 
             // Hide the Privacy Statement option until implementation is complete
-            var s = Loc.NSLocalizedString("Privacy Statement",
-                                          "String for a button in the player info view.  When pressed the user can view the app's privacy statement.");
-            m_privacyStatement.text = s;
+            m_privacyStatement.text = Loc.NSLocalizedString("Privacy Statement",
+                                                            "String for a button in the player info view.  When pressed the user can view the app's privacy statement.");
             m_privacyStatement.hidden = true;
 
             // Hide the email info until implementation is complete
@@ -86,7 +85,7 @@ namespace FlowerGarden
             int doubleHorizontalMargin = screenWidth / 10;
 
             // Sizes the square checkbox. For a 320 x 480 screen: min(240 / 10, 32) = 24.
-            int textFieldHeight = Math.Min(infoViewHeight / 10, doubleHorizontalMargin);
+            int checkboxSide = Math.Min(infoViewHeight / 10, doubleHorizontalMargin);
 
             // Don't let text fields get too big
             float scale = Clamp.Do(1.0f, 2.0f, DeviceParams.ScreenScaleMin / 1.5f) * 0.8f;
@@ -133,8 +132,8 @@ namespace FlowerGarden
             height = m_BCCLabel.TextHeight();
             // Offsets the checkbox so its centre lines up with the label's text line. With a box
             // of 24 and a text height of 14, it moves up 5 pixels.
-            float tmp = infoViewHeight * 3 / 5 - (textFieldHeight - height) * 0.5f;
-            m_BCC.frame = Rect.CGRectMake(screenWidth - doubleHorizontalMargin - textFieldHeight, tmp, textFieldHeight, textFieldHeight);
+            float bccCheckboxY = infoViewHeight * 3 / 5 - (checkboxSide - height) * 0.5f;
+            m_BCC.frame = Rect.CGRectMake(screenWidth - doubleHorizontalMargin - checkboxSide, bccCheckboxY, checkboxSide, checkboxSide);
             m_infoView.AddSubview(m_BCC);
 
             m_privacyStatement = new UILabel("privacy");

@@ -30,10 +30,9 @@ namespace FlowerGarden
             float radius = 0.7f * bounds.Width / 2;
             float radiusSquared = radius * radius;
 
-            Vec2 d = point;
-            Vec2 p = new Vec2(bounds.left + bounds.Width / 2, bounds.bottom + bounds.Height / 2);
+            Vec2 center = new Vec2(bounds.left + bounds.Width / 2, bounds.bottom + bounds.Height / 2);
 
-            if (Vec2.LengthSquared(p - d) > radiusSquared)
+            if (Vec2.LengthSquared(center - point) > radiusSquared)
             {
                 return null;
             }

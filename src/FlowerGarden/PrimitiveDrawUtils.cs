@@ -71,7 +71,7 @@ namespace FlowerGarden
                 effect.World = LanvaNor.Renderer.Instance.ModelView;
                 effect.DiffuseColor = LanvaNor.Renderer.Instance.DiffuseColor.ToVector3();
                 // Converts the byte alpha 0..255 to 0..1, for example 128 becomes about 0.5.
-                effect.Alpha = (float)(LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f);
+                effect.Alpha = LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f;
                 LanvaNor.Renderer.Instance.DrawQuad(vertexPosition, vertexUv, effect);
             }
             else
@@ -84,7 +84,7 @@ namespace FlowerGarden
 				effect.View = MGMatrix.Identity;
                 effect.World = LanvaNor.Renderer.Instance.ModelView;
                 effect.DiffuseColor = LanvaNor.Renderer.Instance.DiffuseColor.ToVector3();
-                effect.Alpha = (float)(LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f);
+                effect.Alpha = LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f;
                 LanvaNor.Renderer.Instance.DrawQuad(vertexPosition, vertexUv, effect);
             }
         }
@@ -105,7 +105,7 @@ namespace FlowerGarden
 			effect.View = MGMatrix.Identity;
             effect.World = LanvaNor.Renderer.Instance.ModelView;
             effect.DiffuseColor = LanvaNor.Renderer.Instance.DiffuseColor.ToVector3();
-            effect.Alpha = (float)(LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f);
+            effect.Alpha = LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f;
             LanvaNor.Renderer.Instance.DrawQuads(quadsPosition, quadsUv, effect, quadCount);
         }
 
@@ -126,7 +126,7 @@ namespace FlowerGarden
 			effect.View = MGMatrix.Identity;
             effect.World = LanvaNor.Renderer.Instance.ModelView;
             effect.DiffuseColor = LanvaNor.Renderer.Instance.DiffuseColor.ToVector3();
-            effect.Alpha = (float)(LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f);
+            effect.Alpha = LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f;
 
             LanvaNor.Renderer.Instance.DrawIndexedQuads(quadsPosition, quadsUv, indices, effect, quadCount);
         }
@@ -165,7 +165,7 @@ namespace FlowerGarden
 			effect.View = MGMatrix.Identity;
             effect.World = LanvaNor.Renderer.Instance.ModelView;
             effect.DiffuseColor = LanvaNor.Renderer.Instance.DiffuseColor.ToVector3();
-            effect.Alpha = (float)(LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f);
+            effect.Alpha = LanvaNor.Renderer.Instance.DiffuseColor.A/255.0f;
             // Vertex color is enabled only for this draw and turned off afterwards, because the
             // effect is shared with the other helpers.
             effect.VertexColorEnabled = true;

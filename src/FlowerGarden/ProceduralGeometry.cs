@@ -25,7 +25,7 @@ public class ProceduralGeometry
     
     static void CalculatePositions(ref CountedArrayExternal<PlantVertex> vertices, Tube tube, int start)
     {
-		float theta = 2.0f * 3.141592f/tube.m_radialSegments;
+		float theta = 2.0f * PureMath.PI/tube.m_radialSegments;
 		int p = 0;
 
 		Mat4 cumulativeMat = Mat4.Identity;
@@ -53,7 +53,7 @@ public class ProceduralGeometry
                 rightVector.z = point.m_radius;
                 
                 Mat4 rotation;
-                Mat4Utils.BuildFastRotation(out rotation, Mat4.Axis.YAxis, (float)(theta*j));
+                Mat4Utils.BuildFastRotation(out rotation, Mat4.Axis.YAxis, theta*j);
                 
                 Mat4 result2;
                 Mat4.Mat4Mul(out result2, rotation, cumulativeMat);
@@ -73,7 +73,7 @@ public class ProceduralGeometry
 
     static void CalculatePositions(ref PlantVertices vertices, Tube tube, int start)
     {
-		float theta = 2.0f * 3.141592f/tube.m_radialSegments;
+		float theta = 2.0f * PureMath.PI/tube.m_radialSegments;
 		int p = 0;
 
 		Mat4 cumulativeMat = Mat4.Identity;
@@ -99,7 +99,7 @@ public class ProceduralGeometry
                 rightVector.z = point.m_radius;
                 
                 Mat4 rotation;
-                Mat4Utils.BuildFastRotation(out rotation, Mat4.Axis.YAxis, (float)(theta*j));
+                Mat4Utils.BuildFastRotation(out rotation, Mat4.Axis.YAxis, theta*j);
                 
                 Mat4 result2;
                 Mat4.Mat4Mul(out result2, rotation, cumulativeMat);
@@ -151,7 +151,7 @@ public class ProceduralGeometry
 			vertexNormals[i]        = avgNormal;
 		}
 		
-		float theta = 2.0f * 3.141592f/tube.m_radialSegments;
+		float theta = 2.0f * PureMath.PI/tube.m_radialSegments;
 		int p = 0;
 
 		for(int i = 0; i < cpCountPlus1; i++)
@@ -211,7 +211,7 @@ public class ProceduralGeometry
 			vertexNormals[i]        = avgNormal;
 		}
 		
-		float theta = 2.0f * 3.141592f/tube.m_radialSegments;
+		float theta = 2.0f * PureMath.PI/tube.m_radialSegments;
 		int p = 0;
 
 		for(int i = 0; i < cpCountPlus1; i++)

@@ -18,7 +18,7 @@ public class RandomUtils
 	
 	public static Vec2 RandomPointOnCircle (Vec2 center, float radius, Random random)
     {
-		float angle = random.GetFloat (0.0f, 2.0f * 3.141592f);
+		float angle = random.GetFloat (0.0f, 2.0f * PureMath.PI);
 		float cosAngle = (float)Math.Cos(angle);
 		float sinAngle = (float)Math.Sin(angle);
 		float offsetX = radius * cosAngle;
@@ -31,7 +31,7 @@ public class RandomUtils
 		//random radius and angle
 		float random01 = random.GetFloat (0.0f, 1.0f);
 		float sqrtRand = (float)Math.Sqrt(random01);
-		float angle = random.GetFloat (0.0f, 2.0f * 3.141592f);
+		float angle = random.GetFloat (0.0f, 2.0f * PureMath.PI);
 		
 		//cos/sin of angle
 		float cosAngle = (float)Math.Cos(angle);
@@ -48,7 +48,7 @@ public class RandomUtils
 	public static Vec4 RandomPointOnSphere (Vec4 center, float radius, Random random)
     {
 		//random angle
-		float angle = random.GetFloat (0.0f, 2.0f * 3.141592f);
+		float angle = random.GetFloat (0.0f, 2.0f * PureMath.PI);
 		
 		//cos/sin of angle
 		float cosAngle = (float)Math.Cos(angle);

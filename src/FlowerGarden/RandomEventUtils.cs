@@ -50,10 +50,10 @@ namespace FlowerGarden
 
 			// 48 is the pot count used by every loop in this class. Candidates fill the front of
 			// the array and numCandidates counts them.
-			int[] candidates = new int[48];
+			int[] candidates = new int[PlantGroupUtils.MaxPlantGroupCount];
 			int numCandidates = 0;
 			
-			for (int i = 0; i < 48; i++)
+			for (int i = 0; i < PlantGroupUtils.MaxPlantGroupCount; i++)
 			{
 				PlantGroup group = garden.m_plantGroups[i];
 				if (group.m_active && !group.m_fullyGrown && !PlantGroupUtils.IsDry(group))
@@ -120,7 +120,7 @@ namespace FlowerGarden
 		{
 			int numRained = 0;
 			
-			for (int i = 0; i < 48; i++)
+			for (int i = 0; i < PlantGroupUtils.MaxPlantGroupCount; i++)
 			{
 				PlantGroup group = garden.m_plantGroups[i];
 				
@@ -199,7 +199,7 @@ namespace FlowerGarden
 		{
 			uint flags = 0;
 			
-			int firstOfRow = (potIndex / 12) * 12;
+			int firstOfRow = (potIndex / PlantGroupUtils.MaxPlantGroupCountPerGarden) * PlantGroupUtils.MaxPlantGroupCountPerGarden;
 			
 			int topNeighbor = potIndex - 3;
 			if (topNeighbor >= firstOfRow && !groups[topNeighbor].m_active)
@@ -216,7 +216,7 @@ namespace FlowerGarden
 				flags |= (uint)NeighborFlags.Left;
 			
 			int bottomNeighbor = potIndex + 3;
-			if (bottomNeighbor < firstOfRow + 12 && !groups[bottomNeighbor].m_active)
+			if (bottomNeighbor < firstOfRow + PlantGroupUtils.MaxPlantGroupCountPerGarden && !groups[bottomNeighbor].m_active)
 				flags |= (uint)NeighborFlags.Bottom;
 			
 			return flags;
@@ -260,10 +260,10 @@ namespace FlowerGarden
 			Seeds seeds,
 			Random random, RootViewController root)
 		{
-			int[] candidates = new int[48];
+			int[] candidates = new int[PlantGroupUtils.MaxPlantGroupCount];
 			int numCandidates = 0;
 			
-			for (int i = 0; i < 48; i++)
+			for (int i = 0; i < PlantGroupUtils.MaxPlantGroupCount; i++)
 			{
 				PlantGroup group = garden.m_plantGroups[i];
 				if (group.m_active && PlantGroupUtils.GetGrowthPercentage(group) > 0.8f 
@@ -406,7 +406,7 @@ namespace FlowerGarden
 			Seeds seeds,
 			ref AchievementProcessor achievementProcessor, RootViewController root)
 		{
-			for (int i = 0; i < 48; i++)
+			for (int i = 0; i < PlantGroupUtils.MaxPlantGroupCount; i++)
 			{
 				PlantGroup group = garden.m_plantGroups[i];
 				if (!group.m_active)

@@ -104,9 +104,9 @@ namespace FlowerGarden {
 			
 			// Index 0 is never loaded and stays null. Entries 1 to 28 come from
 			// SoundInfo.SoundInfos.
-			m_sounds = new SoundEffect[29];
+			m_sounds = new SoundEffect[(int)SoundId.Count];
 			
-			for (int i = 1; i < 29; i++)
+			for (int i = 1; i < (int)SoundId.Count; i++)
             {
                 m_sounds[i] = AudioSystemUtils.Load(SoundInfo.SoundInfos[i].filename);
             }
@@ -117,13 +117,13 @@ namespace FlowerGarden {
 			TextureUtils.LoadCompressedTexture("AlertView");
 			TextureUtils.LoadCompressedTexture("AlertButton");
 		
-			m_potRotationStart = m_sounds[12].CreateInstance();
-			m_potRotationLoop  = m_sounds[13].CreateInstance();
+			m_potRotationStart = m_sounds[(int)SoundId.PotRotateStart].CreateInstance();
+			m_potRotationLoop  = m_sounds[(int)SoundId.PotRotateLoop].CreateInstance();
 			// The start instances play once. The loop instances repeat until stopped.
 			m_potRotationLoop.IsLooped = true;
 		
-			m_waterStart = m_sounds[3].CreateInstance();
-			m_waterLoop = m_sounds[4].CreateInstance();	
+			m_waterStart = m_sounds[(int)SoundId.WaterStart].CreateInstance();
+			m_waterLoop = m_sounds[(int)SoundId.WaterLoop].CreateInstance();	
 			m_waterLoop.IsLooped = true;
 		}
 

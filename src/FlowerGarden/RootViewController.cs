@@ -226,7 +226,7 @@ namespace FlowerGarden
 
             // Sound slot 2 and SoundInfos entry 2 must stay in step, because the index picks both
             // the clip and its volume.
-            AudioSystemUtils.Play(m_resources.m_sounds[2], SoundInfo.SoundInfos[2].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.TabClick], SoundInfo.SoundInfos[(int)SoundId.TabClick].volume, Vec2.Zero, m_appData.m_audioSystem);
             TabName nextTab = (TabName)m_tabBarController.selectedIndex;
             // The preferred garden is set only for free browsing. When a specific pot is waiting
             // to be planted, the seeds screen keeps that target.
@@ -484,7 +484,7 @@ namespace FlowerGarden
         private void PlayUnlockedSeedsNotification(Object context)
         {
             // Slot 11 pairs the clip with its volume entry, as in DidSelectViewController.
-            AudioSystemUtils.Play(m_resources.m_sounds[11], SoundInfo.SoundInfos[11].volume, Vec2.Zero, m_appData.m_audioSystem);
+            AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.SeedsUnlocked], SoundInfo.SoundInfos[(int)SoundId.SeedsUnlocked].volume, Vec2.Zero, m_appData.m_audioSystem);
         }
 
         /// <summary>
@@ -664,19 +664,19 @@ namespace FlowerGarden
 			case ProductId.ExtraPots:
 				// For Garden the index is cast to GardenId. Each new garden is inserted before the
 				// switch so the overview can select it.
-				SetActiveTab(TabName.Garden, 0);
+				SetActiveTab(TabName.Garden, (int)GardenId.Initial);
 				break;
 			case ProductId.GardenOutdoor:
 				m_overviewViewController.InsertGarden(GardenId.Outdoor);
-				SetActiveTab(TabName.Garden, 1);
+				SetActiveTab(TabName.Garden, (int)GardenId.Outdoor);
 				break;
 			case ProductId.Greenhouse:
 				m_overviewViewController.InsertGarden(GardenId.Greenhouse);
-				SetActiveTab(TabName.Garden, 2);
+				SetActiveTab(TabName.Garden, (int)GardenId.Greenhouse);
 				break;
 			case ProductId.GardenSecret:
 				m_overviewViewController.InsertGarden(GardenId.Secret);
-				SetActiveTab(TabName.Garden, 3);
+				SetActiveTab(TabName.Garden, (int)GardenId.Secret);
 				break;
 			case ProductId.Fertilizer:
 			case ProductId.Fertilizer2:
@@ -741,7 +741,7 @@ namespace FlowerGarden
             if (m_messageViewController == null)
             {
                 // Created lazily on first use and shared with the OpenGL view.
-                m_messageViewController = new MessageViewController(view, m_resources, m_appData.m_audioSystem, 27);
+                m_messageViewController = new MessageViewController(view, m_resources, m_appData.m_audioSystem, (int)SoundId.AlertNotification);
                 m_openGLView.m_messageViewController = m_messageViewController;
             }
             m_messageViewController.Display(info);

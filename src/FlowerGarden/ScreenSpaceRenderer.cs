@@ -65,9 +65,9 @@ namespace FlowerGarden
         /// </summary>
         public static Microsoft.Xna.Framework.Matrix glOrthof(float left, float right, float top, float bottom, float near, float far)
         {
-            return Microsoft.Xna.Framework.Matrix.CreateOrthographicOffCenter((float)left, (float)right,
-                                                        (float)bottom, (float)top,
-                                                        (float)near, (float)far); // glOrtho
+            return Microsoft.Xna.Framework.Matrix.CreateOrthographicOffCenter(left, right,
+                                                        bottom, top,
+                                                        near, far); // glOrtho
         }
 
         public static void RenderUIImage(Rect rect, Rect srcRect, Texture texture, GraphicsDevice device, GraphicsState.BlendingType blending, Color color)
@@ -78,8 +78,8 @@ namespace FlowerGarden
             // The viewport is divided by the device scale, e.g. 2048 pixels wide at scale 2 gives
             // 1024 units. Top and bottom are passed in their natural order here, the opposite of
             // RenderQuadNoTexEnv, so the y axis runs the other way.
-            LanvaNor.Renderer.Instance.Projection = glOrthof((float)viewport.left * inverseScale, (float)viewport.right * inverseScale,
-                                                                (float)viewport.top * inverseScale, (float)viewport.bottom * inverseScale,
+            LanvaNor.Renderer.Instance.Projection = glOrthof(viewport.left * inverseScale, viewport.right * inverseScale,
+                                                                viewport.top * inverseScale, viewport.bottom * inverseScale,
                                                                 0.0f, 1.0f);
             LanvaNor.Renderer.Instance.ModelView = Microsoft.Xna.Framework.Matrix.Identity;
             RenderQuadNoTexEnvNoTrf(rect, srcRect, texture);
@@ -90,8 +90,8 @@ namespace FlowerGarden
             SetQuadState(device, blending, color);
             Rect viewport = device.GetViewport();
             float inverseScale = 1.0f / device.GetScale();
-            LanvaNor.Renderer.Instance.Projection = glOrthof((float)viewport.left * inverseScale, (float)viewport.right * inverseScale,
-                (float)viewport.top * inverseScale, (float)viewport.bottom * inverseScale,
+            LanvaNor.Renderer.Instance.Projection = glOrthof(viewport.left * inverseScale, viewport.right * inverseScale,
+                viewport.top * inverseScale, viewport.bottom * inverseScale,
                 0.0f, 1.0f);
             LanvaNor.Renderer.Instance.ModelView = Microsoft.Xna.Framework.Matrix.Identity;
             RenderQuadNoTexEnvTrf(rect, srcRect, texture, trf, rotationCenter);
@@ -101,8 +101,8 @@ namespace FlowerGarden
         {
             Rect viewport = device.GetViewport();
             float inverseScale = 1.0f / device.GetScale();
-            LanvaNor.Renderer.Instance.Projection = glOrthof((float)viewport.left * inverseScale, (float)viewport.right * inverseScale,
-                (float)viewport.bottom * inverseScale, (float)viewport.top * inverseScale,
+            LanvaNor.Renderer.Instance.Projection = glOrthof(viewport.left * inverseScale, viewport.right * inverseScale,
+                viewport.bottom * inverseScale, viewport.top * inverseScale,
                 0.0f, 1.0f);
             LanvaNor.Renderer.Instance.ModelView = Microsoft.Xna.Framework.Matrix.Identity;
             RenderQuadNoTexEnvNoTrf(rect, srcRect, texture);
@@ -193,8 +193,8 @@ namespace FlowerGarden
             Rect viewport = device.GetViewport();
             LanvaNor.Renderer.Instance.ModelView = Microsoft.Xna.Framework.Matrix.Identity;
             float inverseScale = 1.0f / device.GetScale();
-            LanvaNor.Renderer.Instance.Projection = glOrthof((float)viewport.left * inverseScale, (float)viewport.right * inverseScale,
-                (float)viewport.bottom * inverseScale, (float)viewport.top * inverseScale,
+            LanvaNor.Renderer.Instance.Projection = glOrthof(viewport.left * inverseScale, viewport.right * inverseScale,
+                viewport.bottom * inverseScale, viewport.top * inverseScale,
                 0.0f, 1.0f);
             vertices[0] = rect.left;
             vertices[1] = rect.top;

@@ -124,7 +124,7 @@ namespace FlowerGarden
             m_dir = null;
             m_count = 0;
             // Fixed capacity of 20. m_count tracks how many entries are in use.
-            m_seedIndices = new int[20];
+            m_seedIndices = new int[PlantParams.MaxSeedPacketsPerGroup];
         }
     }
 }

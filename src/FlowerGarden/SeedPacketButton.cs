@@ -81,21 +81,21 @@ namespace FlowerGarden
 		{
 			base.Draw(graphicsDevice, offset);
 
-			Vec2 g = new Vec2();
+			Vec2 packetCenter = new Vec2();
 
 			// Draw the packet software style
 			UIImage img = m_templateImage;
 			if (img != null && img.texture != null)
 			{
-				// g is the packet centre on screen, and the transform rotates around it. If the
-				// template image is missing, g stays at zero.
+				// packetCenter is the packet centre on screen, and the transform rotates around it. If the
+				// template image is missing, packetCenter stays at zero.
 				Rect rc2 = frame + offset;
-				g = rc2.Center();
+				packetCenter = rc2.Center();
 
 				// This Rect constructor takes its arguments in a different order than the screen
 				// rects use.
 				Rect srcRect = new Rect(0, img.texture.Height, 0, img.texture.Width);
-				ScreenSpaceRenderer.RenderUIImageTrf(rc2, srcRect, img.texture, graphicsDevice, GraphicsState.BlendingType.Alpha, new Color(1f, 1f, 1f, alpha), transform, g);
+				ScreenSpaceRenderer.RenderUIImageTrf(rc2, srcRect, img.texture, graphicsDevice, GraphicsState.BlendingType.Alpha, new Color(1f, 1f, 1f, alpha), transform, packetCenter);
 			}
 						
 			if (m_state.m_unlocked)
@@ -108,7 +108,7 @@ namespace FlowerGarden
 					newRect.Height = PacketPictureRect.Height;
 					newRect.Inflate(1, 1);
 					Rect srcRect = new Rect(0, img.texture.Height, 0, img.texture.Width);
-					ScreenSpaceRenderer.RenderUIImageTrf(newRect, srcRect, img.texture, graphicsDevice, GraphicsState.BlendingType.Alpha, new Color(1f, 1f, 1f, alpha), transform, g);
+					ScreenSpaceRenderer.RenderUIImageTrf(newRect, srcRect, img.texture, graphicsDevice, GraphicsState.BlendingType.Alpha, new Color(1f, 1f, 1f, alpha), transform, packetCenter);
 				}
 
 				m_displayingSeed = true;
@@ -128,13 +128,13 @@ namespace FlowerGarden
 				float unusedSpace = PacketNameRect.Width * scale - textSize.X * txtScale;
 				
 				Rect textRect = frame + offset + PacketNameRect.origin;
-				Rect rotRect = textRect - g;
+				Rect rotRect = textRect - packetCenter;
 				rotRect.left += (int)(unusedSpace / scale / 2.0f);
 
 				// The text anchor is rotated with the packet transform relative to its centre. The
 				// text itself is then drawn with the negated rotation.
-				Vec4 center = Mat4.Transform(new Vec4(rotRect.left, rotRect.bottom, 0, 1.0f), transform);
-				Vector2 spot = new Vector2((int)(center.x + g.x), (int)(center.y + g.y));
+				Vec4 rotatedTextAnchor = Mat4.Transform(new Vec4(rotRect.left, rotRect.bottom, 0, 1.0f), transform);
+				Vector2 spot = new Vector2((int)(rotatedTextAnchor.x + packetCenter.x), (int)(rotatedTextAnchor.y + packetCenter.y));
 				
 				Vector2 origin = Vector2.Zero;
 
@@ -155,7 +155,7 @@ namespace FlowerGarden
 					newRect.Width = PacketPictureRect.Width;
 					newRect.Height = PacketPictureRect.Height;
 					Rect srcRect = new Rect(0, img.texture.Height, 0, img.texture.Width);
-					ScreenSpaceRenderer.RenderUIImageTrf(newRect, srcRect, img.texture, graphicsDevice, GraphicsState.BlendingType.Alpha, new Color(1f, 1f, 1f, alpha), transform, g);
+					ScreenSpaceRenderer.RenderUIImageTrf(newRect, srcRect, img.texture, graphicsDevice, GraphicsState.BlendingType.Alpha, new Color(1f, 1f, 1f, alpha), transform, packetCenter);
 				}
 				m_displayingSeed = false;
 			}

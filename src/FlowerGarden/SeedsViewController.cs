@@ -32,9 +32,9 @@ namespace FlowerGarden
 		/// <summary>
 		/// Twenty slots, matching the entries in s_PacketCenters.
 		/// </summary>
-		private SeedPacketButton[] m_packets = new SeedPacketButton[20];
+		private SeedPacketButton[] m_packets = new SeedPacketButton[PlantParams.MaxSeedPacketsPerGroup];
 		private int m_packetAddedCount;
-		private int[] m_seedForPacket = new int[20];
+		private int[] m_seedForPacket = new int[PlantParams.MaxSeedPacketsPerGroup];
 		private bool m_loadingPackets;
 		
 		private AppData m_appData;
@@ -286,21 +286,21 @@ namespace FlowerGarden
 			// Aim to use 70% of the screen.
 			this.PacketTargetScale = 0.6875f * DeviceParams.ScreenScaleX;
 			
-			float infoViewWidth   = 220.0f;
-			float infoViewWidthSc = infoViewWidth*this.PacketTargetScale;
-			float infoViewHeight   = 304.0f;
-			float infoViewHeightSc = infoViewHeight*this.PacketTargetScale;
+			float packetWidth   = SeedPacketButton.PacketWidth;
+			float packetWidthSc = packetWidth*this.PacketTargetScale;
+			float packetHeight   = SeedPacketButton.PacketHeight;
+			float packetHeightSc = packetHeight*this.PacketTargetScale;
 			
 			// Center of seed packet target position.
 			this.PacketXPos = this.InfoViewXPosIn - (int)(frame.Width/2);
 			// At PacketTargetScale 0.6875, the width 220 becomes 151.25, the term is 151.25 +
 			// 34.375 = 185.625, truncated to 185, and a third of that is 61.
-			this.PacketXPos-= (int)(infoViewWidthSc - (infoViewWidthSc-infoViewWidth)/2)/3;
+			this.PacketXPos-= (int)(packetWidthSc - (packetWidthSc-packetWidth)/2)/3;
 			
 			this.PacketYPos = this.InfoViewYPos   - (int)(frame.Height/2);
 			// At scale 0.6875, the height 304 becomes 209, the term is 209 + 47.5 = 256.5,
 			// truncated to 256, and four fifths of that is 204.
-			this.PacketYPos-= (int)(infoViewHeightSc- (infoViewHeightSc-infoViewHeight)/2)*4/5;
+			this.PacketYPos-= (int)(packetHeightSc- (packetHeightSc-packetHeight)/2)*4/5;
 			
 			// The target is kept at least a tenth of the screen away from the left and top edges.
 			this.PacketXPos = System.Math.Max(this.PacketXPos, width/10);
@@ -364,7 +364,7 @@ namespace FlowerGarden
 			{
 				this.m_templateImages[i] = null;
 			}
-			for (int i = 0; i < 20; ++i)
+			for (int i = 0; i < PlantParams.MaxSeedPacketsPerGroup; ++i)
 			{
 				if (this.m_packets[i] != null)
 				{
@@ -559,7 +559,7 @@ namespace FlowerGarden
 		
 		private int GetPacketIndex(UIButton packet)
 		{
-			for (int i = 0; i < 20; ++i)
+			for (int i = 0; i < PlantParams.MaxSeedPacketsPerGroup; ++i)
 			{
 				if (this.m_packets[i] == packet)
 				{
@@ -576,7 +576,7 @@ namespace FlowerGarden
 		
 		private void SetCurrentSeedGroup(int index, bool forceScroll)
 		{
-			int width = (int)this.m_backgroundView.frame.size.width;
+			int width = this.m_backgroundView.frame.size.width;
 			int page = SeedUtils.GetPageFromGroup(this.m_appData.m_seeds, index);
 			int offset = page * width;
 			
@@ -638,18 +638,18 @@ namespace FlowerGarden
 			// packet position.
 			if (templateIndex < 0 || templateIndex >= TemplateImageCount)
 			{
-				templateIndex = this.m_packetAddedCount % 5;
+				templateIndex = this.m_packetAddedCount % TemplateImageCount;
 			}
 			
-			float xOffset = DeviceParams.ScreenScaleX;
+			float scale = DeviceParams.ScreenScaleX;
 			// Centres are laid out for a 320-wide screen. Only x is shifted about the screen's
 			// middle, and both axes are scaled. For example, x 83.5 gives -76.5, which becomes
 			// -153 at scale 2, then 167 on a 640-wide screen.
 			Vec2 posn = s_PacketCenters[this.m_packetAddedCount];
 			posn.x -= 160;
-			posn.x *= xOffset;
+			posn.x *= scale;
 			posn.x += DeviceParams.ScreenWidth / 2;
-			posn.y *= xOffset;
+			posn.y *= scale;
 			int height = DeviceParams.ScreenHeight;
 			int titleBarHeight = (int)(height * 0.05);
 			// The packet y is moved up by the title bar height, which sits above m_backgroundView.
@@ -663,7 +663,7 @@ namespace FlowerGarden
 			packetButton.AddTarget(this, this.PacketClicked, UIControlEvents.UIControlEventTouchUpInside);
 			packetButton.rotation = -this.m_appData.m_random.GetFloat(-0.5f, 0.5f);
 			
-			packetButton.scale = SeedsViewController.PacketScale * xOffset;
+			packetButton.scale = SeedsViewController.PacketScale * scale;
 			
 			Mat4 transform_rotz = new Mat4(Mat4.Axis.ZAxis, packetButton.rotation);
 			Mat4 transform_scale = Mat4.Identity;
@@ -925,7 +925,7 @@ namespace FlowerGarden
 				}
 			}
 			
-			for (int i = numSeedsInGroup; i < 20; ++i)
+			for (int i = numSeedsInGroup; i < PlantParams.MaxSeedPacketsPerGroup; ++i)
 			{
 				this.m_seedForPacket[i] = -1;
 			}
@@ -963,7 +963,7 @@ namespace FlowerGarden
 		{
 			// Seeds 0 to 127 are scanned. The first new seed in an available group decides the
 			// result, and group 0 is returned when there is none.
-			for (int seedIndex = 0; seedIndex < 128; ++seedIndex)
+			for (int seedIndex = 0; seedIndex < Seeds.MAX_SEED_COUNT; ++seedIndex)
 			{
 				if (gameState.m_packets[seedIndex].m_new)
 				{
@@ -980,8 +980,8 @@ namespace FlowerGarden
 		
 		private void UnlockSeeds()
 		{
-			int normalSeedCount = GameStateUtils.GetNewSeedCount(this.m_appData.m_gameState, this.m_appData.m_seeds);
-			if (normalSeedCount == 0)
+			int newSeedCount = GameStateUtils.GetNewSeedCount(this.m_appData.m_gameState, this.m_appData.m_seeds);
+			if (newSeedCount == 0)
 			{
 				return;
 			}
@@ -1000,10 +1000,10 @@ namespace FlowerGarden
 			StringBuilder sb = new StringBuilder(128);
 			// More than two new seeds give a count message. Otherwise the seeds are named, taken
 			// from the current group only.
-			if (normalSeedCount > 2)
+			if (newSeedCount > 2)
 			{
 				string str = Loc.NSLocalizedString("seeds_unlocked_many", null);
-				string str2 = string.Format(str, normalSeedCount);
+				string str2 = string.Format(str, newSeedCount);
 				sb.Append(str2);
 			}
 			else
@@ -1028,11 +1028,11 @@ namespace FlowerGarden
 				}
 			}
 			
-			bool isDeveloperDefaultState = false;
+			bool scrolledToNewPacket = false;
 			
 			// The new flag is cleared for every seed, in any group. Only packets in the current
 			// group are brought to the front, and the table scrolls to the first of them only.
-			for (int seedIndex = 0; seedIndex < 128; ++seedIndex)
+			for (int seedIndex = 0; seedIndex < Seeds.MAX_SEED_COUNT; ++seedIndex)
 			{
 				if (this.m_appData.m_gameState.m_packets[seedIndex].m_new)
 				{
@@ -1053,7 +1053,7 @@ namespace FlowerGarden
 						this.m_buttonContainerView.AddSubview(packetButton);
 					}
 					
-					if (packetButton != null && !isDeveloperDefaultState)
+					if (packetButton != null && !scrolledToNewPacket)
 					{
 						Vec2 packetPos = packetButton.center;
 						
@@ -1070,7 +1070,7 @@ namespace FlowerGarden
 						
 						this.m_scrollView.ScrollRectToVisible(rect, false);
 						
-						isDeveloperDefaultState = true;
+						scrolledToNewPacket = true;
 					}
 				}
 			}
@@ -1111,7 +1111,7 @@ namespace FlowerGarden
 		
 		private int GetPacketIndexFromSeed(int seedIndex)
 		{
-			for (int i = 0; i < 20; ++i)
+			for (int i = 0; i < PlantParams.MaxSeedPacketsPerGroup; ++i)
 			{
 				if (this.m_seedForPacket[i] == seedIndex)
 				{
@@ -1186,7 +1186,7 @@ namespace FlowerGarden
 				return;
 			}
 			
-			Vec2 diff = (Vec2)touchEvent.m_pos - this.m_touchStartPos;
+			Vec2 diff = touchEvent.m_pos - this.m_touchStartPos;
 			bool overThreshold = Vec2.Length(diff) > 5.0f;
 			
 			if (this.IsSeedDisplayed())
@@ -1310,8 +1310,8 @@ namespace FlowerGarden
 			
 			PlantGroup plantGroup = this.m_appData.m_garden.m_plantGroups[potIndex];
 			
-			AudioSystemUtils.Play(this.m_resources.m_sounds[1],
-				SoundInfo.SoundInfos[1].volume, Vec2.Zero,
+			AudioSystemUtils.Play(this.m_resources.m_sounds[(int)SoundId.IconClick],
+				SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero,
 				this.m_appData.m_audioSystem);
 			
 			int packetIndex = this.GetPacketIndex(this.m_selectedPacket);
@@ -1355,8 +1355,8 @@ namespace FlowerGarden
 		
 		private void GoToFlowerShop()
 		{
-			AudioSystemUtils.Play(this.m_resources.m_sounds[1],
-				SoundInfo.SoundInfos[1].volume, Vec2.Zero,
+			AudioSystemUtils.Play(this.m_resources.m_sounds[(int)SoundId.IconClick],
+				SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero,
 				this.m_appData.m_audioSystem);
 			
 			this.m_parentViewController.SetActiveTab(TabName.Shop, -1);
@@ -1423,7 +1423,7 @@ namespace FlowerGarden
 				return;
 			}
 			
-			int backgroundViewWidth = (int)this.m_backgroundView.frame.size.width;
+			int backgroundViewWidth = this.m_backgroundView.frame.size.width;
 			// The group changes only once the view has moved a full page away from the current
 			// page, and only within the page range.
 			int screenOffsetFromCurrentPage = (int)this.m_backgroundView.contentOffset.x - this.m_pageControl.currentPage * backgroundViewWidth;

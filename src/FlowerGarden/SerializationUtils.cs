@@ -44,7 +44,7 @@ namespace FlowerGarden
                         header.m_version = reader.ReadUInt32();
                         // Versions 1 and 2 are accepted; anything newer, or a file of another
                         // type, is rejected before Read touches the fields.
-                        if (header.m_dataType != Seed.SeedDataType || header.m_version > 2)
+                        if (header.m_dataType != Seed.SeedDataType || header.m_version > Seed.SeedVersion)
                         {
                             return false;
                         }
@@ -76,7 +76,7 @@ namespace FlowerGarden
             header.m_dataType = Bouquet.BouquetDataType;
             // The version written here must match the highest version LoadBouquet accepts, or a
             // fresh save cannot be loaded back.
-            header.m_version = 4;
+            header.m_version = Bouquet.BouquetVersion;
             WriteToFile("Bouquet.bin", bouquet, header, false);
         }
         
@@ -88,7 +88,7 @@ namespace FlowerGarden
             SerializedHeader header;
             header.m_dataType = GameState.GameStateDataType;
             // Must stay equal to the upper bound checked in LoadGameState.
-            header.m_version = 10;
+            header.m_version = GameState.GameStateVersion;
             WriteToFile("State.bin", state, header, false);
         }
 
@@ -100,7 +100,7 @@ namespace FlowerGarden
             SerializedHeader header;
             header.m_dataType = PlantGroup.PlantGroupDataType;
             // Must stay equal to the upper bound checked in LoadPlantGroup.
-            header.m_version = 6;
+            header.m_version = PlantGroup.PlantGroupVersion;
             // Same zero-padded name as LoadPlantGroup builds, so index 7 writes "Pot07.bin".
             string fileName = string.Format("Pot{0:00}.bin", index );
             WriteToFile( fileName, group, header, false );
@@ -139,7 +139,7 @@ namespace FlowerGarden
         {
             SerializedHeader header;
             header.m_dataType = AchievementsState.AchievementsDataType;
-            header.m_version = 1;
+            header.m_version = AchievementsState.AchievementsVersion;
             WriteToFile("Achievements.bin", state, header, false);
         }
 
@@ -150,7 +150,7 @@ namespace FlowerGarden
         {
             SerializedHeader header;
             header.m_dataType = BouquetRequest.BouquetRequestDataType;
-            header.m_version = 1;
+            header.m_version = BouquetRequest.BouquetRequestVersion;
             WriteToFile("Request.bin", request, header, false);
         }
 
@@ -348,7 +348,7 @@ namespace FlowerGarden
 
                         // Versions up to 10 are read; a file from a newer save format is refused
                         // rather than misread.
-                        if (header.m_version > 10 )
+                        if (header.m_version > GameState.GameStateVersion )
                         {
                             return false;
                         }
@@ -414,7 +414,7 @@ namespace FlowerGarden
                         {
                             return false;
                         }
-                        if (header.m_version > 1)
+                        if (header.m_version > BouquetRequest.BouquetRequestVersion)
                         {
                             return false;
                         }
@@ -454,7 +454,7 @@ namespace FlowerGarden
                         {
                             return false;
                         }
-                        if (header.m_version > 4)
+                        if (header.m_version > Bouquet.BouquetVersion)
                         {
                             return false;
                         }
@@ -503,7 +503,7 @@ namespace FlowerGarden
                         }
                         // Versions 1 to 6 are readable; the caller can use the returned version
                         // for any migration.
-                        if (header.m_version > 6)
+                        if (header.m_version > PlantGroup.PlantGroupVersion)
                         {
                             return 0;
                         }
@@ -629,7 +629,7 @@ namespace FlowerGarden
                             return false;
                         }
 
-                        if (header.m_version > 1)
+                        if (header.m_version > AchievementsState.AchievementsVersion)
                         {
                             return false;
                         }

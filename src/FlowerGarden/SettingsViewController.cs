@@ -235,13 +235,13 @@ namespace FlowerGarden {
 		void VacationModeToggled() {			
 			m_settings.m_vacationMode = !m_settings.m_vacationMode;
 			UpdateVacationModeCheckbox();
-			AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audio);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audio);
 		}
 
 		void LocalNotificationsToggled () {			
 			m_settings.m_localNotifications = !m_settings.m_localNotifications;
 			UpdateLocalNotificationsCheckbox();
-			AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audio);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audio);
 		}
 
 		void BackgroundMusicModeChanged(int buttonIndex) {
@@ -265,7 +265,7 @@ namespace FlowerGarden {
 		}
 
 		void VolumeReleased() {
-			AudioSystemUtils.Play(m_resources.m_sounds[1], SoundInfo.SoundInfos[1].volume, Vec2.Zero, m_audio);
+			AudioSystemUtils.Play(m_resources.m_sounds[(int)SoundId.IconClick], SoundInfo.SoundInfos[(int)SoundId.IconClick].volume, Vec2.Zero, m_audio);
 		}
 		
 

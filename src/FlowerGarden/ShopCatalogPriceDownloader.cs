@@ -108,7 +108,7 @@ namespace FlowerGarden {
 
 		void RequestDidReceiveResponse(List<GoogleSkuInfo> skProducts) {
 			// Clear prices
-			for (int i = 0; i < 23; i++) {
+			for (int i = 0; i < (int)ProductId.Count; i++) {
 				m_appData.m_shopCatalog.m_prices[i] = null;
 			}
 
@@ -133,7 +133,7 @@ namespace FlowerGarden {
 
 		void RequestDidReceiveResponse(List<AmazonItem> skProducts) {
 			// Clear prices
-			for (int i = 0; i < 23; i++) {
+			for (int i = 0; i < (int)ProductId.Count; i++) {
 				m_appData.m_shopCatalog.m_prices[i] = null;
 			}
 

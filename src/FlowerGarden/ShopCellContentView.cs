@@ -108,8 +108,6 @@ namespace FlowerGarden
 				int height = _cell.badgeNewIcon.texture.Height;
 				// sample the entire image
 				Rect xnaRect = new Rect(0, height, 0, width);
-				int rectHeight = (int) frame.Height;
-				int rectWidth = (int) frame.Width;
 				Rect screenRect = offset + new Rect(120 * 1 - 10, 120 * 1 - 10 - height * 0.8f, 120 * 1 , 120 + width * 0.8f);
 				ScreenSpaceRenderer.RenderUIImage(screenRect, xnaRect, _cell.badgeNewIcon.texture, graphicsDevice, GraphicsState.BlendingType.PreMulAlpha, Color.White );
 			}

@@ -228,12 +228,11 @@ public class ShopProductViewController : UIViewController, IControlTarget, IPaym
 		}
 
 		Vector2 size = this.buttonFont.MeasureString(buttonString) * this.m_buyButton.textScale;
-		Vec2 size2 = new Vec2(size.X, size.Y);
 		
 		int padding = 20;
 		
-		float width = size2.x + padding;
-		float height = size2.y + padding * 0.7f;
+		float width = size.X + padding;
+		float height = size.Y + padding * 0.7f;
 		
 		Rect buttonFrame = m_buyButton.frame;
 		Vec2 o = buttonFrame.origin;
@@ -251,9 +250,8 @@ public class ShopProductViewController : UIViewController, IControlTarget, IPaym
 		giftButtonFrame.origin = o;
 		
 		size = this.buttonFont.MeasureString(m_giftButton.title) * this.m_giftButton.textScale;
-		Vec2 size3 = new Vec2(size.X, size.Y);
 		
-		sz.width = (int)(size3.x + padding);
+		sz.width = (int)(size.X + padding);
 		giftButtonFrame.size = sz;
 		this.m_giftButton.frame = giftButtonFrame;
 		if (purchased)
@@ -306,8 +304,7 @@ public class ShopProductViewController : UIViewController, IControlTarget, IPaym
 			}
 		}
 		
-		string basestr = str.Replace(@"__body_content__", bodyInsert.ToString());
-		return basestr;
+		return str.Replace(@"__body_content__", bodyInsert.ToString());
 	}
 	
 	private string CreateScreenshotFilename(string screenshotPrefix, string number)

@@ -271,7 +271,7 @@ namespace FlowerGarden
             }
             else
             {
-                string success = Loc.NSLocalizedString("OK", "OK");
+                string okString = Loc.NSLocalizedString("OK", "OK");
 
                 string title = Loc.NSLocalizedString("Purchases Not Enabled",
                                     "String telling the user that purchases are not enabled on their device.");
@@ -279,7 +279,7 @@ namespace FlowerGarden
                 string message = Loc.NSLocalizedString("To be able to make any in-app purchases, make sure you have the latest version of Google Play.",
                                     "String asking the user to check the version of Google Play.");
 
-                UIAlertView alertView = new UIAlertView(title, message, null, success, null);
+                UIAlertView alertView = new UIAlertView(title, message, null, okString, null);
                 alertView.Show();
             }
         }
@@ -376,10 +376,9 @@ namespace FlowerGarden
 
             string okString = Loc.NSLocalizedString("OK", "OK");
 
-            string title = success;
             string message = Loc.NSLocalizedString("Purchases restored.",
                                                     "String telling the user purchases were restored.");
-            UIAlertView alertView = new UIAlertView(title, message,
+            UIAlertView alertView = new UIAlertView(success, message,
                                                     null, okString, null);
             alertView.Show();
         }
@@ -461,10 +460,10 @@ namespace FlowerGarden
                 if (restored == 0)
                 {
                     // nothing on keychain to restore, need to tell user
-                    string success = Loc.NSLocalizedString("Nothing to restore",
+                    string nothingToRestore = Loc.NSLocalizedString("Nothing to restore",
                                                 "String indicating there is nothing to restore.");
 
-                    m_progressViewController.SetText(success, true);
+                    m_progressViewController.SetText(nothingToRestore, true);
                     m_progressViewController.Display(true, false, m_rootController.view);
 
                     UIAnimation.PerformSelector(FadeOutProgressView, 2.0f);

@@ -392,13 +392,13 @@ namespace FlowerGarden
         {
             switch (section)
             {
-                case 0:
+                case (int)ShopSection.Consumables:
                     return Loc.NSLocalizedString("Plant Care", "Plant Care in shop category");
 
-                case 1:
+                case (int)ShopSection.Seeds:
                     return Loc.NSLocalizedString("Seeds", "Name of the tab with the seeds");
 
-                case 2:
+                case (int)ShopSection.GardenOutside:
                     return Loc.NSLocalizedString("Gardens", "Gardens in shop category");
 
                 default:
@@ -530,7 +530,6 @@ namespace FlowerGarden
 
         private void ReloadTableData()
         {
-            NSIndexPath? selection = m_tableView.indexPathForSelectedRow;
             m_tableView.ReloadData();
         }
 
@@ -591,7 +590,6 @@ namespace FlowerGarden
             {
                 m_rootController.view.userInteractionEnabled = false; // prevent interaction until we finish scrolling.
                 
-                bool animated2 = animated;
                 float duration = animated ? TransitionDuration : 0;
 
                 // Starts just past the right edge of the screen and slides in while the table

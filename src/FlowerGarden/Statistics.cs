@@ -53,8 +53,8 @@ namespace FlowerGarden
             m_garden1Displayed = false;
             m_garden2Displayed = false;
             // The length 128 is repeated in Write and Read. Changing it changes the save layout.
-            m_potsGrownCount = new int[128];
-            for (int i = 0; i < 128; ++i)
+            m_potsGrownCount = new int[Seeds.MAX_SEED_COUNT];
+            for (int i = 0; i < Seeds.MAX_SEED_COUNT; ++i)
             {
                 m_potsGrownCount[i] = 0;
             }
@@ -91,7 +91,7 @@ namespace FlowerGarden
             writer.Write(m_garden1Displayed);
             writer.Write(m_garden2Displayed);
             // Exactly 128 counts are always written, whatever the array's actual length.
-            for (int i = 0; i < 128; ++i)
+            for (int i = 0; i < Seeds.MAX_SEED_COUNT; ++i)
             {
                 writer.Write(m_potsGrownCount[i]);
             }
@@ -131,7 +131,7 @@ namespace FlowerGarden
             m_garden0Displayed = reader.ReadBoolean();
             m_garden1Displayed = reader.ReadBoolean();
             m_garden2Displayed = reader.ReadBoolean();
-            for (int i = 0; i < 128; ++i)
+            for (int i = 0; i < Seeds.MAX_SEED_COUNT; ++i)
             {
                 m_potsGrownCount[i] = reader.ReadInt32();
             }

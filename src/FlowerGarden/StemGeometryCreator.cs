@@ -42,7 +42,7 @@ namespace FlowerGarden
         {
             m_radialSegments = 5;
 			m_color = new UnityEngine.Color(0, 1, 0);
-            m_joints = new CountedArrayStorage<StemJoint>(16);
+            m_joints = new CountedArrayStorage<StemJoint>(PlantParams.MaxStemJointCount);
         }
     }
 

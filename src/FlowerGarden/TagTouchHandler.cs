@@ -43,8 +43,8 @@ namespace FlowerGarden
             Rect.RectAtCenter(
                 out tagRegion,
                 PlantTagUtils.GetTagFinalDestPos(),
-                128.0f * DeviceParams.ScreenScaleMin,
-                256.0f * DeviceParams.ScreenScaleMin);
+                PlantTagParams.FinalDestWidth * DeviceParams.ScreenScaleMin,
+                PlantTagParams.FinalDestHeight * DeviceParams.ScreenScaleMin);
 				
 			if (Rect.Contains(tagRegion, curPos) && Rect.Contains(tagRegion, startPos))
             {

@@ -136,11 +136,11 @@ namespace FlowerGarden
 
 			// The scale ratio is clamped to 1..2 before the 0.7 factor, so text scale stays
 			// between 0.7 and 1.4.
-			float textColorScale = Clamp.Do( 1.0f, 2.0f, DeviceParams.ScreenScaleMin / 1.5f ) * 0.7f;
+			float textScale = Clamp.Do( 1.0f, 2.0f, DeviceParams.ScreenScaleMin / 1.5f ) * 0.7f;
 
 			m_toField = new EmailSearchTextField( "toField" );
 			m_toField.font = LanvaNor.Renderer.Instance.LoadFont( "droid14" );
-			m_toField.scale = 8 / 7.0f * textColorScale; 
+			m_toField.scale = 8 / 7.0f * textScale; 
 			m_toField.drawShadow = false;
 			m_toField.background = UIImageUtils.CreateUIImageFromFile( "SliderStrip" );
 			m_toField.placeholder = Loc.NSLocalizedString( "Email", null );
@@ -173,7 +173,7 @@ namespace FlowerGarden
 
 			m_tagTextView = new UITextField( "tagText" );
 			m_tagTextView.font = LanvaNor.Renderer.Instance.LoadFont( "droid14" );
-			m_tagTextView.scale = 12 / 13.0f * textColorScale;
+			m_tagTextView.scale = 12 / 13.0f * textScale;
 			m_tagTextView.drawShadow = false;
 			m_tagTextView.multiLine = true;
 			m_tagTextView.centerVertical = false;
@@ -328,8 +328,7 @@ namespace FlowerGarden
 		private void SetTagTextFromBouquet()
 		{
 			Bouquet bouquet = m_appData.m_bouquet;
-			string bouquetText = bouquet.m_tagText;
-			m_tagTextView.text = bouquetText;
+			m_tagTextView.text = bouquet.m_tagText;
 		}
 
 		// -------------------------------------------------------------------
@@ -355,12 +354,10 @@ namespace FlowerGarden
 				case TransportMode.None:
 					break;
 				case TransportMode.Email:
-					string email = bouquet.m_recipientEmail;
-					m_toField.text = email;
+					m_toField.text = bouquet.m_recipientEmail;
 					break;
 				case TransportMode.SMS:
-					string phone = bouquet.m_recipientPhoneNumber;
-					m_toField.text = phone;
+					m_toField.text = bouquet.m_recipientPhoneNumber;
 					break;
 				case TransportMode.Facebook:
 				{
@@ -370,8 +367,7 @@ namespace FlowerGarden
 					}
 					else
 					{
-						string fb = bouquet.m_recipientFbName;
-						m_toField.text = fb;
+						m_toField.text = bouquet.m_recipientFbName;
 					}
 					break;
 				}
@@ -468,14 +464,14 @@ namespace FlowerGarden
 		// -------------------------------------------------------------------
 		private void SetBouquetEmailTo( string txt )
 		{
-			int length = System.Math.Min( txt.Length + 1, 64 );
+			int length = System.Math.Min( txt.Length + 1, BouquetParams.MaxRecipientCharCount );
 			m_appData.m_bouquet.m_recipientEmail = txt;
 		}
 
 		// -------------------------------------------------------------------
 		private void SetBouquetNumberTo( string txt )
 		{
-			int length = System.Math.Min( txt.Length + 1, 64 );
+			int length = System.Math.Min( txt.Length + 1, BouquetParams.MaxRecipientCharCount );
 			m_appData.m_bouquet.m_recipientPhoneNumber = txt;
 		}
 

@@ -27,8 +27,8 @@ namespace FlowerGarden
         
         public void CancelAnimations(UIView view)
         {
-            int trackCount = animations.Count;
-            for (int i = trackCount-1; i >= 0; --i)
+            int animationCount = animations.Count;
+            for (int i = animationCount-1; i >= 0; --i)
             {
                 animations[i].CancelAnimations(view);
                 // An animation with no tracks left is dropped, so its stop callback never runs.

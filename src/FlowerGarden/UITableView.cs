@@ -362,8 +362,8 @@ namespace FlowerGarden
 					
 					Renderer.Instance.SaveRenderStates();
 					batch.Begin();
-					Vector2 headerText = new Vector2(offset.x, offset.y);
-					batch.DrawString(font, title, headerText, Microsoft.Xna.Framework.Color.White, 0f,
+					Vector2 headerTextPos = new Vector2(offset.x, offset.y);
+					batch.DrawString(font, title, headerTextPos, Microsoft.Xna.Framework.Color.White, 0f,
 						Vector2.Zero, headerScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 					batch.End();
 					Renderer.Instance.RestoreRenderStates();

@@ -10,7 +10,7 @@ namespace FlowerGarden
         public UbiquitousState(int parameterless)
         {
             this.purchasedItems  = uint.MinValue;
-            this.packetUnlocked  = new bool[128];
+            this.packetUnlocked  = new bool[Packets.MaxPacketCount];
         }
     }
 

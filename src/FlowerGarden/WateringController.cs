@@ -188,7 +188,7 @@ namespace FlowerGarden
 
 			// A pot with an age of about zero is capped at the overwater level; any older pot is
 			// capped at 10.
-			float upperBound = m_startingAge > 0.0001f ? DryAnimDuration : waterInfo.m_overwaterLevel;
+			float upperBound = m_startingAge > 0.0001f ? PlantParams.MaxWaterAmount : waterInfo.m_overwaterLevel;
 			waterInfo.m_current = Math.Min(waterInfo.m_current, upperBound);
 		}
 

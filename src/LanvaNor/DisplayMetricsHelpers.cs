@@ -32,7 +32,7 @@ namespace LanvaNor {
 			return type;
 		}
 		public static float GetDPI() {
-			return (Screen.dpi == 0.0f) ? DEFAULT_DPI : (float)Screen.dpi;
+			return (Screen.dpi == 0.0f) ? DEFAULT_DPI : Screen.dpi;
 		}
 		/// <summary>
 		/// Scales linearly rather than by bucket: 240 dpi gives 1.5 and 200 dpi gives 1.25.

@@ -791,8 +791,8 @@ namespace LanvaNor
             // The first pass only measures. The returned X includes position.X, so the offset is
             // half of what is left of the full device width. With width 800 and an end X of 500,
             // the text shifts right by 150.
-            Vector2 rect = this.DrawText(sprite, font, text, position, color, false, drawSpecialChr);
-            float remainingWidth = this.deviceWidth*1.0f - rect.X;
+            Vector2 textEnd = this.DrawText(sprite, font, text, position, color, false, drawSpecialChr);
+            float remainingWidth = this.deviceWidth*1.0f - textEnd.X;
             this.DrawText(sprite, font, text, position + remainingWidth * 0.5f * Vector2.UnitX, color, true, drawSpecialChr);
         }
 
@@ -822,17 +822,17 @@ namespace LanvaNor
             string text, Rectangle textRect, Color color)
         {
             Vector2 position = new Vector2(textRect.X, textRect.Y);
-            string[] paragraphs = text.Split(' ');
+            string[] words = text.Split(' ');
             // Greedy word wrap on spaces only. A single word wider than the rectangle still gets a
             // line of its own and overflows it. Every line is drawn, whatever textRect.Height is.
-            for (int p = 0; p < paragraphs.Length; )
+            for (int p = 0; p < words.Length; )
             {
-                string line = paragraphs[p++];
+                string line = words[p++];
                 Vector2 size = font.MeasureString(line);
 
-                while ((p < paragraphs.Length) && (size.X < textRect.Width))
+                while ((p < words.Length) && (size.X < textRect.Width))
                 {
-                    string try_line = line + ' ' + paragraphs[p];
+                    string try_line = line + ' ' + words[p];
                     Vector2 try_size = font.MeasureString(try_line);
 
                     // The test is strict: a line exactly as wide as the rectangle is rejected.

@@ -271,12 +271,12 @@ namespace Microsoft.Xna.Framework.Graphics
 			int indexCount = primitiveCount * 3;
 
 			// Populate with triangles
-			int[] Indices = new int[indexCount];
+			int[] triangles = new int[indexCount];
 			for(int i = 0; i < indexCount; ++i)
 			{
-				Indices[i] = indexData[indexOffset + i];
+				triangles[i] = indexData[indexOffset + i];
 			}
-			mesh.triangles = Indices;
+			mesh.triangles = triangles;
 
 			// エフェクトを再現して送信
 
@@ -319,18 +319,18 @@ namespace Microsoft.Xna.Framework.Graphics
 			if(vertexBuffer.VertexTexCoord0 != null) mesh.uv = vertexBuffer.VertexTexCoord0;
 
 			// Populate with triangles
-			int[] Indices = new int[primitiveCount * 3];
+			int[] triangles = new int[primitiveCount * 3];
 			// Only the first 6 indices are filled, forming the two triangles of one quad. For
 			// primitiveCount 2 this covers the whole array; other counts leave the rest as 0 or
 			// overrun it.
-			Indices[0] = 0;
-			Indices[1] = 2;
-			Indices[2] = 3;
-			Indices[3] = 0;
-			Indices[4] = 3;
-			Indices[5] = 1;
+			triangles[0] = 0;
+			triangles[1] = 2;
+			triangles[2] = 3;
+			triangles[3] = 0;
+			triangles[4] = 3;
+			triangles[5] = 1;
 
-			mesh.triangles = Indices;
+			mesh.triangles = triangles;
 
 			BasicEffect Fx = this.Fx as BasicEffect;
 			Ui.Matrix4x4 world = Fx.World.ToUnity();
@@ -466,12 +466,12 @@ namespace Microsoft.Xna.Framework.Graphics
 			mesh.uv = vertexUv;
 
 			// QUADのインデックスをコピー
-			int[] quadIndices = new int[quadCount * 6];
+			int[] meshIndices = new int[quadCount * 6];
 			// quadCount must be at most 512, the size of the precomputed table; anything larger
 			// throws.
-			Array.Copy(quadsIndices, quadIndices, quadCount * 6);
+			Array.Copy(quadsIndices, meshIndices, quadCount * 6);
 			
-			mesh.triangles = quadIndices;
+			mesh.triangles = meshIndices;
 
 			BasicEffect Fx = this.Fx as BasicEffect;
 			Ui.Matrix4x4 world = Fx.World.ToUnity();

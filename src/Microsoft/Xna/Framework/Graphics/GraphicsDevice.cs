@@ -518,8 +518,7 @@ namespace Microsoft.Xna.Framework.Graphics {
             var unityColors = new UnityEngine.Color[data.Length];
             for (int i = 0; i < data.Length; i++) {
                 var color = data[i].GetColor();
-                var unityColor = new UnityEngine.Color(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
-                unityColors[i] = unityColor;
+                unityColors[i] = new UnityEngine.Color(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
             }
             UnityTexture.SetPixels(unityColors);
             UnityTexture.Apply();
@@ -531,8 +530,7 @@ namespace Microsoft.Xna.Framework.Graphics {
             var unityColors = new UnityEngine.Color[data.Length]; 
             for (int i = 0; i < elementCount; i++) {
                 var color = data[startIndex + i].GetColor();
-                var unityColor = new UnityEngine.Color(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
-                unityColors[i] = unityColor;
+                unityColors[i] = new UnityEngine.Color(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
             }
             UnityTexture.SetPixels(unityColors);
             UnityTexture.Apply();

@@ -1,168 +1,257 @@
-using LanvaNor;
+using System;
+using System.Collections.Generic;
 
 namespace FlowerGarden
-
 {
-    // Used internally to track animation of a view
-    struct UIAnimationTrackFloat : IAnimationTrack 
+    /// <summary>
+    /// Collects value tracks that share one timing: duration, start delay, repeat count and
+    /// auto-reverse. Nothing runs until CommitAnimations hands it to the player.
+    /// </summary>
+    public class UIAnimation
     {
+        public delegate void AnimationDidStopSelector(object context);
+	
+        public UIAnimation()
+        {
+        }
+	
+        public UIAnimation(object context)
+        {
+            this.context = context;
+        }
+		
+        private List<IAnimationTrack> tracks = new List<IAnimationTrack>();
+
+        public int TrackCount {
+            get {
+                return tracks.Count;
+            }
+        }
+	
+        public void SetAnimationDuration(float duration)
+        {
+            this.duration = duration;
+        }
+	
+        public void SetAnimationDelay(float delay)
+        {
+            this.delay = delay;
+        }
+	
+        public void SetAnimationCurve(UIViewAnimationCurve curve)
+        {
+        }
+
+        public void SetAnimationDidStopSelector(AnimationDidStopSelector callback)
+        {
+            animStoppedCallback = callback;
+        }
+	
+        public void SetAnimationRepeatAutoreverses(bool autoReverse)
+        {
+            this.autoReverse = autoReverse;
+        }
+	
+        public void SetAnimationRepeatCount(int count)
+        {
+            repeatCount = count;
+        }
+        
         /// <summary>
-        /// Holds one animated float parameter of a view together with its start and end values.
+        /// The start value is read from the view now, so a track interpolates from whatever the
+        /// view holds when the parameter is added, not when the animation starts.
         /// </summary>
-        public UIView        view;  
-        public AnimatedParam param; 
-        public float         startValue;
-        public float         targetValue;
-
-        public UIView View        { get { return view; } }
-
-        public void SetTargetValue()
+        public void AddParameter(UIView view, AnimatedParam param, float targetValue)
         {
-            view.SetValue(param, targetValue);
+            var track = new UIAnimationTrackFloat();
+            track.view = view;
+            track.param = param;
+            track.targetValue = targetValue;
+            track.startValue = view.GetValueFloat(param);
+            tracks.Add(track);
         }
-
-        public void InterpolateAndSet(float t)
+        
+        /// <summary>
+        /// A boolean track stores no start value; it cannot blend, it only takes its target.
+        /// </summary>
+        public void AddParameter(UIView view, AnimatedParam param, bool targetValue)
         {
-            // t runs from 0 (start value) to 1 (target value).
-            float newValue = Lerp.Do(startValue, targetValue, t);
-            view.SetValue(param, newValue);
+            var track = new UIAnimationTrackBoolean();
+            track.view = view;
+            track.param = param;
+            track.targetValue = targetValue;
+            tracks.Add(track);
+        }
+        
+        public void AddParameter(UIView view, AnimatedParam param, Vec2 targetValue)
+        {
+            var track = new UIAnimationTrackVector2();
+            track.view = view;
+            track.param = param;
+            track.targetValue = targetValue;
+            track.startValue = view.GetValueVector2(param);
+            tracks.Add(track);
+        }
+        
+        public void AddParameter(UIView view, AnimatedParam param, Mat4 targetValue)
+        {
+            var track = new UIAnimationTrackMatrix();
+            track.view = view;
+            track.param = param;
+            track.targetValue = targetValue;
+            track.startValue = view.GetValueMatrix(param);
+            tracks.Add(track);
+        }
+        
+        /// <summary>
+        /// Use this overload to give an explicit start matrix instead of reading the view's current
+        /// one.
+        /// </summary>
+        public void AddParameter(UIView view, AnimatedParam param, Mat4 startValue, Mat4 targetValue)
+        {
+            var track = new UIAnimationTrackMatrix();
+            track.view = view;
+            track.param = param;
+            track.targetValue = targetValue;
+            track.startValue = startValue;
+            tracks.Add(track);
+        }
+        
+        public void AddParameter(UIView view, AnimatedParam param, Rect targetValue)
+        {
+            var track = new UIAnimationTrackRect();
+            track.view = view;
+            track.param = param;
+            track.targetValue = targetValue;
+            track.startValue = view.GetValueRect(param);
+            tracks.Add(track);
+        }
+	
+        /// <summary>
+        /// The delay is folded into startTime, so Play sees a negative elapsed time until the delay
+        /// has passed.
+        /// </summary>
+        public void CommitAnimations()
+        {
+            startTime = DateTime.Now.AddSeconds(delay);
+            UIAnimationPlayer.Instance.AddAnimation(this);
         }
 
         /// <summary>
-        /// Swapping the endpoints lets the same track play in reverse.
+        /// Walks backwards so RemoveAt does not shift tracks that have not been checked yet.
         /// </summary>
-        public void SwapValues()
+        public void CancelAnimations(UIView view)
         {
-            float tmp = startValue;
-            startValue = targetValue;
-            targetValue = tmp;
-        }
-    }
-
-    /// <summary>
-    /// A boolean cannot be blended, so it only changes when the target value is applied.
-    /// </summary>
-    struct UIAnimationTrackBoolean : IAnimationTrack
-    {
-        public UIView        view;
-        public AnimatedParam param; 
-        public bool          targetValue;
-
-        public UIView View        { get { return view; } }
-
-        public void SetTargetValue()
-        {             
-            view.SetValue(param, targetValue);
-        }
-
-        public void InterpolateAndSet(float t)
-        {
-            // No obvious interpolant
+            int trackCount = tracks.Count;
+            for (int i = trackCount-1; i >= 0; --i)
+            {
+                if (tracks[i].View == view)
+                {
+                    tracks.RemoveAt(i);
+                }
+            }
         }
 
         /// <summary>
-        /// The current target is applied right away, then flipped, so the reversed track ends on
-        /// the opposite value.
+        /// Returns false once the last cycle has finished and the callback has run; the player then
+        /// drops the animation. A zero duration with repeatCount -1 would loop forever in the while
+        /// below.
         /// </summary>
-        public void SwapValues()
+        public bool Play(DateTime now)
         {
-            SetTargetValue();
-            targetValue = ! targetValue;
+            float dt = (float)(now - startTime).TotalSeconds;
+            
+            if (dt <= 0)
+            {
+                return true;
+            }
+            
+            // Several whole cycles can pass in one frame, so each is consumed here before the
+            // remaining fraction is interpolated.
+            while (dt >= duration)
+            {
+                // Zero means no repeats are left: every track is set to its exact target so no
+                // partial value is left behind.
+                if (repeatCount == 0)
+                {
+                    foreach (var track in tracks)
+                    {
+                        track.SetTargetValue();
+                    }
+                    if (animStoppedCallback != null)
+                    {
+                        // Exceptions from the callback are swallowed so one failing callback
+                        // cannot stop the player's loop.
+                        try
+                        {
+                            animStoppedCallback(context);
+                        }
+                        catch (Exception ex)
+                        {
+                            string message = ex.Message;
+                        }
+                    }
+                    return false;
+                }
+                // A count of -1 repeats forever and is never decremented.
+                if (repeatCount != -1)
+                {
+                    repeatCount--;
+                }
+                // Advancing startTime by whole durations keeps the cycle phase exact instead of
+                // restarting from now. Example: duration 0.5, dt 1.2 leaves dt 0.2 after two
+                // passes.
+                startTime = startTime.AddSeconds(duration);
+                dt -= duration;
+                // With auto-reverse, start and target are swapped on each cycle so the next pass
+                // runs backwards.
+                if (autoReverse)
+                {
+                    foreach (var track in tracks)
+                    {
+                        track.SwapValues();
+                    }
+                }
+            }
+            
+            float lambda = dt / duration;
+            foreach (var track in tracks)
+            {
+                track.InterpolateAndSet(lambda);
+            }
+            
+            return true;
         }
-    }
-
-    /// <summary>
-    /// Tracks a 2D vector parameter of a view, interpolated between the start and target values.
-    /// </summary>
-    struct UIAnimationTrackVector2 : IAnimationTrack
-    {
-        public UIView        view;
-        public AnimatedParam param; 
-        public Vec2          startValue;
-        public Vec2          targetValue;
-
-        public UIView View        { get { return view; } }
-
-        public void SetTargetValue()
+        
+        public bool HasFiniteTrackFor(UIView view)
         {
-            view.SetValue(param, targetValue);
+            foreach (var track in tracks)
+            {
+                // An animation counts as finite only if it does not repeat forever (repeatCount is
+                // not -1).
+                if (track.View == view && repeatCount != -1)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
-
-        public void InterpolateAndSet(float t)
+        
+        // helpers
+        public static void PerformSelector(AnimationDidStopSelector callback, float afterDelay)
         {
-            Vec2 newValue = Lerp.Do(startValue, targetValue, t);
-            view.SetValue(param, newValue);
+            var anim = new UIAnimation();
+            anim.SetAnimationDuration(afterDelay);
+            anim.SetAnimationDidStopSelector(callback);
+            anim.CommitAnimations();
         }
-
-        public void SwapValues()
-        {
-            Vec2 tmp = startValue;
-            startValue = targetValue;
-            targetValue = tmp;
-        }
-    }
-
-    /// <summary>
-    /// Tracks a matrix parameter of a view, such as a transform, blended between the two endpoints
-    /// with Lerp.
-    /// </summary>
-    struct UIAnimationTrackMatrix : IAnimationTrack
-    {
-        public UIView        view;
-        public AnimatedParam param; 
-        public Mat4          startValue;
-        public Mat4          targetValue;
-
-        public UIView View        { get { return view; } }
-
-        public void SetTargetValue()
-        {
-            view.SetValue(param, targetValue);
-        }
-
-        public void InterpolateAndSet(float t)
-        {
-            Mat4 newValue = Lerp.Do(startValue, targetValue, t);
-            view.SetValue(param, newValue);
-        }
-
-        public void SwapValues()
-        {
-            Mat4 tmp = startValue;
-            startValue = targetValue;
-            targetValue = tmp;
-        }
-    }
-
-    /// <summary>
-    /// Tracks a rectangle parameter of a view, such as a frame, interpolated between the start and
-    /// target values.
-    /// </summary>
-    struct UIAnimationTrackRect : IAnimationTrack
-    {
-        public UIView        view;
-        public AnimatedParam param; 
-        public Rect          startValue;
-        public Rect          targetValue;
-
-        public UIView View        { get { return view; } }
-
-        public void SetTargetValue()
-        {
-            view.SetValue(param, targetValue);
-        }
-
-        public void InterpolateAndSet(float t)
-        {
-            Rect newValue = Lerp.Do(startValue, targetValue, t);
-            view.SetValue(param, newValue);
-        }
-
-        public void SwapValues()
-        {
-            Rect tmp = startValue;
-            startValue = targetValue;
-            targetValue = tmp;
-        }
+        
+        private float duration;
+        private float delay;		
+        private DateTime startTime;
+        private AnimationDidStopSelector animStoppedCallback;
+        private object context;
+        private bool autoReverse;
+        private int repeatCount;
     }
 }

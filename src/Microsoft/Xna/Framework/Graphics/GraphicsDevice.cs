@@ -1,559 +1,642 @@
 using System;
-using System.Collections.Generic;
-namespace Microsoft.Xna.Framework.Graphics {
-    
-    public class DepthStencilState {
-        public DepthStencilState() {
-        }
-
-        public bool DepthBufferEnable { get; set; }
-
-        public CompareFunction DepthBufferFunction { get; set; }
-
-        public bool DepthBufferWriteEnable { get; set; }
-    }
-
-    public class Effect {
-        EffectTechnique currentTechnique = new EffectTechnique();
-
-        public Effect() {
-        }
-
-        public EffectTechnique CurrentTechnique {
-            get { return currentTechnique; }
-            set { currentTechnique = value; }
-        }
-    }
-
-    public class EffectPass {
-        public EffectPass() {
-        }
-
-        public void Apply() {
-        }
-    }
-
-    public sealed class EffectTechnique {
-        List<EffectPass> passes;
-
-        public EffectTechnique() {
-            // Every technique starts with exactly one no-op pass, so code that loops over Passes
-            // and calls Apply runs once without drawing anything itself.
-            var passes = new List<EffectPass>(1);
-            passes.Add(new EffectPass());
-            this.passes = passes;
-        }
-
-        public List<EffectPass> Passes {
-            get { return passes; }
-        }
-    }
-
-    public class SamplerState {
-        public SamplerState() {
-        }
-
-        public TextureAddressMode AddressU { get; set; }
-
-        public TextureAddressMode AddressV { get; set; }
-
-        public TextureFilter Filter { get; set; }
-    }
-
-    public class SpriteBatch {
-        public const int MaxChrs = 512;
-        const int quadCoords = 3 * 4;
-        const int quadUvs = 2 * 4;
-        GraphicsDevice graphicsDevice;
-        float[] coords = new float[MaxChrs * quadCoords];
-        float[] customUvs = new float[MaxChrs * quadUvs];
-        int currentChr = 0;
-        Color queuedColor;
-        int maxNbChrs;
-
-        public SpriteBatch(GraphicsDevice graphicsDevice) {
-            this.graphicsDevice = graphicsDevice;
-        }
-
-        internal void Begin() {
-            var device = graphicsDevice.FGDevice;
-            FlowerGarden.Rect viewport = device.GetViewport();
-            Begin(viewport);
-        }
-
-        internal void Begin(FlowerGarden.Rect viewport) {
-            var device = graphicsDevice.FGDevice;
-            var gfxState = new FlowerGarden.GraphicsState(0);
-            // Culling is turned off because rotated or flipped quads can reverse their winding;
-            // depth is off so later text always draws over earlier drawing.
-            gfxState.m_backFaceCullingOn = false;
-            gfxState.m_depthTestOn = false;
-            gfxState.m_blending = FlowerGarden.GraphicsState.BlendingType.Alpha;
-            device.SetState(gfxState);
-
-            // The viewport is given in device pixels; dividing by the device scale makes the
-            // orthographic projection match the coordinates the game code uses.
-            float coeff = 1f / device.GetScale();
-            LanvaNor.Renderer.Instance.Projection = FlowerGarden.ScreenSpaceRenderer.glOrthof(viewport.left * coeff, viewport.right * coeff, viewport.top * coeff, viewport.bottom * coeff, 0f, 1f);
-            LanvaNor.Renderer.Instance.ModelView = Matrix.Identity;
-        }
-
-        internal void End() {
-        }
-
-        internal void Draw(Texture2D texture2D, Rectangle destination, Color color) {
-            // One quad over the destination showing the whole texture, corners in the order
-            // DrawString uses.
-            LanvaNor.Renderer.Instance.DiffuseColor = color;
-            float[] pos = { destination.X, destination.Y, 0f, destination.X + destination.Width, destination.Y, 0f,
-                destination.X, destination.Y + destination.Height, 0f, destination.X + destination.Width, destination.Y + destination.Height, 0f };
-            float[] uvs = { 0f, 0f, 1f, 0f, 0f, 1f, 1f, 1f };
-            FlowerGarden.PrimitiveDrawUtils.DrawQuadsInternal(pos, uvs, texture2D, 1);
-        }
-
-        internal void DrawString(SpriteFont font, string text, Vector2 position, 
-            Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth) {
-            DrawStringInternal(font, text, position, color, rotation, origin, scale, effects, layerDepth);
-        }
-
-        internal void DrawString(SpriteFont font, string text, Vector2 position, 
-            Color color) {
-            DrawStringInternal(font, text, position, color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-        }
-
-        /// <summary>
-        /// Draws the number in decimal, like DrawString with its text.
-        /// </summary>
-        internal void DrawInt32(SpriteFont font, int value, Vector2 position, Color color) {
-            DrawStringInternal(font, value.ToString(System.Globalization.CultureInfo.InvariantCulture), position, color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-        }
-
-        void DrawStringInternal(SpriteFont font, string text, Vector2 position,
-            Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth) {
-            if (font.Texture == null) {
-                return;
-            }
-
-            LanvaNor.Renderer.Instance.DiffuseColor = color;
-            Vector2 currentPosition = position;
-            // Text longer than MaxChrs is cut to the first 512 characters, because the coordinate
-            // and UV buffers are sized for that many quads.
-            int nbChars = Math.Min(text.Length, MaxChrs);
-
-            float cosAngle = 1f;
-            float sinAngle = 0f;
-            if (rotation != 0f) {
-                // The sine and cosine of the negated angle go into the rotation below; together
-                // they rotate each corner about the string's start position, not about origin,
-                // which is never read.
-                cosAngle = (float)Math.Cos(-rotation);
-                sinAngle = (float)Math.Sin(-rotation);
-            }
-
-            for (int i = 0; i < nbChars; i++) {
-                // Each quad takes 12 floats, four corners of x, y, z; only x and y are written
-                // here, so each z slot keeps whatever was last stored there, which is 0 unless
-                // something else writes it.
-                int currentDrawChrCoords = quadCoords * i;
-                char chr = text[i];
-                var measure = font.MeasureChar(chr, customUvs, i * quadUvs);
-                // MeasureChar has already applied the font's own scale; this multiplies by the
-                // caller's scale on top of it.
-                measure *= scale;
-                if (rotation == 0f) {
-                    coords[currentDrawChrCoords] = currentPosition.X;
-                    coords[currentDrawChrCoords + 1] = currentPosition.Y;
-                    coords[currentDrawChrCoords + 3] = currentPosition.X + measure.X;
-                    coords[currentDrawChrCoords + 4] = currentPosition.Y;
-                    coords[currentDrawChrCoords + 6] = currentPosition.X;
-                    coords[currentDrawChrCoords + 7] = currentPosition.Y + measure.Y;
-                    coords[currentDrawChrCoords + 9] = currentPosition.X + measure.X;
-                    coords[currentDrawChrCoords + 10] = currentPosition.Y + measure.Y;
-                } else {
-                    // Corners are made relative to the start position so the rotation pivots
-                    // there; all glyph rows share the same y, so the string rotates as a single
-                    // block.
-                    float x0 = currentPosition.X - position.X;
-                    float x1 = currentPosition.X - position.X + measure.X;
-                    float y0 = currentPosition.Y - position.Y;
-                    float y1 = currentPosition.Y - position.Y + measure.Y;
-
-                    coords[currentDrawChrCoords] = cosAngle * x0 + sinAngle * y0 + position.X;
-                    coords[currentDrawChrCoords + 1] = -sinAngle * x0 + cosAngle * y0 + position.Y;
-                    coords[currentDrawChrCoords + 3] = cosAngle * x1 + sinAngle * y0 + position.X;
-                    coords[currentDrawChrCoords + 4] = -sinAngle * x1 + cosAngle * y0 + position.Y;
-                    coords[currentDrawChrCoords + 6] = cosAngle * x0 + sinAngle * y1 + position.X;
-                    coords[currentDrawChrCoords + 7] = -sinAngle * x0 + cosAngle * y1 + position.Y;
-                    coords[currentDrawChrCoords + 9] = cosAngle * x1 + sinAngle * y1 + position.X;
-                    coords[currentDrawChrCoords + 10] = -sinAngle * x1 + cosAngle * y1 + position.Y;
-                }
-                // Only X advances, so newlines are not handled, and each glyph's width already
-                // includes the scale.
-                currentPosition.X += measure.X;
-            }
-
-            FlowerGarden.PrimitiveDrawUtils.DrawQuadsInternal(coords, customUvs, font.Texture, nbChars);
-        }
-
-        internal void AddDrawString(SpriteFont font, string text, Vector2 position,
-            Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth) {
-            if (font.Texture == null) {
-                return;
-            }
-
-            if (currentChr > 0 && !color.Equals(queuedColor)) {
-                LanvaNor.Renderer.Instance.DiffuseColor = queuedColor;
-                FlowerGarden.PrimitiveDrawUtils.DrawQuadsInternal(coords, customUvs, font.Texture, currentChr);
-                currentChr = 0;
-            }
-            queuedColor = color;
-            LanvaNor.Renderer.Instance.DiffuseColor = color;
-            Vector2 currentPosition = position;
-            // The shared buffers hold MaxChrs quads in total, so each call only takes what is left
-            // after earlier calls; once the buffers are full, extra characters are dropped
-            // silently.
-            int nbChars = Math.Min(text.Length, MaxChrs - currentChr);
-
-            float cosAngle = 1f;
-            float sinAngle = 0f;
-            if (rotation != 0f) {
-                cosAngle = (float)Math.Cos(-rotation);
-                sinAngle = (float)Math.Sin(-rotation);
-            }
-
-            for (int i = 0; i < nbChars; i++) {
-                int currentDrawChrCoords = quadCoords * (i + currentChr);
-                char chr = text[i];
-                var measure = font.MeasureChar(chr, customUvs, (i + currentChr) * quadUvs);
-                measure *= scale;
-                if (rotation == 0f) {
-                    coords[currentDrawChrCoords] = currentPosition.X;
-                    coords[currentDrawChrCoords + 1] = currentPosition.Y;
-                    coords[currentDrawChrCoords + 3] = currentPosition.X + measure.X;
-                    coords[currentDrawChrCoords + 4] = currentPosition.Y;
-                    coords[currentDrawChrCoords + 6] = currentPosition.X;
-                    coords[currentDrawChrCoords + 7] = currentPosition.Y + measure.Y;
-                    coords[currentDrawChrCoords + 9] = currentPosition.X + measure.X;
-                    coords[currentDrawChrCoords + 10] = currentPosition.Y + measure.Y;
-                } else {
-                    float x0 = currentPosition.X - position.X;
-                    float x1 = currentPosition.X - position.X + measure.X;
-                    float y0 = currentPosition.Y - position.Y;
-                    float y1 = currentPosition.Y - position.Y + measure.Y;
-
-                    coords[currentDrawChrCoords] = cosAngle * x0 + sinAngle * y0 + position.X;
-                    coords[currentDrawChrCoords + 1] = -sinAngle * x0 + cosAngle * y0 + position.Y;
-                    coords[currentDrawChrCoords + 3] = cosAngle * x1 + sinAngle * y0 + position.X;
-                    coords[currentDrawChrCoords + 4] = -sinAngle * x1 + cosAngle * y0 + position.Y;
-                    coords[currentDrawChrCoords + 6] = cosAngle * x0 + sinAngle * y1 + position.X;
-                    coords[currentDrawChrCoords + 7] = -sinAngle * x0 + cosAngle * y1 + position.Y;
-                    coords[currentDrawChrCoords + 9] = cosAngle * x1 + sinAngle * y1 + position.X;
-                    coords[currentDrawChrCoords + 10] = -sinAngle * x1 + cosAngle * y1 + position.Y;
-                }
-                currentPosition.X += measure.X;
-            }
-            // The running count is the offset the next AddDrawString writes at and the quad count
-            // RenderStrings draws; RenderStrings resets it, and so does a change of colour, which
-            // first draws the quads already queued in the previous colour.
-            currentChr += nbChars;
-        }
-
-        /// <summary>
-        /// Draws every quad queued since the last call with this font's texture, so all strings
-        /// queued in between must use the same font atlas.
-        /// </summary>
-        internal void RenderStrings(SpriteFont font) {
-            FlowerGarden.PrimitiveDrawUtils.DrawQuadsInternal(coords, customUvs, font.Texture, currentChr);
-            currentChr = 0;
-        }
-    }
-
-    public class SpriteFont : IDisposable {
-        const int MAX_CHAR = 256;
-        int firstChar = 0;
-        int lastChar = 0;
-        int textureWidth = 0;
-        int textureHeight = 0;
-        Vector2 measure;
-        float scale = 1f;
-        CharInfo[] charInfo = new CharInfo[MAX_CHAR];
-        Texture2D texture = null;
-
-        public SpriteFont() {
-        }
-
-        public SpriteFont(System.Xml.XmlDocument doc) {
-            var nodeList = doc.GetElementsByTagName("font");
-            if (nodeList.Count > 0) {
-                ReadXml(nodeList[0]);
-            }
-        }
-
-        public Texture2D Texture {
-            get {
-                return texture;
-            }
-        }
-
-        public void Dispose() {
-        }
-
-        void ReadXml(System.Xml.XmlNode xmlNode) {
-            var textureAttr = xmlNode.Attributes["texture"];
-            var textureName = (textureAttr != null) ? textureAttr.Value : null;
-
-            var firstCharAttr = xmlNode.Attributes["firstchar"];
-            // Defaults cover the printable ASCII range 32 to 127, which is 96 entries and well
-            // inside MAX_CHAR.
-            firstChar = (firstCharAttr != null) ? int.Parse(firstCharAttr.Value) : (int)' ';
-
-            var lastCharAttr = xmlNode.Attributes["lastchar"];
-            lastChar = (lastCharAttr != null) ? int.Parse(lastCharAttr.Value) : (int)'\x007f';
-
-            var scaleAttr = xmlNode.Attributes["scale"];
-            scale = (scaleAttr != null) ? float.Parse(scaleAttr.Value) : 1f;
-
-            var widthAttr = xmlNode.Attributes["width"];
-            // The default atlas size, 1024 by 512, must match the texture when the XML leaves it
-            // out, or every UV computed in MeasureChar is off.
-            textureWidth = (widthAttr != null) ? int.Parse(widthAttr.Value) : 1024;
-
-            var heightAttr = xmlNode.Attributes["height"];
-            textureHeight = (heightAttr != null) ? int.Parse(heightAttr.Value) : 512;
-
-            // Loading happens before any char element is read, so a font whose texture cannot be
-            // found throws and its glyph table is never filled.
-            texture = LanvaNor.Renderer.Instance.LoadCompressedTexture(textureName);
-            if (texture == null) {
-                throw new Exception("cannot find texture: " + textureName);
-            }
-
-            for (var explorer = xmlNode.FirstChild; explorer != null; explorer = explorer.NextSibling) {
-                string name = explorer.Name;
-                if (name == "char") {
-                    ReadChar(explorer);
-                }
-            }
-        }
-
-        void ReadChar(System.Xml.XmlNode xmlNode) {
-            var asciiAttr = xmlNode.Attributes["ascii"];
-            int ascii = (asciiAttr != null) ? int.Parse(asciiAttr.Value) : -1;
-
-            var xAttr = xmlNode.Attributes["x"];
-            int x = (xAttr != null) ? int.Parse(xAttr.Value) : 0;
-
-            var yAttr = xmlNode.Attributes["y"];
-            int y = (yAttr != null) ? int.Parse(yAttr.Value) : 0;
-
-            var widthAttr = xmlNode.Attributes["width"];
-            int width = (widthAttr != null) ? int.Parse(widthAttr.Value) : 0;
-            
-            var heightAttr = xmlNode.Attributes["height"];
-            int height = (heightAttr != null) ? int.Parse(heightAttr.Value) : 0;
-
-            // Only characters between firstChar and lastChar are stored, at ascii - firstChar; a
-            // missing ascii attribute gives -1 and is skipped, and a later duplicate overwrites
-            // the earlier entry.
-            if (ascii >= firstChar && ascii <= lastChar) {
-                var index = ascii - firstChar;
-                charInfo[index] = new CharInfo(x, y, width, height);
-            }
-        }
-
-        int ValidCharIndex(char chr) {
-            int index = (int)chr;
-            // Code point 8364 is remapped to MAX_CHAR so that, after firstChar is subtracted, it
-            // lands on a slot inside the 256-entry table; with firstChar 32 it reads
-            // charInfo[224].
-            if (index == 8364) {
-                index = MAX_CHAR;
-            }
-            // Out-of-range characters fall back to code 32 before firstChar is subtracted, so a
-            // firstChar above 32 gives a negative index here and the charInfo lookup throws.
-            if (index < firstChar || (index - firstChar) >= MAX_CHAR) {
-                index = 32; // space
-            }
-            index -= firstChar;
-            return index;
-        }
-
-        public Vector2 MeasureString(string text) {
-            if(texture == null || text == null) {
-                return Vector2.Zero;
-            }
-            float x = 0f;
-            float y = 0f;
-            for (int i = 0; i < text.Length; i++) {
-                var index = ValidCharIndex(text[i]);
-                x += charInfo[index].width;
-                y = Math.Max(y, charInfo[index].height);
-            }
-            measure.X = x * scale;
-            measure.Y = y * scale;
-            return measure;
-        }
-
-        public Vector2 MeasureChar(char chr, float[] uvs, int startIndex) {
-            var index = ValidCharIndex(chr);
-            if (uvs != null) {
-                // UVs are the pixel rectangle divided by the atlas size from the XML, not the
-                // loaded texture's real size, so the width and height attributes must match it.
-                // For example, x 64, width 32 on a 1024 atlas gives u0 0.0625 and u1 0.09375.
-                float u0 = (float)charInfo[index].x / textureWidth;
-                float v0 = (float)charInfo[index].y / textureHeight;
-                float u1 = (float)(charInfo[index].x + charInfo[index].width) / textureWidth;
-                float v1 = (float)(charInfo[index].y + charInfo[index].height) / textureHeight;
-                // Corners are written in the same order as the position corners in SpriteBatch,
-                // top-left, top-right, bottom-left, bottom-right, so each UV pair lines up with
-                // its vertex.
-                uvs[startIndex] = u0;
-                uvs[startIndex + 1] = v0;
-                uvs[startIndex + 2] = u1;
-                uvs[startIndex + 3] = v0;
-                uvs[startIndex + 4] = u0;
-                uvs[startIndex + 5] = v1;
-                uvs[startIndex + 6] = u1;
-                uvs[startIndex + 7] = v1;
-            }
-            // The returned value is the shared measure field, and MeasureString writes to the same
-            // field.
-            measure.X = charInfo[index].width;
-            measure.Y = charInfo[index].height;
-            measure.X *= scale;
-            measure.Y *= scale;
-            return measure;
-        }
-
-        public int ChrsThatFit(string text, float lineWidth) {
-            if (texture == null || text == null) {
-                return 0;
-            }
-            float x = 0f;
-            for (int i = 0; i < text.Length; i++) {
-                var index = ValidCharIndex(text[i]);
-                x += charInfo[index].width*scale;
-                // Returns the index of the first character that reaches lineWidth, so that
-                // character is excluded; a string that fits in full returns its length.
-                if (x >= lineWidth) {
-                    return i;
-                }
-            }
-            return text.Length;
-        }
-    }
-
-    public class Texture2D : IDisposable {
-        public Texture2D() {
-        }
-
-        public Texture2D(UnityEngine.Texture2D unityTexture) {
-            UnityTexture = unityTexture;
-        }
-
-        public Texture2D(GraphicsDevice graphicsDevice, int width, int height, bool mipMap, SurfaceFormat format) {
-            // The format argument is ignored, and every texture is created as ARGB32 and cleared
-            // to transparent black before first use.
-            var unityFormat = UnityEngine.TextureFormat.ARGB32;
-            UnityTexture = new UnityEngine.Texture2D(width, height, unityFormat, mipMap);
-            var unityColors = new UnityEngine.Color[width * height];
-            for (int i = 0; i < (width * height); i++) {
-                unityColors[i] = new UnityEngine.Color(0, 0, 0, 0);
-            }
-            UnityTexture.SetPixels(unityColors);
-            UnityTexture.Apply();
-        }
-
-        public UnityEngine.Texture2D UnityTexture { get; set; }
-        public string Name { get; set; }
-        public int Width { get { return UnityTexture.width; } }
-
-        public int Height { get { return UnityTexture.height; } }
-
-        /// <summary>
-        /// Dropping the reference and unloading unused assets is how the engine texture is
-        /// released; Width and Height throw after this call.
-        /// </summary>
-        public void Dispose() {
-            if (UnityTexture != null) {
-                UnityTexture = null;
-                UnityEngine.Resources.UnloadUnusedAssets();
-            }
-        }
-
-        public UnityEngine.Color32[] GetData() {
-            return UnityTexture.GetPixels32();
-        }
-
-        public void SetData(UnityEngine.Color32[] data) {
-            UnityTexture.SetPixels32(data);
-            UnityTexture.Apply();
-        }
-
-        public void GetData<T>(T[] data) where T: struct, ISetColor {
-            var unityColors = UnityTexture.GetPixels();
-            for (int i = 0; i < unityColors.Length; i++) {
-                var unityColor = unityColors[i];
-                Color color = new Color(unityColor.r, unityColor.g, unityColor.b, unityColor.a);
-                // GetPixels returns floats in 0 to 1 and hands them straight to Color, whereas
-                // SetData divides by 255, so any reader of Color must accept the float form here.
-                data[i].SetColor(color);
-            }
-        }
-
-        public void GetData<T>(int level, Rectangle? rect, T[] data, int startIndex, int elementCount) where T: struct, ISetColor {
-            // A null rect means the whole top mip level; startIndex must leave room for width
-            // times height elements in data.
-            var rectangle = rect.HasValue ? rect.Value : new Rectangle(0, 0, UnityTexture.width, UnityTexture.height);
-            var unityColors = UnityTexture.GetPixels(rectangle.X, rectangle.Y, rectangle.Width,
-                rectangle.Height, level);
-            for (int i = 0; i < unityColors.Length; i++) {
-                var unityColor = unityColors[i];
-                Color color = new Color(unityColor.r, unityColor.g, unityColor.b, unityColor.a);
-                data[startIndex + i].SetColor(color);
-            }
-        }
-
-        public void SetData<T>(T[] data) where T: struct, IGetColor {
-            var unityColors = new UnityEngine.Color[data.Length];
-            for (int i = 0; i < data.Length; i++) {
-                var color = data[i].GetColor();
-                unityColors[i] = new UnityEngine.Color(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
-            }
-            UnityTexture.SetPixels(unityColors);
-            UnityTexture.Apply();
-        }
-
-        public void SetData<T>(T[] data, int startIndex, int elementCount) where T: struct, IGetColor {
-            // The array is sized to the whole of data but filled from index 0 with only
-            // elementCount items, and the rest stay transparent black.
-            var unityColors = new UnityEngine.Color[data.Length]; 
-            for (int i = 0; i < elementCount; i++) {
-                var color = data[startIndex + i].GetColor();
-                unityColors[i] = new UnityEngine.Color(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
-            }
-            UnityTexture.SetPixels(unityColors);
-            UnityTexture.Apply();
-        }
-    }
-
-    public class VertexDeclaration {
-        int vertexStride;
-        VertexElement[] elements;
-
-        public VertexDeclaration(params VertexElement[] elements) {
-            this.elements = elements;
-        }
-
-        public VertexDeclaration(int vertexStride, params VertexElement[] elements) {
-            this.elements = elements;
-            this.vertexStride = vertexStride;
-        }
-
-        public int VertexStride { get { return vertexStride; } }
-
-        public VertexElement[] GetVertexElements() {
-            return elements;
-        }
-    }
+using LanvaNor;
+
+using Sys = System;
+
+using Ei = FlowerGarden;
+using Ui = UnityEngine;
+
+namespace Microsoft.Xna.Framework.Graphics
+{
+	/// <summary>
+	/// Emulates the console graphics device by turning each draw call into an engine mesh plus a
+	/// DrawMeshCall, queued on DrawQueue; actual drawing happens later when the queue is flushed.
+	/// </summary>
+	public class GraphicsDevice
+	{
+		private Ei.GraphicsDevice fgDevice = new Ei.GraphicsDevice();
+		/// <param name="drawQueue">Draw queue.</param>
+		public GraphicsDevice(DrawQueue drawQueue)
+		{
+			DrawQueue = drawQueue;
+			Viewport = new Viewport(0, 0, Ui.Screen.width, Ui.Screen.height);
+
+			// Requires a scene object named "RT Camera" with a camera, or this throws. The camera
+			// is disabled so it only renders when render-target contents are captured explicitly.
+			rtCamera = Ui.GameObject.Find("RT Camera").camera;
+			rtCamera.enabled = false;
+
+			// Precomputes the shared index table once, so DrawQuads can copy a prefix instead of
+			// rebuilding indices each call.
+			BuildQuadsIndices();
+		}
+		public DrawQueue DrawQueue { get; set; }
+		public Viewport Viewport { get; set; }
+
+		public Ei.GraphicsDevice FGDevice
+		{
+			get { return fgDevice; }
+		}
+
+		private void BuildQuadsIndices()
+		{
+			// 512 quads times 6 indices fills all 3072 entries of quadsIndices. Quad i uses
+			// vertices 4i..4i+3; for i = 1 the indices are 4, 6, 7, 4, 7, 5.
+			for (int i = 0; i < 512; ++i)
+			{
+				for (int j = 0; j < 6; ++j)
+				{
+					quadsIndices[i * 6 + j] = quadIndices[j] + i * 4;
+				}
+			}
+		}
+
+		/// <param name="color">Color.</param>
+		internal void Clear(Color color)
+		{
+		}
+
+		/// <param name="options">Options.</param>
+		/// <param name="color">Color.</param>
+		/// <param name="depth">Depth.</param>
+		/// <param name="stencil">Stencil.</param>
+		internal void Clear(ClearOptions options, Color color, float depth, int stencil)
+		{
+		}
+
+		/// <param name="sourceRectangle">Source rectangle.</param>
+		/// <param name="destinationRectangle">Destination rectangle.</param>
+		/// <param name="overrideWindowHandle">Override window handle.</param>
+		internal void Present(Sys.Nullable<Rectangle> sourceRectangle, Sys.Nullable<Rectangle> destinationRectangle, Sys.IntPtr overrideWindowHandle)
+		{
+		}
+
+		internal void Present()
+		{
+		}
+
+		/// <param name="vertexBuffer">Vertex buffer.</param>
+		public void SetVertexBuffer(VertexBuffer vertexBuffer)
+		{
+			this.vertexBuffer = vertexBuffer;
+		}
+
+		private VertexBuffer vertexBuffer;
+
+		#region RT関係
+
+		private RenderTarget2D renderTarget;
+		private Ui.Camera rtCamera;
+
+		/// <summary>
+		/// Switching away from an active target renders the RT camera first so everything queued
+		/// for the old target is drawn before later calls go to the screen or the new target.
+		/// Setting the same target again is a no-op, so nothing is rendered twice.
+		/// </summary>
+		public void SetRenderTarget(RenderTarget2D renderTarget)
+		{
+			if(this.renderTarget == renderTarget)
+			{
+				return;
+			}
+			else if(this.renderTarget != null)
+			{
+				rtCamera.Render();
+			}
+
+			this.renderTarget = renderTarget;
+		}
+
+
+		/// <summary>
+		/// Like SetRenderTarget, but also copies the rendered result back into the old target's
+		/// Texture2D, so the target can be sampled as a normal texture afterwards.
+		/// </summary>
+		public void SetRenderTexture(RenderTarget2D newRT)
+		{
+			if(renderTarget == newRT)
+			{
+				return;
+			}
+
+			if(renderTarget != null)
+			{
+				// The temporary texture matches the target's size and has a 24-bit depth buffer;
+				// it is released at the end of this block.
+				var tmp = Ui.RenderTexture.GetTemporary(renderTarget.Width, renderTarget.Height, 24);
+				tmp.Create();
+
+				rtCamera.targetTexture = tmp;
+
+				var tX2d = renderTarget.UnityTexture;
+				Ui.Rect rect = new Ui.Rect(0, 0, tX2d.width, tX2d.height);
+				rtCamera.pixelRect = rect;
+
+				rtCamera.Render();
+
+				// ReadPixels reads from the active RenderTexture, so the camera output must be
+				// made active first. Apply then uploads the read pixels to the GPU.
+				Ui.RenderTexture.active = rtCamera.targetTexture;
+				tX2d.ReadPixels(rect, 0, 0, false);
+				tX2d.Apply();
+
+				// Unbinds the camera and the active texture before releasing the temporary, so
+				// neither keeps a reference to a released texture.
+				rtCamera.targetTexture = null;
+				Ui.RenderTexture.active = null;
+				Ui.RenderTexture.ReleaseTemporary(tmp);
+			}
+
+			renderTarget = newRT;
+		}
+		#endregion
+
+		/// <summary>
+		/// 関数名で分かるように、インデックス付きPrimitiveを描画します
+		/// </summary>
+		/// <param name="primitiveType">Primitive type.</param>
+		/// <param name="baseVertex">Base vertex.</param>
+		/// <param name="minVertexIndex">Minimum vertex index.</param>
+		/// <param name="numVertices">Number vertices.</param>
+		/// <param name="startIndex">Start index.</param>
+		/// <param name="primitiveCount">Primitive count.</param>
+		public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount)
+		{
+			Ui.Mesh mesh = GetMesh();
+			// No mesh available from the queue means the draw is silently dropped.
+			if(mesh == null) return;
+			// Cleanup the mesh
+
+			mesh.triangles = null;
+			// Populate with new vertex-attributes: the numVertices vertices from baseVertex +
+			// minVertexIndex. The queue hands out emptied meshes, so attributes missing from the
+			// buffer stay empty.
+			int firstVertex = baseVertex + minVertexIndex;
+			if(vertexBuffer.VertexPosition != null) mesh.vertices = Part(vertexBuffer.VertexPosition, firstVertex, numVertices);
+			if(vertexBuffer.VertexNormal != null) mesh.normals = Part(vertexBuffer.VertexNormal, firstVertex, numVertices);
+			if(vertexBuffer.VertexTexCoord0 != null) mesh.uv = Part(vertexBuffer.VertexTexCoord0, firstVertex, numVertices);
+			if(vertexBuffer.VertexTexCoord1 != null) mesh.uv1 = Part(vertexBuffer.VertexTexCoord1, firstVertex, numVertices);
+			if(vertexBuffer.VertexColor != null) mesh.colors32 = Part(vertexBuffer.VertexColor, firstVertex, numVertices);
+
+			// Triangles are cleared first and assigned last because the engine checks indices
+			// against the current vertex count; old indices could exceed a smaller new vertex
+			// array. primitiveCount triangles are read from startIndex, made relative to the
+			// first vertex taken.
+			int[] triangles = new int[primitiveCount * 3];
+			for(int i = 0; i < triangles.Length; ++i)
+				triangles[i] = Indices.Indices[startIndex + i] - minVertexIndex;
+			mesh.triangles = triangles;
+
+			// Effectの切り分けに入る
+			if (Fx is DualTextureEffect)
+			{
+				DualTextureEffect Fx = this.Fx as DualTextureEffect;
+				Ui.Matrix4x4 world      = Fx.World.ToUnity();
+				Ui.Matrix4x4 Projection = Fx.Projection.ToUnity();
+				Ui.Color diffuseColor   = new Ui.Color(Fx.DiffuseColor.X, Fx.DiffuseColor.Y, Fx.DiffuseColor.Z, Fx.Alpha);
+				Ui.Color envColor       = new Ui.Color();
+
+
+				// A second UV set selects the foreground dual-texture material; without one the
+				// background variant is used.
+				MaterialID matId        = (vertexBuffer.VertexTexCoord1 != null) ? MaterialID.DualForeground : MaterialID.DualBackground;
+				var mainTex             = Fx.Texture != null ? Fx.Texture.UnityTexture : null;
+				var subTex              = Fx.Texture2 != null ? Fx.Texture2.UnityTexture : null;
+				float textureFactor     = Fx.TextureFactor;
+				DrawMeshData drawMeshData = new DrawMeshData(
+					mesh,
+					world,
+					Projection,
+					mainTex,
+					subTex,
+					textureFactor,
+					matId,
+					diffuseColor,
+					envColor,
+					default(LightingData));
+				var call = new DrawMeshCall(drawMeshData);
+				EnqueueMesh(call);
+			}
+			else
+			{
+				// Any effect that is not a DualTextureEffect is assumed to be a BasicEffect; a
+				// different Effect type makes basicEffect null and the next line throws.
+				BasicEffect basicEffect = Fx as BasicEffect;
+				Ui.Matrix4x4 world = basicEffect.World.ToUnity();
+				Ui.Matrix4x4 Projection = basicEffect.Projection.ToUnity();
+				Ui.Color diffuseColor = new Ui.Color(basicEffect.DiffuseColor.X, basicEffect.DiffuseColor.Y, basicEffect.DiffuseColor.Z, basicEffect.Alpha);
+				Ui.Color envColor = new Ui.Color(basicEffect.EnvColor.X, basicEffect.EnvColor.Y, basicEffect.EnvColor.Z, basicEffect.EnvColor.W);
+				MaterialID matId = vertexBuffer.MaterialID;
+
+				var tx2d = basicEffect.Texture != null ? basicEffect.Texture.UnityTexture : null;
+
+
+				LightingData lightingData = new LightingData(basicEffect);
+				DrawMeshData drawMeshData = new DrawMeshData(
+					mesh,
+					world,
+					Projection,
+					tx2d,
+					null,
+					0f,
+					matId,
+					diffuseColor,
+					envColor,
+					lightingData);
+				var call = new DrawMeshCall(drawMeshData);
+				EnqueueMesh(call);
+			}
+		}
+
+		public void DrawUserIndexedPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int numVertices, short[] indexData, int indexOffset, int primitiveCount) where T : struct, IVertexComponents
+		{
+			// 加工してないローの3点指定のやつは、VertexBuffer経由になる
+			VertexBuffer vertexBuffer = Renderer.Instance.CreateVertexBuffer<T>(vertexData.Length);
+			vertexBuffer.SetData<T>(vertexData);
+
+			// Cleanup the mesh
+			Ui.Mesh mesh = GetMesh();
+			if(mesh == null) return;
+
+			mesh.triangles = null;
+
+			// Populate with new vertex-attributes
+			if(vertexBuffer.VertexPosition != null) mesh.vertices = vertexBuffer.VertexPosition;
+			if(vertexBuffer.VertexNormal != null) mesh.normals = vertexBuffer.VertexNormal;
+			if(vertexBuffer.VertexTexCoord0 != null) mesh.uv = vertexBuffer.VertexTexCoord0;
+			if(vertexBuffer.VertexColor != null) mesh.colors32 = vertexBuffer.VertexColor;
+
+			// Only triangle lists are handled: every primitive takes 3 consecutive indices
+			// starting at indexOffset, and primitiveType is not consulted.
+			int indexCount = primitiveCount * 3;
+
+			// Populate with triangles
+			int[] triangles = new int[indexCount];
+			for(int i = 0; i < indexCount; ++i)
+			{
+				triangles[i] = indexData[indexOffset + i];
+			}
+			mesh.triangles = triangles;
+
+			// エフェクトを再現して送信
+
+			BasicEffect Fx = this.Fx as BasicEffect;
+			Ui.Matrix4x4 world = Fx.World.ToUnity();
+			Ui.Matrix4x4 Projection = Fx.Projection.ToUnity();
+			Ui.Color diffuseColor = new Ui.Color(Fx.DiffuseColor.X, Fx.DiffuseColor.Y, Fx.DiffuseColor.Z, Fx.Alpha);
+			Ui.Color envColor = new Ui.Color(Fx.EnvColor.X, Fx.EnvColor.Y, Fx.EnvColor.Z, Fx.EnvColor.W);
+			MaterialID matId = vertexBuffer.MaterialID;
+			var tx2d = Fx.Texture != null ? Fx.Texture.UnityTexture : null;
+			LightingData lightingData = new LightingData(Fx);
+			DrawMeshData drawMeshData = new DrawMeshData(
+				mesh,
+				world,
+				Projection,
+				tx2d,
+				null,
+				0f,
+				matId,
+				diffuseColor,
+				envColor,
+				lightingData);
+			var call = new DrawMeshCall(drawMeshData);
+			EnqueueMesh(call);
+		}
+
+		public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct, IVertexComponents
+		{
+			VertexBuffer vertexBuffer = LanvaNor.Renderer.Instance.CreateVertexBuffer<T>(vertexData.Length);
+			vertexBuffer.SetData<T>(vertexData);
+
+			// Uses a fresh mesh rather than the queue's pool, so the render-target path does not
+			// decide which mesh is used here.
+			Ui.Mesh mesh = new Ui.Mesh();
+			mesh.MarkDynamic();
+
+			// Populate with new vertex-attributes
+			if(vertexBuffer.VertexPosition != null) mesh.vertices = vertexBuffer.VertexPosition;
+			if(vertexBuffer.VertexNormal != null) mesh.normals = vertexBuffer.VertexNormal;
+			if(vertexBuffer.VertexTexCoord0 != null) mesh.uv = vertexBuffer.VertexTexCoord0;
+
+			// Populate with triangles
+			int[] triangles = new int[primitiveCount * 3];
+			// Only the first 6 indices are filled, forming the two triangles of one quad. For
+			// primitiveCount 2 this covers the whole array; other counts leave the rest as 0 or
+			// overrun it.
+			triangles[0] = 0;
+			triangles[1] = 2;
+			triangles[2] = 3;
+			triangles[3] = 0;
+			triangles[4] = 3;
+			triangles[5] = 1;
+
+			mesh.triangles = triangles;
+
+			BasicEffect Fx = this.Fx as BasicEffect;
+			Ui.Matrix4x4 world = Fx.World.ToUnity();
+			Ui.Matrix4x4 Projection = Fx.Projection.ToUnity();
+			Ui.Color diffuseColor = new Ui.Color(Fx.DiffuseColor.X, Fx.DiffuseColor.Y, Fx.DiffuseColor.Z, Fx.Alpha);
+			Ui.Color envColor = new Ui.Color(Fx.EnvColor.X, Fx.EnvColor.Y, Fx.EnvColor.Z, Fx.EnvColor.W);
+			var tx2d = Fx.Texture != null ? Fx.Texture.UnityTexture : null;
+
+			// GraphicsDeviceで保持してるBlendStateと、命令に沿ってMaterialを作る
+			MaterialID matId = MaterialID.Default;
+			// Later checks override earlier ones, so a blend-state match outranks the depth-write
+			// setting.
+			if(!DepthStencilState.DepthBufferWriteEnable)
+				matId = MaterialID.DefaultZOff;
+			if(BlendState == BlendState.Modulate)
+				matId = MaterialID.Shadows;
+			if(BlendState == BlendState.AlphaBlend)
+				matId = MaterialID.AlphaBlend;
+			if(BlendState == BlendState.NonPremultiplied)
+				matId = MaterialID.NonPremultiplied;
+
+			LightingData lightingData = new LightingData(Fx);
+
+			DrawMeshData drawMeshData = new DrawMeshData(
+				mesh,
+				world,
+				Projection,
+				tx2d,
+				null,
+				0f,
+				matId,
+				diffuseColor,
+				envColor,
+				lightingData);
+			var call = new DrawMeshCall(drawMeshData);
+			EnqueueMesh(call);
+		}
+		public void DrawQuad(Ui.Vector3[] vertexPosition, Ui.Vector2[] vertexUv)
+		{
+			Ui.Mesh mesh = GetMesh();
+			if(mesh == null) return;
+
+			mesh.triangles = null;
+			mesh.vertices = vertexPosition;
+			mesh.uv = vertexUv;
+
+			mesh.triangles = quadIndices;
+
+			// エフェクト切り分け
+
+			if (Fx is DualTextureEffect)
+			{
+				DualTextureEffect Fx = this.Fx as DualTextureEffect;
+				Ui.Matrix4x4 world = Fx.World.ToUnity();
+				Ui.Matrix4x4 Projection = Fx.Projection.ToUnity();
+				Ui.Color diffuseColor = new Ui.Color(Fx.DiffuseColor.X, Fx.DiffuseColor.Y, Fx.DiffuseColor.Z, Fx.Alpha);
+				Ui.Color envColor = new Ui.Color();
+				var mainTex = Fx.Texture != null ? Fx.Texture.UnityTexture : null;
+				var subTex = Fx.Texture2 != null ? Fx.Texture2.UnityTexture : null;
+				float textureFactor = Fx.TextureFactor;
+				MaterialID matId = MaterialID.DualBackground;
+				DrawMeshData drawMeshData = new DrawMeshData(
+					mesh,
+					world,
+					Projection,
+					mainTex,
+					subTex,
+					textureFactor,
+					matId,
+					diffuseColor,
+					envColor,
+					default(LightingData));
+				var call = new DrawMeshCall(drawMeshData);
+				EnqueueMesh(call);
+			}
+			else
+			{
+				BasicEffect Fx = this.Fx as BasicEffect;
+				Ui.Matrix4x4 world = Fx.World.ToUnity();
+				Ui.Matrix4x4 Projection = Fx.Projection.ToUnity();
+				Ui.Color diffuseColor = new Ui.Color(Fx.DiffuseColor.X, Fx.DiffuseColor.Y, Fx.DiffuseColor.Z, Fx.Alpha);
+				Ui.Color envColor = new Ui.Color(Fx.EnvColor.X, Fx.EnvColor.Y, Fx.EnvColor.Z, Fx.EnvColor.W);
+				var tx2d = Fx.Texture != null ? Fx.Texture.UnityTexture : null;
+
+				MaterialID matId = MaterialID.Default;
+				if (!DepthStencilState.DepthBufferWriteEnable) matId = MaterialID.DefaultZOff;
+				if (BlendState == BlendState.Modulate) matId = MaterialID.Shadows;
+				// A missing texture forces the solid-color material, but only blend states checked
+				// after this line can override it.
+				if (tx2d == null) matId = MaterialID.SolidColor;
+				// Alpha and non-premultiplied blending pick a depth-writing variant when depth
+				// writes are on.
+				if (BlendState == BlendState.AlphaBlend) matId = DepthStencilState.DepthBufferWriteEnable ? MaterialID.AlphaBlendZOn : MaterialID.AlphaBlend;
+				if (BlendState == BlendState.NonPremultiplied) matId = DepthStencilState.DepthBufferWriteEnable ? MaterialID.NonPremultipliedZOn : MaterialID.NonPremultiplied;
+				if (BlendState == BlendState.Additive) matId = MaterialID.Additive;
+				if (BlendState == BlendState.Screen) matId = MaterialID.Screen;
+
+				// The alpha-test and tag-info flags are checked last, so they override every blend
+				// or depth choice; tag info wins if both are set.
+				if (AlphaTesting)
+				{
+					matId = MaterialID.WaterShell;
+				}
+				if (IsTagInfo)
+				{
+					matId = MaterialID.TagInfo;
+				}
+				LightingData lightingData = new LightingData(Fx);
+
+				DrawMeshData drawMeshData = new DrawMeshData(
+					mesh,
+					world,
+					Projection,
+					tx2d,
+					null,
+					0f,
+					matId,
+					diffuseColor,
+					envColor,
+					lightingData);
+				var call = new DrawMeshCall(drawMeshData);
+				EnqueueMesh(call);
+			}
+		}
+
+		public void DrawQuads(Ui.Vector3[] vertexPosition, Ui.Vector2[] vertexUv, int quadCount)
+		{
+			Ui.Mesh mesh = GetMesh();
+			if(mesh == null) return;
+
+			mesh.triangles = null;
+			mesh.vertices = vertexPosition;
+			mesh.uv = vertexUv;
+
+			// QUADのインデックスをコピー
+			int[] meshIndices = new int[quadCount * 6];
+			// quadCount must be at most 512, the size of the precomputed table; anything larger
+			// throws.
+			Array.Copy(quadsIndices, meshIndices, quadCount * 6);
+			
+			mesh.triangles = meshIndices;
+
+			BasicEffect Fx = this.Fx as BasicEffect;
+			Ui.Matrix4x4 world = Fx.World.ToUnity();
+			Ui.Matrix4x4 Projection = Fx.Projection.ToUnity();
+			Ui.Color diffuseColor = new Ui.Color(Fx.DiffuseColor.X, Fx.DiffuseColor.Y, Fx.DiffuseColor.Z, Fx.Alpha);
+			Ui.Color envColor = new Ui.Color(Fx.EnvColor.X, Fx.EnvColor.Y, Fx.EnvColor.Z, Fx.EnvColor.W);
+			var tx2d = Fx.Texture != null ? Fx.Texture.UnityTexture : null;
+
+			MaterialID matId = MaterialID.Default;
+			if (!DepthStencilState.DepthBufferWriteEnable) matId = MaterialID.DefaultZOff;
+			if (BlendState == BlendState.Modulate) matId = MaterialID.Shadows;
+			if (tx2d == null) matId = MaterialID.SolidColor;
+			if (BlendState == BlendState.AlphaBlend) matId = MaterialID.AlphaBlend;
+			if (BlendState == BlendState.NonPremultiplied) matId = MaterialID.NonPremultiplied;
+			if(tx2d != null)	//フォントのテクスチャかどうか
+			{
+				// Font textures are recognised by texture name, and this overrides every earlier
+				// material choice.
+				if(tx2d.name == "droid" || tx2d.name == "droidbold")
+					matId = MaterialID.Text;
+			}
+	
+			LightingData lightingData = new LightingData(Fx);
+
+			DrawMeshData drawMeshData = new DrawMeshData(
+				mesh,
+				world,
+				Projection,
+				tx2d,
+				null,
+				0f,
+				matId,
+				diffuseColor,
+				envColor,
+				lightingData);
+			var call = new DrawMeshCall(drawMeshData);
+			EnqueueMesh(call);
+		}
+
+		public void DrawIndexedQuads(Ui.Vector3[] vertexPosition, Ui.Vector2[] vertexUv, short[] indices, int quadCount)
+		{
+			Ui.Mesh mesh = GetMesh();
+			if(mesh == null) return;
+
+			mesh.triangles = null;
+			mesh.vertices = vertexPosition;
+			mesh.uv = vertexUv;
+
+			// QUADのインデックスをコピー
+			int[] meshIndices = new int[indices.Length];
+			for(int i = 0; i < indices.Length; i++)
+				meshIndices[i] = indices[i];
+
+			mesh.triangles = meshIndices;
+
+			BasicEffect Fx = this.Fx as BasicEffect;
+			Ui.Matrix4x4 world = Fx.World.ToUnity();
+			Ui.Matrix4x4 Projection = Fx.Projection.ToUnity();
+			Ui.Color diffuseColor = new Ui.Color(Fx.DiffuseColor.X, Fx.DiffuseColor.Y, Fx.DiffuseColor.Z, Fx.Alpha);
+			Ui.Color envColor = new Ui.Color(Fx.EnvColor.X, Fx.EnvColor.Y, Fx.EnvColor.Z, Fx.EnvColor.W);
+			var tx2d = Fx.Texture != null ? Fx.Texture.UnityTexture : null;
+
+			MaterialID matId = MaterialID.Default;
+			if (!DepthStencilState.DepthBufferWriteEnable) matId = MaterialID.DefaultZOff;
+			if (BlendState == BlendState.Modulate) matId = MaterialID.Shadows;
+			if (tx2d == null) matId = MaterialID.SolidColor;
+			if (BlendState == BlendState.AlphaBlend) matId = MaterialID.AlphaBlend;
+			if (BlendState == BlendState.NonPremultiplied) matId = MaterialID.NonPremultiplied;
+			if(IsTagInfo) matId = MaterialID.TagInfo;
+
+			LightingData lightingData = new LightingData(Fx);
+
+			DrawMeshData drawMeshData = new DrawMeshData(
+				mesh,
+				world,
+				Projection,
+				tx2d,
+				null,
+				0f,
+				matId,
+				diffuseColor,
+				envColor,
+				lightingData);
+			var call = new DrawMeshCall(drawMeshData);
+			EnqueueMesh(call);
+		}
+
+		/// <summary>
+		/// The count elements from first, or the array itself when that is all of it.
+		/// </summary>
+		private static T[] Part<T>(T[] data, int first, int count)
+		{
+			if(first == 0 && data.Length == count) return data;
+			T[] part = new T[count];
+			Array.Copy(data, first, part, 0, count);
+			return part;
+		}
+
+		/// <param name="call">Call.</param>
+		private void EnqueueMesh(DrawMeshCall call)
+		{
+			// Every draw goes to the render-target queue whenever a target is set; this routing
+			// must stay consistent with GetMesh.
+			if(renderTarget == null)
+			{
+				DrawQueue.EnqueueMesh(call);
+			}
+			else
+			{
+				DrawQueue.EnqueueRTMesh(call);
+			}
+		}
+
+		private Ui.Mesh GetMesh()
+		{
+			if(renderTarget == null)
+			{
+				return DrawQueue.GetMesh();
+			}
+			else
+			{
+				return DrawQueue.GetMeshRT();
+			}
+		}
+
+		/// <summary>
+		/// 各State
+		/// </summary>
+		/// <value>The state of the blend.</value>
+		public BlendState BlendState { get; set; }
+		/// <value>The state of the rasterizer.</value>
+		public RasterizerState RasterizerState { get; set; }
+		/// <value>The state of the depth stencil.</value>
+		public DepthStencilState DepthStencilState { get; set; }
+		/// <value><c>true</c> if alpha testing; otherwise, <c>false</c>.</value>
+		/// <summary>
+		/// このゲームはコード上ではAlphaTestingを使うものの、状態管理を行っている
+		/// なんとUnity5でも、Alpha Testingはなくなったので変わり
+		/// </summary>
+		public bool AlphaTesting { get; set; }
+
+		public bool IsTagInfo { get; set; }
+
+		/// <summary>
+		/// インデックスバッファ的なもの
+		/// </summary>
+		/// <value>The index buffer.</value>
+		public IndexBuffer Indices { get; set; }
+
+		public Effect Fx { get; set; }
+
+		public RenderTarget2D RenderTarget
+		{
+			get { return renderTarget; }
+		}
+
+		/// <summary>
+		/// ホントのインデックス情報が入ってるところ
+		/// </summary>
+		int[] quadIndices = new int[] { 0, 2, 3, 0, 3, 1 };
+		/// <summary>
+		/// Holds 512 quads times 6 indices, filled by BuildQuadsIndices.
+		/// </summary>
+		int[] quadsIndices = new int[3072];
+
+		public SamplerState[] SamplerStates = new SamplerState[8];
+	}
 }
